@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Forms;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using Excel = Microsoft.Office.Interop.Excel;
+using Ionic.Zip;
+using System.Data.SqlClient;
+
+namespace App.Data
+{
+    partial class DataBootstrap
+    {
+        private DataSet dataSet;
+        private DataTable firstTable;
+        private DataTable secondTable;
+        private DataTable thirdTable;
+        private DataTable fourthTable;
+        private DataTable fifthTable;
+
+        /// <summary>
+        /// All five setup steps run in this fixed order during construction, so the data set exists
+        /// as soon as an instance does.
+        /// </summary>
+        public DataBootstrap()
+        {
+            this.pw();
+            this.px();
+            this.py();
+            this.pz();
+            this.qa();
+        }
+    }
+
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        /// <summary>
+        /// The argument is accepted but never stored or read.
+        /// </summary>
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+
+}

@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+
+namespace SELVELOR
+{
+	internal class OurMenuItem : MenuItem
+	{
+		internal int CmdId;
+
+		public OurMenuItem()
+		{
+		}
+	}
+}
