@@ -5,7 +5,6 @@ using System.Timers;
 using System.Management;
 using Microsoft.Win32;
 
-using WebControl;
 
 
 namespace SELVELOR

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 namespace SELVELOR
 {
-	internal class CDraw : COp
+	internal partial class CDraw : COp
 	{
 		internal bool DrawLeftLine(Graphics gr, int x, int y, int height)
 		{

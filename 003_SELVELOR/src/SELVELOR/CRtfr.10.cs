@@ -9,15 +9,12 @@ using System.Text;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
-using Newtonsoft.Json.Linq;
-using SELVELOR;
-using Web.Ziper;
 using static SELVELOR.COp;
 
 namespace SELVELOR
 {
 	// Reads list overrides, objects and pictures from RTF input.
-	internal class CRtfr : COp
+	internal partial class CRtfr : COp
 	{
             
         // this function reads a RTF group describing a RTF list override.

@@ -1,7 +1,7 @@
 namespace SELVELOR
 {
 
-internal class CRtfr : COp {
+internal partial class CRtfr : COp {
 // ************************************************************************
 //	ReadRtfReviewers: reviewer names for change marks
 // ************************************************************************

@@ -5,13 +5,10 @@ using System.Runtime.InteropServices;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 
-using WebControlCS;
-using TerObject;
-using tc = TerObject.Consts;
 
 namespace SELVELOR
 {
-    internal class CRtfr : COp
+    internal partial class CRtfr : COp
     {
         /// <summary>
         /// Collects the plain text of the current group, including text in nested groups, into str.

@@ -1,7 +1,6 @@
 namespace SELVELOR
 {
 	using System;
-	using tc = SELVELOR.Functions.tags_pdfxyz;
 	
 	internal partial class CRtfr: COp
 	{

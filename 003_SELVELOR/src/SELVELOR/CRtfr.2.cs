@@ -1,8 +1,7 @@
+using static SELVELOR.tc;
 using System;
 using System.Runtime.InteropServices;
 
-using tcdll;
-using static TCDLL.tc;
 
 namespace SELVELOR {
 	internal partial class CRtfr : COp {

@@ -1,6 +1,6 @@
+using static SELVELOR.tc;
 using System.Windows.Forms;
 using System;
-using tc = SELVELOR.COp;
 
 
 namespace SELVELOR

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using tc = SELVELOR.PDFXYZ;
-using e = SELVELOR.PDFXYZ;
 
 namespace SELVELOR
 {

@@ -1,13 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using tc = PdfFileWriter2.COpWord;
-using tx = PdfFileWriter2.COpXml;
-using ti = PdfFileWriter2.COpState;
-using ts = PdfFileWriter2.COpPlyrMgr;
-using to = PdfFileWriter2.COpMisc;
-using tt = PdfFileWriter2.COpTable;
-using th = PdfFileWriter2.COpUtil;
 
 namespace SELVELOR
 {

@@ -1,4 +1,3 @@
-using Word = Microsoft.Office.Interop.Word;
 
 namespace SELVELOR
 {

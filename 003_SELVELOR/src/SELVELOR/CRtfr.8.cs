@@ -5,8 +5,6 @@ using System.Drawing.Printing;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using WebCtlLib;
-using utilctl;
 
 namespace SELVELOR
 {

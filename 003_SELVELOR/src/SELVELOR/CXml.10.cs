@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Win32;
 using System.Drawing;
 using System.Drawing.Imaging;
-using TidyManaged;
 using System.Security.Cryptography;
 using System.Runtime.Serialization.Formatters;
 

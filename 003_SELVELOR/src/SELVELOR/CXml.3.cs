@@ -1,9 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using WebControlCS;
-using pdf2wordPublic;
-using AutoCurrentShare;
 namespace SELVELOR
 {
     partial class CXml

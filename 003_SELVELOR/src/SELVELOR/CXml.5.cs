@@ -1,14 +1,5 @@
+using static SELVELOR.tc;
 using System;
-using tc;
-using xc;
-using pr;
-using conv;
-using xp;
-using fio;
-using xg;
-using st;
-using xl;
-using pn;
 
 namespace SELVELOR {
         partial class CXml : COp {

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Xml;
-using tc = SELVELOR.CGlobals;
-using utils = SELVELOR.CGlobals;
 using System.Globalization;
 using System.Xml.Serialization;
 namespace SELVELOR

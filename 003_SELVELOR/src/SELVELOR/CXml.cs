@@ -1,7 +1,7 @@
+using static SELVELOR.tc;
 using System;
 using System.Drawing;
 
-using tc = SELVELOR.COp;
 using sc = System.Char;
 using su = System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;

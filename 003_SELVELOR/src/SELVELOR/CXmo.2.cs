@@ -199,7 +199,7 @@ namespace SELVELOR
         /// </summary>
         internal bool OpenXmlBlock(tc.ClsRtfOut rtf,
                        string TagName,
-                       bool EndTag)
+                       bool EndTag = true)
         {
             string TagStr = "";
             if (TagName != null && TagName.Length > 0)

@@ -1,3 +1,4 @@
+using static SELVELOR.tc;
 using System;
 using System.IO;
 using System.Drawing;
@@ -5,7 +6,6 @@ using System.Drawing.Text;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using tc;
 
 
 namespace SELVELOR

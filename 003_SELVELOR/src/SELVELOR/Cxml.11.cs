@@ -1,29 +1,7 @@
 using System.Windows.Forms;
 
-using tc = TableCtl;
-using e = TableCtl.TableCtlDll;
-using rtf = TableCtl.ClsRtf;
-using rtfv = TableCtl.RtfView;
-using NPOI.HPSF;
-using NPOI.HSSF;
-using NPOI.HSSF.UserModel;
-using NPOI.XSSF;
-using NPOI.XSSF.UserModel;
-using NPOI.POIFS.FileSystem;
-using Microsoft.Office.Interop.Word;
-using IxMSHTMLCtl;
-using Shell32;
 using Microsoft.Win32;
-using PDFXYZ;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Microsoft.VisualBasic;
-using word = Microsoft.Office.Interop.Word;
-using Excel = Microsoft.Office.Interop.Excel;
-using static WebControlCS.StaticMethod;
-using static WebControlCS.StaticVb;
-using static WebControlCS.StaticProtected;
-using static WebControlCS.StaticProtected2;
 
 
 namespace SELVELOR

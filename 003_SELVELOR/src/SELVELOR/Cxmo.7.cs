@@ -1,5 +1,4 @@
 namespace SELVELOR {
-	using tc = ZALRENOR.SELVELOR_Core;
 
 	internal partial class CXmo : COp {
 		/// <summary>

@@ -2,7 +2,7 @@ namespace SELVELOR
 {
     using System.Drawing;
 
-    internal class CRtfr : COp
+    internal partial class CRtfr : COp
     {
         /// <summary>
         /// 将字符退回到读取缓冲区

@@ -1,7 +1,7 @@
+using static SELVELOR.tc;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using static tc;
 
 namespace SELVELOR
 {

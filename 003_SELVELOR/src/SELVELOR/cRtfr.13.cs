@@ -7,7 +7,7 @@ using System.Drawing.Printing;
 
 namespace SELVELOR
 {
-	internal class CRtfr:COp
+	internal partial class CRtfr:COp
 	{
 		internal bool RtfTextToUnicode(tc.ClsRtf rtf, string text, out string UniText, ref tc.StrRtfGroup pGroup)
 		{

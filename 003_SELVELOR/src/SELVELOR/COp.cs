@@ -1,0 +1,994 @@
+// Written for issue 6 from the callers in this folder (see shared/gaps/selvelor).
+using System;
+using System.Runtime.InteropServices;
+
+namespace SELVELOR
+{
+    internal partial class COp
+    {
+        internal COp(PDFTextControl Tern) { e = Tern; parent = Tern; }
+        internal COp init { get { return this; } }
+        internal bool True(int v) { return v != 0; }
+        internal bool True(uint v) { return v != 0; }
+        internal bool True(long v) { return v != 0; }
+        internal bool True(bool v) { return v; }
+        internal bool True(object v) { return v != null; }
+        internal bool False(int v) { return v == 0; }
+        internal bool False(uint v) { return v == 0; }
+        internal bool False(long v) { return v == 0; }
+        internal bool False(bool v) { return !v; }
+        internal bool False(object v) { return v == null; }
+        internal static class ParaFrame { internal static class FlagsEnum {
+        internal const int OPF_DASHEDLINE = 1048576;
+        internal const int OPF_HAS_PICT_FILL = 2097152;
+        internal const int OPF_INVISIBLE = 4194304;
+        internal const int OPF_USER_BORDER = 8388608;
+        } }
+        internal static class PICT { internal const int INLINE = 1; }
+        internal static class Border { internal const int BOTTOM = 3; }
+        internal PDFTextControl Doc { get { return e; } }
+        internal COp trk { get { return this; } }
+        internal COp rtfw { get { return this; } }
+        internal T[] ReAlloc<T>(T[] OldObj, int count) { T[] NewObj = new T[count]; if (OldObj != null) Array.Copy(OldObj, NewObj, Math.Min(count, OldObj.Length)); return NewObj; }
+        internal T[] CopyArray<T>(T[] src, int start) { if (src == null) return null; if (start <= 0) return src; T[] dst = new T[Math.Max(0, src.Length - start)]; Array.Copy(src, start, dst, 0, dst.Length); return dst; }
+        internal static int HIWORD(int v) { return (v >> 16) & 0xFFFF; }
+        internal static int LOWORD(int v) { return v & 0xFFFF; }
+        // the part number idx (from 0) of a string whose parts are separated by sep; "" when there is none
+        internal string GetStringField(string str, int idx, char sep) { if (str == null) return ""; string[] parts = str.Split(sep); return idx >= 0 && idx < parts.Length ? parts[idx] : ""; }
+        internal int GetReviewerSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool FlushRtfLine(tc.ClsRtfOut rtf) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsRtfSameFont(tc.ClsRtfOut rtf, int FontId, int OrigFont) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal static class Win32 {
+        internal const int FILE_MAP_ALL_ACCESS = 0xF001F;
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)] internal static extern IntPtr OpenFileMappingW(int access, bool inherit, string name);
+        [DllImport("kernel32.dll")] internal static extern IntPtr MapViewOfFile(IntPtr hMap, int access, int offHigh, int offLow, int size);
+        [DllImport("kernel32.dll")] internal static extern bool UnmapViewOfFile(IntPtr p);
+        [DllImport("kernel32.dll")] internal static extern bool CloseHandle(IntPtr h);
+        [DllImport("gdi32.dll")] internal static extern IntPtr SetMetaFileBitsEx(int size, byte[] data);
+        [DllImport("gdi32.dll")] internal static extern IntPtr SelectObject(IntPtr hdc, IntPtr obj);
+        [DllImport("gdi32.dll")] internal static extern int SaveDC(IntPtr hdc);
+        [DllImport("gdi32.dll")] internal static extern bool RestoreDC(IntPtr hdc, int saved);
+        [DllImport("gdi32.dll")] internal static extern int SetMapMode(IntPtr hdc, int mode);
+        [DllImport("gdi32.dll")] internal static extern bool SetWindowExtEx(IntPtr hdc, int x, int y, IntPtr size);
+        [DllImport("gdi32.dll")] internal static extern bool SetViewportExtEx(IntPtr hdc, int x, int y, IntPtr size);
+        [DllImport("gdi32.dll")] internal static extern bool SetViewportOrgEx(IntPtr hdc, int x, int y, IntPtr pt);
+        [DllImport("gdi32.dll")] internal static extern bool SetWindowOrgEx(IntPtr hdc, int x, int y, IntPtr pt);
+        [DllImport("gdi32.dll")] internal static extern bool PlayMetaFile(IntPtr hdc, IntPtr hmf);
+        [DllImport("gdi32.dll")] internal static extern bool BitBlt(IntPtr hdc, int x, int y, int cx, int cy, IntPtr hdcSrc, int x1, int y1, int rop);
+        [DllImport("gdi32.dll")] internal static extern bool DeleteObject(IntPtr obj);
+        [DllImport("gdi32.dll")] internal static extern bool DeleteDC(IntPtr hdc);
+        [DllImport("gdi32.dll")] internal static extern IntPtr CreateRectRgn(int x1, int y1, int x2, int y2);
+        [DllImport("gdi32.dll")] internal static extern bool BeginPath(IntPtr hdc);
+        [DllImport("gdi32.dll")] internal static extern bool EndPath(IntPtr hdc);
+        [DllImport("gdi32.dll")] internal static extern bool CloseFigure(IntPtr hdc);
+        [DllImport("gdi32.dll")] internal static extern bool MoveToEx(IntPtr hdc, int x, int y, IntPtr pt);
+        [DllImport("gdi32.dll")] internal static extern bool LineTo(IntPtr hdc, int x, int y);
+        [DllImport("gdi32.dll")] internal static extern bool PolyBezierTo(IntPtr hdc, System.Drawing.Point[] pt, int count);
+        [DllImport("user32.dll")] internal static extern bool ValidateRect(IntPtr hwnd, ref RECT rect);
+        [DllImport("user32.dll")] internal static extern int GetWindowLong(IntPtr hwnd, int index);
+        [DllImport("user32.dll")] internal static extern int SetWindowLong(IntPtr hwnd, int index, int value);
+        }
+        internal const int MAX_RTF_GROUPS = 1375;
+        internal const int PAGE_HDR_FTR = 1376;
+        internal const int ETO_OPAQUE = 1377;
+        internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
+        internal const int PARA_BOX = 1379;
+        internal const int CMASK_FONT = 1380;
+        internal const int ID_SEARCH_BACK = 1381;
+        internal const int RTF_FIRST_FHDRFTR = 1382;
+        internal const int RTF_HDRFTR = 1383;
+        internal const int RTF_IN_REVTBL = 1384;
+        internal const int RTF_RIGHT_PAGE = 1385;
+        internal const int SIDFLAG_MARK = 1386;
+        internal const int DSEG_CLOSE = 1387;
+        internal const int FRAME_BORDER = 1388;
+        internal const int LFLAG_HDRS_FTRS = 1389;
+        internal const int PARA_FRAME_OBJECT = 1390;
+        internal const int RTF_REVISED = 1391;
+        internal const int SRCCOPY = 1392;
+        internal const int FNOTEALL = 1393;
+        internal const int HILIGHT_CHAR = 1394;
+        internal const int LFLAG_HDRS = 1395;
+        internal const int LFLAG_HDR_FTR = 1396;
+        internal const int OPAQUE = 1397;
+        internal const int RTF_WMETAFILE = 1398;
+        internal const int WM_KEYUP = 1399;
+        internal const int CMASK_COLOR = 1400;
+        internal const int ETO_RTLREADING = 1401;
+        internal const int FNOTENONE = 1402;
+        internal const int MAX_PAGES = 1403;
+        internal const int RTF2_DXTWIP = 1404;
+        internal const int RTF_DIBITMAP = 1405;
+        internal const int RTF_FACING = 1406;
+        internal const int TRANSPARENT = 1407;
+        internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
+        internal const int CMASK_EXPAND = 1409;
+        internal const int CMASK_SHADE = 1410;
+        internal const int ELFX_BOLDSTYLE = 1411;
+        internal const int ELFX_DBLUNDERLINE = 1412;
+        internal const int ELFX_HIDDEN = 1413;
+        internal const int ELFX_ITALICSTYLE = 1414;
+        internal const int ELFX_LOWER = 1415;
+        internal const int ELFX_STRIKETHROUGH = 1416;
+        internal const int ELFX_SUBSCRIPT = 1417;
+        internal const int ELFX_SUPERSCRIPT = 1418;
+        internal const int ELFX_UNDERLINE = 1419;
+        internal const int ELFX_UPPER = 1420;
+        internal const int EXT_HTML_FLAGS = 1421;
+        internal const int FFLAG_MASK = 1422;
+        internal const int FPFLAGS_PICT = 1423;
+        internal const int GWL_STYLE = 1424;
+        internal const int MSG_STATUS_COLUMN = 1425;
+        internal const int MSG_STATUS_INSERT = 1426;
+        internal const int MSG_STATUS_LINE = 1427;
+        internal const int MSG_STATUS_TYPEOVER = 1428;
+        internal const int RTF_EMFBLIP = 1429;
+        internal const int RTF_FIND_FLAGS = 1430;
+        internal const int RTF_FTNNXT1 = 1431;
+        internal const int RTF_HAS_PICT = 1432;
+        internal const int RTF_IGNORE_FOOTER = 1433;
+        internal const int RTF_IGNORE_FOOTERF = 1434;
+        internal const int RTF_IGNORE_HEADER = 1435;
+        internal const int RTF_IGNORE_HEADERF = 1436;
+        internal const int RTF_SSCTL = 1437;
+        internal const int TFLAG_CLIP = 1438;
+        internal const int WM_HSCROLL = 1439;
+        internal const int ANSI_CHARSET = 1440;
+        internal const int CMASK_CHARSCALEX = 1441;
+        internal const int CMASK_COLOR_BACK = 1442;
+        internal const int CMASK_FONT_CS = 1443;
+        internal const int CMASK_FONT_DB = 1444;
+        internal const int CMASK_FONT_HI = 1445;
+        internal const int CMASK_POS = 1446;
+        internal const int CMASK_SIZE = 1447;
+        internal const int CMASK_ULINECOL = 1448;
+        internal const int ELFX_BORDER = 1449;
+        internal const int FLAGS2_INLINE = 1450;
+        internal const int FPFLAGS_ABSCOL = 1451;
+        internal const int HTYP_NONE = 1452;
+        internal const int ID_INSERT_CHECKBOX = 1453;
+        internal const int LFLAG_FHDR_FFTR = 1454;
+        internal const int MSG_STATUS_PAGE = 1455;
+        internal const int MSG_STATUS_ROW = 1456;
+        internal const int PASTE_DESC_PICT = 1457;
+        internal const int PFLAG_CENTER = 1458;
+        internal const int PFLAG_JUST = 1459;
+        internal const int PFLAG_LEFT = 1460;
+        internal const int PFLAG_RIGHT = 1461;
+        internal const int PFLAG_STYLES = 1462;
+        internal const int PF_ALL = 1463;
+        internal const int PMASK_BACK_COLOR = 1464;
+        internal const int PMASK_BKCOLOR = 1465;
+        internal const int PMASK_BOX = 1466;
+        internal const int PMASK_FLOW = 1467;
+        internal const int PMASK_IND_FIRST = 1468;
+        internal const int PMASK_IND_LEFT = 1469;
+        internal const int PMASK_IND_RIGHT = 1470;
+        internal const int PMASK_JUST_FLAGS = 1471;
+        internal const int PMASK_KEEP_LINES = 1472;
+        internal const int PMASK_KEEP_NEXT = 1473;
+        internal const int PMASK_LIST = 1474;
+        internal const int PMASK_LIST_LEVEL = 1475;
+        internal const int PMASK_MARGIN = 1476;
+        internal const int PMASK_OUTLINE = 1477;
+        internal const int PMASK_SPACING = 1478;
+        internal const int PMASK_TABS = 1479;
+        internal const int PMASK_WIDOWCTRL = 1480;
+        internal const int PM_NOREMOVE = 1481;
+        internal const int PM_NOYIELD = 1482;
+        internal const int PS_JOIN_MASK = 1483;
+        internal const int RTF_FTNNRN = 1484;
+        internal const int RTF_FTNREST = 1485;
+        internal const int RTF_IGNORE_FOOTERL = 1486;
+        internal const int RTF_IGNORE_FOOTERR = 1487;
+        internal const int RTF_IGNORE_HEADERL = 1488;
+        internal const int RTF_IGNORE_HEADERR = 1489;
+        internal const int RTF_SECT_FORMAT = 1490;
+        internal const int RTF_SSTABLED = 1491;
+        internal const int RTF_WBITMAP = 1492;
+        internal const int STYID_NONE = 1493;
+        internal const int STYLE_PROTECTED = 1494;
+        internal const int TER_FIELD_FORMCHECK = 1495;
+        internal const int TER_FIELD_FORMDDLIST = 1496;
+        internal const int TER_FIELD_FORMTEXT = 1497;
+        internal const int TER_UPDATE_STATUSBAR = 1498;
+        internal const int TFE_NOACTIVEX = 1499;
+        internal const int TFLAG2_PAGENBRS = 1500;
+        internal const int TIMER_HILIGHT = 1501;
+        internal const int TIMER_MOUSE_STOP = 1502;
+        internal const int TIMER_WHEEL_DOWN = 1503;
+        internal const int TIMER_WHEEL_UP = 1504;
+        internal const int TOP_ERASE_BKND = 1505;
+        internal const int TOP_TERWINSPC = 1506;
+        internal const int TWIPS_PER_INCH = 1507;
+        internal const int UNIFORM = 1508;
+        internal const int WM_KEYDOWN = 1509;
+        internal const int WM_MOUSEFIRST = 1510;
+        internal const int XMLTYPE_RELS = 1511;
+        internal const int BSPILL_BOTTOM = 1512;
+        internal const int BSPILL_CHECKED = 1513;
+        internal const int BSPILL_LEFT = 1514;
+        internal const int BSPILL_NONE = 1515;
+        internal const int BSPILL_RIGHT = 1516;
+        internal const int BSPILL_TOP = 1517;
+        internal const int CHINESEBIG5_CHARSET = 1518;
+        internal static readonly System.Drawing.Color CLR_BLACK = System.Drawing.Color.FromArgb(0, 0, 0);
+        internal const int CMASK_AUX = 1520;
+        internal const int CMASK_FLOW = 1521;
+        internal const int CMASK_FONT_SZ = 1522;
+        internal const int CMASK_LANG = 1523;
+        internal const int CMASK_OFFSET = 1524;
+        internal const int CMASK_SCALE = 1525;
+        internal const int FILE_OPEN_IN_IE = 1526;
+        internal const int FLAGS2_FLIPH = 1527;
+        internal const int FLAGS2_FLIPV = 1528;
+        internal const int FLAGS2_GROUP = 1529;
+        internal const int FLAGS2_TEXT_VALIGN = 1530;
+        internal const int FPFLAGS_ABSCENTER = 1531;
+        internal const int FPFLAGS_ABSPAGE = 1532;
+        internal const int FPFLAGS_ABSPARA = 1533;
+        internal const int FPFLAGS_ABSRIGHT = 1534;
+        internal const int FPFLAGS_VALIGN_CNTR = 1535;
+        internal const int FSTYLE_SPACE = 1536;
+        internal const int GB2312_CHARSET = 1537;
+        internal const int HTYP_COLUMN = 1538;
+        internal const int ID_DOWN = 1539;
+        internal const int ID_LINE_END = 1540;
+        internal const int ID_PGDN = 1541;
+        internal const int ID_UP = 1542;
+        internal const int LISTF_LOCK_UPWARD = 1543;
+        internal const int MAC_CHARSET = 1544;
+        internal const int MAX_FONTS = 1545;
+        internal const int MAX_TAG = 1546;
+        internal const int MM_ANISOTROPIC = 1547;
+        internal const int MSG_STATUS_PARA = 1548;
+        internal const int PFLAG_KEEPLINES = 1549;
+        internal const int PFLAG_KEEPNEXT = 1550;
+        internal const int PFLAG_OVERRIDE_MARGIN = 1551;
+        internal const int PF_CLEARED = 1552;
+        internal const int PF_DIRTY = 1553;
+        internal const int PF_ERASE = 1554;
+        internal const int PF_NONE = 1555;
+        internal const int PI = 1556;
+        internal const int PICT_CTL = 1557;
+        internal const int PICT_HTM = 1558;
+        internal const int RTF1_NOTSUPPORTED = 1559;
+        internal const int RTF_BEGIN_VERT_CELL = 1560;
+        internal const int RTF_IGNORE_FOOTER_F = 1561;
+        internal const int RTF_IGNORE_FOOTER_L = 1562;
+        internal const int RTF_IGNORE_FOOTER_R = 1563;
+        internal const int RTF_IGNORE_HEADER_F = 1564;
+        internal const int RTF_IGNORE_HEADER_L = 1565;
+        internal const int RTF_IGNORE_HEADER_R = 1566;
+        internal const int RTF_IN_FIELD = 1567;
+        internal const int RTF_JPEG = 1568;
+        internal const int RTF_MERGE_PREV_CELL = 1569;
+        internal const int RTF_PNGIMAGE = 1570;
+        internal const int RTF_SHPPROPS = 1571;
+        internal const int RTF_VMERGE_PREV_CELL = 1572;
+        internal const int SHIFTJIS_CHARSET = 1573;
+        internal const int SIDFLAG_CHAR = 1574;
+        internal const int STYLE_EMBOSS = 1575;
+        internal const int STYLE_PICTURE = 1576;
+        internal const int TAG_START = 1577;
+        internal const int TBKPAT_NONE = 1578;
+        internal const int TER_FIELD_HIDDEN = 1579;
+        internal const int TER_FIELD_HYPERLINK = 1580;
+        internal const int TER_HTML_SIZE = 1581;
+        internal const int TFE2_READPNG = 1582;
+        internal const int TFE3_NOVECTORFLAG = 1583;
+        internal const int TFF2_SHAPEAREPICT = 1584;
+        internal const int TFLAG2_XP_PICTS = 1585;
+        internal const int TFLAG9_HIDE_STATUS = 1586;
+        internal const int TIMER_ANIM = 1587;
+        internal const int VK_SHIFT = 1588;
+        internal const int WM_VSCROLL = 1589;
+        internal const int WS_CLIPCHILDREN = 1590;
+        internal const int WTG_SHAPEPROP = 1591;
+        internal const int XMLTYPE_DOCUMENT = 1592;
+        internal PDFTextControl e;
+        internal PDFTextControl mTER { get { return e; } }
+        internal PDFTextControl TerDoc { get { return e; } }
+        internal PDFTextControl parent;
+        internal PDFTextControl Ter { get { return e; } }
+        internal PDFTextControl docGlobal { get { return e; } }
+        internal tc.StrTableRow[] TableRow { get { return e.TableRow; } set { e.TableRow = value; } }
+        internal int RtfCurRowId { get { return e.RtfCurRowId; } set { e.RtfCurRowId = value; } }
+        internal tc.StrCell[] cell { get { return e.cell; } set { e.cell = value; } }
+        internal int RtfInput { get { return e.RtfInput; } set { e.RtfInput = value; } }
+        internal tc.StrTableStyle[] TblStyle { get { return e.TblStyle; } set { e.TblStyle = value; } }
+        internal int LANG_es_ES;
+        internal uint XM2_CommentText;
+        internal int RTF2_CopyCharFlags;
+        internal int RtfInHdrFtr { get { return e.RtfInHdrFtr; } set { e.RtfInHdrFtr = value; } }
+        internal int TerFlags3 { get { return e.TerFlags3; } set { e.TerFlags3 = value; } }
+        internal int TotalTblStyles { get { return e.TotalTblStyles; } set { e.TotalTblStyles = value; } }
+        internal int API_DeselectTerText;
+        internal int API_GetFontInfo;
+        internal int API_GetTerLine;
+        internal int API_SelectTerText;
+        internal int API_SetTerCursorPos;
+        internal int API_TerAbsToRowCol;
+        internal int API_TerCommand;
+        internal int API_TerDeleteBlock;
+        internal int API_TerGetCaretPos;
+        internal int API_TerGetCurFont;
+        internal int API_TerGetEffectiveFont;
+        internal int API_TerGetLine;
+        internal int API_TerGetParam;
+        internal int API_TerGetReadOnly;
+        internal int API_TerInsertText;
+        internal int API_TerLocateStyleChar;
+        internal int API_TerPixToTextPos;
+        internal int API_TerRowColToAbs;
+        internal int API_TerSearchReplace;
+        internal int API_TerTextPosToPix;
+        internal bool EndnoteAtSect { get { return e.EndnoteAtSect; } set { e.EndnoteAtSect = value; } }
+        internal int FrmFeed;
+        internal int LANG_ar_SA;
+        internal int LANG_ru_RU;
+        internal char ParaChar { get { return e.ParaChar; } set { e.ParaChar = value; } }
+        internal System.Drawing.Printing.PaperKind PprKind { get { return e.PprKind; } set { e.PprKind = value; } }
+        internal bool ProtectForm { get { return e.ProtectForm; } set { e.ProtectForm = value; } }
+        internal bool ReformatTable { get { return e.ReformatTable; } set { e.ReformatTable = value; } }
+        internal int SDA_Normal;
+        internal int SGT_CharFmt;
+        internal int SGT_CharStyle;
+        internal tc.StrTerArg TerArg { get { return e.TerArg; } set { e.TerArg = value; } }
+        internal tc.StrFont[] TerFont { get { return e.TerFont; } set { e.TerFont = value; } }
+        internal int TotalFonts { get { return e.TotalFonts; } set { e.TotalFonts = value; } }
+        internal int XM2_SdtCharFmt;
+        internal int XM2_SdtNewFont;
+        internal int XM2_TableCellMark;
+        internal int XMG_CharMask;
+        internal int XMG_ParaMark;
+        internal int XMG_StyleText;
+        internal int XMG_XmlStyle;
+        internal uint XM_ParaMask;
+        internal int strcmpi(string p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ToInt(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color ToColor(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color ToColor(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int MulDiv(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSameColor(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int RtlX(int p0, int p1, int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ResetUintFlag(ref int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToInches(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, char[] p4, int p5, int[] p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, char[] p5, int p6, int[] p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color PageColor() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool LineInfo(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color SetBkColor(System.Drawing.Graphics p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool SendRtfText(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void dm(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SwapInts(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int EmuToTwips(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SetBkMode(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr OurSetFont(System.Drawing.Graphics p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool PrintError(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetSection(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int InchesToTwips(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool OpDCIsOpen(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal ushort[] OpenCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetPictSize(int p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSectionBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int LevelCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color SetTextColor(System.Drawing.Graphics p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetDragObjectSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int LwrCharWidth(int p0, bool p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetRect(out COp.RECT p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetTextExtentPoint(System.Drawing.Graphics p0, IntPtr p1, string p2, int p3, out COp.SIZE p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void OurPrintf(object[] p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ScrLineHeight(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TerTextExtentX(object p0, string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Rectangle ToRectangle(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int UnitToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void XlateSizeForPrt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetBitVal(uint p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ReleaseOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ReleaseOpDC(System.Drawing.Graphics p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TerWrapWidth(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TextOut(System.Drawing.Graphics p0, int p1, int p2, string p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetCurCfmt(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int InchesToMm(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void LineAlloc(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int RoundInt(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TableLevel(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CloseCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DeleteDragObjects(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InitGroupFromStyle(object p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int MoveLineArrays(int p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color XOrColor(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int FrameRotateX(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int FrameRotateY(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void MoveLineData(int p0, int p1, int p2, char p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int RowColToAbs(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ScrToTwipsX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int UsaStrToDouble(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AbsToRowCol(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FrameRotateRect(ref COp.RECT p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int HexCharToInt(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool HiddenText(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool PeekMessage(out COp.MSG p0, IntPtr p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ScrToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ShowCaret(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool CheckForCommentChange(bool p0, int p1, int p2, bool p3, int p4, int p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr GetOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void HideCaret(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void KillTimer(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int NewTabId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ResetTerOpFlag(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color ReverseColor(System.Drawing.Color p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ScrToTwipsY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int UnitToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal string AlphaFormat(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DeleteObject(IntPtr p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ExpandRowArrays(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetCharSet(object p0, object p1, ref bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetRtfFontId(object p0, ref tc.StrRtfGroup p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSameFieldCode(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RequestPagination(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ScrToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr SelectObject(IntPtr p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetRtfParaDefault(object p0, tc.StrRtfGroup[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SetTimer(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ToRect(System.Drawing.Rectangle p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal string romanize(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int AddStoryId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool AllocTabw(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool BitBlt(System.Drawing.Graphics p0, object p1, object p2, object p3, object p4, object p5, object p6, object p7, object p8) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void EnableVScrollBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int FindOpenSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetListOrSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetListSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetParaFrameSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetTableRowSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool ImportRtfData(int p0, ref tc.StrRtfGroup p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InitLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsDefLangRtl() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsHdrFtrChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int NewBltId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PictFromImage(System.Drawing.Image p0, int p1, bool p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ReadRtfFormField2(object p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RealizeControl(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RecreateFonts(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int RemoveStoryId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RtlRect(ref COp.RECT p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SaveUndo(int p0, int p1, int p2, int p3, char p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void StripSlashes(string p0, out string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ToColorRef(System.Drawing.Color p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToOrigScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void WordWrap(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool AdjustBlockForTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AdjustBlockForTable(ref int p0, ref int p1, ref int p2, ref int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ApplyPictureBrightnessContrast(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ColToUnits(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CreateCellDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CreateFakeMetafile(ref tc.StrRtfPict p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DeleteTerObject(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DrawDragFrameTabs() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DrawDragPictRect() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal string ExtractQuotedText(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FrameNoRotateDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FrameRotateDC(System.Drawing.Graphics p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FreeListOr(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.RectangleF FromRect(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetCellSlot(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetCellSpacing(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetKeyState(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetLineHeight(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetRowHeight(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetStoryFont(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetTagSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool HideControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool InSameTable(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InsertCell(int p0, int p1, int p2, char p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int IsBreakChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsFirstTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsHexChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsHiddenLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsLastTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsNull(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int IsPartRow(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSameListOr(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool LineEndsInBreak(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool LineTo(IntPtr p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int LineToUnits(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool MoveToEx(IntPtr p0, int p1, int p2, IntPtr p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int NewParaId2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void OurSetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PointsToTwips(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Polygon(System.Drawing.Graphics p0, System.Drawing.Color p1, System.Drawing.Point[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Polygon(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, System.Drawing.Point[] p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool PutXmlByte(object p0, byte p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RefreshFrames(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Repaginate(bool p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ResetTerFlag4(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ResetTerOpFlag2(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool SameColorApprox(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SelectClipRgn(System.Drawing.Graphics p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetAnimTimer(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SetFontFieldId(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetHdrFtrLineFlags(int p0, char p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetRtfFontDefault(object p0, tc.StrRtfGroup[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetScrollBars() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetTag(int p0, int p1, int p2, string p3, object p4, object p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SumPageScrHeight(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TerMousePos(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TerSetCursorShape(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int TwipsToOrigScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void UpdateDynField(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AddXmlListParaPropsToGroup(object p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AdjustHiddenPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AdjustHtmlPictWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AdjustHtmlRulerWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool AllSelected() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Arc(System.Drawing.Graphics p0, System.Drawing.Pen p1, object p2, int p3, int p4, int p5, int p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void AutoSpellCheck(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ChangeLineTextStyle(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool CheckLineLimit(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CloseCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CompressCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CopyCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool CreateOneFont(object p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr CreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void CreateRtfCell(object p0, tc.StrRtfGroup[] p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DelCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DeletePrevPict(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DeleteRtfRow(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DisengageCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DisposeBkPictBM() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool DoAutoSpellCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool DocFitsInWindow() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void DrawHlSegs(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int DrawText(System.Drawing.Graphics p0, string p1, System.Drawing.Font p2, System.Drawing.Color p3, object p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Ellipse(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ExpandCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ExpandFontTable(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ExpandSectArray(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr ExtCreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ExtractFootnote(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, bool p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FarMove(char[] p0, char[] p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FillRect(System.Drawing.Graphics p0, System.Drawing.Color p1, ref COp.RECT p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FreeList(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void FreeTabw(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetBkMode(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetBorderCell(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetCellColumn(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal char GetCurChar(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetCurPage(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetDatestring(string p0, out string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetFirstIndent(int p0, out int p1, out bool p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetFrameSpace(int p0, object p1, out int p2, out int p3, out int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetLineCharWidth(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetLineSeg(int p0, object p1, out int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetLineSpacing(object p0, int p1, out int p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetLineSpacing2(int p0, object p1, out int p2, out int p3, out int p4, out int p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetLineWidth2(int p0, bool p1, bool p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetNewColor(ushort p0, object p1, int p2, string p3, int p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetNewStoryFont(ushort p0, object p1, int p2, object p3, int p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetObjSpcBef(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal tc.StrRtfGroup GetRtfGroup(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetRtfInsertionLine(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetRulerLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetScrPageHt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetShadedColor(System.Drawing.Color p0, System.Drawing.Color p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int GetStyleIdSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool HasComments(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool HilightCellFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool HilightTableCol(object p0, bool p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void HorScrollCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InitCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InitRtfGroup(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void InitTerObject(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool InvokeTextLink(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsAccentChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsArabicChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsAsianLang(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsDynField(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsLineVisible(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void IsMbcsCharSet(int p0, out int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsRtfPlainFont(object p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsRtlLang(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSameStoryIds(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsSpannedRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsThaiChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsTrackChangePara(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void LPtoDP(System.Drawing.Graphics p0, System.Drawing.Point[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int LastScrollBeginLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void MakeRtfBookmark(object p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void MergeRtfColCells(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void MessageBeep(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int MinTableLevel(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void MoveCharInfo(int p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int MultiByteToWideChar(int p0, byte[] p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int NewStyleId() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void NextTextPos(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int OpenCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PageHdrSect(object p0, out tc.StrHdrFtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PageTextWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void PaintPrintPreview() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void PaintTer() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void PgmPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PointsToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int PointsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void PreviewPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ProcessRtfControl(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ReadRtfLinkedPicture(object p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RecreateSections() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RemoveCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RepairTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ReposPageHdrFtr(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RestoreDC(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void RoundRect(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4, int p5, int p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int RtfLsToLsOr(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SaveDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ScrollText() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SetCurLangFont2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetParaBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int SetParaParam(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetRtfSectPaperSize(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetSectPageSize() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void SetXlateLs(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ShowControlDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ShowMessage(string p0, object p1, System.Windows.Forms.MessageBoxButtons p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ShowPictureDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void StrokeAndFillPath(IntPtr p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool TableHilighted() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TerDestroyCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TerPosLine2(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool TerSplitLine(int p0, object p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int ToDouble(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void ToggleViewHdrFtr() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool TrackingComment(object p0, object p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void TransferTags(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void UnitToTwipsX(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int UnitsToLine(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void UpdateRtfStylesheet(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void UpdateToolBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool WordBeingEdited() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void XlateRtfHex(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool lstrchr(object p0, char p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+
+        internal struct BITMAPFILEHEADER
+        {
+            internal uint bfOffBits;
+            internal int bfReserved1;
+            internal int bfReserved2;
+            internal uint bfSize;
+            internal int bfType;
+            internal byte[] GetBytes() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        }
+
+        internal struct BITMAPINFOHEADER
+        {
+            internal int biBitCount;
+            internal int biClrUsed;
+            internal int biSize;
+        }
+
+        internal static class Bullet_Font
+        {
+            internal const int Ter_BULLET_FONT_SYMBOL = 1593;
+            internal const int Ter_BULLET_FONT_WING = 1594;
+        }
+
+        internal static class CG
+        {
+            internal const int RTF_INPUT_RTF = 1595;
+        }
+
+        internal static class CharFlow
+        {
+            internal const int RTL = 1596;
+            internal const int LTR = 1597;
+        }
+
+        internal static class FORM_FLAGS
+        {
+            internal const int FORM_ITS_ScreenSize = 1598;
+        }
+
+        internal static class FORM_TYPE
+        {
+            internal const int FORM_CHECKBOX = 1599;
+            internal const int FORM_TEXT = 1600;
+            internal const int FORM_DROPLIST = 1601;
+        }
+
+        internal class FormatEvent
+        {
+            internal int[] TerFont;
+            internal bool WmWashed;
+            internal int TerInsertPictureFile(string p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        }
+
+        internal static class GFLAG
+        {
+            internal const int FORMATCHANGE = 1602;
+            internal const int WRITEXML = 1603;
+        }
+
+        internal static class GRoup
+        {
+            internal const int PcbWord = 1604;
+        }
+
+        internal static class HtmlCharSet
+        {
+            internal const int DEFAULT_CHARSET = 1605;
+            internal const int SYMBOL_CHARSET = 1606;
+        }
+
+        internal static class InputType
+        {
+            internal const int kRtfConverter = 1607;
+        }
+
+        internal static class IntRtfInfoData
+        {
+            internal const int RTF_INFO_N = 1608;
+        }
+
+        internal static class LFLAG
+        {
+            internal const int END = 1609;
+        }
+
+        internal static class LI
+        {
+            internal const int TABLEEND = 1610;
+            internal const int SECTEND = 1611;
+            internal const int PARAEND = 1612;
+            internal const int CELLEND = 1613;
+            internal const int ENDTABLE = 1614;
+            internal const int FORMATSUCCESS = 1615;
+        }
+
+        internal static class ListFlags
+        {
+            internal const int LF_RESTARTHDN = 1616;
+            internal const int LF_LISTID = 1617;
+            internal const int LF_ALIGN_MASK = 1618;
+            internal const int LF_ALIGN_RIGHT = 1619;
+            internal const int LF_ALIGN_CEN = 1620;
+            internal const int LF_ITS_OLD_NUM_MODE = 1621;
+            internal const int LF_ITS_LEGAL_NUM = 1622;
+            internal const int LF_ITS_NRST_NUM = 1623;
+        }
+
+        internal static class ListType
+        {
+            internal const int kNumTypeJapanese = 1624;
+            internal const int kNumTypeChineseCounting = 1625;
+            internal const int kNumTypeBullet = 1626;
+            internal const int kNumTypeArabic = 1627;
+            internal const int kNumTypeRomanCaps = 1628;
+            internal const int kNumTypeRomanLower = 1629;
+            internal const int kNumTypeLetterCaps = 1630;
+            internal const int kNumTypeLetterLower = 1631;
+            internal const int kNumTypeOrdinalEnglish = 1632;
+            internal const int kNumTypeCardinalEnglish = 1633;
+            internal const int kNumTypeCardinalText = 1634;
+            internal const int kNumTypeZeroArabic = 1635;
+        }
+
+        internal class MSG
+        {
+        }
+
+        internal static class Margin
+        {
+            internal const int RIGHT = 1636;
+        }
+
+        internal static class OPFLAGS2
+        {
+            internal const int _OPF_OPEN = 1637;
+        }
+
+        internal struct OP_POINT
+        {
+            internal int x;
+            internal int y;
+        }
+
+        internal static class PMask
+        {
+            internal const int LISTOVERRIDE = 1638;
+            internal const int LEFTINDENT = 1639;
+            internal const int RIGHTINDENT = 1640;
+            internal const int FIRSTINDENT = 1641;
+            internal const int PARAFLAGS = 1642;
+            internal const int APARAFLAGS = 1643;
+            internal const int BORDERS = 1644;
+            internal const int JUST = 1645;
+            internal const int SHADING = 1646;
+            internal const int TEXTFLOW = 1647;
+            internal const int USERSPACEMEASURES = 1648;
+            internal const int CLRS_BACK = 1649;
+            internal const int OUTLINELEVEL = 1650;
+            internal const int LIST = 1651;
+            internal const int TAB = 1652;
+            internal const int TEXTFRAME = 1653;
+        }
+
+        internal static class POINT
+        {
+            internal const int POINT_CODE_END = 1654;
+            internal const int POINT_CODE_MOVE_TO = 1655;
+            internal const int POINT_CODE_LINE = 1656;
+            internal const int POINT_CODE_CURVE = 1657;
+            internal const int POINT_CODE_CLOSE = 1658;
+            internal const int POINT_CODE_BIT_MASK = 1659;
+            internal const int POINT_CODE_BIT_MASK1 = 1660;
+        }
+
+        internal static class PageFlags
+        {
+            internal const int Double = 1661;
+        }
+
+        internal struct RECT
+        {
+            internal int left;
+            internal int top;
+            internal int right;
+            internal int bottom;
+        }
+
+        internal static class RtfObjType
+        {
+            internal const int PICTURE_TYPE_FORM = 1662;
+        }
+
+        internal static class RtfState1
+        {
+            internal const int EvenOddPages = 1663;
+        }
+
+        internal static class RtfState2
+        {
+            internal const int AddPara = 1664;
+        }
+
+        internal static class RtfXmlFlags
+        {
+            internal const int Karaoke = 1665;
+        }
+
+        internal static class RtfXmlInputFile
+        {
+            internal const int Footnote = 1666;
+        }
+
+        internal struct SIZE
+        {
+            internal int cx;
+            internal int cy;
+        }
+
+        internal static class SWShapeType
+        {
+            internal const int SW_TYPE_LEFT_BRACKET = 1667;
+            internal const int SW_TYPE_ELLIPSE = 1668;
+            internal const int SW_TYPE_RNDRECT = 1669;
+            internal const int SW_TYPE_RIGHT_BRACKET = 1670;
+            internal const int SW_TYPE_LINE = 1671;
+            internal const int SW_TYPE_RIGHT_ARROW = 1672;
+        }
+
+        internal static class Sequence_Type
+        {
+            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1673;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 1674;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA = 1675;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 1676;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 1677;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 1678;
+        }
+
+        internal class StrMetaFileHdr
+        {
+            internal int UnitsPerInch;
+            internal int CheckSum;
+            internal int bottom;
+            internal int right;
+            internal uint sign;
+        }
+
+        internal static class TE_CONSTANTS
+        {
+            internal const int TFE_INPUT = 1679;
+            internal const int TFL8_NOCHARSETREPL = 1680;
+            internal const int TFL9_REPLACE_COMBOS = 1681;
+            internal const int TFE_NONE = 1682;
+            internal const int TFL9_RTF_RESET_DUBLICATED_LIST_IDS = 1683;
+        }
+
+        internal static class TabWidthType
+        {
+            internal const int TABW_HARD_EOC = 1684;
+            internal const int TABW_FIELD = 1685;
+            internal const int TABW_HARD_EOP = 1686;
+        }
+
+        internal static class TableFlags
+        {
+            internal const int Outside = 1687;
+            internal const int OutsideH = 1688;
+        }
+
+        internal static class TagType
+        {
+            internal const int TAG_SECTION = 1689;
+            internal const int TAG_BOOK = 1690;
+        }
+
+        internal static class TerShapeType
+        {
+            internal const int None = 1691;
+            internal const int Rectangle = 1692;
+        }
+
+        internal static class TerStateFlags3
+        {
+            internal const int PhysXmlDocProps = 1693;
+        }
+
+        internal static class TerWord5
+        {
+            internal const int TEXT_FLOW_PAGE = 1694;
+            internal const int TEXT_FLOW_LEFT = 1695;
+        }
+
+        internal static class TrGroupFlags
+        {
+            internal const int GF_ALT_TXT = 1696;
+            internal const int GF_TWO_GROUP_TEXT = 1697;
+            internal const int GF_NUMBERS_TEXT = 1698;
+        }
+
+        internal static class WrdStyleType
+        {
+            internal const int STYTYPE_PARA = 1699;
+        }
+
+        internal static class ftc
+        {
+            internal const int FIELD_DOCVARIABLE = 1700;
+            internal const int FIELD_PAGE = 1701;
+            internal const int FIELD_LINK = 1702;
+        }
+
+        internal static class tf7
+        {
+            internal const int TF7_SHOW_TRACKING_LINE = 1703;
+        }
+    }
+}
