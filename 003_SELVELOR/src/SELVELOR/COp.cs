@@ -63,229 +63,266 @@ namespace SELVELOR
         [DllImport("gdi32.dll")] internal static extern bool CloseFigure(IntPtr hdc);
         [DllImport("gdi32.dll")] internal static extern bool MoveToEx(IntPtr hdc, int x, int y, IntPtr pt);
         [DllImport("gdi32.dll")] internal static extern bool LineTo(IntPtr hdc, int x, int y);
-        [DllImport("gdi32.dll")] internal static extern bool PolyBezierTo(IntPtr hdc, System.Drawing.Point[] pt, int count);
+        [DllImport("gdi32.dll")] internal static extern bool PolyBezierTo(IntPtr hdc, OP_POINT[] pt, int count);
         [DllImport("user32.dll")] internal static extern bool ValidateRect(IntPtr hwnd, ref RECT rect);
         [DllImport("user32.dll")] internal static extern int GetWindowLong(IntPtr hwnd, int index);
         [DllImport("user32.dll")] internal static extern int SetWindowLong(IntPtr hwnd, int index, int value);
         }
-        internal const int MAX_RTF_GROUPS = 1375;
-        internal const int PAGE_HDR_FTR = 1376;
-        internal const int ETO_OPAQUE = 1377;
+        internal T[] CopyArray<T>(T[] src, int start, int count) { if (src == null) return null; T[] dst = new T[Math.Max(0, count)]; Array.Copy(src, start, dst, 0, Math.Min(count, src.Length - start)); return dst; }
+        internal void GetDateString(string format, out string result, int date) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void Rectangle(System.Drawing.Graphics gr, System.Drawing.Pen pen, int x, int y, int width, int height) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool True(tc.FlagWord v) { return (uint)v != 0; }
+        internal bool False(tc.FlagWord v) { return (uint)v == 0; }
+        internal static int ResetUintFlag(ref int flags, long mask) { return tc.ResetUintFlag(ref flags, mask); }
+        internal static uint ResetUintFlag(ref uint flags, long mask) { return tc.ResetUintFlag(ref flags, mask); }
+        internal static long ResetUintFlag(ref long flags, long mask) { return tc.ResetUintFlag(ref flags, mask); }
+        internal static tc.FlagWord ResetUintFlag(ref tc.FlagWord flags, long mask) { return tc.ResetUintFlag(ref flags, mask); }
+        internal bool SendRtfText(tc.ClsRtf rtf) { return e.Rtfr.SendRtfText(rtf); }
+        internal bool InitGroupFromStyle(tc.ClsRtf rtf, int id, int type, bool initialize) { return e.Rtfr.InitGroupFromStyle(rtf, id, type, initialize); }
+        internal int GetRtfFontId(tc.ClsRtf rtf, ref tc.StrRtfGroup group) { return e.Rtfr.GetRtfFontId(rtf, ref group); }
+        internal bool SetRtfParaDefault(tc.ClsRtf rtf, tc.StrRtfGroup[] group) { return e.Rtfr.SetRtfParaDefault(rtf, group); }
+        internal bool ImportRtfData(int action, ref tc.StrRtfGroup CurGroup, object data, tc.StrRtfPict pic, tc.StrRtfObject obj) { return e.Rtfr.ImportRtfData(action, ref CurGroup, data, pic, obj); }
+        internal int ReadRtfFormField2(tc.ClsRtf rtf, ref tc.StrRtfPict pPict) { return e.Rtfr.ReadRtfFormField2(rtf, ref pPict); }
+        internal bool ApplyPictureBrightnessContrast(int pict, int bright, int contrast) { return e.Rtfr.ApplyPictureBrightnessContrast(pict, bright, contrast); }
+        internal bool SetRtfFontDefault(tc.ClsRtf rtf, tc.StrRtfGroup[] group) { return e.Rtfr.SetRtfFontDefault(rtf, group); }
+        internal bool AddXmlListParaPropsToGroup(tc.ClsRtf rtf, int RtfLs, int lvl) { return e.Xml.AddXmlListParaPropsToGroup(rtf, RtfLs, lvl); }
+        internal bool CreateRtfCell(tc.ClsRtf rtf, tc.StrRtfGroup[] group, int CurGroup) { return e.Rtfr.CreateRtfCell(rtf, group, CurGroup); }
+        internal bool DeletePrevPict(tc.ClsRtf rtf) { return e.Rtfr.DeletePrevPict(rtf); }
+        internal bool DeleteRtfRow(tc.ClsRtf rtf, int row) { return e.Rtfr.DeleteRtfRow(rtf, row); }
+        internal tc.StrRtfGroup GetRtfGroup(tc.ClsRtf rtf) { return e.Rtfr.GetRtfGroup(rtf); }
+        internal tc.StrRtfGroup GetRtfGroup(tc.ClsRtf rtf, out int RtfGroup) { return e.Rtfr.GetRtfGroup(rtf, out RtfGroup); }
+        internal int GetRtfInsertionLine(tc.ClsRtf rtf) { return e.Rtfr.GetRtfInsertionLine(rtf); }
+        internal bool InitRtfGroup(tc.ClsRtf rtf, int RtfGroup) { return e.Rtfr.InitRtfGroup(rtf, RtfGroup); }
+        internal bool IsRtfPlainFont(tc.ClsRtf rtf, ref tc.StrRtfGroup group) { return e.Rtfr.IsRtfPlainFont(rtf, ref group); }
+        internal int MakeRtfBookmark(tc.ClsRtf rtf, string name) { return e.Rtfr.MakeRtfBookmark(rtf, name); }
+        internal int MergeRtfColCells(tc.ClsRtf rtf, int CurCell) { return e.Rtfr.MergeRtfColCells(rtf, CurCell); }
+        internal bool PaintTer() { return e.Draw.PaintTer(); }
+        internal int ProcessRtfControl(tc.ClsRtf rtf) { return e.Rtfr.ProcessRtfControl(rtf); }
+        internal int ReadRtfLinkedPicture(tc.ClsRtf rtf, string PictFile) { return e.Rtfr.ReadRtfLinkedPicture(rtf, PictFile); }
+        internal int RtfLsToLsOr(tc.ClsRtf rtf, int RtfLs) { return e.Rtfr.RtfLsToLsOr(rtf, RtfLs); }
+        internal bool SetRtfSectPaperSize(tc.ClsRtf rtf) { return e.Rtfr.SetRtfSectPaperSize(rtf); }
+        internal bool SetXlateLs(tc.ClsRtf rtf, int RtfLs, int lsor) { return e.Rtfr.SetXlateLs(rtf, RtfLs, lsor); }
+        internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) { return e.Rtfr.UpdateRtfStylesheet(rtf); }
+        internal void FreeLine(int line) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetTextExtentPoint(System.Drawing.Graphics gr, System.Drawing.Font font, string str, int len, out SIZE size) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal const int MAX_RTF_GROUPS = 1374;
+        internal const int PAGE_HDR_FTR = 1375;
+        internal const int ETO_OPAQUE = 1376;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
-        internal const int PARA_BOX = 1379;
-        internal const int CMASK_FONT = 1380;
-        internal const int ID_SEARCH_BACK = 1381;
-        internal const int RTF_FIRST_FHDRFTR = 1382;
-        internal const int RTF_HDRFTR = 1383;
-        internal const int RTF_IN_REVTBL = 1384;
-        internal const int RTF_RIGHT_PAGE = 1385;
-        internal const int SIDFLAG_MARK = 1386;
-        internal const int DSEG_CLOSE = 1387;
-        internal const int FRAME_BORDER = 1388;
-        internal const int LFLAG_HDRS_FTRS = 1389;
-        internal const int PARA_FRAME_OBJECT = 1390;
-        internal const int RTF_REVISED = 1391;
-        internal const int SRCCOPY = 1392;
-        internal const int FNOTEALL = 1393;
-        internal const int HILIGHT_CHAR = 1394;
-        internal const int LFLAG_HDRS = 1395;
-        internal const int LFLAG_HDR_FTR = 1396;
-        internal const int OPAQUE = 1397;
-        internal const int RTF_WMETAFILE = 1398;
-        internal const int WM_KEYUP = 1399;
-        internal const int CMASK_COLOR = 1400;
-        internal const int ETO_RTLREADING = 1401;
-        internal const int FNOTENONE = 1402;
-        internal const int MAX_PAGES = 1403;
-        internal const int RTF2_DXTWIP = 1404;
-        internal const int RTF_DIBITMAP = 1405;
-        internal const int RTF_FACING = 1406;
-        internal const int TRANSPARENT = 1407;
+        internal const int PARA_BOX = 1378;
+        internal const int CMASK_FONT = 1379;
+        internal const int ID_SEARCH_BACK = 1380;
+        internal const int RTF_FIRST_FHDRFTR = 1381;
+        internal const int RTF_HDRFTR = 1382;
+        internal const int RTF_IN_REVTBL = 1383;
+        internal const int RTF_RIGHT_PAGE = 1384;
+        internal const int SIDFLAG_MARK = 1385;
+        internal const int DSEG_CLOSE = 1386;
+        internal const int FRAME_BORDER = 1387;
+        internal const int LFLAG_HDRS_FTRS = 1388;
+        internal const int PARA_FRAME_OBJECT = 1389;
+        internal const int RTF_REVISED = 1390;
+        internal const int SRCCOPY = 1391;
+        internal const int FNOTEALL = 1392;
+        internal const int HILIGHT_CHAR = 1393;
+        internal const int LFLAG_HDRS = 1394;
+        internal const int LFLAG_HDR_FTR = 1395;
+        internal const int OPAQUE = 1396;
+        internal const int RTF_WMETAFILE = 1397;
+        internal const int WM_KEYUP = 1398;
+        internal const int CMASK_COLOR = 1399;
+        internal const int ETO_RTLREADING = 1400;
+        internal const int FNOTENONE = 1401;
+        internal const int MAX_PAGES = 1402;
+        internal const int RTF2_DXTWIP = 1403;
+        internal const int RTF_DIBITMAP = 1404;
+        internal const int RTF_FACING = 1405;
+        internal const int TRANSPARENT = 1406;
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
-        internal const int CMASK_EXPAND = 1409;
-        internal const int CMASK_SHADE = 1410;
-        internal const int ELFX_BOLDSTYLE = 1411;
-        internal const int ELFX_DBLUNDERLINE = 1412;
-        internal const int ELFX_HIDDEN = 1413;
-        internal const int ELFX_ITALICSTYLE = 1414;
-        internal const int ELFX_LOWER = 1415;
-        internal const int ELFX_STRIKETHROUGH = 1416;
-        internal const int ELFX_SUBSCRIPT = 1417;
-        internal const int ELFX_SUPERSCRIPT = 1418;
-        internal const int ELFX_UNDERLINE = 1419;
-        internal const int ELFX_UPPER = 1420;
-        internal const int EXT_HTML_FLAGS = 1421;
-        internal const int FFLAG_MASK = 1422;
-        internal const int FPFLAGS_PICT = 1423;
-        internal const int GWL_STYLE = 1424;
-        internal const int MSG_STATUS_COLUMN = 1425;
-        internal const int MSG_STATUS_INSERT = 1426;
-        internal const int MSG_STATUS_LINE = 1427;
-        internal const int MSG_STATUS_TYPEOVER = 1428;
-        internal const int RTF_EMFBLIP = 1429;
-        internal const int RTF_FIND_FLAGS = 1430;
-        internal const int RTF_FTNNXT1 = 1431;
-        internal const int RTF_HAS_PICT = 1432;
-        internal const int RTF_IGNORE_FOOTER = 1433;
-        internal const int RTF_IGNORE_FOOTERF = 1434;
-        internal const int RTF_IGNORE_HEADER = 1435;
-        internal const int RTF_IGNORE_HEADERF = 1436;
-        internal const int RTF_SSCTL = 1437;
-        internal const int TFLAG_CLIP = 1438;
-        internal const int WM_HSCROLL = 1439;
-        internal const int ANSI_CHARSET = 1440;
-        internal const int CMASK_CHARSCALEX = 1441;
-        internal const int CMASK_COLOR_BACK = 1442;
-        internal const int CMASK_FONT_CS = 1443;
-        internal const int CMASK_FONT_DB = 1444;
-        internal const int CMASK_FONT_HI = 1445;
-        internal const int CMASK_POS = 1446;
-        internal const int CMASK_SIZE = 1447;
-        internal const int CMASK_ULINECOL = 1448;
-        internal const int ELFX_BORDER = 1449;
-        internal const int FLAGS2_INLINE = 1450;
-        internal const int FPFLAGS_ABSCOL = 1451;
-        internal const int HTYP_NONE = 1452;
-        internal const int ID_INSERT_CHECKBOX = 1453;
-        internal const int LFLAG_FHDR_FFTR = 1454;
-        internal const int MSG_STATUS_PAGE = 1455;
-        internal const int MSG_STATUS_ROW = 1456;
-        internal const int PASTE_DESC_PICT = 1457;
-        internal const int PFLAG_CENTER = 1458;
-        internal const int PFLAG_JUST = 1459;
-        internal const int PFLAG_LEFT = 1460;
-        internal const int PFLAG_RIGHT = 1461;
-        internal const int PFLAG_STYLES = 1462;
-        internal const int PF_ALL = 1463;
-        internal const int PMASK_BACK_COLOR = 1464;
-        internal const int PMASK_BKCOLOR = 1465;
-        internal const int PMASK_BOX = 1466;
-        internal const int PMASK_FLOW = 1467;
-        internal const int PMASK_IND_FIRST = 1468;
-        internal const int PMASK_IND_LEFT = 1469;
-        internal const int PMASK_IND_RIGHT = 1470;
-        internal const int PMASK_JUST_FLAGS = 1471;
-        internal const int PMASK_KEEP_LINES = 1472;
-        internal const int PMASK_KEEP_NEXT = 1473;
-        internal const int PMASK_LIST = 1474;
-        internal const int PMASK_LIST_LEVEL = 1475;
-        internal const int PMASK_MARGIN = 1476;
-        internal const int PMASK_OUTLINE = 1477;
-        internal const int PMASK_SPACING = 1478;
-        internal const int PMASK_TABS = 1479;
-        internal const int PMASK_WIDOWCTRL = 1480;
-        internal const int PM_NOREMOVE = 1481;
-        internal const int PM_NOYIELD = 1482;
-        internal const int PS_JOIN_MASK = 1483;
-        internal const int RTF_FTNNRN = 1484;
-        internal const int RTF_FTNREST = 1485;
-        internal const int RTF_IGNORE_FOOTERL = 1486;
-        internal const int RTF_IGNORE_FOOTERR = 1487;
-        internal const int RTF_IGNORE_HEADERL = 1488;
-        internal const int RTF_IGNORE_HEADERR = 1489;
-        internal const int RTF_SECT_FORMAT = 1490;
-        internal const int RTF_SSTABLED = 1491;
-        internal const int RTF_WBITMAP = 1492;
-        internal const int STYID_NONE = 1493;
-        internal const int STYLE_PROTECTED = 1494;
-        internal const int TER_FIELD_FORMCHECK = 1495;
-        internal const int TER_FIELD_FORMDDLIST = 1496;
-        internal const int TER_FIELD_FORMTEXT = 1497;
-        internal const int TER_UPDATE_STATUSBAR = 1498;
-        internal const int TFE_NOACTIVEX = 1499;
-        internal const int TFLAG2_PAGENBRS = 1500;
-        internal const int TIMER_HILIGHT = 1501;
-        internal const int TIMER_MOUSE_STOP = 1502;
-        internal const int TIMER_WHEEL_DOWN = 1503;
-        internal const int TIMER_WHEEL_UP = 1504;
-        internal const int TOP_ERASE_BKND = 1505;
-        internal const int TOP_TERWINSPC = 1506;
-        internal const int TWIPS_PER_INCH = 1507;
-        internal const int UNIFORM = 1508;
-        internal const int WM_KEYDOWN = 1509;
-        internal const int WM_MOUSEFIRST = 1510;
-        internal const int XMLTYPE_RELS = 1511;
-        internal const int BSPILL_BOTTOM = 1512;
-        internal const int BSPILL_CHECKED = 1513;
-        internal const int BSPILL_LEFT = 1514;
-        internal const int BSPILL_NONE = 1515;
-        internal const int BSPILL_RIGHT = 1516;
-        internal const int BSPILL_TOP = 1517;
-        internal const int CHINESEBIG5_CHARSET = 1518;
+        internal const int CMASK_EXPAND = 1408;
+        internal const int CMASK_SHADE = 1409;
+        internal const int ELFX_BOLDSTYLE = 1410;
+        internal const int ELFX_DBLUNDERLINE = 1411;
+        internal const int ELFX_HIDDEN = 1412;
+        internal const int ELFX_ITALICSTYLE = 1413;
+        internal const int ELFX_LOWER = 1414;
+        internal const int ELFX_STRIKETHROUGH = 1415;
+        internal const int ELFX_SUBSCRIPT = 1416;
+        internal const int ELFX_SUPERSCRIPT = 1417;
+        internal const int ELFX_UNDERLINE = 1418;
+        internal const int ELFX_UPPER = 1419;
+        internal const int EXT_HTML_FLAGS = 1420;
+        internal const int FFLAG_MASK = 1421;
+        internal const int FPFLAGS_PICT = 1422;
+        internal const int GWL_STYLE = 1423;
+        internal const int MSG_STATUS_COLUMN = 1424;
+        internal const int MSG_STATUS_INSERT = 1425;
+        internal const int MSG_STATUS_LINE = 1426;
+        internal const int MSG_STATUS_TYPEOVER = 1427;
+        internal const int RTF_EMFBLIP = 1428;
+        internal const int RTF_FIND_FLAGS = 1429;
+        internal const int RTF_FTNNXT1 = 1430;
+        internal const int RTF_HAS_PICT = 1431;
+        internal const int RTF_IGNORE_FOOTER = 1432;
+        internal const int RTF_IGNORE_FOOTERF = 1433;
+        internal const int RTF_IGNORE_HEADER = 1434;
+        internal const int RTF_IGNORE_HEADERF = 1435;
+        internal const int RTF_SSCTL = 1436;
+        internal const int TFLAG_CLIP = 1437;
+        internal const int WM_HSCROLL = 1438;
+        internal const int ANSI_CHARSET = 1439;
+        internal const int CMASK_CHARSCALEX = 1440;
+        internal const int CMASK_COLOR_BACK = 1441;
+        internal const int CMASK_FONT_CS = 1442;
+        internal const int CMASK_FONT_DB = 1443;
+        internal const int CMASK_FONT_HI = 1444;
+        internal const int CMASK_POS = 1445;
+        internal const int CMASK_SIZE = 1446;
+        internal const int CMASK_ULINECOL = 1447;
+        internal const int ELFX_BORDER = 1448;
+        internal const int FLAGS2_INLINE = 1449;
+        internal const int FPFLAGS_ABSCOL = 1450;
+        internal const int HTYP_NONE = 1451;
+        internal const int ID_INSERT_CHECKBOX = 1452;
+        internal const int LFLAG_FHDR_FFTR = 1453;
+        internal const int MSG_STATUS_PAGE = 1454;
+        internal const int MSG_STATUS_ROW = 1455;
+        internal const string PASTE_DESC_PICT = "Picture";
+        internal const int PFLAG_CENTER = 1456;
+        internal const int PFLAG_JUST = 1457;
+        internal const int PFLAG_LEFT = 1458;
+        internal const int PFLAG_RIGHT = 1459;
+        internal const int PFLAG_STYLES = 1460;
+        internal const int PF_ALL = 1461;
+        internal const int PMASK_BACK_COLOR = 1462;
+        internal const int PMASK_BKCOLOR = 1463;
+        internal const int PMASK_BOX = 1464;
+        internal const int PMASK_FLOW = 1465;
+        internal const int PMASK_IND_FIRST = 1466;
+        internal const int PMASK_IND_LEFT = 1467;
+        internal const int PMASK_IND_RIGHT = 1468;
+        internal const int PMASK_JUST_FLAGS = 1469;
+        internal const int PMASK_KEEP_LINES = 1470;
+        internal const int PMASK_KEEP_NEXT = 1471;
+        internal const int PMASK_LIST = 1472;
+        internal const int PMASK_LIST_LEVEL = 1473;
+        internal const int PMASK_MARGIN = 1474;
+        internal const int PMASK_OUTLINE = 1475;
+        internal const int PMASK_SPACING = 1476;
+        internal const int PMASK_TABS = 1477;
+        internal const int PMASK_WIDOWCTRL = 1478;
+        internal const int PM_NOREMOVE = 1479;
+        internal const int PM_NOYIELD = 1480;
+        internal const int PS_JOIN_MASK = 1481;
+        internal const int RTF_FTNNRN = 1482;
+        internal const int RTF_FTNREST = 1483;
+        internal const int RTF_IGNORE_FOOTERL = 1484;
+        internal const int RTF_IGNORE_FOOTERR = 1485;
+        internal const int RTF_IGNORE_HEADERL = 1486;
+        internal const int RTF_IGNORE_HEADERR = 1487;
+        internal const int RTF_SECT_FORMAT = 1488;
+        internal const int RTF_SSTABLED = 1489;
+        internal const int RTF_WBITMAP = 1490;
+        internal const int STYID_NONE = 1491;
+        internal const int STYLE_PROTECTED = 1492;
+        internal const int TER_FIELD_FORMCHECK = 1493;
+        internal const int TER_FIELD_FORMDDLIST = 1494;
+        internal const int TER_FIELD_FORMTEXT = 1495;
+        internal const int TER_UPDATE_STATUSBAR = 1496;
+        internal const int TFE_NOACTIVEX = 1497;
+        internal const int TFLAG2_PAGENBRS = 1498;
+        internal const int TIMER_HILIGHT = 1499;
+        internal const int TIMER_MOUSE_STOP = 1500;
+        internal const int TIMER_WHEEL_DOWN = 1501;
+        internal const int TIMER_WHEEL_UP = 1502;
+        internal const int TOP_ERASE_BKND = 1503;
+        internal const int TOP_TERWINSPC = 1504;
+        internal const int TWIPS_PER_INCH = 1505;
+        internal const int UNIFORM = 1506;
+        internal const int WM_KEYDOWN = 1507;
+        internal const int WM_MOUSEFIRST = 1508;
+        internal const int XMLTYPE_RELS = 1509;
+        internal const int BSPILL_BOTTOM = 1510;
+        internal const int BSPILL_CHECKED = 1511;
+        internal const int BSPILL_LEFT = 1512;
+        internal const int BSPILL_NONE = 1513;
+        internal const int BSPILL_RIGHT = 1514;
+        internal const int BSPILL_TOP = 1515;
+        internal const int CHINESEBIG5_CHARSET = 1516;
         internal static readonly System.Drawing.Color CLR_BLACK = System.Drawing.Color.FromArgb(0, 0, 0);
-        internal const int CMASK_AUX = 1520;
-        internal const int CMASK_FLOW = 1521;
-        internal const int CMASK_FONT_SZ = 1522;
-        internal const int CMASK_LANG = 1523;
-        internal const int CMASK_OFFSET = 1524;
-        internal const int CMASK_SCALE = 1525;
-        internal const int FILE_OPEN_IN_IE = 1526;
-        internal const int FLAGS2_FLIPH = 1527;
-        internal const int FLAGS2_FLIPV = 1528;
-        internal const int FLAGS2_GROUP = 1529;
-        internal const int FLAGS2_TEXT_VALIGN = 1530;
-        internal const int FPFLAGS_ABSCENTER = 1531;
-        internal const int FPFLAGS_ABSPAGE = 1532;
-        internal const int FPFLAGS_ABSPARA = 1533;
-        internal const int FPFLAGS_ABSRIGHT = 1534;
-        internal const int FPFLAGS_VALIGN_CNTR = 1535;
-        internal const int FSTYLE_SPACE = 1536;
-        internal const int GB2312_CHARSET = 1537;
-        internal const int HTYP_COLUMN = 1538;
-        internal const int ID_DOWN = 1539;
-        internal const int ID_LINE_END = 1540;
-        internal const int ID_PGDN = 1541;
-        internal const int ID_UP = 1542;
-        internal const int LISTF_LOCK_UPWARD = 1543;
-        internal const int MAC_CHARSET = 1544;
-        internal const int MAX_FONTS = 1545;
-        internal const int MAX_TAG = 1546;
-        internal const int MM_ANISOTROPIC = 1547;
-        internal const int MSG_STATUS_PARA = 1548;
-        internal const int PFLAG_KEEPLINES = 1549;
-        internal const int PFLAG_KEEPNEXT = 1550;
-        internal const int PFLAG_OVERRIDE_MARGIN = 1551;
-        internal const int PF_CLEARED = 1552;
-        internal const int PF_DIRTY = 1553;
-        internal const int PF_ERASE = 1554;
-        internal const int PF_NONE = 1555;
-        internal const int PI = 1556;
-        internal const int PICT_CTL = 1557;
-        internal const int PICT_HTM = 1558;
-        internal const int RTF1_NOTSUPPORTED = 1559;
-        internal const int RTF_BEGIN_VERT_CELL = 1560;
-        internal const int RTF_IGNORE_FOOTER_F = 1561;
-        internal const int RTF_IGNORE_FOOTER_L = 1562;
-        internal const int RTF_IGNORE_FOOTER_R = 1563;
-        internal const int RTF_IGNORE_HEADER_F = 1564;
-        internal const int RTF_IGNORE_HEADER_L = 1565;
-        internal const int RTF_IGNORE_HEADER_R = 1566;
-        internal const int RTF_IN_FIELD = 1567;
-        internal const int RTF_JPEG = 1568;
-        internal const int RTF_MERGE_PREV_CELL = 1569;
-        internal const int RTF_PNGIMAGE = 1570;
-        internal const int RTF_SHPPROPS = 1571;
-        internal const int RTF_VMERGE_PREV_CELL = 1572;
-        internal const int SHIFTJIS_CHARSET = 1573;
-        internal const int SIDFLAG_CHAR = 1574;
-        internal const int STYLE_EMBOSS = 1575;
-        internal const int STYLE_PICTURE = 1576;
-        internal const int TAG_START = 1577;
-        internal const int TBKPAT_NONE = 1578;
-        internal const int TER_FIELD_HIDDEN = 1579;
-        internal const int TER_FIELD_HYPERLINK = 1580;
-        internal const int TER_HTML_SIZE = 1581;
-        internal const int TFE2_READPNG = 1582;
-        internal const int TFE3_NOVECTORFLAG = 1583;
-        internal const int TFF2_SHAPEAREPICT = 1584;
-        internal const int TFLAG2_XP_PICTS = 1585;
-        internal const int TFLAG9_HIDE_STATUS = 1586;
-        internal const int TIMER_ANIM = 1587;
-        internal const int VK_SHIFT = 1588;
-        internal const int WM_VSCROLL = 1589;
-        internal const int WS_CLIPCHILDREN = 1590;
-        internal const int WTG_SHAPEPROP = 1591;
-        internal const int XMLTYPE_DOCUMENT = 1592;
+        internal const int CMASK_AUX = 1518;
+        internal const int CMASK_FLOW = 1519;
+        internal const int CMASK_FONT_SZ = 1520;
+        internal const int CMASK_LANG = 1521;
+        internal const int CMASK_OFFSET = 1522;
+        internal const int CMASK_SCALE = 1523;
+        internal const int FILE_OPEN_IN_IE = 1524;
+        internal const int FLAGS2_FLIPH = 1525;
+        internal const int FLAGS2_FLIPV = 1526;
+        internal const int FLAGS2_GROUP = 1527;
+        internal const int FLAGS2_TEXT_VALIGN = 1528;
+        internal const int FPFLAGS_ABSCENTER = 1529;
+        internal const int FPFLAGS_ABSPAGE = 1530;
+        internal const int FPFLAGS_ABSPARA = 1531;
+        internal const int FPFLAGS_ABSRIGHT = 1532;
+        internal const int FPFLAGS_VALIGN_CNTR = 1533;
+        internal const int FSTYLE_SPACE = 1534;
+        internal const int GB2312_CHARSET = 1535;
+        internal const int HTYP_COLUMN = 1536;
+        internal const int ID_DOWN = 1537;
+        internal const int ID_LINE_END = 1538;
+        internal const int ID_PGDN = 1539;
+        internal const int ID_UP = 1540;
+        internal const int LISTF_LOCK_UPWARD = 1541;
+        internal const int MAC_CHARSET = 1542;
+        internal const int MAX_FONTS = 1543;
+        internal const int MAX_TAG = 1544;
+        internal const int MM_ANISOTROPIC = 1545;
+        internal const int MSG_STATUS_PARA = 1546;
+        internal const int PFLAG_KEEPLINES = 1547;
+        internal const int PFLAG_KEEPNEXT = 1548;
+        internal const int PFLAG_OVERRIDE_MARGIN = 1549;
+        internal const int PF_CLEARED = 1550;
+        internal const int PF_DIRTY = 1551;
+        internal const int PF_ERASE = 1552;
+        internal const int PF_NONE = 1553;
+        internal const int PI = 1554;
+        internal const int PICT_CTL = 1555;
+        internal const int PICT_HTM = 1556;
+        internal const int RTF1_NOTSUPPORTED = 1557;
+        internal const int RTF_BEGIN_VERT_CELL = 1558;
+        internal const int RTF_IGNORE_FOOTER_F = 1559;
+        internal const int RTF_IGNORE_FOOTER_L = 1560;
+        internal const int RTF_IGNORE_FOOTER_R = 1561;
+        internal const int RTF_IGNORE_HEADER_F = 1562;
+        internal const int RTF_IGNORE_HEADER_L = 1563;
+        internal const int RTF_IGNORE_HEADER_R = 1564;
+        internal const int RTF_IN_FIELD = 1565;
+        internal const int RTF_JPEG = 1566;
+        internal const int RTF_MERGE_PREV_CELL = 1567;
+        internal const int RTF_PNGIMAGE = 1568;
+        internal const int RTF_SHPPROPS = 1569;
+        internal const int RTF_VMERGE_PREV_CELL = 1570;
+        internal const int SHIFTJIS_CHARSET = 1571;
+        internal const int SIDFLAG_CHAR = 1572;
+        internal const int STYLE_EMBOSS = 1573;
+        internal const int STYLE_PICTURE = 1574;
+        internal const int TAG_START = 1575;
+        internal const int TBKPAT_NONE = 1576;
+        internal const int TER_FIELD_HIDDEN = 1577;
+        internal const int TER_FIELD_HYPERLINK = 1578;
+        internal const int TER_HTML_SIZE = 1579;
+        internal const int TFE2_READPNG = 1580;
+        internal const int TFE3_NOVECTORFLAG = 1581;
+        internal const int TFF2_SHAPEAREPICT = 1582;
+        internal const int TFLAG2_XP_PICTS = 1583;
+        internal const int TFLAG9_HIDE_STATUS = 1584;
+        internal const int TIMER_ANIM = 1585;
+        internal const int VK_SHIFT = 1586;
+        internal const int WM_VSCROLL = 1587;
+        internal const int WS_CLIPCHILDREN = 1588;
+        internal const int WTG_SHAPEPROP = 1589;
+        internal const int XMLTYPE_DOCUMENT = 1590;
         internal PDFTextControl e;
         internal PDFTextControl mTER { get { return e; } }
         internal PDFTextControl TerDoc { get { return e; } }
@@ -298,9 +335,9 @@ namespace SELVELOR
         internal int RtfInput { get { return e.RtfInput; } set { e.RtfInput = value; } }
         internal tc.StrTableStyle[] TblStyle { get { return e.TblStyle; } set { e.TblStyle = value; } }
         internal int LANG_es_ES;
-        internal uint XM2_CommentText;
+        internal int XM2_CommentText;
         internal int RTF2_CopyCharFlags;
-        internal int RtfInHdrFtr { get { return e.RtfInHdrFtr; } set { e.RtfInHdrFtr = value; } }
+        internal tc.FlagWord RtfInHdrFtr { get { return e.RtfInHdrFtr; } set { e.RtfInHdrFtr = value; } }
         internal int TerFlags3 { get { return e.TerFlags3; } set { e.TerFlags3 = value; } }
         internal int TotalTblStyles { get { return e.TotalTblStyles; } set { e.TotalTblStyles = value; } }
         internal int API_DeselectTerText;
@@ -344,7 +381,7 @@ namespace SELVELOR
         internal int XMG_ParaMark;
         internal int XMG_StyleText;
         internal int XMG_XmlStyle;
-        internal uint XM_ParaMask;
+        internal int XM_ParaMask;
         internal int strcmpi(string p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ToInt(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color ToColor(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -355,19 +392,17 @@ namespace SELVELOR
         internal int TwipsToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int RtlX(int p0, int p1, int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ResetUintFlag(ref int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToInches(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, char[] p4, int p5, int[] p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, char[] p5, int p6, int[] p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color PageColor() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineInfo(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color SetBkColor(System.Drawing.Graphics p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool SendRtfText(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void dm(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SwapInts(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int EmuToTwips(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetBkMode(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal IntPtr OurSetFont(System.Drawing.Graphics p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool PrintError(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetSection(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int InchesToTwips(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -381,7 +416,7 @@ namespace SELVELOR
         internal int GetDragObjectSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LwrCharWidth(int p0, bool p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetRect(out COp.RECT p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetTextExtentPoint(System.Drawing.Graphics p0, IntPtr p1, string p2, int p3, out COp.SIZE p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal void GetTextExtentPoint(System.Drawing.Graphics p0, System.IntPtr p1, string p2, int p3, out COp.SIZE p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void OurPrintf(object[] p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ScrLineHeight(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerTextExtentX(object p0, string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -401,7 +436,6 @@ namespace SELVELOR
         internal void CloseCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DeleteDragObjects(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void InitGroupFromStyle(object p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MoveLineArrays(int p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color XOrColor(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -433,17 +467,15 @@ namespace SELVELOR
         internal void ExpandRowArrays(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetCharSet(object p0, object p1, ref bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetRtfFontId(object p0, ref tc.StrRtfGroup p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSameFieldCode(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RequestPagination(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ScrToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr SelectObject(IntPtr p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetRtfParaDefault(object p0, tc.StrRtfGroup[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetTimer(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ToRect(System.Drawing.Rectangle p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal COp.RECT ToRect(System.Drawing.Rectangle p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string romanize(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int AddStoryId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal string AddStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool AllocTabw(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool BitBlt(System.Drawing.Graphics p0, object p1, object p2, object p3, object p4, object p5, object p6, object p7, object p8) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -455,7 +487,6 @@ namespace SELVELOR
         internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetTableRowSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool ImportRtfData(int p0, ref tc.StrRtfGroup p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void InitLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsDefLangRtl() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsHdrFtrChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -463,10 +494,9 @@ namespace SELVELOR
         internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int NewBltId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PictFromImage(System.Drawing.Image p0, int p1, bool p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ReadRtfFormField2(object p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RealizeControl(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RecreateFonts(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int RemoveStoryId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal string RemoveStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RtlRect(ref COp.RECT p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SaveUndo(int p0, int p1, int p2, int p3, char p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void StripSlashes(string p0, out string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -475,7 +505,6 @@ namespace SELVELOR
         internal void WordWrap(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool AdjustBlockForTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AdjustBlockForTable(ref int p0, ref int p1, ref int p2, ref int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ApplyPictureBrightnessContrast(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ColToUnits(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CreateCellDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CreateFakeMetafile(ref tc.StrRtfPict p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -492,7 +521,7 @@ namespace SELVELOR
         internal int GetKeyState(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetLineHeight(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetRowHeight(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetStoryFont(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetTagSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -500,14 +529,14 @@ namespace SELVELOR
         internal bool HideControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InSameTable(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void InsertCell(int p0, int p1, int p2, char p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int IsBreakChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsBreakChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsFirstTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsHexChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsHiddenLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsLastTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsNull(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int IsPartRow(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool IsPartRow(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSameListOr(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineEndsInBreak(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -529,7 +558,6 @@ namespace SELVELOR
         internal void SetAnimTimer(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetFontFieldId(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetHdrFtrLineFlags(int p0, char p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetRtfFontDefault(object p0, tc.StrRtfGroup[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetScrollBars() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetTag(int p0, int p1, int p2, string p3, object p4, object p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SumPageScrHeight(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -537,7 +565,6 @@ namespace SELVELOR
         internal void TerSetCursorShape(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToOrigScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void UpdateDynField(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void AddXmlListParaPropsToGroup(object p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AdjustHiddenPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AdjustHtmlPictWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AdjustHtmlRulerWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -552,10 +579,7 @@ namespace SELVELOR
         internal bool CreateOneFont(object p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr CreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void CreateRtfCell(object p0, tc.StrRtfGroup[] p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DelCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void DeletePrevPict(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void DeleteRtfRow(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DisengageCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DisposeBkPictBM() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool DoAutoSpellCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -580,20 +604,18 @@ namespace SELVELOR
         internal void GetDatestring(string p0, out string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetFirstIndent(int p0, out int p1, out bool p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetFrameSpace(int p0, object p1, out int p2, out int p3, out int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetLineCharWidth(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetLineSeg(int p0, object p1, out int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal ushort[] GetLineCharWidth(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal tc.StrLineSeg[] GetLineSeg(int p0, object p1, out int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal tc.StrLineSeg[] GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetLineSpacing(object p0, int p1, out int p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetLineSpacing2(int p0, object p1, out int p2, out int p3, out int p4, out int p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetLineWidth2(int p0, bool p1, bool p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetNewColor(ushort p0, object p1, int p2, string p3, int p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetNewStoryFont(ushort p0, object p1, int p2, object p3, int p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetObjSpcBef(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal tc.StrRtfGroup GetRtfGroup(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetRtfInsertionLine(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetRulerLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetScrPageHt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetShadedColor(System.Drawing.Color p0, System.Drawing.Color p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal System.Drawing.Color GetShadedColor(System.Drawing.Color p0, System.Drawing.Color p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetStyleIdSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -602,7 +624,6 @@ namespace SELVELOR
         internal bool HilightTableCol(object p0, bool p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void HorScrollCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void InitCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void InitRtfGroup(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void InitTerObject(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InvokeTextLink(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsAccentChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -611,7 +632,6 @@ namespace SELVELOR
         internal bool IsDynField(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsLineVisible(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void IsMbcsCharSet(int p0, out int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsRtfPlainFont(object p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsRtlLang(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSameStoryIds(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSpannedRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -619,42 +639,34 @@ namespace SELVELOR
         internal bool IsTrackChangePara(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void LPtoDP(System.Drawing.Graphics p0, System.Drawing.Point[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LastScrollBeginLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void MakeRtfBookmark(object p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void MergeRtfColCells(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void MessageBeep(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MinTableLevel(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void MoveCharInfo(int p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MultiByteToWideChar(int p0, byte[] p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int NewStyleId() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal tc.StrStyleId NewStyleId() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void NextTextPos(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int OpenCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal ushort[] OpenCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PageHdrSect(object p0, out tc.StrHdrFtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PageTextWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void PaintPrintPreview() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void PaintTer() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void PgmPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PointsToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PointsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void PreviewPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ProcessRtfControl(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ReadRtfLinkedPicture(object p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RecreateSections() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RemoveCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RepairTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ReposPageHdrFtr(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RestoreDC(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RoundRect(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4, int p5, int p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int RtfLsToLsOr(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SaveDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ScrollText() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetCurLangFont2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetParaBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetParaParam(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetRtfSectPaperSize(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetSectPageSize() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetXlateLs(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowControlDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowMessage(string p0, object p1, System.Windows.Forms.MessageBoxButtons p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowPictureDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -669,7 +681,6 @@ namespace SELVELOR
         internal void TransferTags(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void UnitToTwipsX(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int UnitsToLine(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void UpdateRtfStylesheet(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void UpdateToolBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool WordBeingEdited() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void XlateRtfHex(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -694,108 +705,111 @@ namespace SELVELOR
 
         internal static class Bullet_Font
         {
-            internal const int Ter_BULLET_FONT_SYMBOL = 1593;
-            internal const int Ter_BULLET_FONT_WING = 1594;
+            internal const int Ter_BULLET_FONT_SYMBOL = 1591;
+            internal const int Ter_BULLET_FONT_WING = 1592;
         }
 
         internal static class CG
         {
-            internal const int RTF_INPUT_RTF = 1595;
+            internal const int RTF_INPUT_RTF = 1593;
         }
 
         internal static class CharFlow
         {
-            internal const int RTL = 1596;
-            internal const int LTR = 1597;
+            internal const int RTL = 1;
+            internal const int LTR = 0;
         }
 
         internal static class FORM_FLAGS
         {
-            internal const int FORM_ITS_ScreenSize = 1598;
+            internal const int FORM_ITS_ScreenSize = 1594;
         }
 
         internal static class FORM_TYPE
         {
-            internal const int FORM_CHECKBOX = 1599;
-            internal const int FORM_TEXT = 1600;
-            internal const int FORM_DROPLIST = 1601;
+            internal const int FORM_CHECKBOX = 1595;
+            internal const int FORM_TEXT = 1596;
+            internal const int FORM_DROPLIST = 1597;
         }
 
         internal class FormatEvent
         {
-            internal int[] TerFont;
-            internal bool WmWashed;
-            internal int TerInsertPictureFile(string p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+            // DoXmlDrawing reaches the control as FormatEvent e = base.e: the control under another name
+            private PDFTextControl t;
+            public static implicit operator FormatEvent(PDFTextControl c) { return new FormatEvent { t = c }; }
+            internal tc.StrFont[] TerFont { get { return t.TerFont; } }
+            internal bool WmWashed { get { return t.WmWashed; } set { t.WmWashed = value; } }
+            internal int TerInsertPictureFile(string file, bool link, int align, bool repaint) { return t.TerInsertPictureFile(file, link, align, repaint); }
         }
 
         internal static class GFLAG
         {
-            internal const int FORMATCHANGE = 1602;
-            internal const int WRITEXML = 1603;
+            internal const int FORMATCHANGE = 1598;
+            internal const int WRITEXML = 1599;
         }
 
         internal static class GRoup
         {
-            internal const int PcbWord = 1604;
+            internal const int PcbWord = 1600;
         }
 
         internal static class HtmlCharSet
         {
-            internal const int DEFAULT_CHARSET = 1605;
-            internal const int SYMBOL_CHARSET = 1606;
+            internal const int DEFAULT_CHARSET = 1601;
+            internal const int SYMBOL_CHARSET = 1602;
         }
 
         internal static class InputType
         {
-            internal const int kRtfConverter = 1607;
+            internal const int kRtfConverter = 1603;
         }
 
         internal static class IntRtfInfoData
         {
-            internal const int RTF_INFO_N = 1608;
+            internal const int RTF_INFO_N = 1604;
         }
 
         internal static class LFLAG
         {
-            internal const int END = 1609;
+            internal const int END = 1605;
         }
 
         internal static class LI
         {
-            internal const int TABLEEND = 1610;
-            internal const int SECTEND = 1611;
-            internal const int PARAEND = 1612;
-            internal const int CELLEND = 1613;
-            internal const int ENDTABLE = 1614;
-            internal const int FORMATSUCCESS = 1615;
+            internal const int TABLEEND = 1606;
+            internal const int SECTEND = 1607;
+            internal const int PARAEND = 1608;
+            internal const int CELLEND = 1609;
+            internal const int ENDTABLE = 1610;
+            internal const int FORMATSUCCESS = 1611;
         }
 
         internal static class ListFlags
         {
-            internal const int LF_RESTARTHDN = 1616;
-            internal const int LF_LISTID = 1617;
-            internal const int LF_ALIGN_MASK = 1618;
-            internal const int LF_ALIGN_RIGHT = 1619;
-            internal const int LF_ALIGN_CEN = 1620;
-            internal const int LF_ITS_OLD_NUM_MODE = 1621;
-            internal const int LF_ITS_LEGAL_NUM = 1622;
-            internal const int LF_ITS_NRST_NUM = 1623;
+            internal const int LF_RESTARTHDN = 1612;
+            internal const int LF_LISTID = 1613;
+            internal const int LF_ALIGN_MASK = 1614;
+            internal const int LF_ALIGN_RIGHT = 1615;
+            internal const int LF_ALIGN_CEN = 1616;
+            internal const int LF_ITS_OLD_NUM_MODE = 1617;
+            internal const int LF_ITS_LEGAL_NUM = 1618;
+            internal const int LF_ITS_NRST_NUM = 1619;
         }
 
         internal static class ListType
         {
-            internal const int kNumTypeJapanese = 1624;
-            internal const int kNumTypeChineseCounting = 1625;
-            internal const int kNumTypeBullet = 1626;
-            internal const int kNumTypeArabic = 1627;
-            internal const int kNumTypeRomanCaps = 1628;
-            internal const int kNumTypeRomanLower = 1629;
-            internal const int kNumTypeLetterCaps = 1630;
-            internal const int kNumTypeLetterLower = 1631;
-            internal const int kNumTypeOrdinalEnglish = 1632;
-            internal const int kNumTypeCardinalEnglish = 1633;
-            internal const int kNumTypeCardinalText = 1634;
-            internal const int kNumTypeZeroArabic = 1635;
+            internal const int kNumTypeJapanese = 1620;
+            internal const int kNumTypeChineseCounting = 1621;
+            internal const int kNumTypeBullet = 1622;
+            internal const int kNumTypeArabic = 1623;
+            internal const int kNumTypeRomanCaps = 1624;
+            internal const int kNumTypeRomanLower = 1625;
+            internal const int kNumTypeLetterCaps = 1626;
+            internal const int kNumTypeLetterLower = 1627;
+            internal const int kNumTypeOrdinalEnglish = 1628;
+            internal const int kNumTypeCardinalEnglish = 1629;
+            internal const int kNumTypeCardinalText = 1630;
+            internal const int kNumTypeZeroArabic = 1631;
         }
 
         internal class MSG
@@ -804,12 +818,12 @@ namespace SELVELOR
 
         internal static class Margin
         {
-            internal const int RIGHT = 1636;
+            internal const int RIGHT = 1632;
         }
 
         internal static class OPFLAGS2
         {
-            internal const int _OPF_OPEN = 1637;
+            internal const int _OPF_OPEN = 1633;
         }
 
         internal struct OP_POINT
@@ -820,38 +834,38 @@ namespace SELVELOR
 
         internal static class PMask
         {
-            internal const int LISTOVERRIDE = 1638;
-            internal const int LEFTINDENT = 1639;
-            internal const int RIGHTINDENT = 1640;
-            internal const int FIRSTINDENT = 1641;
-            internal const int PARAFLAGS = 1642;
-            internal const int APARAFLAGS = 1643;
-            internal const int BORDERS = 1644;
-            internal const int JUST = 1645;
-            internal const int SHADING = 1646;
-            internal const int TEXTFLOW = 1647;
-            internal const int USERSPACEMEASURES = 1648;
-            internal const int CLRS_BACK = 1649;
-            internal const int OUTLINELEVEL = 1650;
-            internal const int LIST = 1651;
-            internal const int TAB = 1652;
-            internal const int TEXTFRAME = 1653;
+            internal const int LISTOVERRIDE = 1634;
+            internal const int LEFTINDENT = 1635;
+            internal const int RIGHTINDENT = 1636;
+            internal const int FIRSTINDENT = 1637;
+            internal const int PARAFLAGS = 1638;
+            internal const int APARAFLAGS = 1639;
+            internal const int BORDERS = 1640;
+            internal const int JUST = 1641;
+            internal const int SHADING = 1642;
+            internal const int TEXTFLOW = 1643;
+            internal const int USERSPACEMEASURES = 1644;
+            internal const int CLRS_BACK = 1645;
+            internal const int OUTLINELEVEL = 1646;
+            internal const int LIST = 1647;
+            internal const int TAB = 1648;
+            internal const int TEXTFRAME = 1649;
         }
 
         internal static class POINT
         {
-            internal const int POINT_CODE_END = 1654;
-            internal const int POINT_CODE_MOVE_TO = 1655;
-            internal const int POINT_CODE_LINE = 1656;
-            internal const int POINT_CODE_CURVE = 1657;
-            internal const int POINT_CODE_CLOSE = 1658;
-            internal const int POINT_CODE_BIT_MASK = 1659;
-            internal const int POINT_CODE_BIT_MASK1 = 1660;
+            internal const int POINT_CODE_END = 1650;
+            internal const int POINT_CODE_MOVE_TO = 1651;
+            internal const int POINT_CODE_LINE = 1652;
+            internal const int POINT_CODE_CURVE = 1653;
+            internal const int POINT_CODE_CLOSE = 1654;
+            internal const int POINT_CODE_BIT_MASK = 1655;
+            internal const int POINT_CODE_BIT_MASK1 = 1656;
         }
 
         internal static class PageFlags
         {
-            internal const int Double = 1661;
+            internal const int Double = 1657;
         }
 
         internal struct RECT
@@ -864,27 +878,27 @@ namespace SELVELOR
 
         internal static class RtfObjType
         {
-            internal const int PICTURE_TYPE_FORM = 1662;
+            internal const int PICTURE_TYPE_FORM = 1658;
         }
 
         internal static class RtfState1
         {
-            internal const int EvenOddPages = 1663;
+            internal const int EvenOddPages = 1659;
         }
 
         internal static class RtfState2
         {
-            internal const int AddPara = 1664;
+            internal const int AddPara = 1660;
         }
 
         internal static class RtfXmlFlags
         {
-            internal const int Karaoke = 1665;
+            internal const int Karaoke = 1661;
         }
 
         internal static class RtfXmlInputFile
         {
-            internal const int Footnote = 1666;
+            internal const int Footnote = 1662;
         }
 
         internal struct SIZE
@@ -895,22 +909,22 @@ namespace SELVELOR
 
         internal static class SWShapeType
         {
-            internal const int SW_TYPE_LEFT_BRACKET = 1667;
-            internal const int SW_TYPE_ELLIPSE = 1668;
-            internal const int SW_TYPE_RNDRECT = 1669;
-            internal const int SW_TYPE_RIGHT_BRACKET = 1670;
-            internal const int SW_TYPE_LINE = 1671;
-            internal const int SW_TYPE_RIGHT_ARROW = 1672;
+            internal const int SW_TYPE_LEFT_BRACKET = 1663;
+            internal const int SW_TYPE_ELLIPSE = 1664;
+            internal const int SW_TYPE_RNDRECT = 1665;
+            internal const int SW_TYPE_RIGHT_BRACKET = 1666;
+            internal const int SW_TYPE_LINE = 1667;
+            internal const int SW_TYPE_RIGHT_ARROW = 1668;
         }
 
         internal static class Sequence_Type
         {
-            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1673;
-            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 1674;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA = 1675;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 1676;
-            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 1677;
-            internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 1678;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1669;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 1670;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA = 1671;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 1672;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 1673;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 1674;
         }
 
         internal class StrMetaFileHdr
@@ -924,71 +938,71 @@ namespace SELVELOR
 
         internal static class TE_CONSTANTS
         {
-            internal const int TFE_INPUT = 1679;
-            internal const int TFL8_NOCHARSETREPL = 1680;
-            internal const int TFL9_REPLACE_COMBOS = 1681;
-            internal const int TFE_NONE = 1682;
-            internal const int TFL9_RTF_RESET_DUBLICATED_LIST_IDS = 1683;
+            internal const int TFE_INPUT = 1675;
+            internal const int TFL8_NOCHARSETREPL = 1676;
+            internal const int TFL9_REPLACE_COMBOS = 1677;
+            internal const int TFE_NONE = 1678;
+            internal const int TFL9_RTF_RESET_DUBLICATED_LIST_IDS = 1679;
         }
 
         internal static class TabWidthType
         {
-            internal const int TABW_HARD_EOC = 1684;
-            internal const int TABW_FIELD = 1685;
-            internal const int TABW_HARD_EOP = 1686;
+            internal const int TABW_HARD_EOC = 1680;
+            internal const int TABW_FIELD = 1681;
+            internal const int TABW_HARD_EOP = 1682;
         }
 
         internal static class TableFlags
         {
-            internal const int Outside = 1687;
-            internal const int OutsideH = 1688;
+            internal const int Outside = 1683;
+            internal const int OutsideH = 1684;
         }
 
         internal static class TagType
         {
-            internal const int TAG_SECTION = 1689;
-            internal const int TAG_BOOK = 1690;
+            internal const int TAG_SECTION = 1685;
+            internal const int TAG_BOOK = 1686;
         }
 
         internal static class TerShapeType
         {
-            internal const int None = 1691;
-            internal const int Rectangle = 1692;
+            internal const int None = 1687;
+            internal const int Rectangle = 1688;
         }
 
         internal static class TerStateFlags3
         {
-            internal const int PhysXmlDocProps = 1693;
+            internal const int PhysXmlDocProps = 1689;
         }
 
         internal static class TerWord5
         {
-            internal const int TEXT_FLOW_PAGE = 1694;
-            internal const int TEXT_FLOW_LEFT = 1695;
+            internal const int TEXT_FLOW_PAGE = 1690;
+            internal const int TEXT_FLOW_LEFT = 1691;
         }
 
         internal static class TrGroupFlags
         {
-            internal const int GF_ALT_TXT = 1696;
-            internal const int GF_TWO_GROUP_TEXT = 1697;
-            internal const int GF_NUMBERS_TEXT = 1698;
+            internal const int GF_ALT_TXT = 1692;
+            internal const int GF_TWO_GROUP_TEXT = 1693;
+            internal const int GF_NUMBERS_TEXT = 1694;
         }
 
         internal static class WrdStyleType
         {
-            internal const int STYTYPE_PARA = 1699;
+            internal const int STYTYPE_PARA = 1695;
         }
 
         internal static class ftc
         {
-            internal const int FIELD_DOCVARIABLE = 1700;
-            internal const int FIELD_PAGE = 1701;
-            internal const int FIELD_LINK = 1702;
+            internal const int FIELD_DOCVARIABLE = 1696;
+            internal const int FIELD_PAGE = 1697;
+            internal const int FIELD_LINK = 1698;
         }
 
         internal static class tf7
         {
-            internal const int TF7_SHOW_TRACKING_LINE = 1703;
+            internal const int TF7_SHOW_TRACKING_LINE = 1699;
         }
     }
 }

@@ -583,7 +583,7 @@ namespace SELVELOR
 
 			if (XmlAttrib(rtf, "color", out val))
 			{
-				groups[(int)(groupLevel)].ParaBorderColor = (uint)(
+				groups[(int)(groupLevel)].ParaBorderColor = (
                         GetXmlHexColor(rtf, val, tc.CLR_AUTO));
 			}
 
@@ -741,7 +741,7 @@ namespace SELVELOR
 
 			if (XmlAttrib(rtf, "color", out val))
 			{
-				rtf.sect.BorderColor = (uint)(
+				rtf.sect.BorderColor = (
                         GetXmlHexColor(rtf, val, tc.CLR_AUTO));
 			}
 
@@ -878,7 +878,7 @@ namespace SELVELOR
 							groups[(int)(groupLevel)].BorderWidth[4 + i] =
 								(int)(pItem.TblCell.BorderWidth[i]);
 							groups[(int)(groupLevel)].BorderColor[4 + i] =
-								(uint)(pItem.TblCell.BorderColor[i]);
+								(pItem.TblCell.BorderColor[i]);
 						}
 					}
 					else
@@ -889,7 +889,7 @@ namespace SELVELOR
 						pItem.TblCell.BorderWidth[i] =
 							(int)(groups[(int)(groupLevel)].BorderWidth[4 + i]);
 						pItem.TblCell.BorderColor[i] =
-							(uint)(groups[(int)(groupLevel)].BorderColor[4 + i]);
+							(groups[(int)(groupLevel)].BorderColor[4 + i]);
 					}
 				}
 			}
@@ -913,7 +913,7 @@ namespace SELVELOR
 			{
 				if (ToGroup)
 				{
-					groups[(int)(groupLevel)].CellPatBC = (uint)(
+					groups[(int)(groupLevel)].CellPatBC = (
                         pItem.TblCell.BackColor);
 				}
 				else
@@ -1007,7 +1007,7 @@ namespace SELVELOR
 				if (True((int)pItem.CharMask & 8))
 				{
 					groups[(int)(groupLevel)].TextColor =
-                        (uint)(pItem.TblFont.TextColor);
+                        (pItem.TblFont.TextColor);
 				}
 
 				/* do style changes */
@@ -1032,11 +1032,11 @@ namespace SELVELOR
 				pItem.TblFont.TwipsSize =
                     (int)(groups[(int)(groupLevel)].PointSize2 * 20 / 2);
 				pItem.TblFont.TextColor =
-                    (uint)(groups[(int)(groupLevel)].TextColor);
+                    (groups[(int)(groupLevel)].TextColor);
 				pItem.TblFont.TextBkColor =
-                    (uint)(groups[(int)(groupLevel)].TextBkColor);
+                    (groups[(int)(groupLevel)].TextBkColor);
 				pItem.TblFont.UlineColor =
-                    (uint)(groups[(int)(groupLevel)].UlineColor);
+                    (groups[(int)(groupLevel)].UlineColor);
                 // Only the style bits kept by the FNOTENONE mask are stored.
                 pItem.TblFont.style = (uint)(groups[(int)(groupLevel)].style & FNOTENONE);
 				pItem.TblFont.CharStyId = (int)(groups[(int)(groupLevel)].CharStyId);
@@ -1225,7 +1225,7 @@ namespace SELVELOR
 				if (True((int)pItem.ParaMask & 1024))/*tspBackColor*/
 				{
 					groups[(int)(groupLevel)].ParaBkColor =
-                        (uint)(pItem.TblPara.BkColor);
+                        (pItem.TblPara.BkColor);
 				}
 
 				/* do borders before changing indents */
@@ -1238,7 +1238,7 @@ namespace SELVELOR
 						(int)(pItem.TblPara.flags & PARA_BOX));
 
 					groups[(int)(groupLevel)].ParaBorderColor =
-                        (uint)(pItem.TblPara.BorderColor);
+                        (pItem.TblPara.BorderColor);
 				}
 
 				/* do tabstop definition */
@@ -1298,10 +1298,10 @@ namespace SELVELOR
                     (int)(groups[(int)(groupLevel)].LineSpacing);
 
 				pItem.TblPara.BkColor =
-                    (uint)(groups[(int)(groupLevel)].ParaBkColor);
+                    (groups[(int)(groupLevel)].ParaBkColor);
 
 				pItem.TblPara.BorderColor =
-                    (uint)(groups[(int)(groupLevel)].ParaBorderColor);
+                    (groups[(int)(groupLevel)].ParaBorderColor);
 
 				// The group's tabs are registered through NewTabId, and the returned id is stored
 				// in the item.

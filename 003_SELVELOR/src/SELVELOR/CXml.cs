@@ -533,7 +533,7 @@ namespace SELVELOR
 		/// Always returns true. When the flags show a group end was skipped, it reports this only
 		/// once per input and then drops groups while they still carry the flag bits.
 		/// </summary>
-		internal bool CheckXmlGroupEnd( tc.ClsRtf rtf, int flag, int flag2, Cstr tag)
+		internal bool CheckXmlGroupEnd( tc.ClsRtf rtf, uint flag, uint flag2, Cstr tag)
 		{
 			StrRtfGroup[] group = rtf.group;
 			int GroupLevel = rtf.GroupLevel;

@@ -6,6 +6,11 @@ namespace SELVELOR
 {
     public partial class PDFTextControl : System.Windows.Forms.Control
     {
+        internal CRtfr Rtfr;
+        internal CDraw Draw;
+        internal CXml Xml;
+        internal CXmo Xmo;
+        internal CDrg Drg;
         internal tc.StrFont[] TerFont;
         internal tc.ClsLinePtr[] text;
         internal tc.StrParaFrame[] ParaFrame;
@@ -46,7 +51,7 @@ namespace SELVELOR
         internal int HilightType;
         internal int CurCol;
         internal tc.StrSect1[] TerSect1;
-        internal ushort CurFmtId;
+        internal int CurFmtId;
         internal string TempString;
         internal COp.RECT TerRect;
         internal int BeginLine;
@@ -92,7 +97,7 @@ namespace SELVELOR
         internal tc.StrListOr[] ListOr;
         internal bool PaintEnabled;
         internal int[] RowHeight;
-        internal int RtfInHdrFtr;
+        internal tc.FlagWord RtfInHdrFtr;
         internal bool ShowParaMark;
         internal COp.RECT VRulerRect;
         internal int CurRow;
@@ -132,7 +137,7 @@ namespace SELVELOR
         internal char[] LineText;
         internal int[] RowX;
         internal int StatusLineWidth;
-        internal char[] TempCfmt;
+        internal ushort[] TempCfmt;
         internal int TotalParaFrames;
         internal int TotalTableRows;
         internal int TotalTblStyles;
@@ -145,13 +150,13 @@ namespace SELVELOR
         internal int MouseStopLine;
         internal bool RulerPending;
         internal System.Drawing.Bitmap ScrollBM;
-        internal IntPtr TerCurFont;
+        internal System.Drawing.Font TerCurFont;
         internal int TerFlags4;
         internal int TerFlags5;
         internal System.Windows.Forms.Control TerTlb;
         internal int TotalListOr;
         internal int WmParaFID;
-        internal int pLineCharWidth;
+        internal ushort[] pLineCharWidth;
         internal int BorderSpill;
         internal int BoxRight;
         internal System.Drawing.Color CurForeColor;
@@ -165,7 +170,7 @@ namespace SELVELOR
         internal int TotalScrCtls;
         internal System.Drawing.Imaging.ImageAttributes WmImageAttr;
         internal bool transparent;
-        internal int[] wrap;
+        internal char[] wrap;
         internal bool CharBoxLeft;
         internal bool CharBoxRight;
         internal string DocName;
@@ -192,14 +197,14 @@ namespace SELVELOR
         internal bool InRtfRead;
         internal int MaxRtfColors;
         internal bool OnWmPaint;
-        internal ushort OverhangFont;
+        internal int OverhangFont;
         internal int ScrResY;
         internal bool ShowVRuler;
         internal int StatusBarHeight;
         internal int StatusRowPos;
         internal int TotalCells;
         internal int UndoRef;
-        internal int WheelCur;
+        internal System.Windows.Forms.Cursor WheelCur;
         internal int WheelY;
         internal System.IntPtr hMemDC;
         internal int BoxLeft;
@@ -228,7 +233,7 @@ namespace SELVELOR
         internal int TotalReviewers;
         internal bool UseHtmlAutoSpacing;
         internal bool ViewPageHdrFtr;
-        internal char[] WrapCfmt;
+        internal ushort[] WrapCfmt;
         internal System.Drawing.Color CommentBkColor;
         internal System.Drawing.Color CommentBorderColor;
         internal int DefTabType;
@@ -264,12 +269,12 @@ namespace SELVELOR
         internal bool EndnoteAtSect;
         internal bool ExpandJustification;
         internal int ExtraSpaceScrX;
-        internal int FontsReleased;
+        internal bool FontsReleased;
         internal bool FrameRefreshEnabled;
         internal bool HideChanges;
         internal int ImgDenX;
         internal int ImgDenY;
-        internal int InitBkBM;
+        internal System.Drawing.Bitmap InitBkBM;
         internal int LastFramePage;
         internal string LinkPictPlaceHolder;
         internal int MaxFonts;
@@ -314,7 +319,7 @@ namespace SELVELOR
         internal int WinWidth;
         internal IntPtr hBkPictDC;
         internal IntPtr hRulerFont;
-        internal IntPtr hTerCurFont;
+        internal System.IntPtr hTerCurFont;
         internal System.Drawing.Graphics BkPictGr;
         internal int BorderMarg;
         internal bool CloseDC;
@@ -327,7 +332,7 @@ namespace SELVELOR
         internal bool FrameClicked;
         internal int FrameHeight;
         internal int FrameRowId;
-        internal int FrameTabsHilighted;
+        internal bool FrameTabsHilighted;
         internal bool FramesSorted;
         internal int GutterMargin;
         internal bool HilightAtCurPos;
@@ -342,7 +347,7 @@ namespace SELVELOR
         internal bool MouseStopMsgOn;
         internal bool MovingControl;
         internal bool NoW2003Features;
-        internal int OrigBufBM;
+        internal System.Drawing.Bitmap OrigBufBM;
         internal int OrigScrResX;
         internal int OrigScrResY;
         internal System.Drawing.Color PageBorderColor;
@@ -356,7 +361,7 @@ namespace SELVELOR
         internal bool ScrSegNonText;
         internal bool ShowPageBreak;
         internal bool SpellPending;
-        internal System.IntPtr StatusFont;
+        internal System.Drawing.Font StatusFont;
         internal int TabFlags;
         internal bool TblSelCursShowing;
         internal int TdnCurCol;
@@ -374,7 +379,7 @@ namespace SELVELOR
         internal bool VRulerPending;
         internal int VerScrollPos;
         internal int VerThumbSize;
-        internal int WheelFullCur;
+        internal System.Windows.Forms.Cursor WheelFullCur;
         internal int WheelX;
         internal int WinYOffset;
         internal bool WmWashed;
@@ -396,10 +401,10 @@ namespace SELVELOR
         internal int FileFormat;
         internal bool FirstPalette;
         internal bool HasOptionalHyph;
-        internal int HasOverlayingFrames;
+        internal bool HasOverlayingFrames;
         internal bool InDialogBox;
         internal bool InWebServer;
-        internal int InsertMode;
+        internal bool InsertMode;
         internal int LVL0_ALPHAL;
         internal int LVL0_ALPHAU;
         internal int LVL0_ARABIC;
@@ -420,7 +425,7 @@ namespace SELVELOR
         internal bool NoTabIndent;
         internal int PageX;
         internal bool PagesShowing;
-        internal int PosPageHdrFtr;
+        internal bool PosPageHdrFtr;
         internal System.Drawing.Printing.PaperKind PprKind;
         internal int PrevComment;
         internal int PrevCursCol;
@@ -432,7 +437,7 @@ namespace SELVELOR
         internal int RepaintNo;
         internal int RestrictStyles;
         internal int RtfDefCharSet;
-        internal int RtfDefFontFamily;
+        internal string RtfDefFontFamily;
         internal string[] RtfInfo;
         internal int RtfNegIndent;
         internal int STYLE_CHARACTER;
@@ -446,8 +451,8 @@ namespace SELVELOR
         internal int UnitResX;
         internal int UnitResY;
         internal int ViewKind;
-        internal int WheelDownCur;
-        internal int WheelUpCur;
+        internal System.Windows.Forms.Cursor WheelDownCur;
+        internal System.Windows.Forms.Cursor WheelUpCur;
         internal int WrapAddLines;
         internal int[] WrapCharWidth;
         internal bool WrapPending;
@@ -461,7 +466,7 @@ namespace SELVELOR
         internal bool SelectTerText(int p0, int p1, int p2, int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SendMessageToParent(object p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool SetTerCursorPos(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int FireDoDNS(PDFTextControl p0, int p1, int p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal bool FireDoDNS(PDFTextControl p0, int p1, int p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InsertTerText(string p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerAdjustHtmlTable() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool TerDeleteBlock(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -500,5 +505,6 @@ namespace SELVELOR
         internal void TerSetBkPictId(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerSetFlags(bool p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerSetPictSize(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal int DefCellMargin;
     }
 }

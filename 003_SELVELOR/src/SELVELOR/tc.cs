@@ -10,6 +10,85 @@ namespace SELVELOR
         // SsmGetWmfText lives in a vendor DLL that is not part of this project; no text is got from a metafile without it
         internal static int SsmGetWmfText(object data, int len, object text, object tag, out int TextLen, out int MaxTextLen, out int InitNum) { TextLen = MaxTextLen = InitNum = 0; return 0; }
         }
+        // ZIP local file header (the ZIP format fixes its fields and their order)
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        internal struct StrZip
+        {
+            internal uint sign;
+            internal ushort version;
+            internal ushort flags;
+            internal ushort method;
+            internal ushort time;
+            internal ushort date;
+            internal uint crc;
+            internal int CmpSize;
+            internal int UncmpSize;
+            internal ushort FileNameLen;
+            internal ushort ExtraLen;
+        
+            internal byte[] ToByteArray()
+            {
+                int rawsize = Marshal.SizeOf(this);
+                IntPtr buffer = Marshal.AllocCoTaskMem(rawsize);
+                Marshal.StructureToPtr(this, buffer, true);
+                byte[] rawdatas = new byte[rawsize];
+                Marshal.Copy(buffer, rawdatas, 0, rawsize);
+                Marshal.FreeCoTaskMem(buffer);
+                return rawdatas;
+            }
+        
+            // reads one header from the stream, or from InBuf at InBufIdx when there is no stream
+            internal static bool Read(System.IO.FileStream iStream, byte[] InBuf, ref int InBufIdx, int InBufLen, out StrZip zip)
+            {
+                zip = new StrZip();
+                int size = Marshal.SizeOf(zip);
+                byte[] b = new byte[size];
+                if (iStream != null)
+                {
+                    if (iStream.Read(b, 0, size) != size) return false;
+                }
+                else
+                {
+                    if (InBuf == null || InBufIdx + size > InBufLen) return false;
+                    Array.Copy(InBuf, InBufIdx, b, 0, size);
+                }
+                InBufIdx += size;
+                GCHandle h = GCHandle.Alloc(b, GCHandleType.Pinned);
+                try { zip = (StrZip)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(StrZip)); }
+                finally { h.Free(); }
+                return true;
+            }
+        }
+        // clear the mask bits in a flag word; the new value is also returned
+        internal static int ResetUintFlag(ref int flags, long mask) { flags &= ~(int)mask; return flags; }
+        internal static uint ResetUintFlag(ref uint flags, long mask) { flags &= ~(uint)mask; return flags; }
+        internal static long ResetUintFlag(ref long flags, long mask) { flags &= ~mask; return flags; }
+        internal static void ResetLongFlag(ref long flags, long mask) { flags &= ~mask; }
+        internal static int ResetFlag(int flags, long mask) { return flags & ~(int)mask; }
+        internal static long ResetFlag(long flags, long mask) { return flags & ~mask; }
+        internal static float InchesToTwips(float inches) { return inches * 1440; }
+        // A flag word the files set from int and uint values alike (int and uint bits in one word)
+        internal struct FlagWord
+        {
+            private uint v;
+            public static implicit operator FlagWord(int x) { return new FlagWord { v = unchecked((uint)x) }; }
+            public static implicit operator FlagWord(uint x) { return new FlagWord { v = x }; }
+            public static implicit operator FlagWord(long x) { return new FlagWord { v = unchecked((uint)x) }; }
+            public static implicit operator int(FlagWord f) { return unchecked((int)f.v); }
+            public static implicit operator uint(FlagWord f) { return f.v; }
+            public static implicit operator long(FlagWord f) { return unchecked((int)f.v); }
+            public static FlagWord operator &(FlagWord a, FlagWord b) { return new FlagWord { v = a.v & b.v }; }
+            public static FlagWord operator |(FlagWord a, FlagWord b) { return new FlagWord { v = a.v | b.v }; }
+            public static FlagWord operator ^(FlagWord a, FlagWord b) { return new FlagWord { v = a.v ^ b.v }; }
+            public static FlagWord operator ~(FlagWord a) { return new FlagWord { v = ~a.v }; }
+            public static bool operator ==(FlagWord a, FlagWord b) { return a.v == b.v; }
+            public static bool operator !=(FlagWord a, FlagWord b) { return a.v != b.v; }
+            public override bool Equals(object o) { return o is FlagWord && ((FlagWord)o).v == v; }
+            public override int GetHashCode() { return (int)v; }
+            public override string ToString() { return unchecked((int)v).ToString(); }
+        }
+        internal static FlagWord ResetUintFlag(ref FlagWord flags, long mask) { flags = flags & ~(FlagWord)mask; return flags; }
+        internal static void ResetLongFlag(ref FlagWord flags, long mask) { flags = flags & ~(FlagWord)mask; }
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
         internal const int RWF_ROW_EXISTS = 1003;
@@ -353,11 +432,7 @@ namespace SELVELOR
         internal static bool disable;
         internal static int[] DefPaperSize;
         internal static int ER_fopen;
-        internal static int ResetUintFlag(ref int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal static int ResetFlag(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal static int InchesToTwips(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal static int GetCharSeg(int p0, int p1, object p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal static void ResetLongFlag(ref int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
 
         internal class ClsDateTime
         {
@@ -379,8 +454,11 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal string InitText;
             internal System.Drawing.Color TextBkColor;
             internal bool border;
-            internal int flags;
+            internal tc.FlagWord flags;
             internal int id;
+            internal int CheckBoxSize;
+            internal bool IsProtected;
+            internal int CheckBoxType;
         }
 
         internal class ClsLinePtr
@@ -396,7 +474,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal ushort[] fmt;
             internal int x;
             internal int page;
-            internal char UniFmt;
+            internal ushort UniFmt;
             internal int height;
             internal int[] tag;
             internal int y;
@@ -412,7 +490,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal string OutBuf;
             internal int OutBufLen;
             internal int flags;
-            internal int flags2;
+            internal tc.FlagWord flags2;
             internal int flags1;
             internal bool IsControlWord;
             internal char CurChar;
@@ -427,7 +505,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal tc.StrRtfPict RtfPict;
             internal bool InXml;
             internal int WordLen;
-            internal int GroupBegin;
+            internal bool GroupBegin;
             internal tc.StrXmlStyle[] style;
             internal string FieldName;
             internal int OpenRowId;
@@ -546,7 +624,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal int PictFrameCol;
             internal int PictFrameLine;
             internal int PrevField;
-            internal int PrevGroupBegin;
+            internal bool PrevGroupBegin;
             internal bool SetWidowOrphan;
             internal bool SubEntry;
             internal bool TagMsgDisplayed;
@@ -571,7 +649,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal int CurXmlBuf;
             internal int MaxXmlBufs;
             internal int FieldStatus;
-            internal int XmoFlags;
+            internal tc.FlagWord XmoFlags;
             internal int BufIndex;
             internal int BufLen;
             internal int flags;
@@ -584,7 +662,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal System.IO.BinaryWriter bFile;
             internal int ContentIdx;
             internal int TrackId;
-            internal int FieldCode;
+            internal string FieldCode;
             internal int TextLen;
             internal string WatermarkMedia;
             internal int output;
@@ -679,11 +757,11 @@ internal StrBlt init() { this = new StrBlt();  return this; }
 
         internal struct StrCell
         {
-            internal int flags;
+            internal tc.FlagWord flags;
             internal int NextCell;
             internal int level;
             internal int width;
-            internal int border;
+            internal tc.FlagWord border;
             internal int[] BorderWidth;
             internal int row;
             internal int margin;
@@ -704,6 +782,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal int FirstLine;
             internal int x;
             internal int LastLine;
+            internal int ClPadFlags;
         }
 
         internal struct StrCellAux
@@ -736,7 +815,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
 
         internal struct StrFont
         {
-            internal int style;
+            internal tc.FlagWord style;
             internal int FieldId;
             internal int PictWidth;
             internal int PictHeight;
@@ -768,13 +847,13 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal int FrameType;
             internal int ObjectType;
             internal int expand;
-            internal IntPtr hFont;
+            internal System.IntPtr hFont;
             internal int OrigPictHeight;
             internal int OrigPictWidth;
             internal int PictX;
             internal int ScaleX;
             internal bool rtlch;
-            internal int PictAlt;
+            internal string PictAlt;
             internal tc.StrAnim anim;
             internal System.Windows.Forms.Control ctl;
             internal System.Drawing.Image image;
@@ -797,7 +876,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal tc.ClsDateTime DelTime;
             internal tc.ClsDateTime FmtTime;
             internal tc.ClsDateTime InsTime;
-            internal string PictData;
+            internal byte[] PictData;
             internal System.Drawing.Color WlineColor;
             internal int bmHeight;
             internal int bmWidth;
@@ -808,7 +887,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal int PctHeight;
             internal System.Drawing.Graphics gr;
             internal int InFrame;
-            internal int PictFile;
+            internal string PictFile;
             internal bool PictXparent;
             internal System.Drawing.Color PictXparentColor;
             internal IntPtr pMem;
@@ -888,7 +967,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal bool InUse;
             internal string name;
             internal int TmplId;
-            internal int flags;
+            internal tc.FlagWord flags;
             internal int RtfId;
             internal int FontId;
 internal StrList init() { this = new StrList(); level = new tc.StrListLevel[32]; return this; }
@@ -899,7 +978,7 @@ internal StrList Copy() { StrList c = this; if (level != null) c.level = (tc.Str
         {
             internal int NumType;
             internal char[] text;
-            internal int flags;
+            internal tc.FlagWord flags;
             internal int CharAft;
             internal int FontId;
             internal int start;
@@ -912,7 +991,7 @@ internal StrList Copy() { StrList c = this; if (level != null) c.level = (tc.Str
             internal int TabId;
             internal int FontStylesOff;
             internal int MinIndent;
-            internal int ParaFlags;
+            internal tc.FlagWord ParaFlags;
             internal int RightIndent;
 internal StrListLevel init() { this = new StrListLevel(); text = new char[32]; return this; }
 internal StrListLevel Copy() { StrListLevel c = this; if (text != null) c.text = (char[])text.Clone(); return c; }
@@ -1004,9 +1083,9 @@ internal StrListOr Copy() { StrListOr c = this; if (level != null) c.level = (tc
 
         internal struct StrPfmt
         {
-            internal uint flags;
+            internal tc.FlagWord flags;
             internal int StyId;
-            internal uint pflags;
+            internal tc.FlagWord pflags;
             internal int FirstIndentTwips;
             internal int LeftIndentTwips;
             internal System.Drawing.Color BkColor;
@@ -1039,7 +1118,7 @@ internal StrPfmt Copy() { StrPfmt c = this;  return c; }
             internal int height;
             internal int BaseHeight;
             internal int BaseHeightAdj;
-            internal System.IntPtr font;
+            internal System.Drawing.Font font;
             internal System.Drawing.Graphics gr;
         }
 
@@ -1075,11 +1154,11 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
         {
             internal tc.StrXmlShape XmlShape;
             internal tc.StrRtfShape shape;
-            internal int XmgFlags2;
-            internal int XmgFlags;
-            internal int gflags;
-            internal int style;
-            internal uint flags;
+            internal tc.FlagWord XmgFlags2;
+            internal tc.FlagWord XmgFlags;
+            internal tc.FlagWord gflags;
+            internal tc.FlagWord style;
+            internal tc.FlagWord flags;
             internal int FrmFlags;
             internal int ParaMask;
             internal int[] BorderWidth;
@@ -1087,21 +1166,21 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal tc.StrRtfParaFrameInfo ParaFrameInfo;
             internal int FieldId;
             internal bool InTable;
-            internal int gflags2;
+            internal tc.FlagWord gflags2;
             internal string TypeFace;
             internal int CharMask;
             internal tc.StrBlt blt;
             internal tc.StrTab tab;
             internal int CharSet;
             internal tc.StrShpGrp ShpGrp;
-            internal int StyleMask;
+            internal tc.FlagWord StyleMask;
             internal int BorderType;
             internal int TextAngle;
             internal System.Drawing.Color TextColor;
             internal int PointSize2;
             internal int level;
-            internal int pflags;
-            internal int CellFlags;
+            internal tc.FlagWord pflags;
+            internal tc.FlagWord CellFlags;
             internal int IgnoreCount;
             internal string TypeFaceDB;
             internal string TypeFaceHi;
@@ -1114,7 +1193,7 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal int lang;
             internal int CellBorderType;
             internal System.Drawing.Color CellPatBC;
-            internal int CellShading;
+            internal tc.FlagWord CellShading;
             internal int CharType;
             internal tc.StrTableRow row;
             internal System.Drawing.Color[] BorderColor;
@@ -1126,7 +1205,7 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal int RtfLs;
             internal int StyleOff;
             internal int offset;
-            internal uint CellBorder;
+            internal tc.FlagWord CellBorder;
             internal int CharSetDB;
             internal string FontFamily;
             internal int RowMask;
@@ -1149,7 +1228,7 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal int CharFlow;
             internal int LeftIndent;
             internal int LineSpacing;
-            internal uint ParaBorderColor;
+            internal System.Drawing.Color ParaBorderColor;
             internal int RightIndent;
             internal int clftsWidth;
             internal int flow;
@@ -1222,9 +1301,9 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal int SaveRowId;
             internal int SaveTblLevel;
             internal bool deleted;
-            internal int CharPatFC;
+            internal System.Drawing.Color CharPatFC;
             internal int FmtOrigPara;
-            internal int FontFamilyCs;
+            internal string FontFamilyCs;
             internal int NextStyId;
             internal int NoteTextStyle;
             internal bool ParaChanged;
@@ -1402,7 +1481,7 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
 
         internal struct StrSect
         {
-            internal uint border;
+            internal tc.FlagWord border;
             internal int BorderType;
             internal int flags;
             internal int LeftMargin;
@@ -1410,7 +1489,7 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
             internal int FirstLine;
             internal int[] BorderSpace;
             internal bool IsPortrait;
-            internal int PprWidth;
+            internal float PprWidth;
             internal float PprHeight;
             internal int TopMargin;
             internal System.Drawing.Color BorderColor;
@@ -1433,6 +1512,7 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
             internal int LineSpace;
             internal short FirstPageNo;
             internal int PageNumFmt;
+internal StrSect Copy() { StrSect c = this; if (BorderSpace != null) c.BorderSpace = (int[])BorderSpace.Clone(); if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (ColWidth != null) c.ColWidth = (int[])ColWidth.Clone(); if (ColSpace != null) c.ColSpace = (int[])ColSpace.Clone(); return c; }
         }
 
         internal struct StrSect1
@@ -1463,7 +1543,7 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
 
         internal struct StrStyleId
         {
-            internal int ParaFlags;
+            internal tc.FlagWord ParaFlags;
             internal int BasedOn;
             internal int flags;
             internal int CharMask;
@@ -1477,7 +1557,7 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
             internal string TypeFace;
             internal string name;
             internal int next;
-            internal int style;
+            internal tc.FlagWord style;
             internal int ParaMask;
             internal int SpaceAfter;
             internal int SpaceBefore;
@@ -1485,14 +1565,14 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
             internal int TabId;
             internal System.Drawing.Color TextBkColor;
             internal System.Drawing.Color TextColor;
-            internal int pflags;
+            internal tc.FlagWord pflags;
             internal int LineSpacing;
             internal int expand;
             internal int offset;
             internal int CharScaleX;
             internal int OutlineLevel;
-            internal uint ParaBkColor;
-            internal uint ParaBorderColor;
+            internal System.Drawing.Color ParaBkColor;
+            internal System.Drawing.Color ParaBorderColor;
             internal int ParaFlow;
             internal System.Drawing.Color UlineColor;
             internal int lvl;
@@ -1595,6 +1675,8 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal int clftsWidth;
             internal int clwWidth;
             internal int lvl;
+            internal int RowMask;
+            internal tc.StrTableRow TblRow;
             internal const int Whole = 0;
             internal const int FirstRow = 1;
             internal const int LastRow = 2;
@@ -1610,7 +1692,7 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal const int SWCell = 12;
         }
 
-        internal struct StrTabw
+        internal class StrTabw
         {
             internal int type;
             internal int FrameCharPos;
@@ -1626,7 +1708,7 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal int section;
         }
 
-        internal struct StrTerArg
+        internal class StrTerArg
         {
             internal bool ShowHorBar;
             internal bool FittedView;
@@ -1637,7 +1719,7 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal bool WordWrap;
             internal bool ShowVerBar;
             internal bool ruler;
-            internal int ToolBar;
+            internal bool ToolBar;
             internal bool BorderMargin;
             internal bool ShowStatus;
             internal string FontTypeFace;
@@ -1716,6 +1798,7 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal int GroupParent;
             internal int count;
             internal int AdjVal2;
+            internal int canvas;
             internal static class StrShapeFlags2 {
             internal const int NoFill = 16777216;
             }
@@ -1736,122 +1819,106 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
             internal string next;
         }
 
-        internal static class StrZip
-        {
-            internal static int UncmpSize;
-            internal static int CmpSize;
-            internal static int ExtraLen;
-            internal static int FileNameLen;
-            internal static int sign;
-            internal static int crc;
-            internal static int date;
-            internal static int flags;
-            internal static int time;
-            internal static int version;
-            internal static byte[] ToByteArray() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-            internal const int Read = 1324;
-        }
-
         internal static class VarProp
         {
-            internal const int LTFL_RIGHT = 1325;
-            internal const int LTFL_CENTERED = 1326;
-            internal const int LT_DEFINED = 1327;
-            internal const int LTFL_STARTAT = 1328;
-            internal const int LTFL_DONTRESUME = 1329;
-            internal const int LTFL_OVERRIDEFMT = 1330;
-            internal const int LTFL_LEGAL = 1331;
-            internal const int WTF_LSTTEXT = 1332;
-            internal const int WTF_LSTNUMS = 1333;
+            internal const int LTFL_RIGHT = 1324;
+            internal const int LTFL_CENTERED = 1325;
+            internal const int LT_DEFINED = 1326;
+            internal const int LTFL_STARTAT = 1327;
+            internal const int LTFL_DONTRESUME = 1328;
+            internal const int LTFL_OVERRIDEFMT = 1329;
+            internal const int LTFL_LEGAL = 1330;
+            internal const int WTF_LSTTEXT = 1331;
+            internal const int WTF_LSTNUMS = 1332;
         }
 
         internal static class XmlBufType2
         {
-            internal const int XmlBufMainDoc = 1334;
-            internal const int XmlBufFootnote = 1335;
-            internal const int XmlBufEndnote = 1336;
-            internal const int XmlBufRelationship = 1337;
-            internal const int XmlBufAppProps = 1338;
+            internal const int XmlBufMainDoc = 1333;
+            internal const int XmlBufFootnote = 1334;
+            internal const int XmlBufEndnote = 1335;
+            internal const int XmlBufRelationship = 1336;
+            internal const int XmlBufAppProps = 1337;
         }
 
         internal static class tagFileFlags
         {
-            internal const int OverwritePicts = 1339;
+            internal const int OverwritePicts = 1338;
         }
 
         internal static class tagFontMask
         {
-            internal const int CHAR_FONT = 1340;
-            internal const int CHAR_SIZE = 1341;
-            internal const int EXPANDED = 1342;
-            internal const int COLOR = 1343;
-            internal const int HILITE = 1344;
-            internal const int RVOFFSET = 1345;
-            internal const int SCALING = 1346;
-            internal const int ANIMATION = 1347;
-            internal const int COMPLEX_SCRIPT = 1348;
+            internal const int CHAR_FONT = 1339;
+            internal const int CHAR_SIZE = 1340;
+            internal const int EXPANDED = 1341;
+            internal const int COLOR = 1342;
+            internal const int HILITE = 1343;
+            internal const int RVOFFSET = 1344;
+            internal const int SCALING = 1345;
+            internal const int ANIMATION = 1346;
+            internal const int COMPLEX_SCRIPT = 1347;
         }
 
         internal static class tagFormatFlag
         {
-            internal const int OBJWRAP = 1349;
+            internal const int OBJWRAP = 1348;
         }
 
         internal static class tagLFlag
         {
-            internal const int HDR = 1350;
-            internal const int FHDR = 1351;
-            internal const int RHDR = 1352;
-            internal const int LHDR = 1353;
-            internal const int FTR = 1354;
-            internal const int FFTR = 1355;
-            internal const int RFTR = 1356;
-            internal const int LFTR = 1357;
+            internal const int HDR = 1349;
+            internal const int FHDR = 1350;
+            internal const int RHDR = 1351;
+            internal const int LHDR = 1352;
+            internal const int FTR = 1353;
+            internal const int FFTR = 1354;
+            internal const int RFTR = 1355;
+            internal const int LFTR = 1356;
         }
 
         internal static class tagLstFlags
         {
-            internal const int LEVELORIG = 1358;
-            internal const int LEGACY = 1359;
-            internal const int SETSTART = 1360;
-            internal const int MODIFIED = 1361;
+            internal const int LEVELORIG = 1357;
+            internal const int LEGACY = 1358;
+            internal const int SETSTART = 1359;
+            internal const int MODIFIED = 1360;
         }
 
         internal static class tagNumType
         {
-            internal const int NT_UPPERALPH = 1362;
-            internal const int NT_LOWERALPH = 1363;
-            internal const int NT_UPPERROMAN = 1364;
-            internal const int NT_LOWERROMAN = 1365;
+            internal const int NT_UPPERALPH = 1361;
+            internal const int NT_LOWERALPH = 1362;
+            internal const int NT_UPPERROMAN = 1363;
+            internal const int NT_LOWERROMAN = 1364;
         }
 
         internal static class tagObjectType
         {
-            internal const int objTypePict = 1366;
-            internal const int objTypeOle = 1367;
-            internal const int objTypeVb = 1368;
+            internal const int objTypePict = 1365;
+            internal const int objTypeOle = 1366;
+            internal const int objTypeVb = 1367;
         }
 
         internal static class tagPmType
         {
-            internal const int TPARA = 1369;
+            internal const int TPARA = 1368;
         }
 
         internal static class tagTextFlag2
         {
-            internal const int HARD = 1370;
+            internal const int HARD = 1369;
         }
 
         internal static class tagWordLoc
         {
-            internal const int HDRLEFT = 1371;
-            internal const int FTRLEFT = 1372;
-            internal const int XLISTBULLET = 1373;
+            internal const int HDRLEFT = 1370;
+            internal const int FTRLEFT = 1371;
+            internal const int XLISTBULLET = 1372;
         }
 
         internal static class tagXmoFlag
         {
-            internal const int FROM_TXT = 1374;
+            internal const int FROM_TXT = 1373;
         }
     }
 }
