@@ -103,226 +103,225 @@ namespace SELVELOR
         internal bool SetRtfSectPaperSize(tc.ClsRtf rtf) { return e.Rtfr.SetRtfSectPaperSize(rtf); }
         internal bool SetXlateLs(tc.ClsRtf rtf, int RtfLs, int lsor) { return e.Rtfr.SetXlateLs(rtf, RtfLs, lsor); }
         internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) { return e.Rtfr.UpdateRtfStylesheet(rtf); }
-        internal void FreeLine(int line) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetTextExtentPoint(System.Drawing.Graphics gr, System.Drawing.Font font, string str, int len, out SIZE size) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal const int MAX_RTF_GROUPS = 1374;
-        internal const int PAGE_HDR_FTR = 1375;
-        internal const int ETO_OPAQUE = 1376;
+        internal const int MAX_RTF_GROUPS = 100;
+        internal const int PAGE_HDR_FTR = 1;
+        internal const int ETO_OPAQUE = 2;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
-        internal const int PARA_BOX = 1378;
-        internal const int CMASK_FONT = 1379;
-        internal const int ID_SEARCH_BACK = 1380;
-        internal const int RTF_FIRST_FHDRFTR = 1381;
-        internal const int RTF_HDRFTR = 1382;
-        internal const int RTF_IN_REVTBL = 1383;
-        internal const int RTF_RIGHT_PAGE = 1384;
-        internal const int SIDFLAG_MARK = 1385;
-        internal const int DSEG_CLOSE = 1386;
-        internal const int FRAME_BORDER = 1387;
-        internal const int LFLAG_HDRS_FTRS = 1388;
-        internal const int PARA_FRAME_OBJECT = 1389;
-        internal const int RTF_REVISED = 1390;
-        internal const int SRCCOPY = 1391;
-        internal const int FNOTEALL = 1392;
-        internal const int HILIGHT_CHAR = 1393;
-        internal const int LFLAG_HDRS = 1394;
-        internal const int LFLAG_HDR_FTR = 1395;
-        internal const int OPAQUE = 1396;
-        internal const int RTF_WMETAFILE = 1397;
-        internal const int WM_KEYUP = 1398;
-        internal const int CMASK_COLOR = 1399;
-        internal const int ETO_RTLREADING = 1400;
-        internal const int FNOTENONE = 1401;
-        internal const int MAX_PAGES = 1402;
-        internal const int RTF2_DXTWIP = 1403;
-        internal const int RTF_DIBITMAP = 1404;
-        internal const int RTF_FACING = 1405;
-        internal const int TRANSPARENT = 1406;
+        internal const int PARA_BOX = 1;
+        internal const int CMASK_FONT = 2;
+        internal const int ID_SEARCH_BACK = 1;
+        internal const int RTF_FIRST_FHDRFTR = 1;
+        internal const int RTF_HDRFTR = 64;
+        internal const int RTF_IN_REVTBL = 64;
+        internal const int RTF_RIGHT_PAGE = 1;
+        internal const int SIDFLAG_MARK = 1;
+        internal const int DSEG_CLOSE = 1;
+        internal const int FRAME_BORDER = 1;
+        internal const int LFLAG_HDRS_FTRS = 1;
+        internal const int PARA_FRAME_OBJECT = 1;
+        internal const int RTF_REVISED = 128;
+        internal const int SRCCOPY = 13369376;
+        internal const int FNOTEALL = 1;
+        internal const int HILIGHT_CHAR = 1;
+        internal const int LFLAG_HDRS = 1;
+        internal const int LFLAG_HDR_FTR = 1;
+        internal const int OPAQUE = 2;
+        internal const int RTF_WMETAFILE = 256;
+        internal const int WM_KEYUP = 257;
+        internal const int CMASK_COLOR = 4;
+        internal const int ETO_RTLREADING = 128;
+        internal const int FNOTENONE = 2;
+        internal const int MAX_PAGES = 1000;
+        internal const int RTF2_DXTWIP = 1;
+        internal const int RTF_DIBITMAP = 512;
+        internal const int RTF_FACING = 1024;
+        internal const int TRANSPARENT = 1;
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
-        internal const int CMASK_EXPAND = 1408;
-        internal const int CMASK_SHADE = 1409;
-        internal const int ELFX_BOLDSTYLE = 1410;
-        internal const int ELFX_DBLUNDERLINE = 1411;
-        internal const int ELFX_HIDDEN = 1412;
-        internal const int ELFX_ITALICSTYLE = 1413;
-        internal const int ELFX_LOWER = 1414;
-        internal const int ELFX_STRIKETHROUGH = 1415;
-        internal const int ELFX_SUBSCRIPT = 1416;
-        internal const int ELFX_SUPERSCRIPT = 1417;
-        internal const int ELFX_UNDERLINE = 1418;
-        internal const int ELFX_UPPER = 1419;
-        internal const int EXT_HTML_FLAGS = 1420;
-        internal const int FFLAG_MASK = 1421;
-        internal const int FPFLAGS_PICT = 1422;
-        internal const int GWL_STYLE = 1423;
-        internal const int MSG_STATUS_COLUMN = 1424;
-        internal const int MSG_STATUS_INSERT = 1425;
-        internal const int MSG_STATUS_LINE = 1426;
-        internal const int MSG_STATUS_TYPEOVER = 1427;
-        internal const int RTF_EMFBLIP = 1428;
-        internal const int RTF_FIND_FLAGS = 1429;
-        internal const int RTF_FTNNXT1 = 1430;
-        internal const int RTF_HAS_PICT = 1431;
-        internal const int RTF_IGNORE_FOOTER = 1432;
-        internal const int RTF_IGNORE_FOOTERF = 1433;
-        internal const int RTF_IGNORE_HEADER = 1434;
-        internal const int RTF_IGNORE_HEADERF = 1435;
-        internal const int RTF_SSCTL = 1436;
-        internal const int TFLAG_CLIP = 1437;
-        internal const int WM_HSCROLL = 1438;
-        internal const int ANSI_CHARSET = 1439;
-        internal const int CMASK_CHARSCALEX = 1440;
-        internal const int CMASK_COLOR_BACK = 1441;
-        internal const int CMASK_FONT_CS = 1442;
-        internal const int CMASK_FONT_DB = 1443;
-        internal const int CMASK_FONT_HI = 1444;
-        internal const int CMASK_POS = 1445;
-        internal const int CMASK_SIZE = 1446;
-        internal const int CMASK_ULINECOL = 1447;
-        internal const int ELFX_BORDER = 1448;
-        internal const int FLAGS2_INLINE = 1449;
-        internal const int FPFLAGS_ABSCOL = 1450;
-        internal const int HTYP_NONE = 1451;
-        internal const int ID_INSERT_CHECKBOX = 1452;
-        internal const int LFLAG_FHDR_FFTR = 1453;
-        internal const int MSG_STATUS_PAGE = 1454;
-        internal const int MSG_STATUS_ROW = 1455;
+        internal const int CMASK_EXPAND = 8;
+        internal const int CMASK_SHADE = 16;
+        internal const int ELFX_BOLDSTYLE = 1;
+        internal const int ELFX_DBLUNDERLINE = 2;
+        internal const int ELFX_HIDDEN = 4;
+        internal const int ELFX_ITALICSTYLE = 8;
+        internal const int ELFX_LOWER = 16;
+        internal const int ELFX_STRIKETHROUGH = 32;
+        internal const int ELFX_SUBSCRIPT = 64;
+        internal const int ELFX_SUPERSCRIPT = 128;
+        internal const int ELFX_UNDERLINE = 256;
+        internal const int ELFX_UPPER = 512;
+        internal const int EXT_HTML_FLAGS = 1;
+        internal const int FFLAG_MASK = 1;
+        internal const int FPFLAGS_PICT = 1;
+        internal const int GWL_STYLE = -16;
+        internal const int MSG_STATUS_COLUMN = 1;
+        internal const int MSG_STATUS_INSERT = 2;
+        internal const int MSG_STATUS_LINE = 4;
+        internal const int MSG_STATUS_TYPEOVER = 8;
+        internal const int RTF_EMFBLIP = 2048;
+        internal const int RTF_FIND_FLAGS = 1;
+        internal const int RTF_FTNNXT1 = 4096;
+        internal const int RTF_HAS_PICT = 2;
+        internal const int RTF_IGNORE_FOOTER = 1;
+        internal const int RTF_IGNORE_FOOTERF = 2;
+        internal const int RTF_IGNORE_HEADER = 4;
+        internal const int RTF_IGNORE_HEADERF = 8;
+        internal const int RTF_SSCTL = 8192;
+        internal const int TFLAG_CLIP = 1;
+        internal const int WM_HSCROLL = 276;
+        internal const int ANSI_CHARSET = 0;
+        internal const int CMASK_CHARSCALEX = 32;
+        internal const int CMASK_COLOR_BACK = 1;
+        internal const int CMASK_FONT_CS = 2;
+        internal const int CMASK_FONT_DB = 4;
+        internal const int CMASK_FONT_HI = 8;
+        internal const int CMASK_POS = 64;
+        internal const int CMASK_SIZE = 128;
+        internal const int CMASK_ULINECOL = 256;
+        internal const int ELFX_BORDER = 1024;
+        internal const int FLAGS2_INLINE = 1;
+        internal const int FPFLAGS_ABSCOL = 2;
+        internal const int HTYP_NONE = 1;
+        internal const int ID_INSERT_CHECKBOX = 1;
+        internal const int LFLAG_FHDR_FFTR = 1;
+        internal const int MSG_STATUS_PAGE = 16;
+        internal const int MSG_STATUS_ROW = 32;
         internal const string PASTE_DESC_PICT = "Picture";
-        internal const int PFLAG_CENTER = 1456;
-        internal const int PFLAG_JUST = 1457;
-        internal const int PFLAG_LEFT = 1458;
-        internal const int PFLAG_RIGHT = 1459;
-        internal const int PFLAG_STYLES = 1460;
-        internal const int PF_ALL = 1461;
-        internal const int PMASK_BACK_COLOR = 1462;
-        internal const int PMASK_BKCOLOR = 1463;
-        internal const int PMASK_BOX = 1464;
-        internal const int PMASK_FLOW = 1465;
-        internal const int PMASK_IND_FIRST = 1466;
-        internal const int PMASK_IND_LEFT = 1467;
-        internal const int PMASK_IND_RIGHT = 1468;
-        internal const int PMASK_JUST_FLAGS = 1469;
-        internal const int PMASK_KEEP_LINES = 1470;
-        internal const int PMASK_KEEP_NEXT = 1471;
-        internal const int PMASK_LIST = 1472;
-        internal const int PMASK_LIST_LEVEL = 1473;
-        internal const int PMASK_MARGIN = 1474;
-        internal const int PMASK_OUTLINE = 1475;
-        internal const int PMASK_SPACING = 1476;
-        internal const int PMASK_TABS = 1477;
-        internal const int PMASK_WIDOWCTRL = 1478;
-        internal const int PM_NOREMOVE = 1479;
-        internal const int PM_NOYIELD = 1480;
-        internal const int PS_JOIN_MASK = 1481;
-        internal const int RTF_FTNNRN = 1482;
-        internal const int RTF_FTNREST = 1483;
-        internal const int RTF_IGNORE_FOOTERL = 1484;
-        internal const int RTF_IGNORE_FOOTERR = 1485;
-        internal const int RTF_IGNORE_HEADERL = 1486;
-        internal const int RTF_IGNORE_HEADERR = 1487;
-        internal const int RTF_SECT_FORMAT = 1488;
-        internal const int RTF_SSTABLED = 1489;
-        internal const int RTF_WBITMAP = 1490;
-        internal const int STYID_NONE = 1491;
-        internal const int STYLE_PROTECTED = 1492;
-        internal const int TER_FIELD_FORMCHECK = 1493;
-        internal const int TER_FIELD_FORMDDLIST = 1494;
-        internal const int TER_FIELD_FORMTEXT = 1495;
-        internal const int TER_UPDATE_STATUSBAR = 1496;
-        internal const int TFE_NOACTIVEX = 1497;
-        internal const int TFLAG2_PAGENBRS = 1498;
-        internal const int TIMER_HILIGHT = 1499;
-        internal const int TIMER_MOUSE_STOP = 1500;
-        internal const int TIMER_WHEEL_DOWN = 1501;
-        internal const int TIMER_WHEEL_UP = 1502;
-        internal const int TOP_ERASE_BKND = 1503;
-        internal const int TOP_TERWINSPC = 1504;
-        internal const int TWIPS_PER_INCH = 1505;
-        internal const int UNIFORM = 1506;
-        internal const int WM_KEYDOWN = 1507;
-        internal const int WM_MOUSEFIRST = 1508;
-        internal const int XMLTYPE_RELS = 1509;
-        internal const int BSPILL_BOTTOM = 1510;
-        internal const int BSPILL_CHECKED = 1511;
-        internal const int BSPILL_LEFT = 1512;
-        internal const int BSPILL_NONE = 1513;
-        internal const int BSPILL_RIGHT = 1514;
-        internal const int BSPILL_TOP = 1515;
-        internal const int CHINESEBIG5_CHARSET = 1516;
+        internal const int PFLAG_CENTER = 1;
+        internal const int PFLAG_JUST = 2;
+        internal const int PFLAG_LEFT = 4;
+        internal const int PFLAG_RIGHT = 8;
+        internal const int PFLAG_STYLES = 16;
+        internal const int PF_ALL = 1;
+        internal const int PMASK_BACK_COLOR = 1;
+        internal const int PMASK_BKCOLOR = 1;
+        internal const int PMASK_BOX = 2;
+        internal const int PMASK_FLOW = 4;
+        internal const int PMASK_IND_FIRST = 1;
+        internal const int PMASK_IND_LEFT = 2;
+        internal const int PMASK_IND_RIGHT = 4;
+        internal const int PMASK_JUST_FLAGS = 1;
+        internal const int PMASK_KEEP_LINES = 1;
+        internal const int PMASK_KEEP_NEXT = 2;
+        internal const int PMASK_LIST = 8;
+        internal const int PMASK_LIST_LEVEL = 1;
+        internal const int PMASK_MARGIN = 16;
+        internal const int PMASK_OUTLINE = 32;
+        internal const int PMASK_SPACING = 64;
+        internal const int PMASK_TABS = 128;
+        internal const int PMASK_WIDOWCTRL = 256;
+        internal const int PM_NOREMOVE = 1;
+        internal const int PM_NOYIELD = 2;
+        internal const int PS_JOIN_MASK = 61440;
+        internal const int RTF_FTNNRN = 16384;
+        internal const int RTF_FTNREST = 32768;
+        internal const int RTF_IGNORE_FOOTERL = 16;
+        internal const int RTF_IGNORE_FOOTERR = 32;
+        internal const int RTF_IGNORE_HEADERL = 64;
+        internal const int RTF_IGNORE_HEADERR = 128;
+        internal const int RTF_SECT_FORMAT = 1;
+        internal const int RTF_SSTABLED = 65536;
+        internal const int RTF_WBITMAP = 131072;
+        internal const int STYID_NONE = 1;
+        internal const int STYLE_PROTECTED = 2;
+        internal const int TER_FIELD_FORMCHECK = 1;
+        internal const int TER_FIELD_FORMDDLIST = 2;
+        internal const int TER_FIELD_FORMTEXT = 4;
+        internal const int TER_UPDATE_STATUSBAR = 1;
+        internal const int TFE_NOACTIVEX = 1;
+        internal const int TFLAG2_PAGENBRS = 1;
+        internal const int TIMER_HILIGHT = 1;
+        internal const int TIMER_MOUSE_STOP = 1;
+        internal const int TIMER_WHEEL_DOWN = 1;
+        internal const int TIMER_WHEEL_UP = 2;
+        internal const int TOP_ERASE_BKND = 1;
+        internal const int TOP_TERWINSPC = 1;
+        internal const int TWIPS_PER_INCH = 1;
+        internal const int UNIFORM = 4;
+        internal const int WM_KEYDOWN = 256;
+        internal const int WM_MOUSEFIRST = 512;
+        internal const int XMLTYPE_RELS = 1;
+        internal const int BSPILL_BOTTOM = 1;
+        internal const int BSPILL_CHECKED = 2;
+        internal const int BSPILL_LEFT = 4;
+        internal const int BSPILL_NONE = 8;
+        internal const int BSPILL_RIGHT = 16;
+        internal const int BSPILL_TOP = 32;
+        internal const int CHINESEBIG5_CHARSET = 136;
         internal static readonly System.Drawing.Color CLR_BLACK = System.Drawing.Color.FromArgb(0, 0, 0);
-        internal const int CMASK_AUX = 1518;
-        internal const int CMASK_FLOW = 1519;
-        internal const int CMASK_FONT_SZ = 1520;
-        internal const int CMASK_LANG = 1521;
-        internal const int CMASK_OFFSET = 1522;
-        internal const int CMASK_SCALE = 1523;
-        internal const int FILE_OPEN_IN_IE = 1524;
-        internal const int FLAGS2_FLIPH = 1525;
-        internal const int FLAGS2_FLIPV = 1526;
-        internal const int FLAGS2_GROUP = 1527;
-        internal const int FLAGS2_TEXT_VALIGN = 1528;
-        internal const int FPFLAGS_ABSCENTER = 1529;
-        internal const int FPFLAGS_ABSPAGE = 1530;
-        internal const int FPFLAGS_ABSPARA = 1531;
-        internal const int FPFLAGS_ABSRIGHT = 1532;
-        internal const int FPFLAGS_VALIGN_CNTR = 1533;
-        internal const int FSTYLE_SPACE = 1534;
-        internal const int GB2312_CHARSET = 1535;
-        internal const int HTYP_COLUMN = 1536;
-        internal const int ID_DOWN = 1537;
-        internal const int ID_LINE_END = 1538;
-        internal const int ID_PGDN = 1539;
-        internal const int ID_UP = 1540;
-        internal const int LISTF_LOCK_UPWARD = 1541;
-        internal const int MAC_CHARSET = 1542;
-        internal const int MAX_FONTS = 1543;
-        internal const int MAX_TAG = 1544;
-        internal const int MM_ANISOTROPIC = 1545;
-        internal const int MSG_STATUS_PARA = 1546;
-        internal const int PFLAG_KEEPLINES = 1547;
-        internal const int PFLAG_KEEPNEXT = 1548;
-        internal const int PFLAG_OVERRIDE_MARGIN = 1549;
-        internal const int PF_CLEARED = 1550;
-        internal const int PF_DIRTY = 1551;
-        internal const int PF_ERASE = 1552;
-        internal const int PF_NONE = 1553;
-        internal const int PI = 1554;
-        internal const int PICT_CTL = 1555;
-        internal const int PICT_HTM = 1556;
-        internal const int RTF1_NOTSUPPORTED = 1557;
-        internal const int RTF_BEGIN_VERT_CELL = 1558;
-        internal const int RTF_IGNORE_FOOTER_F = 1559;
-        internal const int RTF_IGNORE_FOOTER_L = 1560;
-        internal const int RTF_IGNORE_FOOTER_R = 1561;
-        internal const int RTF_IGNORE_HEADER_F = 1562;
-        internal const int RTF_IGNORE_HEADER_L = 1563;
-        internal const int RTF_IGNORE_HEADER_R = 1564;
-        internal const int RTF_IN_FIELD = 1565;
-        internal const int RTF_JPEG = 1566;
-        internal const int RTF_MERGE_PREV_CELL = 1567;
-        internal const int RTF_PNGIMAGE = 1568;
-        internal const int RTF_SHPPROPS = 1569;
-        internal const int RTF_VMERGE_PREV_CELL = 1570;
-        internal const int SHIFTJIS_CHARSET = 1571;
-        internal const int SIDFLAG_CHAR = 1572;
-        internal const int STYLE_EMBOSS = 1573;
-        internal const int STYLE_PICTURE = 1574;
-        internal const int TAG_START = 1575;
-        internal const int TBKPAT_NONE = 1576;
-        internal const int TER_FIELD_HIDDEN = 1577;
-        internal const int TER_FIELD_HYPERLINK = 1578;
-        internal const int TER_HTML_SIZE = 1579;
-        internal const int TFE2_READPNG = 1580;
-        internal const int TFE3_NOVECTORFLAG = 1581;
-        internal const int TFF2_SHAPEAREPICT = 1582;
-        internal const int TFLAG2_XP_PICTS = 1583;
-        internal const int TFLAG9_HIDE_STATUS = 1584;
-        internal const int TIMER_ANIM = 1585;
-        internal const int VK_SHIFT = 1586;
-        internal const int WM_VSCROLL = 1587;
-        internal const int WS_CLIPCHILDREN = 1588;
-        internal const int WTG_SHAPEPROP = 1589;
-        internal const int XMLTYPE_DOCUMENT = 1590;
+        internal const int CMASK_AUX = 512;
+        internal const int CMASK_FLOW = 1024;
+        internal const int CMASK_FONT_SZ = 16;
+        internal const int CMASK_LANG = 2048;
+        internal const int CMASK_OFFSET = 4096;
+        internal const int CMASK_SCALE = 8192;
+        internal const int FILE_OPEN_IN_IE = 1;
+        internal const int FLAGS2_FLIPH = 2;
+        internal const int FLAGS2_FLIPV = 4;
+        internal const int FLAGS2_GROUP = 8;
+        internal const int FLAGS2_TEXT_VALIGN = 1;
+        internal const int FPFLAGS_ABSCENTER = 4;
+        internal const int FPFLAGS_ABSPAGE = 8;
+        internal const int FPFLAGS_ABSPARA = 16;
+        internal const int FPFLAGS_ABSRIGHT = 32;
+        internal const int FPFLAGS_VALIGN_CNTR = 1;
+        internal const int FSTYLE_SPACE = 1;
+        internal const int GB2312_CHARSET = 134;
+        internal const int HTYP_COLUMN = 2;
+        internal const int ID_DOWN = 1;
+        internal const int ID_LINE_END = 1;
+        internal const int ID_PGDN = 2;
+        internal const int ID_UP = 4;
+        internal const int LISTF_LOCK_UPWARD = 1;
+        internal const int MAC_CHARSET = 77;
+        internal const int MAX_FONTS = 256;
+        internal const int MAX_TAG = 64;
+        internal const int MM_ANISOTROPIC = 8;
+        internal const int MSG_STATUS_PARA = 64;
+        internal const int PFLAG_KEEPLINES = 32;
+        internal const int PFLAG_KEEPNEXT = 64;
+        internal const int PFLAG_OVERRIDE_MARGIN = 1;
+        internal const int PF_CLEARED = 2;
+        internal const int PF_DIRTY = 4;
+        internal const int PF_ERASE = 8;
+        internal const int PF_NONE = 16;
+        internal const int PI = 8;
+        internal const int PICT_CTL = 4;
+        internal const int PICT_HTM = 8;
+        internal const int RTF1_NOTSUPPORTED = 1;
+        internal const int RTF_BEGIN_VERT_CELL = 1;
+        internal const int RTF_IGNORE_FOOTER_F = 1;
+        internal const int RTF_IGNORE_FOOTER_L = 2;
+        internal const int RTF_IGNORE_FOOTER_R = 4;
+        internal const int RTF_IGNORE_HEADER_F = 1;
+        internal const int RTF_IGNORE_HEADER_L = 2;
+        internal const int RTF_IGNORE_HEADER_R = 4;
+        internal const int RTF_IN_FIELD = 128;
+        internal const int RTF_JPEG = 262144;
+        internal const int RTF_MERGE_PREV_CELL = 1;
+        internal const int RTF_PNGIMAGE = 524288;
+        internal const int RTF_SHPPROPS = 1048576;
+        internal const int RTF_VMERGE_PREV_CELL = 1;
+        internal const int SHIFTJIS_CHARSET = 128;
+        internal const int SIDFLAG_CHAR = 2;
+        internal const int STYLE_EMBOSS = 4;
+        internal const int STYLE_PICTURE = 8;
+        internal const int TAG_START = 1;
+        internal const int TBKPAT_NONE = 1;
+        internal const int TER_FIELD_HIDDEN = 8;
+        internal const int TER_FIELD_HYPERLINK = 16;
+        internal const int TER_HTML_SIZE = 1;
+        internal const int TFE2_READPNG = 1;
+        internal const int TFE3_NOVECTORFLAG = 1;
+        internal const int TFF2_SHAPEAREPICT = 1;
+        internal const int TFLAG2_XP_PICTS = 1;
+        internal const int TFLAG9_HIDE_STATUS = 1;
+        internal const int TIMER_ANIM = 2;
+        internal const int VK_SHIFT = 16;
+        internal const int WM_VSCROLL = 277;
+        internal const int WS_CLIPCHILDREN = 33554432;
+        internal const int WTG_SHAPEPROP = 1;
+        internal const int XMLTYPE_DOCUMENT = 2;
         internal PDFTextControl e;
         internal PDFTextControl mTER { get { return e; } }
         internal PDFTextControl TerDoc { get { return e; } }
@@ -382,32 +381,15 @@ namespace SELVELOR
         internal int XMG_StyleText;
         internal int XMG_XmlStyle;
         internal int XM_ParaMask;
-        internal int strcmpi(string p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ToInt(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal System.Drawing.Color ToColor(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal System.Drawing.Color ToColor(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int MulDiv(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsSameColor(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int RtlX(int p0, int p1, int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToInches(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, char[] p4, int p5, int[] p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, char[] p5, int p6, int[] p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color PageColor() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool LineInfo(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color SetBkColor(System.Drawing.Graphics p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void dm(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SwapInts(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int EmuToTwips(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetBkMode(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool PrintError(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetSection(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int InchesToTwips(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool OpDCIsOpen(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal ushort[] OpenCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetPictSize(int p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSectionBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -428,26 +410,16 @@ namespace SELVELOR
         internal void ReleaseOpDC(System.Drawing.Graphics p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerWrapWidth(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TextOut(System.Drawing.Graphics p0, int p1, int p2, string p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetCurCfmt(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int InchesToMm(float p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void LineAlloc(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int RoundInt(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TableLevel(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void CloseCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DeleteDragObjects(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int MoveLineArrays(int p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color XOrColor(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int FrameRotateX(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int FrameRotateY(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void MoveLineData(int p0, int p1, int p2, char p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int RowColToAbs(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ScrToTwipsX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int UsaStrToDouble(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AbsToRowCol(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FrameRotateRect(ref COp.RECT p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int HexCharToInt(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool HiddenText(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool PeekMessage(out COp.MSG p0, IntPtr p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ScrToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -459,7 +431,6 @@ namespace SELVELOR
         internal int NewTabId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ResetTerOpFlag(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color ReverseColor(System.Drawing.Color p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ScrToTwipsY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int UnitToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string AlphaFormat(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -468,7 +439,6 @@ namespace SELVELOR
         internal void GetCharSet(object p0, object p1, ref bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsSameFieldCode(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RequestPagination(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ScrToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr SelectObject(IntPtr p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -476,7 +446,6 @@ namespace SELVELOR
         internal COp.RECT ToRect(System.Drawing.Rectangle p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string romanize(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string AddStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool AllocTabw(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool BitBlt(System.Drawing.Graphics p0, object p1, object p2, object p3, object p4, object p5, object p6, object p7, object p8) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void EnableVScrollBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -487,8 +456,6 @@ namespace SELVELOR
         internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetTableRowSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void InitLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsDefLangRtl() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsHdrFtrChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -499,8 +466,6 @@ namespace SELVELOR
         internal string RemoveStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RtlRect(ref COp.RECT p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SaveUndo(int p0, int p1, int p2, int p3, char p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void StripSlashes(string p0, out string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ToColorRef(System.Drawing.Color p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToOrigScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void WordWrap(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool AdjustBlockForTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -511,14 +476,12 @@ namespace SELVELOR
         internal void DeleteTerObject(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DrawDragFrameTabs() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DrawDragPictRect() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string ExtractQuotedText(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FrameNoRotateDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FrameRotateDC(System.Drawing.Graphics p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FreeListOr(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.RectangleF FromRect(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetCellSlot(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetCellSpacing(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetKeyState(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetLineHeight(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -532,10 +495,8 @@ namespace SELVELOR
         internal bool IsBreakChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsFirstTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsHexChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsHiddenLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsLastTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsNull(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsPartRow(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSameListOr(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineEndsInBreak(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -545,7 +506,6 @@ namespace SELVELOR
         internal bool MoveToEx(IntPtr p0, int p1, int p2, IntPtr p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int NewParaId2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void OurSetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PointsToTwips(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, System.Drawing.Color p1, System.Drawing.Point[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, System.Drawing.Point[] p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool PutXmlByte(object p0, byte p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -572,11 +532,8 @@ namespace SELVELOR
         internal void Arc(System.Drawing.Graphics p0, System.Drawing.Pen p1, object p2, int p3, int p4, int p5, int p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AutoSpellCheck(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ChangeLineTextStyle(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool CheckLineLimit(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CloseCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void CompressCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CopyCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool CreateOneFont(object p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr CreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DelCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -587,19 +544,14 @@ namespace SELVELOR
         internal void DrawHlSegs(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int DrawText(System.Drawing.Graphics p0, string p1, System.Drawing.Font p2, System.Drawing.Color p3, object p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Ellipse(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ExpandCfmt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ExpandFontTable(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ExpandSectArray(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr ExtCreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ExtractFootnote(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, bool p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FarMove(char[] p0, char[] p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FillRect(System.Drawing.Graphics p0, System.Drawing.Color p1, ref COp.RECT p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FreeList(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FreeTabw(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetBkMode(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetBorderCell(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetCellColumn(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal char GetCurChar(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetCurPage(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetDatestring(string p0, out string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetFirstIndent(int p0, out int p1, out bool p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -624,22 +576,14 @@ namespace SELVELOR
         internal bool HilightTableCol(object p0, bool p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void HorScrollCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void InitCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void InitTerObject(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InvokeTextLink(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsAccentChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsArabicChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsAsianLang(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsDynField(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsLineVisible(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void IsMbcsCharSet(int p0, out int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsRtlLang(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsSameStoryIds(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSpannedRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsThaiChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsTrackChangePara(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void LPtoDP(System.Drawing.Graphics p0, System.Drawing.Point[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LastScrollBeginLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void MessageBeep(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MinTableLevel(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void MoveCharInfo(int p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MultiByteToWideChar(int p0, byte[] p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -675,7 +619,6 @@ namespace SELVELOR
         internal void TerDestroyCaret() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerPosLine2(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool TerSplitLine(int p0, object p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ToDouble(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ToggleViewHdrFtr() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool TrackingComment(object p0, object p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TransferTags(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -705,13 +648,13 @@ namespace SELVELOR
 
         internal static class Bullet_Font
         {
-            internal const int Ter_BULLET_FONT_SYMBOL = 1591;
-            internal const int Ter_BULLET_FONT_WING = 1592;
+            internal const int Ter_BULLET_FONT_SYMBOL = 1;
+            internal const int Ter_BULLET_FONT_WING = 2;
         }
 
         internal static class CG
         {
-            internal const int RTF_INPUT_RTF = 1593;
+            internal const int RTF_INPUT_RTF = 1;
         }
 
         internal static class CharFlow
@@ -722,14 +665,14 @@ namespace SELVELOR
 
         internal static class FORM_FLAGS
         {
-            internal const int FORM_ITS_ScreenSize = 1594;
+            internal const int FORM_ITS_ScreenSize = 1;
         }
 
         internal static class FORM_TYPE
         {
-            internal const int FORM_CHECKBOX = 1595;
-            internal const int FORM_TEXT = 1596;
-            internal const int FORM_DROPLIST = 1597;
+            internal const int FORM_CHECKBOX = 1;
+            internal const int FORM_TEXT = 2;
+            internal const int FORM_DROPLIST = 4;
         }
 
         internal class FormatEvent
@@ -744,72 +687,72 @@ namespace SELVELOR
 
         internal static class GFLAG
         {
-            internal const int FORMATCHANGE = 1598;
-            internal const int WRITEXML = 1599;
+            internal const int FORMATCHANGE = 1;
+            internal const int WRITEXML = 2;
         }
 
         internal static class GRoup
         {
-            internal const int PcbWord = 1600;
+            internal const int PcbWord = 1;
         }
 
         internal static class HtmlCharSet
         {
-            internal const int DEFAULT_CHARSET = 1601;
-            internal const int SYMBOL_CHARSET = 1602;
+            internal const int DEFAULT_CHARSET = 1;
+            internal const int SYMBOL_CHARSET = 2;
         }
 
         internal static class InputType
         {
-            internal const int kRtfConverter = 1603;
+            internal const int kRtfConverter = 1;
         }
 
         internal static class IntRtfInfoData
         {
-            internal const int RTF_INFO_N = 1604;
+            internal const int RTF_INFO_N = 1;
         }
 
         internal static class LFLAG
         {
-            internal const int END = 1605;
+            internal const int END = 1;
         }
 
         internal static class LI
         {
-            internal const int TABLEEND = 1606;
-            internal const int SECTEND = 1607;
-            internal const int PARAEND = 1608;
-            internal const int CELLEND = 1609;
-            internal const int ENDTABLE = 1610;
-            internal const int FORMATSUCCESS = 1611;
+            internal const int TABLEEND = 1;
+            internal const int SECTEND = 2;
+            internal const int PARAEND = 4;
+            internal const int CELLEND = 8;
+            internal const int ENDTABLE = 16;
+            internal const int FORMATSUCCESS = 32;
         }
 
         internal static class ListFlags
         {
-            internal const int LF_RESTARTHDN = 1612;
-            internal const int LF_LISTID = 1613;
-            internal const int LF_ALIGN_MASK = 1614;
-            internal const int LF_ALIGN_RIGHT = 1615;
-            internal const int LF_ALIGN_CEN = 1616;
-            internal const int LF_ITS_OLD_NUM_MODE = 1617;
-            internal const int LF_ITS_LEGAL_NUM = 1618;
-            internal const int LF_ITS_NRST_NUM = 1619;
+            internal const int LF_RESTARTHDN = 1;
+            internal const int LF_LISTID = 2;
+            internal const int LF_ALIGN_MASK = 4;
+            internal const int LF_ALIGN_RIGHT = 8;
+            internal const int LF_ALIGN_CEN = 16;
+            internal const int LF_ITS_OLD_NUM_MODE = 32;
+            internal const int LF_ITS_LEGAL_NUM = 64;
+            internal const int LF_ITS_NRST_NUM = 128;
         }
 
         internal static class ListType
         {
-            internal const int kNumTypeJapanese = 1620;
-            internal const int kNumTypeChineseCounting = 1621;
-            internal const int kNumTypeBullet = 1622;
-            internal const int kNumTypeArabic = 1623;
-            internal const int kNumTypeRomanCaps = 1624;
-            internal const int kNumTypeRomanLower = 1625;
-            internal const int kNumTypeLetterCaps = 1626;
-            internal const int kNumTypeLetterLower = 1627;
-            internal const int kNumTypeOrdinalEnglish = 1628;
-            internal const int kNumTypeCardinalEnglish = 1629;
-            internal const int kNumTypeCardinalText = 1630;
-            internal const int kNumTypeZeroArabic = 1631;
+            internal const int kNumTypeJapanese = 12;
+            internal const int kNumTypeChineseCounting = 39;
+            internal const int kNumTypeBullet = 23;
+            internal const int kNumTypeArabic = 0;
+            internal const int kNumTypeRomanCaps = 1;
+            internal const int kNumTypeRomanLower = 2;
+            internal const int kNumTypeLetterCaps = 3;
+            internal const int kNumTypeLetterLower = 4;
+            internal const int kNumTypeOrdinalEnglish = 5;
+            internal const int kNumTypeCardinalEnglish = 6;
+            internal const int kNumTypeCardinalText = 7;
+            internal const int kNumTypeZeroArabic = 22;
         }
 
         internal class MSG
@@ -818,12 +761,12 @@ namespace SELVELOR
 
         internal static class Margin
         {
-            internal const int RIGHT = 1632;
+            internal const int RIGHT = 1;
         }
 
         internal static class OPFLAGS2
         {
-            internal const int _OPF_OPEN = 1633;
+            internal const int _OPF_OPEN = 1;
         }
 
         internal struct OP_POINT
@@ -834,38 +777,38 @@ namespace SELVELOR
 
         internal static class PMask
         {
-            internal const int LISTOVERRIDE = 1634;
-            internal const int LEFTINDENT = 1635;
-            internal const int RIGHTINDENT = 1636;
-            internal const int FIRSTINDENT = 1637;
-            internal const int PARAFLAGS = 1638;
-            internal const int APARAFLAGS = 1639;
-            internal const int BORDERS = 1640;
-            internal const int JUST = 1641;
-            internal const int SHADING = 1642;
-            internal const int TEXTFLOW = 1643;
-            internal const int USERSPACEMEASURES = 1644;
-            internal const int CLRS_BACK = 1645;
-            internal const int OUTLINELEVEL = 1646;
-            internal const int LIST = 1647;
-            internal const int TAB = 1648;
-            internal const int TEXTFRAME = 1649;
+            internal const int LISTOVERRIDE = 1;
+            internal const int LEFTINDENT = 2;
+            internal const int RIGHTINDENT = 4;
+            internal const int FIRSTINDENT = 8;
+            internal const int PARAFLAGS = 16;
+            internal const int APARAFLAGS = 32;
+            internal const int BORDERS = 64;
+            internal const int JUST = 128;
+            internal const int SHADING = 256;
+            internal const int TEXTFLOW = 512;
+            internal const int USERSPACEMEASURES = 1024;
+            internal const int CLRS_BACK = 2048;
+            internal const int OUTLINELEVEL = 4096;
+            internal const int LIST = 8192;
+            internal const int TAB = 16384;
+            internal const int TEXTFRAME = 32768;
         }
 
         internal static class POINT
         {
-            internal const int POINT_CODE_END = 1650;
-            internal const int POINT_CODE_MOVE_TO = 1651;
-            internal const int POINT_CODE_LINE = 1652;
-            internal const int POINT_CODE_CURVE = 1653;
-            internal const int POINT_CODE_CLOSE = 1654;
-            internal const int POINT_CODE_BIT_MASK = 1655;
-            internal const int POINT_CODE_BIT_MASK1 = 1656;
+            internal const int POINT_CODE_END = 1;
+            internal const int POINT_CODE_MOVE_TO = 2;
+            internal const int POINT_CODE_LINE = 4;
+            internal const int POINT_CODE_CURVE = 8;
+            internal const int POINT_CODE_CLOSE = 16;
+            internal const int POINT_CODE_BIT_MASK = 32;
+            internal const int POINT_CODE_BIT_MASK1 = 64;
         }
 
         internal static class PageFlags
         {
-            internal const int Double = 1657;
+            internal const int Double = 1;
         }
 
         internal struct RECT
@@ -878,27 +821,27 @@ namespace SELVELOR
 
         internal static class RtfObjType
         {
-            internal const int PICTURE_TYPE_FORM = 1658;
+            internal const int PICTURE_TYPE_FORM = 1;
         }
 
         internal static class RtfState1
         {
-            internal const int EvenOddPages = 1659;
+            internal const int EvenOddPages = 1;
         }
 
         internal static class RtfState2
         {
-            internal const int AddPara = 1660;
+            internal const int AddPara = 1;
         }
 
         internal static class RtfXmlFlags
         {
-            internal const int Karaoke = 1661;
+            internal const int Karaoke = 1;
         }
 
         internal static class RtfXmlInputFile
         {
-            internal const int Footnote = 1662;
+            internal const int Footnote = 1;
         }
 
         internal struct SIZE
@@ -909,22 +852,22 @@ namespace SELVELOR
 
         internal static class SWShapeType
         {
-            internal const int SW_TYPE_LEFT_BRACKET = 1663;
-            internal const int SW_TYPE_ELLIPSE = 1664;
-            internal const int SW_TYPE_RNDRECT = 1665;
-            internal const int SW_TYPE_RIGHT_BRACKET = 1666;
-            internal const int SW_TYPE_LINE = 1667;
-            internal const int SW_TYPE_RIGHT_ARROW = 1668;
+            internal const int SW_TYPE_LEFT_BRACKET = 1;
+            internal const int SW_TYPE_ELLIPSE = 2;
+            internal const int SW_TYPE_RNDRECT = 4;
+            internal const int SW_TYPE_RIGHT_BRACKET = 8;
+            internal const int SW_TYPE_LINE = 16;
+            internal const int SW_TYPE_RIGHT_ARROW = 32;
         }
 
         internal static class Sequence_Type
         {
-            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1669;
-            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 1670;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA = 1671;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 1672;
-            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 1673;
-            internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 1674;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 2;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA = 4;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 8;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 16;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 32;
         }
 
         internal class StrMetaFileHdr
@@ -938,71 +881,71 @@ namespace SELVELOR
 
         internal static class TE_CONSTANTS
         {
-            internal const int TFE_INPUT = 1675;
-            internal const int TFL8_NOCHARSETREPL = 1676;
-            internal const int TFL9_REPLACE_COMBOS = 1677;
-            internal const int TFE_NONE = 1678;
-            internal const int TFL9_RTF_RESET_DUBLICATED_LIST_IDS = 1679;
+            internal const int TFE_INPUT = 1;
+            internal const int TFL8_NOCHARSETREPL = 2;
+            internal const int TFL9_REPLACE_COMBOS = 4;
+            internal const int TFE_NONE = 8;
+            internal const int TFL9_RTF_RESET_DUBLICATED_LIST_IDS = 16;
         }
 
         internal static class TabWidthType
         {
-            internal const int TABW_HARD_EOC = 1680;
-            internal const int TABW_FIELD = 1681;
-            internal const int TABW_HARD_EOP = 1682;
+            internal const int TABW_HARD_EOC = 1;
+            internal const int TABW_FIELD = 2;
+            internal const int TABW_HARD_EOP = 4;
         }
 
         internal static class TableFlags
         {
-            internal const int Outside = 1683;
-            internal const int OutsideH = 1684;
+            internal const int Outside = 1;
+            internal const int OutsideH = 2;
         }
 
         internal static class TagType
         {
-            internal const int TAG_SECTION = 1685;
-            internal const int TAG_BOOK = 1686;
+            internal const int TAG_SECTION = 1;
+            internal const int TAG_BOOK = 2;
         }
 
         internal static class TerShapeType
         {
-            internal const int None = 1687;
-            internal const int Rectangle = 1688;
+            internal const int None = 1;
+            internal const int Rectangle = 2;
         }
 
         internal static class TerStateFlags3
         {
-            internal const int PhysXmlDocProps = 1689;
+            internal const int PhysXmlDocProps = 1;
         }
 
         internal static class TerWord5
         {
-            internal const int TEXT_FLOW_PAGE = 1690;
-            internal const int TEXT_FLOW_LEFT = 1691;
+            internal const int TEXT_FLOW_PAGE = 1;
+            internal const int TEXT_FLOW_LEFT = 2;
         }
 
         internal static class TrGroupFlags
         {
-            internal const int GF_ALT_TXT = 1692;
-            internal const int GF_TWO_GROUP_TEXT = 1693;
-            internal const int GF_NUMBERS_TEXT = 1694;
+            internal const int GF_ALT_TXT = 1;
+            internal const int GF_TWO_GROUP_TEXT = 2;
+            internal const int GF_NUMBERS_TEXT = 4;
         }
 
         internal static class WrdStyleType
         {
-            internal const int STYTYPE_PARA = 1695;
+            internal const int STYTYPE_PARA = 1;
         }
 
         internal static class ftc
         {
-            internal const int FIELD_DOCVARIABLE = 1696;
-            internal const int FIELD_PAGE = 1697;
-            internal const int FIELD_LINK = 1698;
+            internal const int FIELD_DOCVARIABLE = 1;
+            internal const int FIELD_PAGE = 2;
+            internal const int FIELD_LINK = 4;
         }
 
         internal static class tf7
         {
-            internal const int TF7_SHOW_TRACKING_LINE = 1699;
+            internal const int TF7_SHOW_TRACKING_LINE = 1;
         }
     }
 }

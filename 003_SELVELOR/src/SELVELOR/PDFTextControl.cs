@@ -334,7 +334,7 @@ namespace SELVELOR
         internal int FrameRowId;
         internal bool FrameTabsHilighted;
         internal bool FramesSorted;
-        internal int GutterMargin;
+        internal float GutterMargin;
         internal bool HilightAtCurPos;
         internal bool HilightWithColCursor;
         internal bool InDragDrop;
@@ -470,7 +470,6 @@ namespace SELVELOR
         internal bool InsertTerText(string p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerAdjustHtmlTable() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool TerDeleteBlock(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetLine(int p0, out string p1, out int[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerInsertPictureFile(string p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool TerLocateFieldChar(int p0, object p1, bool p2, ref int p3, ref int p4, bool p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerPictAltInfo(object p0, bool p1, ref string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -479,7 +478,6 @@ namespace SELVELOR
         internal bool TerTextPosToPix(int p0, int p1, int p2, out int p3, out int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Validate() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FirePostPaint(PDFTextControl p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool GetFontInfo(int p0, out string p1, out int p2, out int p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string GetTerBuffer() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InDesignMode() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InsertRtfBuf(string p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -488,7 +486,6 @@ namespace SELVELOR
         internal void TerAbsToRowCol(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerCommand(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TerEnableTracking(bool p0, string p1, bool p2, int p3, System.Drawing.Color p4, int p5, System.Drawing.Color p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal char[] TerFileToMem(string p0, out int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerGetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerGetCurFont(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerGetEffectiveFont() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }

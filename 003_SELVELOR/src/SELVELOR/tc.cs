@@ -91,338 +91,338 @@ namespace SELVELOR
         internal static void ResetLongFlag(ref FlagWord flags, long mask) { flags = flags & ~(FlagWord)mask; }
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
-        internal const int RWF_ROW_EXISTS = 1003;
+        internal const int RWF_ROW_EXISTS = 1;
         internal static readonly System.Drawing.Color CLR_BLACK = System.Drawing.Color.FromArgb(0, 0, 0);
-        internal const int PHA_RELATIVE_Y = 1005;
-        internal const int RTF_DO_STACK_X = 1006;
-        internal const int RTF_DO_STACK_Y = 1007;
-        internal const int RTF_IS_GROUP = 1008;
-        internal const int ETO_OPAQUE = 1009;
-        internal const int PAGM_BORDER = 1010;
+        internal const int PHA_RELATIVE_Y = 1;
+        internal const int RTF_DO_STACK_X = 1;
+        internal const int RTF_DO_STACK_Y = 2;
+        internal const int RTF_IS_GROUP = 1;
+        internal const int ETO_OPAQUE = 2;
+        internal const int PAGM_BORDER = 1;
         internal static readonly System.Drawing.Color CLR_WHITE_FORCE = System.Drawing.Color.FromArgb(255, 255, 255, 254);
-        internal const int RTF_FOOTER = 1012;
-        internal const int RTF_HEADER = 1013;
-        internal const int RTF_USE_FHDR = 1014;
-        internal const int XMG_NO_HEADER = 1015;
-        internal const int CFM_UNDERLINE = 1016;
-        internal const int CFM_WORD_UNDERLINE = 1017;
-        internal const int RT_LTR = 1018;
-        internal const int RT_RTL = 1019;
-        internal const int CFM_HIDDEN = 1020;
-        internal const int PAGM_ALIGN = 1021;
-        internal const int PAGM_SPACE = 1022;
-        internal const int SF_ABS_BOT_MARGIN = 1023;
-        internal const int SF_ABS_TOP_MARGIN = 1024;
-        internal const int PHA_TC_ENTRY_FIELD = 1025;
-        internal const int RTF_ALIGN_LEFT = 1026;
-        internal const int RTF_ALIGN_RIGHT = 1027;
-        internal const int RTF_IN_SHP = 1028;
-        internal const int RTF_IN_STYLESHEET = 1029;
-        internal const int RTF_JUSTIFY = 1030;
-        internal const int ADJUST_TO_FIT = 1031;
-        internal const int BRDR_TYPE_CELL_BOT = 1032;
-        internal const int BRDR_TYPE_CELL_LEFT = 1033;
-        internal const int BRDR_TYPE_CELL_RIGHT = 1034;
-        internal const int BRDR_TYPE_CELL_TOP = 1035;
-        internal const int CFM_BOLD = 1036;
-        internal const int CFM_DBLSTRIKE = 1037;
-        internal const int CFM_EMBOSS = 1038;
-        internal const int CFM_ITALIC = 1039;
-        internal const int CFM_PROTECTED = 1040;
-        internal const int CFM_SSLEFTLINE = 1041;
-        internal const int CFM_STRIKEOUT = 1042;
-        internal const int CFM_SUBSCRIPT = 1043;
-        internal const int CFM_SUPERSCRIPT = 1044;
-        internal const int CFM_UNDERLINETYPE = 1045;
-        internal const int CHAR_DOUBLE = 1046;
-        internal const int F_TS_ABSVERT = 1047;
-        internal const int F_TS_BASELINE = 1048;
-        internal const int F_TS_COLUMN_FRAME = 1049;
-        internal const int F_TS_PAGE_FRAME = 1050;
-        internal const int PAD_AUTO = 1051;
-        internal const int PHA_FILL_PICT = 1052;
-        internal const int RTF_IN_SHPGRP = 1053;
-        internal const int SF_BRK_NEXT_PAGE = 1054;
-        internal const int CFM_BORDER = 1055;
-        internal const int CHAR_LOW_ANSI = 1056;
-        internal const int ETO_CLIPPED = 1057;
-        internal const int F_TS_HORZ_ABOVE = 1058;
-        internal const int PAGM_WIDOW = 1059;
-        internal const int PGN_PD_BORDER_TYPE_NONE = 1060;
-        internal const int PGN_PD_BORDER_TYPE_THIN_THICK = 1061;
-        internal const int PHA_BASED_ON_MARGIN = 1062;
-        internal const int PHA_BASED_ON_SECT = 1063;
-        internal const int PHA_LINE_COLOR = 1064;
-        internal const int PHA_NONE = 1065;
-        internal const int PHA_STRUCT_SHAPE = 1066;
-        internal const int RTF_ALIGN_JUST = 1067;
-        internal const int RTF_CELL = 1068;
-        internal const int RTF_SL_MULT = 1069;
-        internal const int RTF_WIDOW_CTRL = 1070;
-        internal const int RWF_AUTO_PERCENT = 1071;
-        internal const int RWF_PREF_WIDTH = 1072;
-        internal const int SF_RESTART_PAGENO = 1073;
-        internal const int SF_TITLE_PAGE = 1074;
-        internal const int TAB_RIGHT = 1075;
-        internal const int WF3_ORG_PG_SPLIT = 1076;
-        internal const int BRDR_TYPE_CELL_DIAG_DOWN_RIGHT = 1077;
-        internal const int BRDR_TYPE_CELL_DIAG_UP_RIGHT = 1078;
-        internal const int BRDR_TYPE_CELL_PAGE_BOT = 1079;
-        internal const int BRDR_TYPE_CELL_PAGE_LEFT = 1080;
-        internal const int BRDR_TYPE_CELL_PAGE_RIGHT = 1081;
-        internal const int BRDR_TYPE_CELL_PAGE_TOP = 1082;
-        internal const int BRDR_TYPE_PAGE_RIGHT = 1083;
-        internal const int BRDR_TYPE_PAGE_TOP = 1084;
-        internal const int CAF_NO_PREF_WIDTH = 1085;
-        internal const int CFM_ENDNOTE_EVENT = 1086;
-        internal const int CFM_FOOTNOTE_EVENT = 1087;
-        internal const int CFM_OUTLINE = 1088;
-        internal const int CFM_REST_OF_PAGE = 1089;
-        internal const int CHAR_HIGH_ANSI = 1090;
-        internal const int CONVERT_FOR_EXPORT = 1091;
-        internal const int DO_FIELD_UPDATE = 1092;
-        internal const int DTFLOW_LEFT = 1093;
-        internal const int DTFLOW_RIGHT = 1094;
-        internal const int FLOATING_OBJECT = 1095;
-        internal const int FNOTE_ARABIC = 1096;
-        internal const int FNOTE_LOWER_ALPHA = 1097;
-        internal const int FNOTE_LOWER_ROMAN = 1098;
-        internal const int FNOTE_UPPER_ALPHA = 1099;
-        internal const int FNOTE_UPPER_ROMAN = 1100;
-        internal const int F_RTF_PICT = 1101;
-        internal const int F_TS_BEHIND_TEXT = 1102;
-        internal const int F_TS_MARGIN_FRAME = 1103;
-        internal const int F_TS_SET_LINEWIDTH = 1104;
-        internal const int PAGM_FLOW = 1105;
-        internal const int PAGM_INDENTS = 1106;
-        internal const int PAGM_INDENT_FLOW = 1107;
-        internal const int PGN_PD_BORDER_TYPE_BOTH_THICK = 1108;
-        internal const int PGN_PD_BORDER_TYPE_DOUBLE = 1109;
-        internal const int PGN_PD_BORDER_TYPE_LAST_THICK = 1110;
-        internal const int PGN_PD_BORDER_TYPE_SHADOW = 1111;
-        internal const int PGN_PD_BORDER_TYPE_SINGLE = 1112;
-        internal const int PGN_PD_BORDER_TYPE_TRIPLE = 1113;
-        internal const int PHA_BASED_ON_PAGE = 1114;
-        internal const int PHA_DONT_SAVE = 1115;
+        internal const int RTF_FOOTER = 1;
+        internal const int RTF_HEADER = 2;
+        internal const int RTF_USE_FHDR = 1;
+        internal const int XMG_NO_HEADER = 1;
+        internal const int CFM_UNDERLINE = 4;
+        internal const int CFM_WORD_UNDERLINE = 32768;
+        internal const int RT_LTR = 1;
+        internal const int RT_RTL = 2;
+        internal const int CFM_HIDDEN = 256;
+        internal const int PAGM_ALIGN = 2;
+        internal const int PAGM_SPACE = 4;
+        internal const int SF_ABS_BOT_MARGIN = 1;
+        internal const int SF_ABS_TOP_MARGIN = 1;
+        internal const int PHA_TC_ENTRY_FIELD = 1;
+        internal const int RTF_ALIGN_LEFT = 1;
+        internal const int RTF_ALIGN_RIGHT = 2;
+        internal const int RTF_IN_SHP = 1;
+        internal const int RTF_IN_STYLESHEET = 2;
+        internal const int RTF_JUSTIFY = 4;
+        internal const int ADJUST_TO_FIT = 1;
+        internal const int BRDR_TYPE_CELL_BOT = 1;
+        internal const int BRDR_TYPE_CELL_LEFT = 2;
+        internal const int BRDR_TYPE_CELL_RIGHT = 4;
+        internal const int BRDR_TYPE_CELL_TOP = 8;
+        internal const int CFM_BOLD = 1;
+        internal const int CFM_DBLSTRIKE = 2097152;
+        internal const int CFM_EMBOSS = 2048;
+        internal const int CFM_ITALIC = 2;
+        internal const int CFM_PROTECTED = 16;
+        internal const int CFM_SSLEFTLINE = 524288;
+        internal const int CFM_STRIKEOUT = 8;
+        internal const int CFM_SUBSCRIPT = 65536;
+        internal const int CFM_SUPERSCRIPT = 131072;
+        internal const int CFM_UNDERLINETYPE = 8388608;
+        internal const int CHAR_DOUBLE = 1;
+        internal const int F_TS_ABSVERT = 1;
+        internal const int F_TS_BASELINE = 2;
+        internal const int F_TS_COLUMN_FRAME = 1;
+        internal const int F_TS_PAGE_FRAME = 1;
+        internal const int PAD_AUTO = 1;
+        internal const int PHA_FILL_PICT = 1;
+        internal const int RTF_IN_SHPGRP = 4;
+        internal const int SF_BRK_NEXT_PAGE = 1;
+        internal const int CFM_BORDER = 1048576;
+        internal const int CHAR_LOW_ANSI = 1;
+        internal const int ETO_CLIPPED = 4;
+        internal const int F_TS_HORZ_ABOVE = 1;
+        internal const int PAGM_WIDOW = 8;
+        internal const int PGN_PD_BORDER_TYPE_NONE = 1;
+        internal const int PGN_PD_BORDER_TYPE_THIN_THICK = 1;
+        internal const int PHA_BASED_ON_MARGIN = 1;
+        internal const int PHA_BASED_ON_SECT = 2;
+        internal const int PHA_LINE_COLOR = 1;
+        internal const int PHA_NONE = 1;
+        internal const int PHA_STRUCT_SHAPE = 1;
+        internal const int RTF_ALIGN_JUST = 4;
+        internal const int RTF_CELL = 8;
+        internal const int RTF_SL_MULT = 1;
+        internal const int RTF_WIDOW_CTRL = 1;
+        internal const int RWF_AUTO_PERCENT = 1;
+        internal const int RWF_PREF_WIDTH = 1;
+        internal const int SF_RESTART_PAGENO = 1;
+        internal const int SF_TITLE_PAGE = 1;
+        internal const int TAB_RIGHT = 1;
+        internal const int WF3_ORG_PG_SPLIT = 1;
+        internal const int BRDR_TYPE_CELL_DIAG_DOWN_RIGHT = 1;
+        internal const int BRDR_TYPE_CELL_DIAG_UP_RIGHT = 1;
+        internal const int BRDR_TYPE_CELL_PAGE_BOT = 1;
+        internal const int BRDR_TYPE_CELL_PAGE_LEFT = 2;
+        internal const int BRDR_TYPE_CELL_PAGE_RIGHT = 4;
+        internal const int BRDR_TYPE_CELL_PAGE_TOP = 8;
+        internal const int BRDR_TYPE_PAGE_RIGHT = 1;
+        internal const int BRDR_TYPE_PAGE_TOP = 2;
+        internal const int CAF_NO_PREF_WIDTH = 1;
+        internal const int CFM_ENDNOTE_EVENT = 4194304;
+        internal const int CFM_FOOTNOTE_EVENT = 16777216;
+        internal const int CFM_OUTLINE = 512;
+        internal const int CFM_REST_OF_PAGE = 33554432;
+        internal const int CHAR_HIGH_ANSI = 1;
+        internal const int CONVERT_FOR_EXPORT = 1;
+        internal const int DO_FIELD_UPDATE = 1;
+        internal const int DTFLOW_LEFT = 1;
+        internal const int DTFLOW_RIGHT = 2;
+        internal const int FLOATING_OBJECT = 1;
+        internal const int FNOTE_ARABIC = 1;
+        internal const int FNOTE_LOWER_ALPHA = 1;
+        internal const int FNOTE_LOWER_ROMAN = 2;
+        internal const int FNOTE_UPPER_ALPHA = 1;
+        internal const int FNOTE_UPPER_ROMAN = 2;
+        internal const int F_RTF_PICT = 1;
+        internal const int F_TS_BEHIND_TEXT = 1;
+        internal const int F_TS_MARGIN_FRAME = 1;
+        internal const int F_TS_SET_LINEWIDTH = 1;
+        internal const int PAGM_FLOW = 16;
+        internal const int PAGM_INDENTS = 32;
+        internal const int PAGM_INDENT_FLOW = 1;
+        internal const int PGN_PD_BORDER_TYPE_BOTH_THICK = 1;
+        internal const int PGN_PD_BORDER_TYPE_DOUBLE = 2;
+        internal const int PGN_PD_BORDER_TYPE_LAST_THICK = 1;
+        internal const int PGN_PD_BORDER_TYPE_SHADOW = 4;
+        internal const int PGN_PD_BORDER_TYPE_SINGLE = 8;
+        internal const int PGN_PD_BORDER_TYPE_TRIPLE = 16;
+        internal const int PHA_BASED_ON_PAGE = 4;
+        internal const int PHA_DONT_SAVE = 1;
         internal const char PHA_FOOTER = (char)3;
         internal const char PHA_FP_FDR_FIRST = (char)17;
         internal const char PHA_FP_FDR_LEFT = (char)26;
         internal const char PHA_FP_FDR_PAGE = (char)8;
         internal const char PHA_FP_FIRST = (char)16;
-        internal const int PHA_FP_INDEX_ENTRY_FIELD = 1116;
+        internal const int PHA_FP_INDEX_ENTRY_FIELD = 1;
         internal const char PHA_FP_LEFT = (char)25;
         internal const char PHA_FP_PAGE = (char)7;
         internal const char PHA_HEADER = (char)2;
-        internal const int PHA_POLYGON = 1117;
-        internal const int PHA_RELATIVE_X_IN_INCH = 1118;
-        internal const int PICT_FIELD = 1119;
-        internal static readonly System.Drawing.Color PROTECT_COLOR = System.Drawing.Color.FromArgb(1120);
-        internal const int RBRDR_BOTTOM = 1121;
-        internal const int RBRDR_LEFT = 1122;
-        internal const int RBRDR_RIGHT = 1123;
-        internal const int RBRDR_TOP = 1124;
-        internal const int RTF_BORDER_THICK = 1125;
-        internal const int RTF_DP_HOLLOW = 1126;
-        internal const int RTF_DP_LINE_YSET = 1127;
-        internal const int RTF_DP_RECT_XSET = 1128;
-        internal const int RTF_HAS_PICT = 1129;
-        internal const int RTF_READ_ANIMREC = 1130;
-        internal const int RTF_TABLE_LEVEL_SET = 1131;
-        internal const int RTF_UD_FIRST = 1132;
-        internal const int RTF_UNICODE_FONTS = 1133;
-        internal const int RTF_UPR_FIRST = 1134;
-        internal const int RT_NONE = 1135;
-        internal const int RWF_FORM_PREF_WIDTH = 1136;
-        internal const int SET_WIN_ORG_CALL = 1137;
-        internal const int SF_COL_WIDTHS = 1138;
-        internal const int SF_SPLIT_EVEN_ODD_PAGES = 1139;
-        internal const int SF_VERT_ALIGN = 1140;
-        internal const int SHOW_PROTECTED = 1141;
-        internal const int STYLE_PICTURE = 1142;
-        internal const int STYM_EXPAND = 1143;
-        internal const int STYM_OFFSET = 1144;
-        internal const int TAB_CENTER = 1145;
-        internal const int TAB_DECIMAL = 1146;
-        internal const int TAB_LEFT = 1147;
-        internal const int TRANS_TO_BLACK = 1148;
-        internal const int VECTORIZED_METAFILE = 1149;
-        internal const int WF7_HIDE_TC = 1150;
-        internal const int XMO_FLAG_DEL_IN_RUN = 1151;
-        internal const int ZTF_RTF_1 = 1152;
-        internal const int ACELL_WD2000_VMERGE = 1153;
-        internal const int BRDR_TYPE_BOX = 1154;
-        internal const int BRDR_TYPE_CHAR_BOX = 1155;
-        internal const int BRDR_TYPE_PAGE_BOT = 1156;
-        internal const int BRDR_TYPE_PAGE_LEFT = 1157;
-        internal const int CELLM_PATTERN_COLOR = 1158;
-        internal const int CELLM_VALIGN = 1159;
-        internal const int CELLM_VALIGN_BOTTOM = 1160;
-        internal const int CELLM_VALIGN_CENTER = 1161;
-        internal const int CELLM_VALIGN_STRETCH = 1162;
-        internal const int CELL_PAD_W_BOT = 1163;
-        internal const int CELL_PAD_W_LEFT = 1164;
-        internal const int CELL_PAD_W_RIGHT = 1165;
-        internal const int CELL_PAD_W_TOP = 1166;
-        internal const int CFM_CAPS = 1167;
-        internal const int CFM_HYPERLINK = 1168;
-        internal const int CFM_SMALLCAPS = 1169;
-        internal const int CMASK_FONT_COLOR = 1170;
-        internal const int CMASK_HILITE = 1171;
-        internal const int CMASK_POINT_SIZE = 1172;
-        internal const int FIELDS_AS_PLAIN_TEXT = 1173;
-        internal const int FIELD_HYPERLINK = 1174;
-        internal const int FIXED_FRAME = 1175;
-        internal const int FLAG2_READ_ONLY = 1176;
-        internal const int FRAME_IS_PROTECTED = 1177;
-        internal const int F_CELL_READ_CHECKED = 1178;
-        internal const int F_OP2_PIC_SCALE_TO_FIT = 1179;
-        internal const int F_RTF_2_SHAPE_PICT = 1180;
-        internal const int F_RTF_GRP2_TEXTBOX = 1181;
-        internal const int F_RTF_GRP_SHAPE = 1182;
-        internal const int F_RTF_GRP_SHPHEADER = 1183;
-        internal const int F_RTF_PARA_SHPBXCOLUMN = 1184;
-        internal const int F_SHP_ALIGN_LEFT = 1185;
-        internal const int F_SHP_ALIGN_RIGHT = 1186;
-        internal const int F_TBL_HAS_READ_CHECKED = 1187;
-        internal const int F_TS_DASHED = 1188;
-        internal const int F_TS_IGNORE_X = 1189;
-        internal const int F_TS_IGNORE_Y = 1190;
-        internal const int F_TS_RESET_LINEWIDTH = 1191;
-        internal const int HARD_RETURN = 1192;
-        internal const int HILITE_IN_PRINT = 1193;
-        internal const int INPUT_EXTERNAL_REFORMAT = 1194;
-        internal const int INPUT_FILE = 1195;
-        internal const int INVALID_PICT_OBJECT = 1196;
-        internal const int IN_MARGIN_BORDER = 1197;
-        internal const int IN_MARGIN_LEFT = 1198;
-        internal const int IN_MARGIN_RIGHT = 1199;
-        internal const int MAX_RTF_GROUPS = 1200;
-        internal const int NO_COLOR_COMMENTS = 1201;
-        internal const int OPF2_NO_CELL_SP = 1202;
+        internal const int PHA_POLYGON = 2;
+        internal const int PHA_RELATIVE_X_IN_INCH = 1;
+        internal const int PICT_FIELD = 1;
+        internal static readonly System.Drawing.Color PROTECT_COLOR = System.Drawing.Color.FromArgb(1);
+        internal const int RBRDR_BOTTOM = 1;
+        internal const int RBRDR_LEFT = 2;
+        internal const int RBRDR_RIGHT = 4;
+        internal const int RBRDR_TOP = 8;
+        internal const int RTF_BORDER_THICK = 1;
+        internal const int RTF_DP_HOLLOW = 1;
+        internal const int RTF_DP_LINE_YSET = 1;
+        internal const int RTF_DP_RECT_XSET = 1;
+        internal const int RTF_HAS_PICT = 1;
+        internal const int RTF_READ_ANIMREC = 1;
+        internal const int RTF_TABLE_LEVEL_SET = 1;
+        internal const int RTF_UD_FIRST = 1;
+        internal const int RTF_UNICODE_FONTS = 1;
+        internal const int RTF_UPR_FIRST = 1;
+        internal const int RT_NONE = 4;
+        internal const int RWF_FORM_PREF_WIDTH = 1;
+        internal const int SET_WIN_ORG_CALL = 1;
+        internal const int SF_COL_WIDTHS = 1;
+        internal const int SF_SPLIT_EVEN_ODD_PAGES = 1;
+        internal const int SF_VERT_ALIGN = 1;
+        internal const int SHOW_PROTECTED = 1;
+        internal const int STYLE_PICTURE = 1;
+        internal const int STYM_EXPAND = 1;
+        internal const int STYM_OFFSET = 2;
+        internal const int TAB_CENTER = 2;
+        internal const int TAB_DECIMAL = 3;
+        internal const int TAB_LEFT = 0;
+        internal const int TRANS_TO_BLACK = 1;
+        internal const int VECTORIZED_METAFILE = 1;
+        internal const int WF7_HIDE_TC = 1;
+        internal const int XMO_FLAG_DEL_IN_RUN = 1;
+        internal const int ZTF_RTF_1 = 1;
+        internal const int ACELL_WD2000_VMERGE = 1;
+        internal const int BRDR_TYPE_BOX = 1;
+        internal const int BRDR_TYPE_CHAR_BOX = 1;
+        internal const int BRDR_TYPE_PAGE_BOT = 4;
+        internal const int BRDR_TYPE_PAGE_LEFT = 8;
+        internal const int CELLM_PATTERN_COLOR = 1;
+        internal const int CELLM_VALIGN = 1;
+        internal const int CELLM_VALIGN_BOTTOM = 1;
+        internal const int CELLM_VALIGN_CENTER = 2;
+        internal const int CELLM_VALIGN_STRETCH = 4;
+        internal const int CELL_PAD_W_BOT = 1;
+        internal const int CELL_PAD_W_LEFT = 2;
+        internal const int CELL_PAD_W_RIGHT = 4;
+        internal const int CELL_PAD_W_TOP = 8;
+        internal const int CFM_CAPS = 262144;
+        internal const int CFM_HYPERLINK = 32;
+        internal const int CFM_SMALLCAPS = 64;
+        internal const int CMASK_FONT_COLOR = 1;
+        internal const int CMASK_HILITE = 1;
+        internal const int CMASK_POINT_SIZE = 1;
+        internal const int FIELDS_AS_PLAIN_TEXT = 1;
+        internal const int FIELD_HYPERLINK = 1;
+        internal const int FIXED_FRAME = 1;
+        internal const int FLAG2_READ_ONLY = 1;
+        internal const int FRAME_IS_PROTECTED = 1;
+        internal const int F_CELL_READ_CHECKED = 1;
+        internal const int F_OP2_PIC_SCALE_TO_FIT = 1;
+        internal const int F_RTF_2_SHAPE_PICT = 1;
+        internal const int F_RTF_GRP2_TEXTBOX = 1;
+        internal const int F_RTF_GRP_SHAPE = 1;
+        internal const int F_RTF_GRP_SHPHEADER = 2;
+        internal const int F_RTF_PARA_SHPBXCOLUMN = 1;
+        internal const int F_SHP_ALIGN_LEFT = 1;
+        internal const int F_SHP_ALIGN_RIGHT = 2;
+        internal const int F_TBL_HAS_READ_CHECKED = 1;
+        internal const int F_TS_DASHED = 4;
+        internal const int F_TS_IGNORE_X = 1;
+        internal const int F_TS_IGNORE_Y = 2;
+        internal const int F_TS_RESET_LINEWIDTH = 1;
+        internal const int HARD_RETURN = 1;
+        internal const int HILITE_IN_PRINT = 1;
+        internal const int INPUT_EXTERNAL_REFORMAT = 1;
+        internal const int INPUT_FILE = 1;
+        internal const int INVALID_PICT_OBJECT = 1;
+        internal const int IN_MARGIN_BORDER = 1;
+        internal const int IN_MARGIN_LEFT = 2;
+        internal const int IN_MARGIN_RIGHT = 4;
+        internal const int MAX_RTF_GROUPS = 100;
+        internal const int NO_COLOR_COMMENTS = 1;
+        internal const int OPF2_NO_CELL_SP = 1;
         internal const char PAGE_CHAR = (char)12;
-        internal const int PAGM_BACKGROUND = 1203;
-        internal const int PAGM_BULLET = 1204;
-        internal const int PAGM_EXT_HTML = 1205;
-        internal const int PAGM_HEADING = 1206;
-        internal const int PAGM_KEEP = 1207;
-        internal const int PAGM_PAGE_BREAK = 1208;
-        internal const int PAGM_PP_LIST = 1209;
-        internal const int PAGM_SHADING = 1210;
-        internal const int PAGM_TAB = 1211;
-        internal const int PAGM_TAB_LEVEL = 1212;
-        internal const int PARA_BORDER_FRAME = 1213;
+        internal const int PAGM_BACKGROUND = 64;
+        internal const int PAGM_BULLET = 128;
+        internal const int PAGM_EXT_HTML = 1;
+        internal const int PAGM_HEADING = 256;
+        internal const int PAGM_KEEP = 512;
+        internal const int PAGM_PAGE_BREAK = 1;
+        internal const int PAGM_PP_LIST = 1;
+        internal const int PAGM_SHADING = 1024;
+        internal const int PAGM_TAB = 2048;
+        internal const int PAGM_TAB_LEVEL = 1;
+        internal const int PARA_BORDER_FRAME = 1;
         internal const char PARA_BREAK_SEC_CHAR = (char)19;
-        internal const int PAT_CLR_BK = 1214;
-        internal const int PGN_DECIMAL = 1215;
-        internal const int PGN_LOWER_ALPHA = 1216;
-        internal const int PGN_LOWER_ROMAN = 1217;
-        internal const int PGN_PD_BORDER_TYPE_FIRST_THICK_LINE = 1218;
-        internal const int PGN_PD_BORDER_TYPE_THICK = 1219;
-        internal const int PGN_UPPER_ALPHA = 1220;
-        internal const int PGN_UPPER_ROMAN = 1221;
-        internal const int PHA_ALIGN_CENTER = 1222;
-        internal const int PHA_ALIGN_RIGHT = 1223;
-        internal const int PHA_ALIGN_VERT_CENTER = 1224;
-        internal const int PHA_ALLOW_IN_CELL = 1225;
-        internal const int PHA_CONTAINER_PG = 1226;
-        internal const int PHA_EXACT = 1227;
-        internal const int PHA_FILL_COLOR = 1228;
-        internal const int PHA_FP_PAGENO_FIELD = 1229;
-        internal const int PHA_FP_REGION_FIELD = 1230;
-        internal const int PHA_HEIGHT_SET = 1231;
-        internal const int PHA_INCLUDE_TEXT_FIELD = 1232;
-        internal const int PHA_LINE_DOT = 1233;
-        internal const int PHA_LINE_FRAME = 1234;
-        internal const int PHA_NEW_SHAPE = 1235;
-        internal const int PHA_NO_OVERLAP = 1236;
-        internal const int PHA_POLYLINE = 1237;
-        internal const int PHA_RVERT_ALIGN = 1238;
-        internal const int PHA_SHAPE_TEXT_BOX = 1239;
-        internal const int PHA_STRUCTURED_WRAP = 1240;
+        internal const int PAT_CLR_BK = 1;
+        internal const int PGN_DECIMAL = 1;
+        internal const int PGN_LOWER_ALPHA = 1;
+        internal const int PGN_LOWER_ROMAN = 2;
+        internal const int PGN_PD_BORDER_TYPE_FIRST_THICK_LINE = 1;
+        internal const int PGN_PD_BORDER_TYPE_THICK = 32;
+        internal const int PGN_UPPER_ALPHA = 1;
+        internal const int PGN_UPPER_ROMAN = 2;
+        internal const int PHA_ALIGN_CENTER = 1;
+        internal const int PHA_ALIGN_RIGHT = 2;
+        internal const int PHA_ALIGN_VERT_CENTER = 1;
+        internal const int PHA_ALLOW_IN_CELL = 1;
+        internal const int PHA_CONTAINER_PG = 1;
+        internal const int PHA_EXACT = 4;
+        internal const int PHA_FILL_COLOR = 2;
+        internal const int PHA_FP_PAGENO_FIELD = 1;
+        internal const int PHA_FP_REGION_FIELD = 1;
+        internal const int PHA_HEIGHT_SET = 1;
+        internal const int PHA_INCLUDE_TEXT_FIELD = 1;
+        internal const int PHA_LINE_DOT = 2;
+        internal const int PHA_LINE_FRAME = 4;
+        internal const int PHA_NEW_SHAPE = 1;
+        internal const int PHA_NO_OVERLAP = 1;
+        internal const int PHA_POLYLINE = 8;
+        internal const int PHA_RVERT_ALIGN = 1;
+        internal const int PHA_SHAPE_TEXT_BOX = 1;
+        internal const int PHA_STRUCTURED_WRAP = 1;
         internal const char PICT_CHAR = (char)30;
-        internal const int PICT_TEXTBOX = 1241;
-        internal const int ROWM_ALL_MASK = 1242;
-        internal const int ROW_UNINIT = 1243;
-        internal const int RTF_COLOR_PAGE_BK = 1244;
-        internal const int RTF_CONTEXSPACE = 1245;
-        internal const int RTF_DEFAULT_CHARMAP = 1246;
-        internal const int RTF_DP_CONTROL = 1247;
-        internal const int RTF_DRAW_INIT = 1248;
-        internal const int RTF_IN_ANIMREC = 1249;
-        internal const int RTF_IN_DSTYLE = 1250;
-        internal const int RTF_IN_NESTED = 1251;
-        internal const int RTF_IN_PARA_FRAME = 1252;
-        internal const int RTF_IS_DRAWING = 1253;
-        internal const int RTF_KEEP_ALL_WITH_NEXT = 1254;
-        internal const int RTF_KEEP_WITH_NEXT = 1255;
-        internal const int RTF_LIST_OVER = 1256;
-        internal const int RTF_MAX_TABS = 1257;
-        internal const int RTF_OLD_CPROPS = 1258;
-        internal const int RTF_OLD_PPROPS = 1259;
-        internal const int RTF_OUT_RESUME = 1260;
-        internal const int RTF_PAGE_BREAK_BEFORE = 1261;
-        internal const int RTF_PARA_BOX = 1262;
-        internal const int RTF_PARA_NOWRAP = 1263;
-        internal const int RTF_PN_LIST = 1264;
-        internal const int RTF_SHPRSLT = 1265;
-        internal const int RTF_SPACE_AFT_AUTO = 1266;
-        internal const int RTF_SPACE_BEF_AUTO = 1267;
-        internal const int RTF_TS_STYLE = 1268;
-        internal const int RTF_UTF_END = 1269;
-        internal const int RTF_UTF_INIT = 1270;
-        internal const int RTF_WAS_DRAWING = 1271;
-        internal const int RWF_CENTERJUST = 1272;
-        internal const int RWF_HEADER_ROW = 1273;
-        internal const int RWF_LAST_ROW = 1274;
-        internal const int RWF_NO_SPLIT_ROW = 1275;
-        internal const int RWF_PREF_AUTO_WIDTH = 1276;
-        internal const int RWF_RIGHT_ALIGN = 1277;
+        internal const int PICT_TEXTBOX = 2;
+        internal const int ROWM_ALL_MASK = 1;
+        internal const int ROW_UNINIT = 1;
+        internal const int RTF_COLOR_PAGE_BK = 1;
+        internal const int RTF_CONTEXSPACE = 16;
+        internal const int RTF_DEFAULT_CHARMAP = 1;
+        internal const int RTF_DP_CONTROL = 2;
+        internal const int RTF_DRAW_INIT = 1;
+        internal const int RTF_IN_ANIMREC = 8;
+        internal const int RTF_IN_DSTYLE = 16;
+        internal const int RTF_IN_NESTED = 32;
+        internal const int RTF_IN_PARA_FRAME = 1;
+        internal const int RTF_IS_DRAWING = 2;
+        internal const int RTF_KEEP_ALL_WITH_NEXT = 1;
+        internal const int RTF_KEEP_WITH_NEXT = 1;
+        internal const int RTF_LIST_OVER = 1;
+        internal const int RTF_MAX_TABS = 1;
+        internal const int RTF_OLD_CPROPS = 1;
+        internal const int RTF_OLD_PPROPS = 2;
+        internal const int RTF_OUT_RESUME = 1;
+        internal const int RTF_PAGE_BREAK_BEFORE = 1;
+        internal const int RTF_PARA_BOX = 1;
+        internal const int RTF_PARA_NOWRAP = 2;
+        internal const int RTF_PN_LIST = 1;
+        internal const int RTF_SHPRSLT = 32;
+        internal const int RTF_SPACE_AFT_AUTO = 1;
+        internal const int RTF_SPACE_BEF_AUTO = 1;
+        internal const int RTF_TS_STYLE = 1;
+        internal const int RTF_UTF_END = 2;
+        internal const int RTF_UTF_INIT = 1;
+        internal const int RTF_WAS_DRAWING = 1;
+        internal const int RWF_CENTERJUST = 1;
+        internal const int RWF_HEADER_ROW = 1;
+        internal const int RWF_LAST_ROW = 1;
+        internal const int RWF_NO_SPLIT_ROW = 1;
+        internal const int RWF_PREF_AUTO_WIDTH = 1;
+        internal const int RWF_RIGHT_ALIGN = 1;
         internal const char SECT_CHAR = (char)18;
-        internal const int SF_BRK_EVEN_PAGE = 1278;
-        internal const int SF_BRK_ODD_PAGE = 1279;
-        internal const int SF_COL_LINE = 1280;
-        internal const int SF_LINE_PITCH = 1281;
-        internal const int SF_PAGE_BORDER_FOOTER = 1282;
-        internal const int SF_PAGE_BORDER_HEADER = 1283;
-        internal const int SF_RESTART_LINENUM = 1284;
-        internal const int SF_VERT_ALIGN_CENTER = 1285;
-        internal const int SF_VERT_ALIGN_TOP = 1286;
-        internal const int SHOW_DYN_FIELDS = 1287;
-        internal const int SKIP_PICT_OBJECT = 1288;
-        internal const int SL_DEFAULT_SPACE = 1289;
-        internal const int STAG_BOOKMARK = 1290;
-        internal const int STR_BITMAP = 1291;
-        internal const int STR_METAFILE = 1292;
-        internal const int STR_URL_METAFILE = 1293;
-        internal const int STYM_COLOR = 1294;
-        internal const int STYM_DOUBLE_BYTE = 1295;
-        internal const int STYM_FACE = 1296;
-        internal const int STYM_HILITE = 1297;
-        internal const int STYM_POINTSIZE = 1298;
-        internal const int STYM_RTL_CHAR = 1299;
-        internal const int STYM_SCALEX = 1300;
-        internal const int STY_CHAR = 1301;
-        internal const int STY_PARA = 1302;
+        internal const int SF_BRK_EVEN_PAGE = 1;
+        internal const int SF_BRK_ODD_PAGE = 1;
+        internal const int SF_COL_LINE = 2;
+        internal const int SF_LINE_PITCH = 1;
+        internal const int SF_PAGE_BORDER_FOOTER = 1;
+        internal const int SF_PAGE_BORDER_HEADER = 2;
+        internal const int SF_RESTART_LINENUM = 2;
+        internal const int SF_VERT_ALIGN_CENTER = 1;
+        internal const int SF_VERT_ALIGN_TOP = 2;
+        internal const int SHOW_DYN_FIELDS = 1;
+        internal const int SKIP_PICT_OBJECT = 1;
+        internal const int SL_DEFAULT_SPACE = 1;
+        internal const int STAG_BOOKMARK = 1;
+        internal const int STR_BITMAP = 1;
+        internal const int STR_METAFILE = 2;
+        internal const int STR_URL_METAFILE = 1;
+        internal const int STYM_COLOR = 4;
+        internal const int STYM_DOUBLE_BYTE = 1;
+        internal const int STYM_FACE = 8;
+        internal const int STYM_HILITE = 16;
+        internal const int STYM_POINTSIZE = 32;
+        internal const int STYM_RTL_CHAR = 1;
+        internal const int STYM_SCALEX = 64;
+        internal const int STY_CHAR = 2;
+        internal const int STY_PARA = 1;
         internal const int TABLE_CHAR = 22;
-        internal const int TABLE_FRAME = 1303;
-        internal const int TAB_DEC = 1304;
-        internal const int TAB_FILL_DOTTED = 1305;
-        internal const int TAB_FILL_HYPH = 1306;
-        internal const int TAB_FILL_UL = 1307;
-        internal const int TAB_TYPE_LEFT = 1308;
-        internal const int TE_IS_PRINTING = 1309;
-        internal const int TFLAG3_PORTRAIT_DEFAULT = 1310;
-        internal const int TFLAG5_TITLE_ON_FILE_READ = 1311;
-        internal const int TRANSPARENT = 1312;
-        internal const int TRWF_ALL_MASK = 1313;
-        internal const int WATERMARK = 1314;
-        internal const int WF4_ALLOW_NEG_IND = 1315;
-        internal const int WF7_SCOPE_ONLY = 1316;
-        internal const int WF8_EXCLUDE_LAST_ROW = 1317;
-        internal const int WF8_INIT_AUTHORS = 1318;
-        internal const int WRAP_NONE = 1319;
-        internal const int XMO_FLAG_CUSTOM_XML_FIELD = 1320;
-        internal const int XMO_FLAG_CUSTOM_XML_RUN = 1321;
+        internal const int TABLE_FRAME = 1;
+        internal const int TAB_DEC = 3;
+        internal const int TAB_FILL_DOTTED = 1;
+        internal const int TAB_FILL_HYPH = 2;
+        internal const int TAB_FILL_UL = 3;
+        internal const int TAB_TYPE_LEFT = 0;
+        internal const int TE_IS_PRINTING = 1;
+        internal const int TFLAG3_PORTRAIT_DEFAULT = 1;
+        internal const int TFLAG5_TITLE_ON_FILE_READ = 1;
+        internal const int TRANSPARENT = 1;
+        internal const int TRWF_ALL_MASK = 1;
+        internal const int WATERMARK = 1;
+        internal const int WF4_ALLOW_NEG_IND = 1;
+        internal const int WF7_SCOPE_ONLY = 1;
+        internal const int WF8_EXCLUDE_LAST_ROW = 1;
+        internal const int WF8_INIT_AUTHORS = 1;
+        internal const int WRAP_NONE = 1;
+        internal const int XMO_FLAG_CUSTOM_XML_FIELD = 1;
+        internal const int XMO_FLAG_CUSTOM_XML_RUN = 2;
         internal static bool OSCanRotate;
         internal static int MaxTableCols;
         internal static int DefPaperCount;
@@ -639,7 +639,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal int FirstAnimPict;
             internal int PrevChar;
             internal int SectGroup;
-            internal void InitArray() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+            internal void InitArray() { text = new char[1001]; stack = new char[1001]; XlateLs = new int[1000]; XlateLs2 = new int[100]; XlateLsOr2 = new int[100]; TblLevel = new StrRtfTableLevel[50]; }
         }
 
         internal class ClsRtfOut
@@ -724,12 +724,12 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
 
         internal static class MsoShapeType
         {
-            internal const int msoTextBox = 1322;
+            internal const int msoTextBox = 1;
         }
 
         internal static class PRtfInfoStr
         {
-            internal const int XmlStrCompany = 1323;
+            internal const int XmlStrCompany = 1;
         }
 
         internal struct StrAnim
@@ -1369,7 +1369,7 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal static class RtfPNames {
             internal const int Style = 16777216;
             }
-internal StrRtfGroup init() { this = new StrRtfGroup(); BorderWidth = new int[32]; font = new tc.StrRtfFont[32]; color = new tc.StrRtfColor[32]; BorderColor = new System.Drawing.Color[21]; RtfSID = new int[32]; GridColWidth = new int[32]; DpGroupX = new int[32]; DpGroupY = new int[32]; BorderSpace = new int[32]; XmlShape = new tc.StrXmlShape().init(); blt = new tc.StrBlt().init(); row = new tc.StrTableRow().init(); return this; }
+internal StrRtfGroup init() { this = new StrRtfGroup(); BorderWidth = new int[32]; font = new tc.StrRtfFont[32]; color = new tc.StrRtfColor[32]; BorderColor = new System.Drawing.Color[21]; RtfSID = new int[32]; GridColWidth = new int[32]; DpGroupX = new int[32]; DpGroupY = new int[32]; BorderSpace = new int[32]; XmlShape = new tc.StrXmlShape().init(); blt = new tc.StrBlt().init(); tab = new tc.StrTab().init(); row = new tc.StrTableRow().init(); return this; }
 internal StrRtfGroup Copy() { StrRtfGroup c = this; if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (font != null) c.font = (tc.StrRtfFont[])font.Clone(); if (color != null) c.color = (tc.StrRtfColor[])color.Clone(); if (BorderColor != null) c.BorderColor = (System.Drawing.Color[])BorderColor.Clone(); if (RtfSID != null) c.RtfSID = (int[])RtfSID.Clone(); if (GridColWidth != null) c.GridColWidth = (int[])GridColWidth.Clone(); if (DpGroupX != null) c.DpGroupX = (int[])DpGroupX.Clone(); if (DpGroupY != null) c.DpGroupY = (int[])DpGroupY.Clone(); if (BorderSpace != null) c.BorderSpace = (int[])BorderSpace.Clone(); c.tab = tab.Copy(); c.row = row.Copy(); return c; }
         }
 
@@ -1484,26 +1484,26 @@ internal StrRtfPict init() { this = new StrRtfPict(); data = new byte[32]; retur
             internal tc.FlagWord border;
             internal int BorderType;
             internal int flags;
-            internal int LeftMargin;
-            internal int RightMargin;
+            internal float LeftMargin;
+            internal float RightMargin;
             internal int FirstLine;
             internal int[] BorderSpace;
             internal bool IsPortrait;
             internal float PprWidth;
             internal float PprHeight;
-            internal int TopMargin;
+            internal float TopMargin;
             internal System.Drawing.Color BorderColor;
             internal int[] BorderWidth;
-            internal int BotMargin;
-            internal int ColumnSpace;
-            internal int gutter;
+            internal float BotMargin;
+            internal float ColumnSpace;
+            internal float gutter;
             internal bool InUse;
             internal int flow;
             internal int LineStep;
             internal int BorderOpts;
             internal System.Drawing.Printing.PaperKind PprKind;
-            internal int HdrMargin;
-            internal int FtrMargin;
+            internal float HdrMargin;
+            internal float FtrMargin;
             internal int FirstPageBin;
             internal int bin;
             internal int columns;
@@ -1517,8 +1517,8 @@ internal StrSect Copy() { StrSect c = this; if (BorderSpace != null) c.BorderSpa
 
         internal struct StrSect1
         {
-            internal int PgWidth;
-            internal int PgHeight;
+            internal float PgWidth;
+            internal float PgHeight;
             internal tc.StrHdrFtr lhdr;
             internal tc.StrHdrFtr lftr;
             internal tc.StrHdrFtr hdr;
@@ -1605,6 +1605,7 @@ internal StrSect Copy() { StrSect c = this; if (BorderSpace != null) c.BorderSpa
             internal int count;
             internal int[] pos;
             internal int[] flags;
+internal StrTab init() { this = new StrTab(); type = new int[32]; pos = new int[32]; flags = new int[32]; return this; }
 internal StrTab Copy() { StrTab c = this; if (type != null) c.type = (int[])type.Clone(); if (pos != null) c.pos = (int[])pos.Clone(); if (flags != null) c.flags = (int[])flags.Clone(); return c; }
         }
 
@@ -1821,104 +1822,104 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
 
         internal static class VarProp
         {
-            internal const int LTFL_RIGHT = 1324;
-            internal const int LTFL_CENTERED = 1325;
-            internal const int LT_DEFINED = 1326;
-            internal const int LTFL_STARTAT = 1327;
-            internal const int LTFL_DONTRESUME = 1328;
-            internal const int LTFL_OVERRIDEFMT = 1329;
-            internal const int LTFL_LEGAL = 1330;
-            internal const int WTF_LSTTEXT = 1331;
-            internal const int WTF_LSTNUMS = 1332;
+            internal const int LTFL_RIGHT = 1;
+            internal const int LTFL_CENTERED = 2;
+            internal const int LT_DEFINED = 4;
+            internal const int LTFL_STARTAT = 8;
+            internal const int LTFL_DONTRESUME = 16;
+            internal const int LTFL_OVERRIDEFMT = 32;
+            internal const int LTFL_LEGAL = 64;
+            internal const int WTF_LSTTEXT = 128;
+            internal const int WTF_LSTNUMS = 256;
         }
 
         internal static class XmlBufType2
         {
-            internal const int XmlBufMainDoc = 1333;
-            internal const int XmlBufFootnote = 1334;
-            internal const int XmlBufEndnote = 1335;
-            internal const int XmlBufRelationship = 1336;
-            internal const int XmlBufAppProps = 1337;
+            internal const int XmlBufMainDoc = 1;
+            internal const int XmlBufFootnote = 2;
+            internal const int XmlBufEndnote = 4;
+            internal const int XmlBufRelationship = 8;
+            internal const int XmlBufAppProps = 16;
         }
 
         internal static class tagFileFlags
         {
-            internal const int OverwritePicts = 1338;
+            internal const int OverwritePicts = 1;
         }
 
         internal static class tagFontMask
         {
-            internal const int CHAR_FONT = 1339;
-            internal const int CHAR_SIZE = 1340;
-            internal const int EXPANDED = 1341;
-            internal const int COLOR = 1342;
-            internal const int HILITE = 1343;
-            internal const int RVOFFSET = 1344;
-            internal const int SCALING = 1345;
-            internal const int ANIMATION = 1346;
-            internal const int COMPLEX_SCRIPT = 1347;
+            internal const int CHAR_FONT = 1;
+            internal const int CHAR_SIZE = 2;
+            internal const int EXPANDED = 4;
+            internal const int COLOR = 8;
+            internal const int HILITE = 16;
+            internal const int RVOFFSET = 32;
+            internal const int SCALING = 64;
+            internal const int ANIMATION = 128;
+            internal const int COMPLEX_SCRIPT = 256;
         }
 
         internal static class tagFormatFlag
         {
-            internal const int OBJWRAP = 1348;
+            internal const int OBJWRAP = 1;
         }
 
         internal static class tagLFlag
         {
-            internal const int HDR = 1349;
-            internal const int FHDR = 1350;
-            internal const int RHDR = 1351;
-            internal const int LHDR = 1352;
-            internal const int FTR = 1353;
-            internal const int FFTR = 1354;
-            internal const int RFTR = 1355;
-            internal const int LFTR = 1356;
+            internal const int HDR = 1;
+            internal const int FHDR = 2;
+            internal const int RHDR = 4;
+            internal const int LHDR = 8;
+            internal const int FTR = 16;
+            internal const int FFTR = 32;
+            internal const int RFTR = 64;
+            internal const int LFTR = 128;
         }
 
         internal static class tagLstFlags
         {
-            internal const int LEVELORIG = 1357;
-            internal const int LEGACY = 1358;
-            internal const int SETSTART = 1359;
-            internal const int MODIFIED = 1360;
+            internal const int LEVELORIG = 1;
+            internal const int LEGACY = 2;
+            internal const int SETSTART = 4;
+            internal const int MODIFIED = 8;
         }
 
         internal static class tagNumType
         {
-            internal const int NT_UPPERALPH = 1361;
-            internal const int NT_LOWERALPH = 1362;
-            internal const int NT_UPPERROMAN = 1363;
-            internal const int NT_LOWERROMAN = 1364;
+            internal const int NT_UPPERALPH = 1;
+            internal const int NT_LOWERALPH = 2;
+            internal const int NT_UPPERROMAN = 4;
+            internal const int NT_LOWERROMAN = 8;
         }
 
         internal static class tagObjectType
         {
-            internal const int objTypePict = 1365;
-            internal const int objTypeOle = 1366;
-            internal const int objTypeVb = 1367;
+            internal const int objTypePict = 1;
+            internal const int objTypeOle = 2;
+            internal const int objTypeVb = 4;
         }
 
         internal static class tagPmType
         {
-            internal const int TPARA = 1368;
+            internal const int TPARA = 1;
         }
 
         internal static class tagTextFlag2
         {
-            internal const int HARD = 1369;
+            internal const int HARD = 1;
         }
 
         internal static class tagWordLoc
         {
-            internal const int HDRLEFT = 1370;
-            internal const int FTRLEFT = 1371;
-            internal const int XLISTBULLET = 1372;
+            internal const int HDRLEFT = 1;
+            internal const int FTRLEFT = 2;
+            internal const int XLISTBULLET = 4;
         }
 
         internal static class tagXmoFlag
         {
-            internal const int FROM_TXT = 1373;
+            internal const int FROM_TXT = 1;
         }
     }
 }

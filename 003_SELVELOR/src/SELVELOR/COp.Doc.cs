@@ -1,0 +1,256 @@
+// Written for issue 6: the engine helpers on the paths that read RTF and DOCX and write DOCX.
+using System;
+using System.Drawing;
+
+namespace SELVELOR
+{
+    internal partial class COp
+    {
+        // debug trace of the function being entered
+        internal void dm(string name) { }
+
+        internal bool PrintError(int code, string msg)
+        {
+            System.Diagnostics.Debug.WriteLine("SELVELOR error " + code + ": " + msg);
+            return false;
+        }
+
+        internal int strcmpi(string s1, string s2) { return string.Compare(s1 ?? "", s2 ?? "", StringComparison.OrdinalIgnoreCase); }
+
+        internal int ToInt(string s)
+        {
+            int v;
+            if (s == null) return 0;
+            s = s.Trim();
+            int n = 0;
+            while (n < s.Length && (char.IsDigit(s[n]) || (n == 0 && (s[n] == '-' || s[n] == '+')))) n++;
+            return int.TryParse(s.Substring(0, n), out v) ? v : 0;
+        }
+
+        internal double ToDouble(object o)
+        {
+            double v;
+            return o != null && double.TryParse(o.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : 0;
+        }
+
+        internal double UsaStrToDouble(string s) { return ToDouble(s); }
+
+        internal Color ToColor(int rgb) { return Color.FromArgb(rgb & 0xFF, (rgb >> 8) & 0xFF, (rgb >> 16) & 0xFF); }
+        internal Color ToColor(int r, int g, int b) { return Color.FromArgb(r & 0xFF, g & 0xFF, b & 0xFF); }
+        internal int ToColorRef(Color c) { return c.R | (c.G << 8) | (c.B << 16); }
+        internal bool IsSameColor(Color c1, Color c2) { return c1.ToArgb() == c2.ToArgb(); }
+
+        internal int MulDiv(int a, int b, int c) { return c == 0 ? -1 : (int)Math.Round((long)a * b / (double)c); }
+        internal void SwapInts(ref int a, ref int b) { int t = a; a = b; b = t; }
+        internal int RoundInt(int val, int unit) { return unit == 0 ? val : (val + unit / 2) / unit * unit; }
+
+        internal int InchesToTwips(float inches) { return (int)Math.Round(inches * 1440); }
+        internal float TwipsToInches(int twips) { return twips / 1440f; }
+        internal int EmuToTwips(int emu) { return (int)((long)emu * 1440 / 914400); }
+        internal int PointsToTwips(object pt) { return (int)Math.Round(ToDouble(pt) * 20); }
+        internal int InchesToMm(float inches) { return (int)Math.Round(inches * 25.4); }
+        internal int TwipsToScrX(int twips) { return MulDiv(twips, e.ScrResX, 1440); }
+        internal int TwipsToScrY(int twips) { return MulDiv(twips, e.ScrResY, 1440); }
+        internal int ScrToTwipsX(int x) { return MulDiv(x, 1440, e.ScrResX); }
+        internal int ScrToTwipsY(int y) { return MulDiv(y, 1440, e.ScrResY); }
+
+        internal bool IsHexChar(char c) { return Uri.IsHexDigit(c); }
+        internal int HexCharToInt(char c) { return Uri.IsHexDigit(c) ? Uri.FromHex(c) : 0; }
+        internal bool IsNull(object o) { return o == null; }
+
+        // the text between the first pair of double quotes, or the text itself when it has none
+        internal string ExtractQuotedText(string s)
+        {
+            if (s == null) return "";
+            int i = s.IndexOf('"');
+            if (i < 0) return s.Trim();
+            int j = s.IndexOf('"', i + 1);
+            return j < 0 ? s.Substring(i + 1) : s.Substring(i + 1, j - i - 1);
+        }
+
+        internal void StripSlashes(string s, out string result) { result = s == null ? "" : s.Replace("\\\\", "\u0001").Replace("\\", "").Replace("\u0001", "\\"); }
+
+        internal bool IsDefLangRtl() { return IsRtlLang(e.DefLang); }
+        internal bool IsRtlLang(object lang) { int l = Convert.ToInt32(lang) & 0x3FF; return l == 0x01 || l == 0x0D || l == 0x20 || l == 0x29; }
+        internal bool IsAsianLang(object lang) { int l = Convert.ToInt32(lang) & 0x3FF; return l == 0x04 || l == 0x11 || l == 0x12; }
+        internal bool IsArabicChar(char c) { return c >= 0x0600 && c <= 0x06FF; }
+        internal bool IsThaiChar(char c) { return c >= 0x0E00 && c <= 0x0E7F; }
+        internal bool IsAccentChar(char c) { return c >= 0x0300 && c <= 0x036F; }
+
+        // the section holding a line: a section break line ends its section
+        internal int GetSection(int line)
+        {
+            int sect = 0;
+            for (int i = 0; i < line && i < e.TotalLines; i++)
+                if (e.text[i] != null && e.text[i].len > 0 && e.text[i].txt[e.text[i].len - 1] == tc.SECT_CHAR)
+                    sect++;
+            return sect < e.TotalSects ? sect : e.TotalSects - 1;
+        }
+
+        internal int GetKeyState(int key) { return 0; }
+        internal void MessageBeep(int type) { }
+
+        // ---- lines: each line holds its characters, and their font ids or one font id (UniFmt) for all
+
+        internal void FreeLine(int line) { e.text[line] = null; }
+
+        // grows the line array so that it can hold count lines
+        internal bool CheckLineLimit(object count)
+        {
+            int n = Convert.ToInt32(count);
+            if (e.text.Length < n + 1)
+                e.text = ReAlloc(e.text, Math.Max(n + 1, e.text.Length * 2));
+            return true;
+        }
+
+        internal void InitLine(int line)
+        {
+            CheckLineLimit(line + 1);
+            e.text[line] = new tc.ClsLinePtr();
+            e.text[line].txt = new char[0];
+        }
+
+        // makes room for NewLen characters in a line, keeping the first characters
+        internal void LineAlloc(int line, int OldLen, int NewLen)
+        {
+            if (e.text[line] == null) InitLine(line);
+            tc.ClsLinePtr l = e.text[line];
+            l.txt = ReAlloc(l.txt, NewLen);
+            if (l.fmt != null) l.fmt = ReAlloc(l.fmt, NewLen);
+            l.len = NewLen;
+        }
+
+        // inserts count empty lines before ('B') or after ('A') a line, or deletes count lines from it ('D')
+        internal int MoveLineArrays(int line, int count, char dir)
+        {
+            if (dir == 'D')
+            {
+                count = Math.Min(count, e.TotalLines - line);
+                Array.Copy(e.text, line + count, e.text, line, e.TotalLines - line - count);
+                e.TotalLines -= count;
+                for (int i = e.TotalLines; i < e.TotalLines + count; i++) e.text[i] = null;
+                return line;
+            }
+            if (dir == 'A') line++;
+            CheckLineLimit(e.TotalLines + count);
+            Array.Copy(e.text, line, e.text, line + count, e.TotalLines - line);
+            e.TotalLines += count;
+            for (int i = line; i < line + count; i++) InitLine(i);
+            return line;
+        }
+
+        // inserts count characters before ('B') or after ('A') a column, or deletes count characters at it ('D')
+        internal void MoveLineData(int line, int col, int count, char dir)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            int len = l.len;
+            if (dir == 'D')
+            {
+                count = Math.Min(count, len - col);
+                Array.Copy(l.txt, col + count, l.txt, col, len - col - count);
+                if (l.fmt != null) Array.Copy(l.fmt, col + count, l.fmt, col, len - col - count);
+                l.len = len - count;
+                return;
+            }
+            if (dir == 'A') col++;
+            if (col > len) col = len;
+            char[] txt = new char[len + count];
+            Array.Copy(l.txt, txt, col);
+            Array.Copy(l.txt, col, txt, col + count, len - col);
+            l.txt = txt;
+            if (l.fmt != null)
+            {
+                ushort[] fmt = new ushort[len + count];
+                Array.Copy(l.fmt, fmt, col);
+                Array.Copy(l.fmt, col, fmt, col + count, len - col);
+                for (int i = col; i < col + count; i++) fmt[i] = col > 0 ? fmt[col - 1] : (col + count < fmt.Length ? fmt[col + count] : (ushort)0);
+                l.fmt = fmt;
+            }
+            l.len = len + count;
+        }
+
+        // the font id of each character of a line (made from UniFmt when the line has one font)
+        internal ushort[] OpenCfmt(int line)
+        {
+            ExpandCfmt(line);
+            return e.text[line].fmt;
+        }
+
+        internal void CloseCfmt(int line) { CompressCfmt(line); }
+
+        internal void ExpandCfmt(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            if (l.fmt == null || l.fmt.Length < l.len)
+            {
+                ushort[] fmt = new ushort[Math.Max(l.len, 1)];
+                for (int i = 0; i < fmt.Length; i++) fmt[i] = l.fmt != null && i < l.fmt.Length ? l.fmt[i] : l.UniFmt;
+                l.fmt = fmt;
+            }
+        }
+
+        // a line whose characters all have one font keeps the font id in UniFmt
+        internal void CompressCfmt(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            if (l.fmt == null || l.len == 0) return;
+            for (int i = 1; i < l.len; i++)
+                if (l.fmt[i] != l.fmt[0]) return;
+            l.UniFmt = l.fmt[0];
+            l.fmt = null;
+        }
+
+        internal int GetCurCfmt(int line, int col)
+        {
+            if (line < 0 || line >= e.TotalLines || e.text[line] == null) return 0;
+            tc.ClsLinePtr l = e.text[line];
+            if (l.fmt == null) return l.UniFmt;
+            if (col >= l.len) col = l.len - 1;
+            return col < 0 ? 0 : l.fmt[col];
+        }
+
+        internal char GetCurChar(object line, object col)
+        {
+            int ln = Convert.ToInt32(line), c = Convert.ToInt32(col);
+            if (ln < 0 || ln >= e.TotalLines || e.text[ln] == null || c < 0 || c >= e.text[ln].len) return (char)0;
+            return e.text[ln].txt[c];
+        }
+
+        // the line's tabw type holds its line-info bits
+        internal bool LineInfo(int line, int mask) { return e.text[line] != null && e.text[line].tabw != null && True(e.text[line].tabw.type & mask); }
+
+        internal bool AllocTabw(int line)
+        {
+            if (e.text[line].tabw == null) e.text[line].tabw = new tc.StrTabw();
+            return true;
+        }
+
+        internal void FreeTabw(int line) { e.text[line].tabw = null; }
+
+        // ---- fonts
+
+        internal void ExpandFontTable(int count)
+        {
+            if (count <= e.MaxFonts) return;
+            e.TerFont = ReAlloc(e.TerFont, count);
+            e.MaxFonts = count;
+        }
+
+        internal void InitTerObject(int font) { e.TerFont[font] = new tc.StrFont(); }
+
+        // the screen font is made when the control paints; reading and writing need none
+        internal bool CreateOneFont(object gr, int font, bool screen) { return true; }
+
+        internal bool IsSameStoryIds(object a, object b) { return string.Equals((string)a ?? "", (string)b ?? ""); }
+        internal bool IsSameFieldCode(object a, object b) { return string.Equals((string)a ?? "", (string)b ?? ""); }
+
+        internal void ExpandSectArray(int count)
+        {
+            int n = count < 0 ? e.MaxSects + 1 : count;
+            if (n <= e.MaxSects) return;
+            e.TerSect = ReAlloc(e.TerSect, n);
+            e.TerSect1 = ReAlloc(e.TerSect1, n);
+            e.MaxSects = n;
+        }
+    }
+}
