@@ -252,5 +252,181 @@ namespace SELVELOR
             e.TerSect1 = ReAlloc(e.TerSect1, n);
             e.MaxSects = n;
         }
+
+        // whether the face name stands as it is; a name is cleared of a trailing charset word
+        // (Arial Cyr) only when this stays false, which without the installed font list it does
+        internal void GetCharSet(object gr, object face, ref bool found) { found = false; }
+
+        internal void FarMove(char[] src, char[] dst, int len) { Array.Copy(src, dst, len); }
+
+        // ---- tables of formats: an entry equal to the wanted one is shared, else a new one is added
+
+        // field-by-field equality of two format entries; arrays compare by their elements
+        internal static bool SameEntry(object a, object b)
+        {
+            if (a == null || b == null) return a == b;
+            if (a.GetType() != b.GetType()) return false;
+            if (a is string || a.GetType().IsPrimitive || a is Color || a is tc.FlagWord) return a.Equals(b);
+            if (a is tc.ClsDateTime) return tc.ClsDateTime.Same((tc.ClsDateTime)a, (tc.ClsDateTime)b);
+            if (a is Array)
+            {
+                Array x = (Array)a, y = (Array)b;
+                if (x.Length != y.Length) return false;
+                for (int i = 0; i < x.Length; i++)
+                    if (!SameEntry(x.GetValue(i), y.GetValue(i))) return false;
+                return true;
+            }
+            if (!a.GetType().IsValueType) return ReferenceEquals(a, b);
+            foreach (System.Reflection.FieldInfo f in a.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (!SameEntry(f.GetValue(a), f.GetValue(b))) return false;
+            return true;
+        }
+
+        private int FindOrAdd<T>(ref T[] table, ref int total, T item, int first)
+        {
+            for (int i = first; i < total; i++)
+                if (SameEntry(table[i], item)) return i;
+            if (total >= table.Length) table = ReAlloc(table, table.Length * 2 + 1);
+            table[total] = item;
+            return total++;
+        }
+
+        internal int NewTabId(int CurId, object tab)
+        {
+            int total = e.TotalTabs;
+            int id = FindOrAdd(ref e.TerTab, ref total, ((tc.StrTab)tab).Copy(), 0);
+            e.TotalTabs = total;
+            return id;
+        }
+
+        internal int NewBltId(int CurId, object blt)
+        {
+            int total = e.TotalBlts;
+            int id = FindOrAdd(ref e.TerBlt, ref total, (tc.StrBlt)blt, 0);
+            e.TotalBlts = total;
+            return id;
+        }
+
+        internal int NewParaId2(int CurId, object pfmt)
+        {
+            int total = e.TotalPfmts;
+            int id = FindOrAdd(ref e.PfmtId, ref total, ((tc.StrPfmt)pfmt).Copy(), 0);
+            e.TotalPfmts = total;
+            return id;
+        }
+
+        // ---- slots: an unused entry is taken again, else the table grows by one
+
+        private int Slot<T>(ref T[] table, ref int total, Func<T, bool> InUse)
+        {
+            for (int i = 1; i < total; i++)
+                if (!InUse(table[i])) { table[i] = default(T); return i; }
+            if (total < 1) total = 1;
+            if (total >= table.Length) table = ReAlloc(table, table.Length * 2 + 1);
+            table[total] = default(T);
+            return total++;
+        }
+
+        internal int GetTableRowSlot()
+        {
+            int total = e.TotalTableRows;
+            int i = Slot(ref e.TableRow, ref total, r => r.InUse);
+            e.TotalTableRows = total;
+            if (e.TableAux.Length < e.TableRow.Length) e.TableAux = ReAlloc(e.TableAux, e.TableRow.Length);
+            e.TableAux[i] = new tc.StrTableAux();
+            e.TableRow[i].init();
+            e.TableRow[i].InUse = true;
+            return i;
+        }
+
+        internal int GetCellSlot(bool init)
+        {
+            int total = e.TotalCells;
+            int i = Slot(ref e.cell, ref total, c => c.InUse);
+            e.TotalCells = total;
+            if (e.CellAux.Length < e.cell.Length) e.CellAux = ReAlloc(e.CellAux, e.cell.Length);
+            e.CellAux[i] = new tc.StrCellAux();
+            e.cell[i].init();
+            e.cell[i].InUse = true;
+            return i;
+        }
+
+        internal int GetParaFrameSlot()
+        {
+            int total = e.TotalParaFrames;
+            int i = Slot(ref e.ParaFrame, ref total, f => f.InUse);
+            e.TotalParaFrames = total;
+            e.ParaFrame[i].InUse = true;
+            return i;
+        }
+
+        internal int GetStyleIdSlot()
+        {
+            int total = e.TotalSID;
+            int i = Slot(ref e.StyleId, ref total, s => s.InUse);
+            e.TotalSID = total;
+            return i;
+        }
+
+        internal int GetListSlot()
+        {
+            int total = e.TotalLists;
+            int i = Slot(ref e.list, ref total, l => l.InUse);
+            e.TotalLists = total;
+            e.list[i].InUse = true;
+            return i;
+        }
+
+        internal int GetListOrSlot()
+        {
+            int total = e.TotalListOr;
+            int i = Slot(ref e.ListOr, ref total, l => l.InUse);
+            e.TotalListOr = total;
+            e.ListOr[i].InUse = true;
+            return i;
+        }
+
+        internal int GetTagSlot()
+        {
+            int total = e.TotalCharTags;
+            int i = Slot(ref e.CharTag, ref total, t => t.InUse);
+            e.TotalCharTags = total;
+            e.CharTag[i].InUse = true;
+            return i;
+        }
+
+        // the page size of each section, from its paper size and orientation
+        internal void SetSectPageSize()
+        {
+            for (int i = 0; i < e.TotalSects; i++)
+            {
+                if (e.TerSect[i].PprWidth <= 0 || e.TerSect[i].PprHeight <= 0) continue;
+                float w = e.TerSect[i].PprWidth, h = e.TerSect[i].PprHeight;
+                if (e.TerSect[i].IsPortrait != (w <= h)) { float t = w; w = h; h = t; }
+                e.TerSect1[i].PgWidth = w;
+                e.TerSect1[i].PgHeight = h;
+            }
+        }
+
+        // the control shows no toolbar while it reads and writes documents
+        internal void UpdateToolBar(bool force) { }
+
+        // pagination is done by the layout engine when the control lays out its pages
+        internal void RequestPagination(bool force) { }
+
+        // the characters that mark the end of a header or footer line
+        internal bool IsHdrFtrChar(char c)
+        {
+            return c == tc.PHA_HEADER || c == tc.PHA_FOOTER || c == tc.PHA_FP_FIRST || c == tc.PHA_FP_FDR_FIRST
+                || c == tc.PHA_FP_LEFT || c == tc.PHA_FP_FDR_LEFT || c == tc.PHA_FP_PAGE || c == tc.PHA_FP_FDR_PAGE;
+        }
+
+        internal void SetHdrFtrLineFlags(int line, char c)
+        {
+            if (IsHdrFtrChar(c))
+                e.text[line].flags |= LFLAG_HDR_FTR;
+        }
+
+        internal bool lstrchr(object str, char c) { return str != null && c != 0 && ((string)str).IndexOf(c) >= 0; }
     }
 }

@@ -108,28 +108,28 @@ namespace SELVELOR
         internal const int PAGE_HDR_FTR = 1;
         internal const int ETO_OPAQUE = 2;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
-        internal const int PARA_BOX = 1;
-        internal const int CMASK_FONT = 2;
+        internal const int PARA_BOX = 2;
+        internal const int CMASK_FONT = 8;
         internal const int ID_SEARCH_BACK = 1;
         internal const int RTF_FIRST_FHDRFTR = 1;
         internal const int RTF_HDRFTR = 64;
-        internal const int RTF_IN_REVTBL = 64;
+        internal const int RTF_IN_REVTBL = 128;
         internal const int RTF_RIGHT_PAGE = 1;
         internal const int SIDFLAG_MARK = 1;
         internal const int DSEG_CLOSE = 1;
-        internal const int FRAME_BORDER = 1;
-        internal const int LFLAG_HDRS_FTRS = 1;
-        internal const int PARA_FRAME_OBJECT = 1;
+        internal const int FRAME_BORDER = 2;
+        internal const int LFLAG_HDRS_FTRS = 786432;
+        internal const int PARA_FRAME_OBJECT = 4;
         internal const int RTF_REVISED = 128;
         internal const int SRCCOPY = 13369376;
         internal const int FNOTEALL = 1;
         internal const int HILIGHT_CHAR = 1;
-        internal const int LFLAG_HDRS = 1;
-        internal const int LFLAG_HDR_FTR = 1;
+        internal const int LFLAG_HDRS = 262144;
+        internal const int LFLAG_HDR_FTR = 786432;
         internal const int OPAQUE = 2;
         internal const int RTF_WMETAFILE = 256;
         internal const int WM_KEYUP = 257;
-        internal const int CMASK_COLOR = 4;
+        internal const int CMASK_COLOR = 16;
         internal const int ETO_RTLREADING = 128;
         internal const int FNOTENONE = 2;
         internal const int MAX_PAGES = 1000;
@@ -138,8 +138,8 @@ namespace SELVELOR
         internal const int RTF_FACING = 1024;
         internal const int TRANSPARENT = 1;
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
-        internal const int CMASK_EXPAND = 8;
-        internal const int CMASK_SHADE = 16;
+        internal const int CMASK_EXPAND = 32;
+        internal const int CMASK_SHADE = 64;
         internal const int ELFX_BOLDSTYLE = 1;
         internal const int ELFX_DBLUNDERLINE = 2;
         internal const int ELFX_HIDDEN = 4;
@@ -170,20 +170,20 @@ namespace SELVELOR
         internal const int TFLAG_CLIP = 1;
         internal const int WM_HSCROLL = 276;
         internal const int ANSI_CHARSET = 0;
-        internal const int CMASK_CHARSCALEX = 32;
-        internal const int CMASK_COLOR_BACK = 1;
-        internal const int CMASK_FONT_CS = 2;
-        internal const int CMASK_FONT_DB = 4;
-        internal const int CMASK_FONT_HI = 8;
-        internal const int CMASK_POS = 64;
-        internal const int CMASK_SIZE = 128;
-        internal const int CMASK_ULINECOL = 256;
+        internal const int CMASK_CHARSCALEX = 128;
+        internal const int CMASK_COLOR_BACK = 256;
+        internal const int CMASK_FONT_CS = 512;
+        internal const int CMASK_FONT_DB = 1024;
+        internal const int CMASK_FONT_HI = 2048;
+        internal const int CMASK_POS = 4096;
+        internal const int CMASK_SIZE = 8192;
+        internal const int CMASK_ULINECOL = 16384;
         internal const int ELFX_BORDER = 1024;
         internal const int FLAGS2_INLINE = 1;
         internal const int FPFLAGS_ABSCOL = 2;
         internal const int HTYP_NONE = 1;
-        internal const int ID_INSERT_CHECKBOX = 1;
-        internal const int LFLAG_FHDR_FFTR = 1;
+        internal const int ID_INSERT_CHECKBOX = 2;
+        internal const int LFLAG_FHDR_FFTR = 3145728;
         internal const int MSG_STATUS_PAGE = 16;
         internal const int MSG_STATUS_ROW = 32;
         internal const string PASTE_DESC_PICT = "Picture";
@@ -194,22 +194,22 @@ namespace SELVELOR
         internal const int PFLAG_STYLES = 16;
         internal const int PF_ALL = 1;
         internal const int PMASK_BACK_COLOR = 1;
-        internal const int PMASK_BKCOLOR = 1;
-        internal const int PMASK_BOX = 2;
-        internal const int PMASK_FLOW = 4;
-        internal const int PMASK_IND_FIRST = 1;
-        internal const int PMASK_IND_LEFT = 2;
-        internal const int PMASK_IND_RIGHT = 4;
-        internal const int PMASK_JUST_FLAGS = 1;
-        internal const int PMASK_KEEP_LINES = 1;
-        internal const int PMASK_KEEP_NEXT = 2;
-        internal const int PMASK_LIST = 8;
-        internal const int PMASK_LIST_LEVEL = 1;
-        internal const int PMASK_MARGIN = 16;
-        internal const int PMASK_OUTLINE = 32;
-        internal const int PMASK_SPACING = 64;
-        internal const int PMASK_TABS = 128;
-        internal const int PMASK_WIDOWCTRL = 256;
+        internal const int PMASK_BKCOLOR = 2;
+        internal const int PMASK_BOX = 4;
+        internal const int PMASK_FLOW = 8;
+        internal const int PMASK_IND_FIRST = 16;
+        internal const int PMASK_IND_LEFT = 32;
+        internal const int PMASK_IND_RIGHT = 64;
+        internal const int PMASK_JUST_FLAGS = 128;
+        internal const int PMASK_KEEP_LINES = 256;
+        internal const int PMASK_KEEP_NEXT = 512;
+        internal const int PMASK_LIST = 1024;
+        internal const int PMASK_LIST_LEVEL = 2048;
+        internal const int PMASK_MARGIN = 4096;
+        internal const int PMASK_OUTLINE = 8192;
+        internal const int PMASK_SPACING = 16384;
+        internal const int PMASK_TABS = 32768;
+        internal const int PMASK_WIDOWCTRL = 65536;
         internal const int PM_NOREMOVE = 1;
         internal const int PM_NOYIELD = 2;
         internal const int PS_JOIN_MASK = 61440;
@@ -227,15 +227,15 @@ namespace SELVELOR
         internal const int TER_FIELD_FORMCHECK = 1;
         internal const int TER_FIELD_FORMDDLIST = 2;
         internal const int TER_FIELD_FORMTEXT = 4;
-        internal const int TER_UPDATE_STATUSBAR = 1;
+        internal const int TER_UPDATE_STATUSBAR = 8;
         internal const int TFE_NOACTIVEX = 1;
         internal const int TFLAG2_PAGENBRS = 1;
         internal const int TIMER_HILIGHT = 1;
-        internal const int TIMER_MOUSE_STOP = 1;
-        internal const int TIMER_WHEEL_DOWN = 1;
-        internal const int TIMER_WHEEL_UP = 2;
+        internal const int TIMER_MOUSE_STOP = 2;
+        internal const int TIMER_WHEEL_DOWN = 4;
+        internal const int TIMER_WHEEL_UP = 8;
         internal const int TOP_ERASE_BKND = 1;
-        internal const int TOP_TERWINSPC = 1;
+        internal const int TOP_TERWINSPC = 2;
         internal const int TWIPS_PER_INCH = 1;
         internal const int UNIFORM = 4;
         internal const int WM_KEYDOWN = 256;
@@ -249,29 +249,29 @@ namespace SELVELOR
         internal const int BSPILL_TOP = 32;
         internal const int CHINESEBIG5_CHARSET = 136;
         internal static readonly System.Drawing.Color CLR_BLACK = System.Drawing.Color.FromArgb(0, 0, 0);
-        internal const int CMASK_AUX = 512;
-        internal const int CMASK_FLOW = 1024;
-        internal const int CMASK_FONT_SZ = 16;
-        internal const int CMASK_LANG = 2048;
-        internal const int CMASK_OFFSET = 4096;
-        internal const int CMASK_SCALE = 8192;
+        internal const int CMASK_AUX = 32768;
+        internal const int CMASK_FLOW = 65536;
+        internal const int CMASK_FONT_SZ = 131072;
+        internal const int CMASK_LANG = 262144;
+        internal const int CMASK_OFFSET = 524288;
+        internal const int CMASK_SCALE = 1048576;
         internal const int FILE_OPEN_IN_IE = 1;
         internal const int FLAGS2_FLIPH = 2;
         internal const int FLAGS2_FLIPV = 4;
         internal const int FLAGS2_GROUP = 8;
-        internal const int FLAGS2_TEXT_VALIGN = 1;
+        internal const int FLAGS2_TEXT_VALIGN = 16;
         internal const int FPFLAGS_ABSCENTER = 4;
         internal const int FPFLAGS_ABSPAGE = 8;
         internal const int FPFLAGS_ABSPARA = 16;
         internal const int FPFLAGS_ABSRIGHT = 32;
-        internal const int FPFLAGS_VALIGN_CNTR = 1;
+        internal const int FPFLAGS_VALIGN_CNTR = 64;
         internal const int FSTYLE_SPACE = 1;
         internal const int GB2312_CHARSET = 134;
         internal const int HTYP_COLUMN = 2;
-        internal const int ID_DOWN = 1;
-        internal const int ID_LINE_END = 1;
-        internal const int ID_PGDN = 2;
-        internal const int ID_UP = 4;
+        internal const int ID_DOWN = 4;
+        internal const int ID_LINE_END = 8;
+        internal const int ID_PGDN = 16;
+        internal const int ID_UP = 32;
         internal const int LISTF_LOCK_UPWARD = 1;
         internal const int MAC_CHARSET = 77;
         internal const int MAX_FONTS = 256;
@@ -280,7 +280,7 @@ namespace SELVELOR
         internal const int MSG_STATUS_PARA = 64;
         internal const int PFLAG_KEEPLINES = 32;
         internal const int PFLAG_KEEPNEXT = 64;
-        internal const int PFLAG_OVERRIDE_MARGIN = 1;
+        internal const int PFLAG_OVERRIDE_MARGIN = 128;
         internal const int PF_CLEARED = 2;
         internal const int PF_DIRTY = 4;
         internal const int PF_ERASE = 8;
@@ -290,13 +290,13 @@ namespace SELVELOR
         internal const int PICT_HTM = 8;
         internal const int RTF1_NOTSUPPORTED = 1;
         internal const int RTF_BEGIN_VERT_CELL = 1;
-        internal const int RTF_IGNORE_FOOTER_F = 1;
-        internal const int RTF_IGNORE_FOOTER_L = 2;
-        internal const int RTF_IGNORE_FOOTER_R = 4;
-        internal const int RTF_IGNORE_HEADER_F = 1;
-        internal const int RTF_IGNORE_HEADER_L = 2;
-        internal const int RTF_IGNORE_HEADER_R = 4;
-        internal const int RTF_IN_FIELD = 128;
+        internal const int RTF_IGNORE_FOOTER_F = 256;
+        internal const int RTF_IGNORE_FOOTER_L = 512;
+        internal const int RTF_IGNORE_FOOTER_R = 1024;
+        internal const int RTF_IGNORE_HEADER_F = 2048;
+        internal const int RTF_IGNORE_HEADER_L = 4096;
+        internal const int RTF_IGNORE_HEADER_R = 8192;
+        internal const int RTF_IN_FIELD = 256;
         internal const int RTF_JPEG = 262144;
         internal const int RTF_MERGE_PREV_CELL = 1;
         internal const int RTF_PNGIMAGE = 524288;
@@ -308,15 +308,15 @@ namespace SELVELOR
         internal const int STYLE_PICTURE = 8;
         internal const int TAG_START = 1;
         internal const int TBKPAT_NONE = 1;
-        internal const int TER_FIELD_HIDDEN = 8;
-        internal const int TER_FIELD_HYPERLINK = 16;
-        internal const int TER_HTML_SIZE = 1;
+        internal const int TER_FIELD_HIDDEN = 16;
+        internal const int TER_FIELD_HYPERLINK = 32;
+        internal const int TER_HTML_SIZE = 64;
         internal const int TFE2_READPNG = 1;
         internal const int TFE3_NOVECTORFLAG = 1;
         internal const int TFF2_SHAPEAREPICT = 1;
-        internal const int TFLAG2_XP_PICTS = 1;
+        internal const int TFLAG2_XP_PICTS = 2;
         internal const int TFLAG9_HIDE_STATUS = 1;
-        internal const int TIMER_ANIM = 2;
+        internal const int TIMER_ANIM = 16;
         internal const int VK_SHIFT = 16;
         internal const int WM_VSCROLL = 277;
         internal const int WS_CLIPCHILDREN = 33554432;
@@ -428,7 +428,6 @@ namespace SELVELOR
         internal IntPtr GetOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void HideCaret(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void KillTimer(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int NewTabId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ResetTerOpFlag(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color ReverseColor(System.Drawing.Color p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int UnitToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -436,10 +435,8 @@ namespace SELVELOR
         internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DeleteObject(IntPtr p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ExpandRowArrays(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetCharSet(object p0, object p1, ref bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RequestPagination(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ScrToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr SelectObject(IntPtr p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetTimer(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -450,16 +447,10 @@ namespace SELVELOR
         internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void EnableVScrollBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int FindOpenSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetListOrSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetListSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetParaFrameSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetTableRowSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsHdrFtrChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int NewBltId(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int PictFromImage(System.Drawing.Image p0, int p1, bool p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RealizeControl(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RecreateFonts(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -480,14 +471,12 @@ namespace SELVELOR
         internal void FrameRotateDC(System.Drawing.Graphics p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FreeListOr(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.RectangleF FromRect(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetCellSlot(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetCellSpacing(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetLineHeight(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetRowHeight(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetStoryFont(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetTagSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool HideControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InSameTable(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -504,7 +493,6 @@ namespace SELVELOR
         internal bool LineTo(IntPtr p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LineToUnits(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool MoveToEx(IntPtr p0, int p1, int p2, IntPtr p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int NewParaId2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void OurSetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, System.Drawing.Color p1, System.Drawing.Point[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, System.Drawing.Point[] p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -517,7 +505,6 @@ namespace SELVELOR
         internal void SelectClipRgn(System.Drawing.Graphics p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetAnimTimer(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetFontFieldId(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetHdrFtrLineFlags(int p0, char p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetScrollBars() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetTag(int p0, int p1, int p2, string p3, object p4, object p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SumPageScrHeight(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -546,7 +533,6 @@ namespace SELVELOR
         internal void Ellipse(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr ExtCreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ExtractFootnote(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, bool p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FarMove(char[] p0, char[] p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FillRect(System.Drawing.Graphics p0, System.Drawing.Color p1, ref COp.RECT p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void FreeList(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetBkMode(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -568,7 +554,6 @@ namespace SELVELOR
         internal int GetRulerLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetScrPageHt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color GetShadedColor(System.Drawing.Color p0, System.Drawing.Color p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetStyleIdSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool HasComments(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -610,7 +595,6 @@ namespace SELVELOR
         internal int SetCurLangFont2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetParaBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int SetParaParam(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetSectPageSize() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowControlDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowMessage(string p0, object p1, System.Windows.Forms.MessageBoxButtons p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ShowPictureDragObjects(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -624,10 +608,8 @@ namespace SELVELOR
         internal void TransferTags(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void UnitToTwipsX(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int UnitsToLine(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void UpdateToolBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool WordBeingEdited() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void XlateRtfHex(string p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool lstrchr(object p0, char p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
 
         internal struct BITMAPFILEHEADER
         {

@@ -19,8 +19,10 @@ namespace SELVELOR
         // an empty document: one line holding the paragraph mark, the default font, paragraph and section
         private void InitTer()
         {
-            ParaChar = (char)20;
-            CellChar = (char)21;
+            ParaChar = (char)21;
+            CellChar = (char)14;
+            // the characters that end a line: paragraph, cell, row, section, page, column and line breaks
+            BreakChars = new string(new char[] { ParaChar, CellChar, tc.TABLE_CHAR, tc.SECT_CHAR, tc.PAGE_CHAR, (char)0x16, (char)0x0F });
             DefLang = 1033;
             DefTabWidth = 720;
             ScrResX = ScrResY = OrigScrResX = OrigScrResY = 96;
@@ -29,7 +31,7 @@ namespace SELVELOR
             TerArg = new tc.StrTerArg();
             TerArg.FontTypeFace = "Arial";
             TerArg.PointSize = 10;
-            TerArg.WordWrap = true;
+            TerArg.WordWrap = false;
 
             MaxFonts = 50;
             TerFont = new tc.StrFont[MaxFonts];

@@ -11,6 +11,7 @@ namespace SELVELOR
         internal CXml Xml;
         internal CXmo Xmo;
         internal CDrg Drg;
+        internal int TotalTabs = 1;
         internal tc.StrFont[] TerFont;
         internal tc.ClsLinePtr[] text;
         internal tc.StrParaFrame[] ParaFrame;
@@ -388,7 +389,7 @@ namespace SELVELOR
         internal IntPtr hStatusFont;
         internal bool BatchMode;
         internal int BotBorderHeight;
-        internal int BreakChars;
+        internal string BreakChars;
         internal int ClipNumRowsInCol;
         internal int ClipNumTblRows;
         internal bool ContainsParaFrames;
