@@ -428,5 +428,73 @@ namespace SELVELOR
         }
 
         internal bool lstrchr(object str, char c) { return str != null && c != 0 && ((string)str).IndexOf(c) >= 0; }
+
+        // ---- tables: a row holds a chain of cells (FirstCell .. LastCell through NextCell/PrevCell)
+
+        // links a cell into a row after ('A') or before ('B') another cell; 0 as the other cell means
+        // the start ('A') or the end ('B') of the row
+        internal void InsertCell(int NewCell, int CurCell, int row, char dir)
+        {
+            e.cell[NewCell].row = row;
+            int prev, next;
+            if (dir == 'B')
+            {
+                next = CurCell;
+                prev = CurCell > 0 ? e.cell[CurCell].PrevCell : e.TableRow[row].LastCell;
+            }
+            else
+            {
+                prev = CurCell;
+                next = CurCell > 0 ? e.cell[CurCell].NextCell : e.TableRow[row].FirstCell;
+            }
+            e.cell[NewCell].PrevCell = prev;
+            e.cell[NewCell].NextCell = next;
+            if (prev > 0) e.cell[prev].NextCell = NewCell; else e.TableRow[row].FirstCell = NewCell;
+            if (next > 0) e.cell[next].PrevCell = NewCell; else e.TableRow[row].LastCell = NewCell;
+        }
+
+        internal void CopyCell(int src, int dst)
+        {
+            e.cell[dst] = e.cell[src].Copy();
+            e.CellAux[dst] = e.CellAux[src];
+        }
+
+        // unlinks a cell from its row and frees it; the cell keeps its own NextCell so that a loop
+        // over the row can go on from it
+        internal void RemoveCell(int cl)
+        {
+            int row = e.cell[cl].row, prev = e.cell[cl].PrevCell, next = e.cell[cl].NextCell;
+            if (prev > 0) e.cell[prev].NextCell = next; else if (row >= 0) e.TableRow[row].FirstCell = next;
+            if (next > 0) e.cell[next].PrevCell = prev; else if (row >= 0) e.TableRow[row].LastCell = prev;
+            e.cell[cl].InUse = false;
+        }
+
+        // a font slot for a picture or another object
+        internal int FindOpenSlot()
+        {
+            int i;
+            for (i = 1; i < e.TotalFonts; i++)
+                if (!e.TerFont[i].InUse) break;
+            if (i == e.TotalFonts)
+            {
+                if (e.TotalFonts >= e.MaxFonts) ExpandFontTable(e.MaxFonts + e.MaxFonts / 3 + 1);
+                e.TotalFonts++;
+            }
+            InitTerObject(i);
+            e.TerFont[i].InUse = true;
+            return i;
+        }
+
+        // the screen size of a picture; 0 keeps the size the picture has in twips
+        internal void SetPictSize(int pict, int height, int width, bool ScrSize)
+        {
+            if (height <= 0) height = TwipsToScrY(e.TerFont[pict].PictHeight);
+            if (width <= 0) width = TwipsToScrX(e.TerFont[pict].PictWidth);
+            e.TerFont[pict].height = e.TerFont[pict].BaseHeight = height;
+            e.TerFont[pict].CharWidth = new int[] { width };
+        }
+
+        // printer sizes follow the screen sizes: the control has no printer device of its own
+        internal void XlateSizeForPrt(int pict) { }
     }
 }

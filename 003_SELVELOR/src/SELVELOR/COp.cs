@@ -390,7 +390,6 @@ namespace SELVELOR
         internal int SetBkMode(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool OpDCIsOpen(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetPictSize(int p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSectionBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LevelCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -404,7 +403,6 @@ namespace SELVELOR
         internal int TerTextExtentX(object p0, string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Rectangle ToRectangle(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int UnitToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void XlateSizeForPrt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetBitVal(uint p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ReleaseOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ReleaseOpDC(System.Drawing.Graphics p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -446,7 +444,6 @@ namespace SELVELOR
         internal bool BitBlt(System.Drawing.Graphics p0, object p1, object p2, object p3, object p4, object p5, object p6, object p7, object p8) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void EnableVScrollBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int FindOpenSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -480,7 +477,6 @@ namespace SELVELOR
         internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool HideControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool InSameTable(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void InsertCell(int p0, int p1, int p2, char p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsBreakChar(char p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsFirstTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -520,7 +516,6 @@ namespace SELVELOR
         internal void AutoSpellCheck(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ChangeLineTextStyle(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CloseCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void CopyCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal IntPtr CreatePen(System.Drawing.Pen p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DelCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -585,7 +580,6 @@ namespace SELVELOR
         internal void PreviewPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RecreateSections() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RemoveCell(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RepairTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ReposPageHdrFtr(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RestoreDC(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }

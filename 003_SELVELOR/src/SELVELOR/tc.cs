@@ -784,6 +784,7 @@ internal StrBlt init() { this = new StrBlt();  return this; }
             internal int LastLine;
             internal int ClPadFlags;
 internal StrCell init() { this = new StrCell(); BorderWidth = new int[32]; BorderColor = new System.Drawing.Color[21]; return this; }
+internal StrCell Copy() { StrCell c = this; if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (BorderColor != null) c.BorderColor = (System.Drawing.Color[])BorderColor.Clone(); return c; }
         }
 
         internal struct StrCellAux
