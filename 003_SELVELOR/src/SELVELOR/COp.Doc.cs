@@ -11,7 +11,7 @@ namespace SELVELOR
 
         internal bool PrintError(int code, string msg)
         {
-            System.Diagnostics.Debug.WriteLine("SELVELOR error " + code + ": " + msg);
+            System.Diagnostics.Debug.WriteLine("SELVELOR error " + code + ": " + msg); Console.Error.WriteLine("DBG SELVELOR error " + code + ": " + msg);
             return false;
         }
 
@@ -496,5 +496,20 @@ namespace SELVELOR
 
         // printer sizes follow the screen sizes: the control has no printer device of its own
         internal void XlateSizeForPrt(int pict) { }
+
+        // a style with the default font and no paragraph settings
+        internal tc.StrStyleId NewStyleId()
+        {
+            tc.StrStyleId s = new tc.StrStyleId();
+            s.TypeFace = e.TerArg.FontTypeFace;
+            s.TwipsSize = e.TerArg.PointSize * 20;
+            s.TextColor = tc.CLR_AUTO;
+            s.TextBkColor = tc.CLR_WHITE;
+            s.UlineColor = tc.CLR_AUTO;
+            s.ParaBkColor = tc.CLR_WHITE;
+            s.ParaBorderColor = tc.CLR_AUTO;
+            s.BasedOn = -1;
+            return s;
+        }
     }
 }

@@ -151,7 +151,7 @@ namespace SELVELOR
         internal const int ELFX_UNDERLINE = 256;
         internal const int ELFX_UPPER = 512;
         internal const int EXT_HTML_FLAGS = 1;
-        internal const int FFLAG_MASK = 1;
+        internal const int FFLAG_MASK = 1536;
         internal const int FPFLAGS_PICT = 1;
         internal const int GWL_STYLE = -16;
         internal const int MSG_STATUS_COLUMN = 1;
@@ -333,54 +333,54 @@ namespace SELVELOR
         internal tc.StrCell[] cell { get { return e.cell; } set { e.cell = value; } }
         internal int RtfInput { get { return e.RtfInput; } set { e.RtfInput = value; } }
         internal tc.StrTableStyle[] TblStyle { get { return e.TblStyle; } set { e.TblStyle = value; } }
-        internal int LANG_es_ES;
-        internal int XM2_CommentText;
-        internal int RTF2_CopyCharFlags;
+        internal const int LANG_es_ES = 3082;
+        internal const int XM2_CommentText = 4;
+        internal const int RTF2_CopyCharFlags = 268435456;
         internal tc.FlagWord RtfInHdrFtr { get { return e.RtfInHdrFtr; } set { e.RtfInHdrFtr = value; } }
         internal int TerFlags3 { get { return e.TerFlags3; } set { e.TerFlags3 = value; } }
         internal int TotalTblStyles { get { return e.TotalTblStyles; } set { e.TotalTblStyles = value; } }
-        internal int API_DeselectTerText;
-        internal int API_GetFontInfo;
-        internal int API_GetTerLine;
-        internal int API_SelectTerText;
-        internal int API_SetTerCursorPos;
-        internal int API_TerAbsToRowCol;
-        internal int API_TerCommand;
-        internal int API_TerDeleteBlock;
-        internal int API_TerGetCaretPos;
-        internal int API_TerGetCurFont;
-        internal int API_TerGetEffectiveFont;
-        internal int API_TerGetLine;
-        internal int API_TerGetParam;
-        internal int API_TerGetReadOnly;
-        internal int API_TerInsertText;
-        internal int API_TerLocateStyleChar;
-        internal int API_TerPixToTextPos;
-        internal int API_TerRowColToAbs;
-        internal int API_TerSearchReplace;
-        internal int API_TerTextPosToPix;
+        internal const int API_DeselectTerText = 1;
+        internal const int API_GetFontInfo = 2;
+        internal const int API_GetTerLine = 4;
+        internal const int API_SelectTerText = 8;
+        internal const int API_SetTerCursorPos = 16;
+        internal const int API_TerAbsToRowCol = 32;
+        internal const int API_TerCommand = 64;
+        internal const int API_TerDeleteBlock = 128;
+        internal const int API_TerGetCaretPos = 256;
+        internal const int API_TerGetCurFont = 512;
+        internal const int API_TerGetEffectiveFont = 1024;
+        internal const int API_TerGetLine = 2048;
+        internal const int API_TerGetParam = 4096;
+        internal const int API_TerGetReadOnly = 8192;
+        internal const int API_TerInsertText = 16384;
+        internal const int API_TerLocateStyleChar = 32768;
+        internal const int API_TerPixToTextPos = 65536;
+        internal const int API_TerRowColToAbs = 131072;
+        internal const int API_TerSearchReplace = 262144;
+        internal const int API_TerTextPosToPix = 524288;
         internal bool EndnoteAtSect { get { return e.EndnoteAtSect; } set { e.EndnoteAtSect = value; } }
         internal int FrmFeed;
-        internal int LANG_ar_SA;
-        internal int LANG_ru_RU;
+        internal const int LANG_ar_SA = 1025;
+        internal const int LANG_ru_RU = 1049;
         internal char ParaChar { get { return e.ParaChar; } set { e.ParaChar = value; } }
         internal System.Drawing.Printing.PaperKind PprKind { get { return e.PprKind; } set { e.PprKind = value; } }
         internal bool ProtectForm { get { return e.ProtectForm; } set { e.ProtectForm = value; } }
         internal bool ReformatTable { get { return e.ReformatTable; } set { e.ReformatTable = value; } }
-        internal int SDA_Normal;
-        internal int SGT_CharFmt;
-        internal int SGT_CharStyle;
+        internal const int SDA_Normal = 1;
+        internal const int SGT_CharFmt = 1;
+        internal const int SGT_CharStyle = 2;
         internal tc.StrTerArg TerArg { get { return e.TerArg; } set { e.TerArg = value; } }
         internal tc.StrFont[] TerFont { get { return e.TerFont; } set { e.TerFont = value; } }
         internal int TotalFonts { get { return e.TotalFonts; } set { e.TotalFonts = value; } }
-        internal int XM2_SdtCharFmt;
-        internal int XM2_SdtNewFont;
-        internal int XM2_TableCellMark;
-        internal int XMG_CharMask;
-        internal int XMG_ParaMark;
-        internal int XMG_StyleText;
-        internal int XMG_XmlStyle;
-        internal int XM_ParaMask;
+        internal const int XM2_SdtCharFmt = 2097152;
+        internal const int XM2_SdtNewFont = 4194304;
+        internal const int XM2_TableCellMark = 4096;
+        internal const int XMG_CharMask = 134217728;
+        internal const int XMG_ParaMark = 8;
+        internal const int XMG_StyleText = 65536;
+        internal const int XMG_XmlStyle = 512;
+        internal const int XM_ParaMask = 4;
         internal int RtlX(int p0, int p1, int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, char[] p4, int p5, int[] p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -567,7 +567,6 @@ namespace SELVELOR
         internal int MinTableLevel(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void MoveCharInfo(int p0, int p1, int p2, int p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int MultiByteToWideChar(int p0, byte[] p1, out string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal tc.StrStyleId NewStyleId() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void NextTextPos(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal ushort[] OpenCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }

@@ -1333,33 +1333,10 @@ internal StrRtfFont init() { this = new StrRtfFont();  return this; }
             internal int CellMargin;
             internal int FieldLevel;
             internal int ShapeId;
-            internal static class XmgActions {
-            internal const int InFld = 524288;
-            internal const int StyleSheet = 1048576;
-            internal const int XmgPPr = 2097152;
-            internal const int XmgPosOffset = 4194304;
-            internal const int XmgRPr = 8388608;
-            internal const int XmgShapeX = 16777216;
-            internal const int XmgShapeY = 33554432;
-            internal const int XmgStyleApp = 67108864;
-            internal const int XmgTable = 134217728;
-            internal const int XmlShapeText = 268435456;
-            internal const int XmlStyleName = 536870912;
-            }
-            internal static class XmgState2 {
-            internal const int AltRun = 131072;
-            internal const int FakeTbl = 262144;
-            internal const int InCellProp = 524288;
-            internal const int InRow = 1048576;
-            internal const int InRowProp = 2097152;
-            internal const int InTblGrid = 4194304;
-            internal const int NoteList = 8388608;
-            internal const int PgNum = 16777216;
-            internal const int SectionEnd = 33554432;
-            internal const int SendNodeText = 67108864;
-            internal const int TableContents = 134217728;
-            internal const int TblStyle = 268435456;
-            }
+            // bits of XmgFlags (and XmgTable of XmgFlags2) shared with the literal bits the DOCX reader tests
+            internal static class XmgActions { internal const int XmgRPr = 4; internal const int XmgPPr = 8; internal const int StyleSheet = 512; internal const int XmlStyleName = 1 << 10; internal const int XmgStyleApp = 1 << 20; internal const int InFld = 1 << 26; internal const int XmgShapeX = 1 << 27; internal const int XmgShapeY = 1 << 28; internal const int XmgPosOffset = 1 << 29; internal const int XmlShapeText = 1 << 30; internal const int XmgTable = 256; }
+            // bits of XmgFlags2
+            internal static class XmgState2 { internal const int InRow = 128; internal const int InRowProp = 512; internal const int InCellProp = 8192; internal const int TblStyle = 32768; internal const int InTblGrid = 1 << 12; internal const int SectionEnd = 1 << 16; internal const int SendNodeText = 1 << 25; internal const int AltRun = 1 << 30; internal const int FakeTbl = 1 << 29; internal const int NoteList = 1 << 2; internal const int PgNum = 1 << 3; internal const int TableContents = 1 << 4; }
             internal static class Actions {
             internal const int CharStyle = 16777216;
             internal const int NewParagraph = 33554432;
