@@ -511,5 +511,29 @@ namespace SELVELOR
             s.BasedOn = -1;
             return s;
         }
+
+        // a picture object made from an image: a font slot with the picture style bit (0x80);
+        // width and height 0 take the image's own size
+        internal int PictFromImage(Image image, int align, bool embed, string file)
+        {
+            int pict = FindOpenSlot();
+            e.TerFont[pict].style = 0x80;
+            e.TerFont[pict].image = image;
+            e.TerFont[pict].ImageType = image.RawFormat.Guid;
+            e.TerFont[pict].PictFile = file;
+            e.TerFont[pict].bmWidth = image.Width;
+            e.TerFont[pict].bmHeight = image.Height;
+            float dpiX = image.HorizontalResolution > 0 ? image.HorizontalResolution : 96;
+            float dpiY = image.VerticalResolution > 0 ? image.VerticalResolution : 96;
+            e.TerFont[pict].PictWidth = e.TerFont[pict].OrigPictWidth = (int)Math.Round(image.Width * 1440 / dpiX);
+            e.TerFont[pict].PictHeight = e.TerFont[pict].OrigPictHeight = (int)Math.Round(image.Height * 1440 / dpiY);
+            using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+            {
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                e.TerFont[pict].PictData = ms.ToArray();
+            }
+            SetPictSize(pict, 0, 0, true);
+            return pict;
+        }
     }
 }

@@ -141,15 +141,15 @@ namespace SELVELOR
         internal const int CMASK_EXPAND = 32;
         internal const int CMASK_SHADE = 64;
         internal const int ELFX_BOLDSTYLE = 1;
-        internal const int ELFX_DBLUNDERLINE = 2;
-        internal const int ELFX_HIDDEN = 4;
-        internal const int ELFX_ITALICSTYLE = 8;
-        internal const int ELFX_LOWER = 16;
-        internal const int ELFX_STRIKETHROUGH = 32;
-        internal const int ELFX_SUBSCRIPT = 64;
-        internal const int ELFX_SUPERSCRIPT = 128;
-        internal const int ELFX_UNDERLINE = 256;
-        internal const int ELFX_UPPER = 512;
+        internal const int ELFX_DBLUNDERLINE = 134217728;
+        internal const int ELFX_HIDDEN = 256;
+        internal const int ELFX_ITALICSTYLE = 2;
+        internal const int ELFX_LOWER = 268435456;
+        internal const int ELFX_STRIKETHROUGH = 8;
+        internal const int ELFX_SUBSCRIPT = 65536;
+        internal const int ELFX_SUPERSCRIPT = 131072;
+        internal const int ELFX_UNDERLINE = 4;
+        internal const int ELFX_UPPER = 262144;
         internal const int EXT_HTML_FLAGS = 1;
         internal const int FFLAG_MASK = 1536;
         internal const int FPFLAGS_PICT = 1;
@@ -178,7 +178,7 @@ namespace SELVELOR
         internal const int CMASK_POS = 4096;
         internal const int CMASK_SIZE = 8192;
         internal const int CMASK_ULINECOL = 16384;
-        internal const int ELFX_BORDER = 1024;
+        internal const int ELFX_BORDER = 1048576;
         internal const int FLAGS2_INLINE = 1;
         internal const int FPFLAGS_ABSCOL = 2;
         internal const int HTYP_NONE = 1;
@@ -448,7 +448,6 @@ namespace SELVELOR
         internal int GetstringField(string p0, int p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PictFromImage(System.Drawing.Image p0, int p1, bool p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RealizeControl(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RecreateFonts(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal string RemoveStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -816,7 +815,7 @@ namespace SELVELOR
 
         internal static class RtfXmlInputFile
         {
-            internal const int Footnote = 1;
+            internal const int Footnote = 10;
         }
 
         internal struct SIZE

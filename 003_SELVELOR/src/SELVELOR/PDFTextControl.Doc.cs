@@ -20,7 +20,7 @@ namespace SELVELOR
         private void InitTer()
         {
             ParaChar = (char)21;
-            CellChar = (char)14;
+            CellChar = (char)19;
             // the characters that end a line: paragraph, cell, row, section, page, column and line breaks
             BreakChars = new string(new char[] { ParaChar, CellChar, tc.TABLE_CHAR, tc.SECT_CHAR, tc.PAGE_CHAR, (char)0x16, (char)0x0F });
             DefLang = 1033;
@@ -69,6 +69,7 @@ namespace SELVELOR
             TerSect = new tc.StrSect[MaxSects];
             TerSect1 = new tc.StrSect1[MaxSects];
             TotalSects = 1;
+            TerSect[0].init();
             TerSect[0].InUse = true;
             TerSect[0].IsPortrait = true;
             TerSect[0].columns = 1;
