@@ -116,7 +116,7 @@ namespace SELVELOR
             if (e.text[line] == null) InitLine(line);
             tc.ClsLinePtr l = e.text[line];
             l.txt = ReAlloc(l.txt, NewLen);
-            if (l.fmt != null) l.fmt = ReAlloc(l.fmt, NewLen);
+            if (l.fmt != null) l.fmt = ReAlloc(l.fmt, NewLen + 1);
             l.len = NewLen;
         }
 
@@ -181,9 +181,10 @@ namespace SELVELOR
         internal void ExpandCfmt(int line)
         {
             tc.ClsLinePtr l = e.text[line];
-            if (l.fmt == null || l.fmt.Length < l.len)
+            if (l.fmt == null || l.fmt.Length < l.len + 1)
             {
-                ushort[] fmt = new ushort[Math.Max(l.len, 1)];
+                // one spare entry: loops over a line may look at the entry just past its end
+                ushort[] fmt = new ushort[l.len + 1];
                 for (int i = 0; i < fmt.Length; i++) fmt[i] = l.fmt != null && i < l.fmt.Length ? l.fmt[i] : l.UniFmt;
                 l.fmt = fmt;
             }
@@ -534,6 +535,84 @@ namespace SELVELOR
             }
             SetPictSize(pict, 0, 0, true);
             return pict;
+        }
+
+        // ---- DOCX writing: the current part's bytes are in rtf.ByteBuf up to rtf.BufIndex
+
+        internal bool PutXmlByte(object output, byte b)
+        {
+            tc.ClsRtfOut rtf = (tc.ClsRtfOut)output;
+            if (rtf.ByteBuf == null || rtf.BufIndex >= rtf.ByteBuf.Length)
+            {
+                rtf.BufLen = Math.Max(1024, rtf.BufIndex * 2);
+                rtf.ByteBuf = ReAlloc(rtf.ByteBuf, rtf.BufLen);
+            }
+            rtf.ByteBuf[rtf.BufIndex++] = b;
+            return true;
+        }
+
+        // the cell at a nesting level that holds a line (line >= 0) or a cell (-cell); 0 when none
+        internal int LevelCell(int level, int LineOrCell)
+        {
+            int cl = LineOrCell < 0 ? -LineOrCell : e.text[LineOrCell].cid;
+            while (cl > 0 && e.cell[cl].level > level)
+                cl = e.cell[cl].ParentCell;
+            return cl > 0 && e.cell[cl].level == level ? cl : 0;
+        }
+
+        // the nesting level of the cell holding a line; -1 outside tables
+        internal int TableLevel(int line)
+        {
+            int cl = e.text[line].cid;
+            return cl > 0 ? e.cell[cl].level : -1;
+        }
+
+        // whether a line ends in a paragraph, cell, row, section, page, column or line break
+        internal bool LineEndsInBreak(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            return l.len > 0 && lstrchr(e.BreakChars, l.txt[l.len - 1]);
+        }
+
+        // Joins the pieces the readers put in separate lines, so that each line runs up to its
+        // break character; lines of different cells or frames stay apart. The control keeps no
+        // page width of its own, so a paragraph is not split further into screen lines.
+        internal void WordWrap(int FirstLine, int count)
+        {
+            int last = Math.Min(e.TotalLines, FirstLine + count) - 1;
+            for (int i = Math.Max(FirstLine, 0); i <= last; i++)
+            {
+                int j = i;
+                while (j < last && !LineEndsInBreak(j) && e.text[j + 1].cid == e.text[i].cid && e.text[j + 1].fid == e.text[i].fid)
+                    j++;
+                if (j == i) continue;
+                int len = 0;
+                for (int k = i; k <= j; k++) len += e.text[k].len;
+                char[] txt = new char[len];
+                ushort[] fmt = new ushort[len + 1];
+                int pos = 0, flags = 0, flags2 = 0;
+                for (int k = i; k <= j; k++)
+                {
+                    tc.ClsLinePtr l = e.text[k];
+                    ushort[] cfmt = OpenCfmt(k);
+                    Array.Copy(l.txt, 0, txt, pos, l.len);
+                    Array.Copy(cfmt, 0, fmt, pos, l.len);
+                    pos += l.len;
+                    flags |= l.flags;
+                    flags2 |= l.flags2;
+                }
+                tc.ClsLinePtr first = e.text[i], end = e.text[j];
+                first.txt = txt;
+                first.fmt = fmt;
+                first.len = len;
+                first.flags = flags;
+                first.flags2 = flags2;
+                first.tabw = end.tabw;
+                first.pfmt = end.pfmt;
+                CompressCfmt(i);
+                MoveLineArrays(i + 1, j - i, 'D');
+                last -= j - i;
+            }
         }
     }
 }

@@ -240,7 +240,7 @@ namespace SELVELOR
         internal const int UNIFORM = 4;
         internal const int WM_KEYDOWN = 256;
         internal const int WM_MOUSEFIRST = 512;
-        internal const int XMLTYPE_RELS = 1;
+        internal const int XMLTYPE_RELS = 2;
         internal const int BSPILL_BOTTOM = 1;
         internal const int BSPILL_CHECKED = 2;
         internal const int BSPILL_LEFT = 4;
@@ -321,7 +321,7 @@ namespace SELVELOR
         internal const int WM_VSCROLL = 277;
         internal const int WS_CLIPCHILDREN = 33554432;
         internal const int WTG_SHAPEPROP = 1;
-        internal const int XMLTYPE_DOCUMENT = 2;
+        internal const int XMLTYPE_DOCUMENT = 1;
         internal PDFTextControl e;
         internal PDFTextControl mTER { get { return e; } }
         internal PDFTextControl TerDoc { get { return e; } }
@@ -392,7 +392,6 @@ namespace SELVELOR
         internal bool OpDCIsOpen(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSectionBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int LevelCell(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal System.Drawing.Color SetTextColor(System.Drawing.Graphics p0, System.Drawing.Color p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetDragObjectSlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LwrCharWidth(int p0, bool p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -408,7 +407,6 @@ namespace SELVELOR
         internal void ReleaseOpDC(System.Drawing.Graphics p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TerWrapWidth(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void TextOut(System.Drawing.Graphics p0, int p1, int p2, string p3, int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TableLevel(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void DeleteDragObjects(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int GetFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -454,7 +452,6 @@ namespace SELVELOR
         internal void RtlRect(ref COp.RECT p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void SaveUndo(int p0, int p1, int p2, int p3, char p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int TwipsToOrigScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void WordWrap(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool AdjustBlockForTable(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void AdjustBlockForTable(ref int p0, ref int p1, ref int p2, ref int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int ColToUnits(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -483,7 +480,6 @@ namespace SELVELOR
         internal bool IsLastTableRow(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsPartRow(bool p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool IsSameListOr(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool LineEndsInBreak(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal bool LineTo(IntPtr p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal int LineToUnits(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
@@ -491,7 +487,6 @@ namespace SELVELOR
         internal void OurSetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, System.Drawing.Color p1, System.Drawing.Point[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Polygon(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, System.Drawing.Point[] p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool PutXmlByte(object p0, byte p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void RefreshFrames(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void Repaginate(bool p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
         internal void ResetTerFlag4(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }

@@ -31,7 +31,7 @@ namespace SELVELOR
             TerArg = new tc.StrTerArg();
             TerArg.FontTypeFace = "Arial";
             TerArg.PointSize = 10;
-            TerArg.WordWrap = false;
+            TerArg.WordWrap = true;
 
             MaxFonts = 50;
             TerFont = new tc.StrFont[MaxFonts];

@@ -89,6 +89,7 @@ namespace SELVELOR
         }
         internal static FlagWord ResetUintFlag(ref FlagWord flags, long mask) { flags = flags & ~(FlagWord)mask; return flags; }
         internal static void ResetLongFlag(ref FlagWord flags, long mask) { flags = flags & ~(FlagWord)mask; }
+        internal const int MaxTableCols = 64;
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
         internal const int RWF_ROW_EXISTS = 1;
@@ -424,7 +425,6 @@ namespace SELVELOR
         internal const int XMO_FLAG_CUSTOM_XML_FIELD = 2;
         internal const int XMO_FLAG_CUSTOM_XML_RUN = 4;
         internal static bool OSCanRotate;
-        internal static int MaxTableCols;
         internal static int DefPaperCount;
         internal static int[] DefPaperHeight;
         internal static System.Drawing.Printing.PaperKind[] DefPaperKind;
@@ -1816,10 +1816,10 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
         internal static class XmlBufType2
         {
             internal const int XmlBufMainDoc = 1;
-            internal const int XmlBufFootnote = 2;
-            internal const int XmlBufEndnote = 4;
-            internal const int XmlBufRelationship = 8;
-            internal const int XmlBufAppProps = 16;
+            internal const int XmlBufFootnote = 4;
+            internal const int XmlBufEndnote = 5;
+            internal const int XmlBufRelationship = 2;
+            internal const int XmlBufAppProps = 6;
         }
 
         internal static class tagFileFlags
@@ -1892,9 +1892,9 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
 
         internal static class tagWordLoc
         {
-            internal const int HDRLEFT = 1;
-            internal const int FTRLEFT = 2;
-            internal const int XLISTBULLET = 4;
+            internal const int HDRLEFT = 9;
+            internal const int FTRLEFT = 10;
+            internal const int XLISTBULLET = 11;
         }
 
         internal static class tagXmoFlag
