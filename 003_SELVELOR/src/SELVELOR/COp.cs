@@ -688,12 +688,12 @@ namespace SELVELOR
 
         internal static class LI
         {
-            internal const int TABLEEND = 1;
+            internal const int TABLEEND = 32;
             internal const int SECTEND = 2;
-            internal const int PARAEND = 4;
-            internal const int CELLEND = 8;
-            internal const int ENDTABLE = 16;
-            internal const int FORMATSUCCESS = 32;
+            internal const int PARAEND = 1;
+            internal const int CELLEND = 16;
+            internal const int ENDTABLE = 2;
+            internal const int FORMATSUCCESS = 536870912;
         }
 
         internal static class ListFlags
@@ -859,9 +859,9 @@ namespace SELVELOR
 
         internal static class TabWidthType
         {
-            internal const int TABW_HARD_EOC = 1;
-            internal const int TABW_FIELD = 2;
-            internal const int TABW_HARD_EOP = 4;
+            internal const int TABW_HARD_EOC = 16;
+            internal const int TABW_FIELD = 64;
+            internal const int TABW_HARD_EOP = 32;
         }
 
         internal static class TableFlags

@@ -440,7 +440,7 @@ namespace SELVELOR
 			string TagName,
 			string AttribName,
 			bool val,
-			bool EndTag = true)
+			bool EndTag = false)
 		{
 
 			//  Generate the relevant tag.  
@@ -481,7 +481,7 @@ namespace SELVELOR
 			string TagName,
 			string AttribName,
 			int val,
-			bool EndTag = true)
+			bool EndTag = false)
 		{
 
 			//  Generate the relevant tag.  
@@ -511,7 +511,7 @@ namespace SELVELOR
 			string TagName,
 			string AttribName,
 			string val,
-			bool EndTag = true)
+			bool EndTag = false)
 		{
 			//  Generate the relevant tag.  
 			string str = "";

@@ -218,12 +218,12 @@ namespace SELVELOR
 					if(OpenXmlBlock(rtf, "w:ffData")) {				// form data
 						if(field_code != null) {
 							String name = GetStringField(field_code, 1, '|');
-							WriteXmlTagStr(rtf, "w:name", "w:val", name);
+							WriteXmlTagStr(rtf, "w:name", "w:val", name, true);
 						} else if(field_form != null) {
-							WriteXmlTagStr(rtf, "w:name", "w:val", field_form.name);
+							WriteXmlTagStr(rtf, "w:name", "w:val", field_form.name, true);
 						}
-						WriteXmlTagBool(rtf, "w:enabled", "", true);
-						WriteXmlTagInt(rtf, "w:calcOnExit", "w:val", 0);
+						WriteXmlTagBool(rtf, "w:enabled", "", true, true);
+						WriteXmlTagInt(rtf, "w:calcOnExit", "w:val", 0, true);
 						if(field_id == TER_FIELD_FORMTEXT  &&  OpenXmlBlock(rtf, "w:textInput")) {
 							String	max_len;
 
@@ -231,14 +231,14 @@ namespace SELVELOR
 							// field code, and the name from the second. field_code may be null
 							// only when a form object supplies the name.
 							max_len = GetStringField(field_code, 0, '|');
-							WriteXmlTagInt(rtf, "w:maxLength", "w:val", ToInt(max_len));
+							WriteXmlTagInt(rtf, "w:maxLength", "w:val", ToInt(max_len), true);
 							CloseXmlBlock(rtf, "w:textInput");
 						}
 						if(field_id == TER_FIELD_FORMCHECK  &&  OpenXmlBlock(rtf, "w:checkBox")) {
 						CheckBox		chkbox = (CheckBox)e.TerFont[RunFont].ctl;
 
-							WriteXmlTagBool(rtf, "w:checked", "w:val", chkbox.Checked);
-							WriteXmlTagBool(rtf, "w:sizeAuto", "w:val", true);
+							WriteXmlTagBool(rtf, "w:checked", "w:val", chkbox.Checked, true);
+							WriteXmlTagBool(rtf, "w:sizeAuto", "w:val", true, true);
 							CloseXmlBlock(rtf, "w:checkBox");
 						}
 						if(field_id == TER_FIELD_FORMDDLIST  &&  OpenXmlBlock(rtf, "w:ddList")) {
@@ -246,7 +246,7 @@ namespace SELVELOR
 							ComboBox	combo = (ComboBox)(e.TerFont[RunFont].ctl);
 
 								int		sel_idx = combo.SelectedIndex;
-								WriteXmlTagInt(rtf, "w:result", "w:val", sel_idx);
+								WriteXmlTagInt(rtf, "w:result", "w:val", sel_idx, true);
 
 								int		idx, count = combo.Items.Count;
 								String	str;
@@ -256,7 +256,7 @@ namespace SELVELOR
 									// empty.
 									if(str == "")			// empty strings are illegal
 										str = " ";
-									WriteXmlTagStr(rtf, "w:listEntry", "w:val", str);
+									WriteXmlTagStr(rtf, "w:listEntry", "w:val", str, true);
 								}
 							}
 							CloseXmlBlock(rtf, "w:ddList");
@@ -272,7 +272,7 @@ namespace SELVELOR
 
 					WriteXmlTagStr(rtf, "w:fldChar", "w:fldCharType", "begin", !is_hidden);
 					if(is_hidden)
-						WriteXmlTagInt(rtf, "", "w:fldLock", 1);
+						WriteXmlTagInt(rtf, "", "w:fldLock", 1, true);
 					emit_run = true;
 					break;
 			}
@@ -340,8 +340,8 @@ namespace SELVELOR
 					// plain text.
 					if(OpenXmlBlock(rtf, "w:r")) {
 						if(rtf.FieldStatus == XMOFLD_INST)
-							WriteXmlTagStr(rtf, "w:fldChar", "w:fldCharType", "separate");
-						WriteXmlTagStr(rtf, "w:fldChar", "w:fldCharType", "end");
+							WriteXmlTagStr(rtf, "w:fldChar", "w:fldCharType", "separate", true);
+						WriteXmlTagStr(rtf, "w:fldChar", "w:fldCharType", "end", true);
 						rtf.FieldStatus = 0;
 						rtf.FieldId = 0;
 						rtf.FieldCode = null;
