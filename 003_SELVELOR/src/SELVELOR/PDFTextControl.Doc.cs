@@ -42,12 +42,11 @@ namespace SELVELOR
             TerFont[0].TextColor = TextDefColor;
             TerFont[0].TextBkColor = tc.CLR_WHITE;
             TerFont[0].UlineColor = tc.CLR_AUTO;
-            TerFont[0].ParaStyId = 1;
+            TerFont[0].ParaStyId = 0;
             TerFont[0].CharStyId = 1;
 
             PfmtId = new tc.StrPfmt[50];
             TotalPfmts = 1;
-            PfmtId[0].StyId = 1;
             TerTab = new tc.StrTab[20];
             TerTab[0].init();
             TerBlt = new tc.StrBlt[20];
@@ -61,8 +60,8 @@ namespace SELVELOR
                 StyleId[i].TwipsSize = TerArg.PointSize * 20;
                 StyleId[i].TextColor = tc.CLR_AUTO;
                 StyleId[i].TextBkColor = tc.CLR_WHITE;
-                StyleId[i].name = i == 0 ? "Default Paragraph Font" : "Normal";
-                StyleId[i].type = i == 0 ? tc.STY_CHAR : tc.STY_PARA;
+                StyleId[i].name = i == 0 ? "Normal" : "Default Paragraph Font";
+                StyleId[i].type = i == 0 ? tc.STY_PARA : tc.STY_CHAR;
             }
 
             MaxSects = 10;
