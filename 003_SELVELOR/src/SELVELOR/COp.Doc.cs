@@ -11,7 +11,7 @@ namespace SELVELOR
 
         internal bool PrintError(int code, string msg)
         {
-            System.Diagnostics.Debug.WriteLine("SELVELOR error " + code + ": " + msg); Console.Error.WriteLine("DBG SELVELOR error " + code + ": " + msg);
+            System.Diagnostics.Debug.WriteLine("SELVELOR error " + code + ": " + msg);
             return false;
         }
 
