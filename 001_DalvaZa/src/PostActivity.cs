@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
 using System.Net.NetworkInformation;
-using BrasatiaDownload;
-using BrasatiaDownload.Core;
-using BrasatiaDownload.Core.Extensions;
-using BrasatiaDownload.Extension.Protocols;
-using BrasatiaDownload.Ext.Protocols;
+using WebtelDownload;
+using WebtelDownload.Core;
+using WebtelDownload.Core.Extensions;
+using WebtelDownload.Extension.Protocols;
+using WebtelDownload.Ext.Protocols;
+using ResourceLocation = WebtelDownload.Core.ResourceLocation;
 
 namespace DalvaZa {
     public class PostActivity {

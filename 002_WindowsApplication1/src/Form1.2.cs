@@ -5,7 +5,6 @@ using System.Data.OleDb;
 using System.Collections.Generic;
 using WebtelDownload;
 using WebtelDownload.Core;
-using WebtelDownload.Core.Handlers;
 
 using MySql.Data.MySqlClient;
 using WebtelDownload.Core.Extensions;
@@ -365,7 +364,7 @@ namespace WindowsApplication1
 						string usrname = "";
 						string pass = "";
 						string domains = "";
-						frmAssessmentStatus.Reg(Application.StartupPath, ref prxy, ref pport, ref usrname, ref pass, ref domains);
+						cls_static.getproxySetting(Application.StartupPath, ref prxy, ref pport, ref usrname, ref pass, ref domains);
 						if (prxy.Trim().Length > 0)
 						{
 							WebProxy ProxyServer = new WebProxy("http://" + prxy + (pport > 0 ? ":" + pport.ToString() : ""), true);
@@ -548,7 +547,7 @@ namespace WindowsApplication1
 			string rpass = "";
 			try
 			{
-				frmAssessmentStatus.Reg(Application.StartupPath, ref rdata, ref rport, ref rname, ref rpass);
+				cls_static.getproxySetting(Application.StartupPath, ref rdata, ref rport, ref rname, ref rpass);
 				WebtelDownload.Ext.Protocols.ProxyLAN proxyLan = new WebtelDownload.Ext.Protocols.ProxyLAN();
 				if (rdata.Length > 0 & rport > 0)
 				{

@@ -329,7 +329,7 @@ namespace WindowsApplication1
         {
             bool r = ConfigValues.zx(10480) != 0;
             string T = StringTable.aan(21735);
-            Holder391.azf(StringTable.aan(21760));
+            cls_static.WriteLog(StringTable.aan(21760));
             Ping s = new Ping();
             try
             {
@@ -345,7 +345,7 @@ namespace WindowsApplication1
             {
                 r = ConfigValues.zx(10492) != 0;
             }
-            Holder391.azf(StringTable.aan(21785) + r.ToString());
+            cls_static.WriteLog(StringTable.aan(21785) + r.ToString());
             if (r == false)
             {
                 try
@@ -376,7 +376,7 @@ namespace WindowsApplication1
                         string proxyPassword = "";
                         // The proxy settings are read by reference and start as empty values. When
                         // nothing is found, the reset branch below runs.
-                        Holder096.bcf(Application.StartupPath, ref proxyHost, ref proxyPort, ref proxyUser, ref proxyPassword);
+                        cls_static.getproxySetting(Application.StartupPath, ref proxyHost, ref proxyPort, ref proxyUser, ref proxyPassword);
                         ProxyLAN proxy = new ProxyLAN();
                         // The single & evaluates both comparisons. Both operands are plain
                         // comparisons, so this behaves like && here. A proxy is set only when both
@@ -389,7 +389,7 @@ namespace WindowsApplication1
                         {
                             proxy.ResetProxy();
                         }
-                        Holder391.azf(StringTable.aan(21878));
+                        cls_static.WriteLog(StringTable.aan(21878));
                         // Set again here so the download uses the same protocol even if something
                         // changed it after the first assignment.
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -423,11 +423,11 @@ namespace WindowsApplication1
                                 break;
                             }
                         } while (!((int)downloader.State == ConfigValues.zx(10564) | (int)downloader.State == ConfigValues.zx(10568)));
-                        Holder391.azf(StringTable.aan(22006));
+                        cls_static.WriteLog(StringTable.aan(22006));
                     }
                     catch (Exception ex)
                     {
-                        Holder391.azf(StringTable.aan(22049) + ex.Message);
+                        cls_static.WriteLog(StringTable.aan(22049) + ex.Message);
                     }
                     // Forces a collection before the file check below.
                     System.GC.Collect();
@@ -441,15 +441,15 @@ namespace WindowsApplication1
                     {
                         r = ConfigValues.zx(10576) != 0;
                     }
-                    Holder391.azf(StringTable.aan(22092) + r.ToString());
+                    cls_static.WriteLog(StringTable.aan(22092) + r.ToString());
                 }
                 catch (Exception ex)
                 {
-                    Holder391.azf(StringTable.aan(22137) + ex.Message);
+                    cls_static.WriteLog(StringTable.aan(22137) + ex.Message);
                     r = ConfigValues.zx(10580) != 0;
                 }
             }
-            Holder391.azf(StringTable.aan(22190) + r.ToString());
+            cls_static.WriteLog(StringTable.aan(22190) + r.ToString());
             return r;
         }
         #endregion

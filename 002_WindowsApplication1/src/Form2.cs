@@ -13,33 +13,33 @@ namespace WindowsApplication1
 
         private void button2_Click(object sender, EventArgs e)
         {
-            cf.cfs.killAllPre();
+            cls_static.closeadp();
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
             // The file's presence records trial use; on later starts Form2_Load finds it and opens
-            // Form3 directly.
+            // Form1 directly.
             FileStream fs = File.Create(Application.StartupPath + @"\register.txt");
 
             this.Hide();
 
-            DialogResult Result = new Form3().ShowDialog();
+            DialogResult Result = new Form1().ShowDialog();
 
-            cf.cfs.killAllPre();
+            cls_static.closeadp();
             Environment.Exit(0);
         }
 
         private void Form2_Load(object sender, EventArgs e)
         {
-            // Once the file exists this prompt never shows; the process ends as soon as Form3
+            // Once the file exists this prompt never shows; the process ends as soon as Form1
             // closes.
             if (File.Exists(Application.StartupPath + @"\register.txt"))
             {
                 this.Hide();
-                DialogResult Result = new Form3().ShowDialog();
+                DialogResult Result = new Form1().ShowDialog();
 
-                cf.cfs.killAllPre();
+                cls_static.closeadp();
                 Environment.Exit(0);
             }
         }

@@ -27,7 +27,7 @@ public static partial class cls_static
 		try
 		{						 
 
-            Holder391.LogTextFile("Validating PAN:  " + pan);
+            cls_static.WriteLog("Validating PAN:  " + pan);
             // ServicePointManager is process-wide, so this change affects every later request in
             // the application. POST bodies go out without waiting for a 100-continue reply.
             System.Net.ServicePointManager.Expect100Continue = false;
@@ -61,7 +61,7 @@ public static partial class cls_static
             string proxydomain = "";
             // Empty proxy settings leave the request on the system default proxy. proxyPort starts
             // at 80 if nothing is read.
-            Holder389.ReadProxyInfo(System.Windows.Forms.Application.StartupPath, ref proxyIP, ref proxyPort, ref proxyuserid, ref proxypassword, ref proxydomain);
+            cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyIP, ref proxyPort, ref proxyuserid, ref proxypassword, ref proxydomain);
             if (proxyIP.Trim().Length > 0)
             {
                String urlOfWebProxy = "http://" + proxyIP.ToString() + (proxyPort > 0 ? ":" + proxyPort.ToString() : "");
@@ -90,7 +90,7 @@ public static partial class cls_static
                 // This is the first of five page loads. Each retry below waits 3 s, reuses the
                 // same cookie container and rebuilds the proxy.
                 webResponse = (System.Net.HttpWebResponse)request.GetResponse();
-                Holder391.LogTextFile("CSO Cookies (20 printed by .Net framework): AFTER 1st REQUEST " + pan);
+                cls_static.WriteLog("CSO Cookies (20 printed by .Net framework): AFTER 1st REQUEST " + pan);
             }
             catch (System.Exception ex)
             {
@@ -247,7 +247,7 @@ public static partial class cls_static
             // outer catch ends the call with retry false.
             System.IO.StreamReader responseReader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-            Holder391.LogTextFile("CSO Cookies (21 on webResponse.GetResponseStream() " + pan);
+            cls_static.WriteLog("CSO Cookies (21 on webResponse.GetResponseStream() " + pan);
             string responseData = responseReader.ReadToEnd();
 
             // The file is appended, not replaced, so one file per PAN grows across calls. The Logs
@@ -264,7 +264,7 @@ public static partial class cls_static
             }
 
 
-            Holder391.LogTextFile("CSO Cookies aFTER 22 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 22 " + pan);
             responseReader.Close();
 
             // These rereads run only when a body of at least 5000 characters trims to nothing.
@@ -293,7 +293,7 @@ public static partial class cls_static
 
                 responseReader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-                Holder391.LogTextFile("CSO Cookies aFTER 22 - Try 2 " + pan);
+                cls_static.WriteLog("CSO Cookies aFTER 22 - Try 2 " + pan);
                 responseData = responseReader.ReadToEnd();
 
                 responseReader.Close();
@@ -305,7 +305,7 @@ public static partial class cls_static
 
                 responseReader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-                Holder391.LogTextFile("CSO Cookies aFTER 23 - Try 3 " + pan);
+                cls_static.WriteLog("CSO Cookies aFTER 23 - Try 3 " + pan);
                 responseData = responseReader.ReadToEnd();
 
                 responseReader.Close();
@@ -317,7 +317,7 @@ public static partial class cls_static
 
                 responseReader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-                Holder391.LogTextFile("CSO Cookies aFTER 24 - Try 4 " + pan);
+                cls_static.WriteLog("CSO Cookies aFTER 24 - Try 4 " + pan);
                 responseData = responseReader.ReadToEnd();
 
                 responseReader.Close();
@@ -329,13 +329,13 @@ public static partial class cls_static
 
                 responseReader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-                Holder391.LogTextFile("CSO Cookies aFTER 25 - Try 5 " + pan);
+                cls_static.WriteLog("CSO Cookies aFTER 25 - Try 5 " + pan);
                 responseData = responseReader.ReadToEnd();
 
                 responseReader.Close();
             }
 
-            Holder391.LogTextFile("CSO Cookies aFTER 24 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 24 " + pan);
 			
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
 			
@@ -355,7 +355,7 @@ public static partial class cls_static
             // and the outer catch returns false with retry false.
             string viewstate_value = doc.GetElementbyId("__VIEWSTATE").Attributes["value"].Value;
 
-            Holder391.LogTextFile("CSO Cookies aFTER 25 " + pan + "             view_state_value for pan verification process (1st attempt) MAY BE EMPTY STRING: " + viewstate_value);
+            cls_static.WriteLog("CSO Cookies aFTER 25 " + pan + "             view_state_value for pan verification process (1st attempt) MAY BE EMPTY STRING: " + viewstate_value);
             // Each reload waits 5 s first. Four reloads add at least 20 s before the number is
             // posted.
             if (viewstate_value.Trim().Length == 0)
@@ -514,7 +514,7 @@ public static partial class cls_static
             }
 
 			
-            Holder391.LogTextFile("CSO Cookies aFTER 26 " + pan + "             view_state_value for pan verification process AFTER 2nd set of tries: " + viewstate_value);
+            cls_static.WriteLog("CSO Cookies aFTER 26 " + pan + "             view_state_value for pan verification process AFTER 2nd set of tries: " + viewstate_value);
             
             // retval is available, now extract all the data for post-back...
             if (viewstate_value.Trim().Length == 0)
@@ -529,7 +529,7 @@ public static partial class cls_static
             string field_viewstateEncrypted = "__VIEWSTATEENCRYPTED";
             string field_eventValidation = "__EVENTVALIDATION";
 
-            Holder391.LogTextFile("CSO Cookies aFTER 27 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 27 " + pan);
             string pan_no = pan;
             // The fourth character selects the category. A pan shorter than 4 characters throws
             // ArgumentOutOfRangeException, which the outer catch turns into a false return with
@@ -551,10 +551,10 @@ public static partial class cls_static
                 pan_surname_code = pan_category;
             }
 
-            Holder391.LogTextFile("CSO Cookies aFTER 28 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 28 " + pan);
             string post_backData = getPostBackDataForPANcardNumberVerification(viewstate_value, pan_no.ToUpper(), pan_doc_code, "", "", pan_surname_code);
 
-            Holder391.LogTextFile("CSO Cookies aFTER 29 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 29 " + pan);
 
             // The flag is a fixed "TRUE", so every post below passes true.
             string onlinePAN_CSO_send_receive= "TRUE";
@@ -572,7 +572,7 @@ public static partial class cls_static
 				param[2]= "XXXXXXXXXXXXXXXXXXXXXXXXXXXXXX";
 				param[3]=responseData.Length;
 				
-				Holder391.LogTextFile(String.Concat(param));
+				cls_static.WriteLog(String.Concat(param));
 				
 			}
 			catch
@@ -612,7 +612,7 @@ public static partial class cls_static
             doc = new HtmlAgilityPack.HtmlDocument();
             doc.LoadHtml(responseData);
 
-            Holder391.LogTextFile("CSO Cookies aFTER 30 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 30 " + pan);
 
             // The response to the number post goes to a separate file per PAN.
             System.IO.File.AppendAllText(System.Windows.Forms.Application.StartupPath + @"\Logs\" + pan + "_pancard_response_final_post.html", responseData);
@@ -646,7 +646,7 @@ public static partial class cls_static
                 // it is either company (C) or firm (F) category...
                 viewstate_value = doc.GetElementbyId("ctl00_ContentComp_txtRegName").Attributes["value"].Value;
             }
-            Holder391.LogTextFile("CSO Cookies aFTER 31 " + pan + "             view_state_value for pan verification process: " + viewstate_value);
+            cls_static.WriteLog("CSO Cookies aFTER 31 " + pan + "             view_state_value for pan verification process: " + viewstate_value);
 
             // The post is repeated up to twice, 5 s apart, while the category's name field is
             // blank.
@@ -735,7 +735,7 @@ public static partial class cls_static
 			responseData="";
             try
             {
-                Holder391.LogTextFile("CSO Cookies aFTER 32 " + pan + " pan_category retrieved:" + pan_category);
+                cls_static.WriteLog("CSO Cookies aFTER 32 " + pan + " pan_category retrieved:" + pan_category);
 
                 if (pan_category == "I")
                 {
@@ -764,7 +764,7 @@ public static partial class cls_static
 						// name for the event-validation field.
 						responseData = HttpPoster.PostAndGetResponsePage(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"], Convert.ToString(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"]), onlinePAN_CSO_send_receive == "TRUE" ? true : false, "incometaxindiaefiling.gov.in", cookies, field_viewstate, "", "__EVENTVALIDATION", viewstate_value, data, new string[] { });
 
-                    Holder391.LogTextFile("CSO Cookies aFTER 33 (" + responseData.Length + ") " + pan);
+                    cls_static.WriteLog("CSO Cookies aFTER 33 (" + responseData.Length + ") " + pan);
                     // An empty answer is re-posted up to five times, 5 s apart.
                     if (responseData.Length == 0)
                     {
@@ -839,7 +839,7 @@ public static partial class cls_static
                     }
 
 
-                    Holder391.LogTextFile("CSO Cookies aFTER 34 " + pan);
+                    cls_static.WriteLog("CSO Cookies aFTER 34 " + pan);
 
                     responseData = HttpPoster.PostAndGetResponsePage(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"], Convert.ToString(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"]), onlinePAN_CSO_send_receive == "TRUE" ? true : false, "incometaxindiaefiling.gov.in", cookies, field_viewstate, "", "__EVENTVALIDATION", viewstate_value, data1, new string[] { });
 
@@ -885,7 +885,7 @@ public static partial class cls_static
                 return false;
             }
 
-            Holder391.LogTextFile("CSO Cookies aFTER 35 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 35 " + pan);
 			
 
             // Only these six fixed phrases count as an answer from the portal. Any one of them
@@ -907,7 +907,7 @@ public static partial class cls_static
                                  // characters.
                                  if (!responseData.Contains("PAN is inoperative as he/ she has been specified as a “specified person” under sub-section (2) of section 206AB of the Income-tax Act"))
                                 { 
-                                Holder391.LogTextFile("CSO Cookies aFTER 36 " + pan);
+                                cls_static.WriteLog("CSO Cookies aFTER 36 " + pan);
                                 // The dialog is modal and holds this thread until dismissed. It
                                 // shows the whole response so that an unrecognised answer can be
                                 // seen.
@@ -924,7 +924,7 @@ public static partial class cls_static
                 }
             }
 
-            Holder391.LogTextFile("CSO Cookies aFTER 37 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 37 " + pan);
 
 
             // By now the body has passed the 5000-character check, so retry is false unless it was
@@ -939,7 +939,7 @@ public static partial class cls_static
             }
 
 
-            Holder391.LogTextFile("CSO Cookies aFTER 38 " + pan);
+            cls_static.WriteLog("CSO Cookies aFTER 38 " + pan);
             return true;
 
 		}

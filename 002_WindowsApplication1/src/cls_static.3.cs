@@ -49,7 +49,7 @@ namespace WindowsApplication1
                         + StringTable.Get(7267) + HttpUtility.UrlEncode(password)
                         + StringTable.Get(7292) + str_tan
                         + StringTable.Get(7313) + captcha;
-                    Holder391.Write(StringTable.Get(7336));
+                    cls_static.WriteLog(StringTable.Get(7336));
                     string[] loginHeaders = new string[]
                     {
                         StringTable.Get(7456),
@@ -73,7 +73,7 @@ namespace WindowsApplication1
                         StringTable.Get(8015),
                         StringTable.Get(8044)
                     };
-                    response = Holder390.Request(StringTable.Get(7363), StringTable.Get(3794), ConfigValues.Get(3832) != 0, "", cookies, requestSetting1, requestSetting2, StringTable.Get(3493), postData, loginHeaders);
+                    response = cls_static.GetResponseForTraces(StringTable.Get(7363), StringTable.Get(3794), ConfigValues.Get(3832) != 0, "", cookies, requestSetting1, requestSetting2, StringTable.Get(3493), postData, loginHeaders);
                     if (response.Length <= ConfigValues.Get(3920))
                     {
                         retry = ConfigValues.Get(3924) != 0;
@@ -90,7 +90,7 @@ namespace WindowsApplication1
                 }
                 traceReset += ConfigValues.Get(3940);
 
-                response = Holder390.Request(StringTable.Get(8049), StringTable.Get(8148), ConfigValues.Get(3944) != 0, StringTable.Get(8049), cookies, requestSetting1, requestSetting2, StringTable.Get(3493), "", new string[ConfigValues.Get(3948)]);
+                response = cls_static.GetResponseForTraces(StringTable.Get(8049), StringTable.Get(8148), ConfigValues.Get(3944) != 0, StringTable.Get(8049), cookies, requestSetting1, requestSetting2, StringTable.Get(3493), "", new string[ConfigValues.Get(3948)]);
                 // The landing-page response is the only way out of the loop to the lookup. Every
                 // other outcome either returns early or clears the captcha and login flag so the
                 // next pass logs in again with a freshly typed captcha.
@@ -134,7 +134,7 @@ namespace WindowsApplication1
             // method.
             postData = StringTable.Get(8649) + pan.Trim() + StringTable.Get(8670)
                 + HttpUtility.UrlEncode(page.GetElementbyId(StringTable.Get(8818)).Attributes[StringTable.Get(3078)].Value);
-            response = Holder390.Request(StringTable.Get(8049), StringTable.Get(8861), ConfigValues.Get(3980) != 0, StringTable.Get(8049), cookies, requestSetting1, requestSetting2, StringTable.Get(3493), postData, new string[ConfigValues.Get(3984)]);
+            response = cls_static.GetResponseForTraces(StringTable.Get(8049), StringTable.Get(8861), ConfigValues.Get(3980) != 0, StringTable.Get(8049), cookies, requestSetting1, requestSetting2, StringTable.Get(3493), postData, new string[ConfigValues.Get(3984)]);
             // LastUrl is assumed to be set by the request helper to the URL finally reached.
             // Landing on this URL ends the session and blocks further calls, the same way a
             // declined login does.
@@ -237,7 +237,7 @@ namespace WindowsApplication1
                 string proxyUser = "";
                 string proxyPassword = "";
                 string proxyDomain = "";
-                Holder389.ReadProxySettings(Application.StartupPath, ref proxyHost, ref proxyPort, ref proxyUser, ref proxyPassword, ref proxyDomain);
+                cls_static.getproxySetting(Application.StartupPath, ref proxyHost, ref proxyPort, ref proxyUser, ref proxyPassword, ref proxyDomain);
                 // A proxy is applied only when a host was read. If the port is at or below the
                 // threshold, it is left out of the address, so the scheme's default port is used.
                 if (proxyHost.Trim().Length > ConfigValues.Get(4092))
@@ -262,11 +262,11 @@ namespace WindowsApplication1
                 // Convert.ToInt16 throws on a non-numeric status. The outer catch logs that, and
                 // the record is then not sent.
                 ActivityRecorder.Record(service, pan, name, Convert.ToInt16(status));
-                Holder391.Write(StringTable.Get(9392) + pan + StringTable.Get(9453) + name + StringTable.Get(9466) + status);
+                cls_static.WriteLog(StringTable.Get(9392) + pan + StringTable.Get(9453) + name + StringTable.Get(9466) + status);
             }
             catch (Exception ex)
             {
-                Holder391.Write(StringTable.Get(9489) + ex.Message.ToString());
+                cls_static.WriteLog(StringTable.Get(9489) + ex.Message.ToString());
             }
         }
 
@@ -280,9 +280,9 @@ namespace WindowsApplication1
             try
             {
                 DataSet result = new DataSet();
-                string provider = DatabaseSettings.GetProvider();
-                Holder391.Write(StringTable.Get(9564) + provider);
-                result = DataAccess.GetDataSet(StringTable.Get(9631), StringTable.Get(9680));
+                string provider = cls_static.GetTDSType();
+                cls_static.WriteLog(StringTable.Get(9564) + provider);
+                result = cls_static.GetDataSet(StringTable.Get(9631), StringTable.Get(9680));
                 if (result != null && result.Tables.Count > ConfigValues.Get(4140))
                 {
                     available = ConfigValues.Get(4144) != 0;
@@ -290,7 +290,7 @@ namespace WindowsApplication1
             }
             catch (Exception ex)
             {
-                Holder391.Write(StringTable.Get(9695) + ex.Message);
+                cls_static.WriteLog(StringTable.Get(9695) + ex.Message);
             }
             return available;
         }
@@ -302,18 +302,18 @@ namespace WindowsApplication1
         /// </summary>
         public static void getTracesdetails(string path, ref string uname, ref string pwd, string TAN_No, string FYear)
         {
-            if (Holder016.IsDatabaseMode())
+            if (isTDSDatabaseAvailable())
             {
                 DataSet result = new DataSet();
-                string provider = DatabaseSettings.GetProvider();
-                Holder391.Write(StringTable.Get(9762) + provider);
-                result = DataAccess.GetDataSet(StringTable.Get(9783) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
+                string provider = cls_static.GetTDSType();
+                cls_static.WriteLog(StringTable.Get(9762) + provider);
+                result = cls_static.GetDataSet(StringTable.Get(9783) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
                 // result.Tables is read before the null check below, so a null DataSet would throw
                 // here rather than fall through to the fallback.
-                Holder391.Write(StringTable.Get(9876) + result.Tables.Count);
+                cls_static.WriteLog(StringTable.Get(9876) + result.Tables.Count);
                 if (result.Tables.Count > ConfigValues.Get(4148))
                 {
-                    Holder391.Write(StringTable.Get(9949) + result.Tables[ConfigValues.Get(4152)].Rows.Count);
+                    cls_static.WriteLog(StringTable.Get(9949) + result.Tables[ConfigValues.Get(4152)].Rows.Count);
                 }
 
                 if (result == null || result.Tables.Count == 0 || result.Tables[ConfigValues.Get(4156)].Rows.Count == 0)
@@ -322,18 +322,18 @@ namespace WindowsApplication1
                     // is part of the filter; for the other, only the TAN is used.
                     if (provider == StringTable.Get(10038))
                     {
-                        result = DataAccess.GetDataSet(StringTable.Get(10057) + EscapeSqlValue(TAN_No) + StringTable.Get(10134) + EscapeSqlValue(FYear) + StringTable.Get(1592), StringTable.Get(9680));
+                        result = cls_static.GetDataSet(StringTable.Get(10057) + EscapeSqlValue(TAN_No) + StringTable.Get(10134) + EscapeSqlValue(FYear) + StringTable.Get(1592), StringTable.Get(9680));
                     }
                     else
                     {
-                        result = DataAccess.GetDataSet(StringTable.Get(10057) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
+                        result = cls_static.GetDataSet(StringTable.Get(10057) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
                     }
 
                     string databaseName = "";
-                    Holder391.Write(StringTable.Get(10177) + result.Tables.Count);
+                    cls_static.WriteLog(StringTable.Get(10177) + result.Tables.Count);
                     if (result.Tables.Count > ConfigValues.Get(4184))
                     {
-                        Holder391.Write(StringTable.Get(10236) + result.Tables[ConfigValues.Get(4188)].Rows.Count);
+                        cls_static.WriteLog(StringTable.Get(10236) + result.Tables[ConfigValues.Get(4188)].Rows.Count);
                     }
                     if (result != null && result.Tables.Count > ConfigValues.Get(4192) && result.Tables[ConfigValues.Get(4196)].Rows.Count > ConfigValues.Get(4200))
                     {
@@ -351,13 +351,13 @@ namespace WindowsApplication1
                                 + StringTable.Get(10334) + result.Tables[ConfigValues.Get(4240)].Rows[ConfigValues.Get(4244)][StringTable.Get(10326)].ToString();
                         }
                     }
-                    Holder391.Write(StringTable.Get(10345) + databaseName);
+                    cls_static.WriteLog(StringTable.Get(10345) + databaseName);
                     // If no row was found, databaseName is still empty when this query runs.
-                    result = DataAccess.GetDataSet(StringTable.Get(10376), databaseName);
-                    Holder391.Write(StringTable.Get(10435) + result.Tables.Count);
+                    result = cls_static.GetDataSet(StringTable.Get(10376), databaseName);
+                    cls_static.WriteLog(StringTable.Get(10435) + result.Tables.Count);
                     if (result.Tables.Count > ConfigValues.Get(4248))
                     {
-                        Holder391.Write(StringTable.Get(10518) + result.Tables[ConfigValues.Get(4252)].Rows.Count);
+                        cls_static.WriteLog(StringTable.Get(10518) + result.Tables[ConfigValues.Get(4252)].Rows.Count);
                     }
                 }
 
@@ -367,7 +367,7 @@ namespace WindowsApplication1
                 {
                     uname = result.Tables[ConfigValues.Get(4268)].Rows[ConfigValues.Get(4272)][StringTable.Get(10607)].ToString().Trim();
                     pwd = result.Tables[ConfigValues.Get(4276)].Rows[ConfigValues.Get(4280)][StringTable.Get(10630)].ToString().Trim();
-                    Holder391.Write(StringTable.Get(10653) + uname + StringTable.Get(10666) + pwd.Length);
+                    cls_static.WriteLog(StringTable.Get(10653) + uname + StringTable.Get(10666) + pwd.Length);
                 }
             }
             else
@@ -377,7 +377,7 @@ namespace WindowsApplication1
                 {
                     if (File.Exists(settingsFile))
                     {
-                        string settingsXml = ResponseDecoder.Decode(File.ReadAllText(settingsFile), StringTable.Get(10716));
+                        string settingsXml = cls_static.Decrypt(File.ReadAllText(settingsFile), StringTable.Get(10716));
                         XmlDocument settings = new XmlDocument();
                         // With the resolver set to null, no external entities or DTDs are fetched
                         // while the decrypted settings are parsed.
@@ -410,7 +410,7 @@ namespace WindowsApplication1
                 }
                 catch (Exception ex)
                 {
-                    Holder391.Write(StringTable.Get(6302) + ex.Message);
+                    cls_static.WriteLog(StringTable.Get(6302) + ex.Message);
                 }
             }
         }
@@ -425,20 +425,20 @@ namespace WindowsApplication1
             try
             {
                 DataSet result = new DataSet();
-                string provider = DatabaseSettings.GetProvider();
-                Holder391.Write(StringTable.Get(9762) + provider);
-                result = DataAccess.GetDataSet(StringTable.Get(10731) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
-                Holder391.Write(StringTable.Get(10812) + result.Tables[ConfigValues.Get(4284)].Rows.Count);
+                string provider = cls_static.GetTDSType();
+                cls_static.WriteLog(StringTable.Get(9762) + provider);
+                result = cls_static.GetDataSet(StringTable.Get(10731) + EscapeSqlValue(TAN_No) + StringTable.Get(1592), StringTable.Get(9680));
+                cls_static.WriteLog(StringTable.Get(10812) + result.Tables[ConfigValues.Get(4284)].Rows.Count);
                 if (result != null && result.Tables.Count > ConfigValues.Get(4288) && result.Tables[ConfigValues.Get(4292)].Rows.Count > ConfigValues.Get(4296))
                 {
                     uname = result.Tables[ConfigValues.Get(4300)].Rows[ConfigValues.Get(4304)][StringTable.Get(10899)].ToString().Trim();
                     pwd = result.Tables[ConfigValues.Get(4308)].Rows[ConfigValues.Get(4312)][StringTable.Get(10630)].ToString().Trim();
-                    Holder391.Write(StringTable.Get(10922) + uname.Length + StringTable.Get(10949) + pwd.Length);
+                    cls_static.WriteLog(StringTable.Get(10922) + uname.Length + StringTable.Get(10949) + pwd.Length);
                 }
             }
             catch (Exception ex)
             {
-                Holder391.Write(StringTable.Get(10978) + ex.Message);
+                cls_static.WriteLog(StringTable.Get(10978) + ex.Message);
             }
         }
 
@@ -452,19 +452,19 @@ namespace WindowsApplication1
             try
             {
                 DataSet result = new DataSet();
-                string provider = DatabaseSettings.GetProvider();
-                Holder391.Write(StringTable.Get(9762) + provider);
-                result = DataAccess.GetDataSet(StringTable.Get(11039), StringTable.Get(9680));
-                Holder391.Write(StringTable.Get(11092) + result.Tables[ConfigValues.Get(4336)].Rows.Count);
+                string provider = cls_static.GetTDSType();
+                cls_static.WriteLog(StringTable.Get(9762) + provider);
+                result = cls_static.GetDataSet(StringTable.Get(11039), StringTable.Get(9680));
+                cls_static.WriteLog(StringTable.Get(11092) + result.Tables[ConfigValues.Get(4336)].Rows.Count);
                 if (result != null && result.Tables.Count > ConfigValues.Get(4340) && result.Tables[ConfigValues.Get(4344)].Rows.Count > ConfigValues.Get(4348))
                 {
                     strIsRoundOffEnable = result.Tables[ConfigValues.Get(4352)].Rows[ConfigValues.Get(4356)][StringTable.Get(11185)].ToString().Trim();
-                    Holder391.Write(StringTable.Get(11218) + strIsRoundOffEnable);
+                    cls_static.WriteLog(StringTable.Get(11218) + strIsRoundOffEnable);
                 }
             }
             catch (Exception ex)
             {
-                Holder391.Write(StringTable.Get(11259) + ex.Message);
+                cls_static.WriteLog(StringTable.Get(11259) + ex.Message);
             }
         }
 
@@ -476,14 +476,14 @@ namespace WindowsApplication1
             DataSet result = new DataSet();
             try
             {
-                string provider = DatabaseSettings.GetProvider();
-                Holder391.Write(StringTable.Get(9762) + provider);
-                result = DataAccess.GetDataSet(StringTable.Get(11320), StringTable.Get(9680));
-                Holder391.Write(StringTable.Get(11383) + result.Tables[ConfigValues.Get(4360)].Rows.Count);
+                string provider = cls_static.GetTDSType();
+                cls_static.WriteLog(StringTable.Get(9762) + provider);
+                result = cls_static.GetDataSet(StringTable.Get(11320), StringTable.Get(9680));
+                cls_static.WriteLog(StringTable.Get(11383) + result.Tables[ConfigValues.Get(4360)].Rows.Count);
             }
             catch (Exception ex)
             {
-                Holder391.Write(StringTable.Get(11476) + ex.Message);
+                cls_static.WriteLog(StringTable.Get(11476) + ex.Message);
             }
             return result;
         }
@@ -504,7 +504,7 @@ namespace WindowsApplication1
             missingPans.AcceptChanges();
             try
             {
-                storedStatus = Holder156.Load();
+                storedStatus = cls_static.getPartyFilingStatusFromDatabase();
                 if (storedStatus != null && storedStatus.Tables.Count > ConfigValues.Get(4364))
                 {
                     foreach (DataRow row in storedStatus.Tables[ConfigValues.Get(4368)].Rows)
@@ -569,7 +569,7 @@ namespace WindowsApplication1
             {
                 // Any failure returns the map as built so far. PANs reached before the error keep
                 // their statuses.
-                Holder391.Write(StringTable.Get(11476) + ex.Message);
+                cls_static.WriteLog(StringTable.Get(11476) + ex.Message);
             }
             return panStatus;
         }

@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.XPath;
 using Microsoft.VisualBasic;
 using MySql.Data.MySqlClient;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace WindowsApplication1
 {
@@ -84,7 +83,7 @@ namespace WindowsApplication1
                 _objWebservice.Timeout = 60000;
 
 
-                cls_com.com_ip_proxi_port_user_psw_Domain(Application.StartupPath, ref proxyurl, ref ProxyPort, ref ProxyUser, ref ProxyPassword, ref ProxyDomain);
+                cls_static.getproxySetting(Application.StartupPath, ref proxyurl, ref ProxyPort, ref ProxyUser, ref ProxyPassword, ref ProxyDomain);
                 cls_log.writelog("Reg : Proxy-url ");
                 if (proxyurl.Trim().Length > 0)
                 {
@@ -207,7 +206,7 @@ namespace WindowsApplication1
                         string a1 = cls_static.getScramblekey2018(tempRemove[16].ToString(), 1, 2);
                         string b1 = cls_static.getScramblekey2018(tempRemove[17].ToString(), 3, 2);
                         string c1 = cls_static.getScramblekey2018(tempRemove[18].ToString(), 9, 2);
-                        return checkdetail(a1, b1, c1);
+                        return getHScramble2018(a1, b1, c1);
                     }
                     else
                     {

@@ -132,16 +132,16 @@ namespace WindowsApplication1
             {
                 regid = new Express.BasicAuth(hashArgs).getHashType();
             }
-            string hashType = new WindowsApplication1.cExpress.BasicAuth().getHashType(regid);
+            string hashType = PadKeyToLength(regid);
             string hashType1 = Strings.Mid(hashType, 2, 10);
             string hashType2 = Strings.Mid(hashType, 12, 10);
             string hashType3 = Strings.Mid(hashType, 22, 10);
-            hashType1 = new WindowsApplication1.cExpress.cLockFile().fnDeEncrypt(hashType1, 35, 76);
-            hashType2 = new WindowsApplication1.cExpress.cLockFile().fnDeEncrypt(hashType2, 65, 110);
-            string hashType4 = new WindowsApplication1.cExpress.cLockFile().fnDeEncrypt(hashType3, 48, 91);
-            expected1 = new WindowsApplication1.cExpress.cLockFile().fnGetAdd_Str(hashType1, scdKey1);
-            expected2 = new WindowsApplication1.cExpress.cLockFile().fnGetAdd_Str(hashType2, scdKey2);
-            expected3 = new WindowsApplication1.cExpress.cLockFile().fnGetAdd_Str(hashType4, scdKey3);
+            hashType1 = ScrambleKeySegment(hashType1, 35, 76);
+            hashType2 = ScrambleKeySegment(hashType2, 65, 110);
+            string hashType4 = ScrambleKeySegment(hashType3, 48, 91);
+            expected1 = BuildKeyFromParts(hashType1, scdKey1);
+            expected2 = BuildKeyFromParts(hashType2, scdKey2);
+            expected3 = BuildKeyFromParts(hashType4, scdKey3);
             string getData = StoredArgs[10];
             string[] getData1 = getData.Split('$');
             if (getData1[0] == expected1)
@@ -259,13 +259,13 @@ namespace WindowsApplication1
                 str3 = str3 + NormalizeCode(Strings.Mid(str2, i + 2, 2));
             }
 
-            string getFirstGeneratedKey2018 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 1, 5), Strings.Mid(str2, 7, 5), 0);
-            keyPart2 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 8, 5), Strings.Mid(str2, 22, 5), 0);
-            keyPart3 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 14, 5), Strings.Mid(str2, 8, 5), 0);
-            keyPart4 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 21, 5), Strings.Mid(str2, 16, 5), 0);
-            keyPart5 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 27, 5), Strings.Mid(str2, 16, 5), 0);
-            keyPart6 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 31, 5), Strings.Mid(str2, 24, 5), 0);
-            keyPart7 = new WindowsApplication1.cExpress.cLockFileGST2018().getFirstGeneratedKey2018(Strings.Mid(str1, 41, 5), Strings.Mid(str2, 20, 5), 0);
+            string getFirstGeneratedKey2018 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 1, 5), Strings.Mid(str2, 7, 5), 0);
+            keyPart2 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 8, 5), Strings.Mid(str2, 22, 5), 0);
+            keyPart3 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 14, 5), Strings.Mid(str2, 8, 5), 0);
+            keyPart4 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 21, 5), Strings.Mid(str2, 16, 5), 0);
+            keyPart5 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 27, 5), Strings.Mid(str2, 16, 5), 0);
+            keyPart6 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 31, 5), Strings.Mid(str2, 24, 5), 0);
+            keyPart7 = cls_static.getFirstGeneratedKey2018(Strings.Mid(str1, 41, 5), Strings.Mid(str2, 20, 5), 0);
             return Convert.ToString(Convert.ToString(Convert.ToString(Convert.ToString(Convert.ToString(getFirstGeneratedKey2018 + keyPart2) + keyPart3) + keyPart4) + keyPart5) + keyPart6) + keyPart7;
         }
 
@@ -287,7 +287,7 @@ namespace WindowsApplication1
             }
             else if (Information.IsNumeric(str1) && !(Information.IsNumeric(str2)))
             {
-                replace = new WindowsApplication1.cExpress.cLockFileGST2018().fnDeEncrypt(str2, 256 - 198, 256 - 205);
+                replace = ScrambleKeySegment(str2, 256 - 198, 256 - 205);
             }
             else if (!(Information.IsNumeric(str1)) && Information.IsNumeric(str2))
             {
@@ -551,21 +551,21 @@ namespace WindowsApplication1
                     ServicePointManager.Expect100Continue = false;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
                     General.FSDoLOGEntry(" authenticating....Brasatia act data");
-                    SoapHeader = createAuthentication();
-                    proxy = createClient();
-                    proxyResponce = createProxyResponse();
+                    SoapHeader = cls_webservice.initializeAuth();
+                    proxy = cls_webservice.initializeService();
+                    proxyResponce = new WindowsApplication1.brasatia.ActData();
                     ServicePointManager.Expect100Continue = false;
-                    SetAuthentication(SoapHeader, cls_cTDSEngine.UserId);
-                    SetAuthenticationData(SoapHeader, cls_cTDSEngine.AuthKey);
+                    AuthHeaderBinder.Bind(SoapHeader, cls_cTDSEngine.UserId);
+                    AuthHeaderApplier.Apply(SoapHeader, cls_cTDSEngine.AuthKey);
                     iTry = iTry + 1;
-                    setProxy(proxy, SoapHeader);
+                    cls_webservice.setCredentialsReg(proxy, SoapHeader);
                     string strProxyServerName = "";
                     int strProxyServerPort = 0;
                     string strProxyServerUser = "";
                     string strProxyServerPassword = "";
                     string strProxyServerDomain = "";
                     proxy.Timeout = 5000;
-                    General.FSReadProxySettings(System.Windows.Forms.Application.StartupPath, ref strProxyServerName, ref strProxyServerPort, ref strProxyServerUser, ref strProxyServerPassword, ref strProxyServerDomain);
+                    cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref strProxyServerName, ref strProxyServerPort, ref strProxyServerUser, ref strProxyServerPassword, ref strProxyServerDomain);
                     General.FSDoLOGEntry(" working proxy check....Brasatia act data");
                     if (strProxyServerName.Trim().Length > 0)
                     {

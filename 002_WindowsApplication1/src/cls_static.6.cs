@@ -21,7 +21,7 @@ namespace WindowsApplication1 {
                 ";Use Compression=True;" + "password=" + DbPassword);
                 strConn.Open();
                 string strReturn = System.Convert.ToString(new MySqlCommand(strQuery, strConn).ExecuteScalar());
-               Holder391.azf(strReturn);
+               cls_static.WriteLog(strReturn);
                 
                 if (strReturn == "Permanent")
                 {
@@ -33,7 +33,7 @@ namespace WindowsApplication1 {
             }
             catch (MySqlException er)
             {
-                Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                 functionReturnValue = ConfigValues.caf(7768);
             }
 
@@ -58,7 +58,7 @@ namespace WindowsApplication1 {
                 }
                 catch (MySqlException er)
                 {
-                    Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                    cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                     functionReturnValue = ConfigValues.caf(7800);
                 }
             }
@@ -84,7 +84,7 @@ namespace WindowsApplication1 {
                 }
                 catch (MySqlException er)
                 {
-                    Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                    cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                     functionReturnValue = ConfigValues.caf(7832);
                 }
             }
@@ -109,7 +109,7 @@ namespace WindowsApplication1 {
                 }
                 catch (MySqlException er)
                 {
-                    Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                    cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                     functionReturnValue = ConfigValues.caf(7864);
                 }
             }
@@ -134,7 +134,7 @@ namespace WindowsApplication1 {
                 }
                 catch (MySqlException er)
                 {
-                    Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                    cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                     functionReturnValue = ConfigValues.caf(7896);
                 }
             }
@@ -158,7 +158,7 @@ namespace WindowsApplication1 {
                 }
                 catch (MySqlException er)
                 {
-                    Holder391.azf("TestVersion- Error in select query:" + er.Message);
+                    cls_static.WriteLog("TestVersion- Error in select query:" + er.Message);
                     functionReturnValue = ConfigValues.caf(7928);
                 }
             }
@@ -245,7 +245,7 @@ namespace WindowsApplication1 {
             string strDate = FormatDateCode(DateTime.Now).ToString();
             string strQuery = "SELECT count(id) FROM  `tlog` WHERE LOGDATE = @logdate";
             DbPassword = ReadOrCreateKeyFile();
-            Holder391.azf("last_query");
+            cls_static.WriteLog("last_query");
             try
             {
                 MySqlConnection strConn = new MySqlConnection("Data Source= 203.0.113.10; user=<db-user>;pwd=<db-password>; database=" + DatabaseName +
@@ -254,7 +254,7 @@ namespace WindowsApplication1 {
                 MySqlCommand oCmd = new MySqlCommand(strQuery, strConn);
                 oCmd.Parameters.AddWithValue("@logdate", strDate);
                 int strReturn = System.Convert.ToInt32(oCmd.ExecuteScalar());
-                Holder391.azf("check_log" + strReturn.ToString());
+                cls_static.WriteLog("check_log" + strReturn.ToString());
                 if (strReturn > 0)
                 {
                     functionReturnValue = true;
@@ -266,7 +266,7 @@ namespace WindowsApplication1 {
             }
             catch (MySqlException er)
             {
-                Holder391.azf("Check_Log_Details- Error in select query:" + er.Message.ToString());
+                cls_static.WriteLog("Check_Log_Details- Error in select query:" + er.Message.ToString());
                 functionReturnValue = true;
             }
 
@@ -302,7 +302,7 @@ namespace WindowsApplication1 {
             {
                 strIpAddress = GetLocalIpAddress();
             }
-            Holder391.azf("ipaddress" + strIpAddress);
+            cls_static.WriteLog("ipaddress" + strIpAddress);
             bool functionReturnValue = true;
             string strDate = FormatDateCode(DateTime.Now).ToString();
             string strQuery = "SELECT count(id) FROM  `user_loggedin_info` WHERE IP_ADDRESS like @ipaddress";
@@ -313,11 +313,11 @@ namespace WindowsApplication1 {
                 MySqlConnection strConn = new MySqlConnection("Data Source= 203.0.113.10; user=<db-user>;pwd=<db-password>; database=" + DatabaseName +
 ";Use Compression=True;" + "password=" + DbPassword);
                 strConn.Open();
-                Holder391.azf("sql conn success");
+                cls_static.WriteLog("sql conn success");
                 MySqlCommand oCmd = new MySqlCommand(strQuery, strConn);
                 oCmd.Parameters.AddWithValue("@ipaddress", "%" + strMachineName + "%");
                 int strReturn = System.Convert.ToInt32(oCmd.ExecuteScalar());
-                Holder391.azf("check_active_user" + strReturn.ToString());
+                cls_static.WriteLog("check_active_user" + strReturn.ToString());
                 if (strReturn > 0)
                 {
                     functionReturnValue = true;
@@ -328,7 +328,7 @@ namespace WindowsApplication1 {
                     MySqlCommand oCmd2 = new MySqlCommand(strQuery2, strConn);
                     oCmd2.Parameters.AddWithValue("@ipaddress", "%" + strIpAddress + "%");
                     strReturn = System.Convert.ToInt32(oCmd2.ExecuteScalar());
-                    Holder391.azf("check_active_user" + strReturn.ToString());
+                    cls_static.WriteLog("check_active_user" + strReturn.ToString());
                     if (strReturn > 0)
                     {
                         functionReturnValue = true;
@@ -338,7 +338,7 @@ namespace WindowsApplication1 {
             }
             catch (MySqlException er)
             {
-                Holder391.azf("ActiveUserConnectionCheck- Error in select query:" + er.Message.ToString());
+                cls_static.WriteLog("ActiveUserConnectionCheck- Error in select query:" + er.Message.ToString());
                 functionReturnValue = true;
             }
 
@@ -379,9 +379,9 @@ namespace WindowsApplication1 {
             }
             catch (Exception ex)
             {
-                Holder391.azf("GetTDSType - Error in GetTDSType:" + ex.Message);
+                cls_static.WriteLog("GetTDSType - Error in GetTDSType:" + ex.Message);
             }
-            Holder391.azf("TDSType:" + strFileContent);
+            cls_static.WriteLog("TDSType:" + strFileContent);
             return strFileContent;
         }
         public static string GetLoginConnectionstr(string databaseName)
@@ -389,16 +389,16 @@ namespace WindowsApplication1 {
             string ConnStr = "";
             try
             {
-               if(DatabaseSettings.bjv().ToUpper()=="XTPS")            
+               if(cls_static.GetTDSType().ToUpper()=="XTPS")            
                 {
                     ConnStr = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + Application.StartupPath + "\\xtps\\" + databaseName + ".accdb;Persist Security Info=False;";
                 }
                
-                else if (DatabaseSettings.bjv().ToUpper()=="TDS")                
+                else if (cls_static.GetTDSType().ToUpper()=="TDS")                
                 {
                     string strUserName = StringTable.aan(20705);
                     string strPassword = StringTable.aan(20714);
-                    ConnStr = StringTable.aan(20737) + Holder304.bsx() + StringTable.aan(20754) + ReadOrCreateKeyFile() + StringTable.aan(20767) + databaseName +
+                    ConnStr = StringTable.aan(20737) + getServerName() + StringTable.aan(20754) + ReadOrCreateKeyFile() + StringTable.aan(20767) + databaseName +
                         StringTable.aan(20788) + strUserName + StringTable.aan(20799) + strPassword + StringTable.aan(20820);
                 
                 }
@@ -433,8 +433,8 @@ namespace WindowsApplication1 {
 
         public static DataSet GetDataSet(string strQry,string DatabaseName)
         {
-            string strConnStr = Holder126.ber(DatabaseName);
-            string strType = DatabaseSettings.bjv();
+            string strConnStr = cls_static.GetLoginConnectionstr(DatabaseName);
+            string strType = cls_static.GetTDSType();
             DataSet dset = new DataSet();
             try
             {
@@ -452,14 +452,14 @@ namespace WindowsApplication1 {
             }
             catch (Exception ex)
             {
-                Holder391.azf("GetDataset -error in query:" + ex.Message);
+                cls_static.WriteLog("GetDataset -error in query:" + ex.Message);
             }
             return dset;
         }
         public static DataSet ExecuteNonQuery(string strQry, string DatabaseName)
         {
-            string strConnStr = Holder126.ber(DatabaseName);
-            string strType = DatabaseSettings.bjv();
+            string strConnStr = cls_static.GetLoginConnectionstr(DatabaseName);
+            string strType = cls_static.GetTDSType();
             DataSet dset = new DataSet();
             try
             {
@@ -508,7 +508,7 @@ namespace WindowsApplication1 {
             }
             catch (Exception ex)
             {
-                Holder391.azf("ExecuteNonQuery -error in query:" + ex.Message);
+                cls_static.WriteLog("ExecuteNonQuery -error in query:" + ex.Message);
             }
             return dset;
         }

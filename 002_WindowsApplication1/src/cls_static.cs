@@ -92,7 +92,7 @@ namespace WindowsApplication1
                 }
                 catch (Exception ee1)
                 {
-                    Holder391.azf("exit exception: " + ee1.Message);
+                    cls_static.WriteLog("exit exception: " + ee1.Message);
                 }
             }
             Environment.Exit(0);
@@ -174,7 +174,7 @@ namespace WindowsApplication1
                 string proxyDomain = "";
                 // Holder389.avx fills the five proxy values from files under the startup folder.
                 // An empty or blank proxyName leaves the request on the default system proxy.
-                Holder389.avx(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
+                cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
                 if (proxyName.Trim().Length > 0)
                 {
                     WebProxy proxy_details = new WebProxy("http://" + proxyName + ((proxyPort > 0) ? (":" + proxyPort.ToString()) : ""), false);
@@ -279,7 +279,7 @@ namespace WindowsApplication1
                 string proxyUName = "";
                 string proxyPwd = "";
                 string proxyDomain = "";
-                Holder389.avx(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
+                cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
                 if (proxyName.Trim().Length > 0)
                 {
                     WebProxy proxy_details = new WebProxy("http://" + proxyName + ((proxyPort > 0) ? (":" + proxyPort.ToString()) : ""), false);
@@ -490,7 +490,7 @@ namespace WindowsApplication1
             }
             catch (Exception e)
             {
-                Holder391.azf("validate PAN exception: " + e.Message);
+                cls_static.WriteLog("validate PAN exception: " + e.Message);
                 retry = false;
                 return false;
             }

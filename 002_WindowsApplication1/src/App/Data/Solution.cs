@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.Web;
 using System.Web.Security;
-using Excel = Microsoft.Office.Interop.Excel;
 using Ionic.Zip;
 using System.Data.SqlClient;
 
