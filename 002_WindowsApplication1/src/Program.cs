@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 
 namespace WindowsApplication1
@@ -7,20 +7,30 @@ namespace WindowsApplication1
     static class Program
     {
         /// <summary>
-        /// A second start shows the duplicate-start screen; an unregistered one the registration
-        /// screen; otherwise the main window opens.
+        /// A second start, found by the lock the first one holds on a file in the program folder,
+        /// shows the duplicate-start screen; an unregistered one the registration screen; otherwise the
+        /// main window opens.
         /// </summary>
         [STAThread]
         static void Main()
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
+            FileStream instanceLock = new FileStream(Application.StartupPath + "\\WindowsApplication1.lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            try
+            {
+                instanceLock.Lock(0, 1);
+            }
+            catch (IOException)
+            {
                 Application.Run(new frmDuplicacy(1.0 / 3));
-            else if (!cls_static.CheckRegistration())
+                return;
+            }
+            if (!cls_static.CheckRegistration())
                 Application.Run(new frm_register());
             else
                 Application.Run(new Form1());
+            GC.KeepAlive(instanceLock);
         }
     }
 }
