@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;	// Fonts, Colors
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
@@ -172,7 +173,7 @@ namespace DORRINIX
             return pdo.WritePdfString(str, DoEncrypt, obj);
         }
         //--------------------------------- WritePdfText ---------------
-        internal bool WritePdfText(ClsPdfOut pdf, string text, bool flush)
+        internal bool WritePdfText(ClsPdfOut pdf, string text, bool flush = false)
         {
             return pdo.WritePdfText(pdf, text, flush);
         }

@@ -1,4 +1,5 @@
 using System;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {

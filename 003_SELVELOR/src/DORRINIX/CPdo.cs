@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using PDFXYZCM;
-using PDFXYZOP;
-using PDFXYZLL;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
@@ -156,7 +154,7 @@ namespace DORRINIX
                         }
                         if (pdf.pContent == null)
                         {
-                            return PrintError(23, "FlushPdfLine");
+                            return misc.PrintError(23, "FlushPdfLine");
                         }
                     }
                     CopyArray(pdf.text, pdf.pContent, pdf.ContentLen, pdf.TextLen);
@@ -182,7 +180,7 @@ namespace DORRINIX
                         }
                         if (pdf.pResource == null)
                         {
-                            return PrintError(23, "FlushPdfLine");
+                            return misc.PrintError(23, "FlushPdfLine");
                         }
                     }
                     CopyArray(pdf.text, pdf.pResource, pdf.ResourceLen, pdf.TextLen);
@@ -311,7 +309,7 @@ namespace DORRINIX
                     }
                     if ((pdf.buf = (char[])ReAlloc(pdf.buf, pdf.BufLen + 1)) == null)
                     {
-                        return PrintError(23, "PdfOut");
+                        return misc.PrintError(23, "PdfOut");
                     }
                 }
                 CopyArray(InBuf, pdf.buf, pdf.BufIndex, len);

@@ -3,10 +3,11 @@ using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-	public partial class PDFPdn : COp
+	public partial class PDFPdn : CFct
 	{
         /// <summary>
         /// Callback for each record of a played metafile. Window and viewport origin and extent

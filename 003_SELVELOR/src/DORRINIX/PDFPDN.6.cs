@@ -2,10 +2,11 @@ using System;
 using System.Drawing; 
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-  public partial class PDFPdn : COp
+  public partial class PDFPdn : CFct
   {
     #region GetDate()
 

@@ -5,12 +5,11 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
         /// <summary>
         /// preform text ouput operation in EMF recording DC

@@ -3,10 +3,11 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Drawing.Imaging;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
         private static bool IsInRecord(long offset, long length, int dataSize)
         {

@@ -1,13 +1,11 @@
 using System;
-using WebControlCS;
 using System.Windows.Forms;
-using utilctl;
 using System.Xml.Serialization;
 
 
 namespace DORRINIX
 {
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
 
         #region Functions: 10 - 79

@@ -1,10 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Drawing.Imaging;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-   public partial class PDFPdn : COp
+   public partial class PDFPdn : CFct
    {
       internal bool PreProcess(bool UsableInPath)
       {

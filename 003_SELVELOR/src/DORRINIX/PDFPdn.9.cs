@@ -4,10 +4,11 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.IO;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
         /// <summary>
         /// Places a JPEG on the page, reusing an already stored picture when the same TerPictId and

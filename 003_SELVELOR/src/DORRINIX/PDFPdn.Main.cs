@@ -5,13 +5,14 @@ using System;
 using System.Drawing.Drawing2D;
 
 using Win32 = DORRINIX.COp.Win32;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
     using HANDLE = IntPtr;
     using System.Drawing;
 
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
 
         internal RECT ClipRect;

@@ -5,7 +5,7 @@ using System;
 
 using System.Runtime.InteropServices;
 
-using pc;
+using pc = DORRINIX.COp;
 
 
 
@@ -24,7 +24,7 @@ namespace DORRINIX
 
 
 
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
 
     {
 

@@ -1,9 +1,9 @@
 using System;
-using pc;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {  
-  public partial class PDFPdn : COp
+  public partial class PDFPdn : CFct
   {
     //==============================================================
     // WriteColorProfileObject

@@ -1,8 +1,8 @@
-using pc;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-  public partial class PDFPdn : COp
+  public partial class PDFPdn : CFct
   {
     //=========================================================
     // WriteComment

@@ -1,10 +1,10 @@
 using System;
 using System.Text;
-using pc;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-  public partial class PDFPdn : COp
+  public partial class PDFPdn : CFct
   {
     //=====================================================
     // WriteFontObjects

@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
-using pc;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-    public partial class PDFPdn : COp
+    public partial class PDFPdn : CFct
     {
         internal bool WriteImage(int SrcX, int SrcY, int SrcWidth, int SrcHeight,
            int DestX, int DestY, int DestWidth, int DestHeight,

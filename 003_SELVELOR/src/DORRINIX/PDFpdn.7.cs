@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
+using pc = DORRINIX.COp;
 
 // *************************************************************
 // PDFpdn routines for API:
@@ -12,7 +13,7 @@ using System.Drawing.Imaging;
 namespace DORRINIX
 {
 	/// <summary> PDFpdn class </summary>
-	public partial class PDFPdn : COp
+	public partial class PDFPdn : CFct
 	{
 		internal bool PdcEndDoc(bool DoOutBytes, out byte[] OutBytes, bool DoOutStr, out string OutStr)
 		{

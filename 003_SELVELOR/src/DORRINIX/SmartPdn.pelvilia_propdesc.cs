@@ -1,6 +1,6 @@
 namespace DORRINIX
 {
-	public partial class PDFPdn : COp
+	public partial class PDFPdn : CFct
 	{
 
 		/// <summary>
