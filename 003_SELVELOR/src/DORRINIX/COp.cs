@@ -20,11 +20,11 @@ namespace DORRINIX
         internal CMisc misc;
         internal CDfl dfl;
 
-        internal COp()
-        {
-        }
-
-        internal COp(PDFPdn Pdn)
+        /// <summary>
+        /// The writer itself is built with no argument and sets e to itself; each module gets the
+        /// writer it works for.
+        /// </summary>
+        internal COp(PDFPdn Pdn = null)
         {
             e = Pdn;
         }

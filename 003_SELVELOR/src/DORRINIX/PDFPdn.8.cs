@@ -552,7 +552,8 @@ namespace DORRINIX
          for (int i = 0; i < nlongs; i++)
          {
             var l = pc.MakeUint(pData, ref off);
-            checkSum += l;
+            // The words are big-endian in the font, so each is swapped before it is added.
+            checkSum += FixLong(l);
          }
 
          return checkSum;
