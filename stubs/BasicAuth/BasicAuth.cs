@@ -1,5 +1,6 @@
 // Stand-in for the maker's machine-fingerprint libraries Express.dll and ExtExpress.dll (not served anywhere).
-// getHashType computes a fingerprint of this machine from its name, processors, system and network adapters.
+// getHashType computes a fingerprint of this machine from its name, processors, system and network adapters:
+// the MD5 of those facts, written as 32 letters A-P (one letter for each half byte).
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -27,7 +28,7 @@ namespace Express
             string facts = library + "|" + Environment.MachineName + "|" + Environment.ProcessorCount + "|"
                 + Environment.OSVersion.VersionString + "|" + macs + "|" + string.Join("|", args ?? new string[0]);
             using (MD5 md5 = MD5.Create())
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(facts)).Select(b => b.ToString("X2")));
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(facts)).Select(b => new string(new[] { (char)('A' + (b >> 4)), (char)('A' + (b & 15)) })));
         }
     }
 }

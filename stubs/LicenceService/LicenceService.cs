@@ -13,6 +13,7 @@ namespace WindowsApplication1.webtel
         public string Password;
     }
 
+    [System.Web.Services.WebServiceBinding(Name = "Service1Soap", Namespace = "http://tempuri.org/")]
     public class Service1 : SoapHttpClientProtocol
     {
         public AuthHeader AuthHeaderValue;
@@ -36,6 +37,7 @@ namespace WindowsApplication1.brasatia
     {
     }
 
+    [System.Web.Services.WebServiceBinding(Name = "Service1Soap", Namespace = "http://tempuri.org/")]
     public class Service1 : SoapHttpClientProtocol
     {
         public AuthHeader AuthHeaderValue;
