@@ -15,7 +15,7 @@ namespace WebControlCS
         /// </summary>
         private void DialogPwd_Load(object sender, EventArgs e)
         {
-            Theme.ApplyTheme(this, UtilHelper.ThmType);
+            new Resizer.SetTheem().ApplyTheme(this, UtilHelper.ThmType);
         }
     }
 }

@@ -247,7 +247,7 @@ namespace WebControlCS
         {
             MSExcel_CellData ObjData = new MSExcel_CellData();
             ObjData.CellValue = CellValue;
-            ObjData.FontStyle = FontBoldWeight.BOLD;
+            ObjData.FontStyle = FontBoldWeight.Bold;
             ObjData.Font = Font;
             ObjData.IsCompanyOrAddress = IsCompanyOrAddress;
             HeaderList.Add(ObjData);
@@ -265,21 +265,21 @@ namespace WebControlCS
             ObjData.IsCompanyOrAddress = IsCompanyOrAddress;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
-            ObjData.FontStyle = FontBoldWeight.BOLD;
+            ObjData.FontStyle = FontBoldWeight.Bold;
             // cnt is only a valid index because the loop breaks on the first match. It then equals
             // that match's position in HeaderList.
             int cnt = 0;
@@ -309,27 +309,27 @@ namespace WebControlCS
             ObjData.IsCompanyOrAddress = IsCompanyOrAddress;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
             if (FS == MSExcel_FontStyle.BOLD)
             {
-                ObjData.FontStyle = FontBoldWeight.BOLD;
+                ObjData.FontStyle = FontBoldWeight.Bold;
             }
             else if (FS == MSExcel_FontStyle.REGULAR)
             {
-                ObjData.FontStyle = FontBoldWeight.NORMAL;
+                ObjData.FontStyle = FontBoldWeight.Normal;
             }
             ObjData.ForColour = ForColour;
             ObjData.BackColour = BackColour;
@@ -342,7 +342,7 @@ namespace WebControlCS
         {
             MSExcel_CellData ObjData = new MSExcel_CellData();
             ObjData.CellValue = CellValue;
-            ObjData.FontStyle = FontBoldWeight.BOLD;
+            ObjData.FontStyle = FontBoldWeight.Bold;
             ObjData.ColumnIndex = colIndex;
             ObjData.FontSize = 8;
             ObjData.Font = Font;
@@ -358,21 +358,21 @@ namespace WebControlCS
             ObjData.Font = Font;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
-            ObjData.FontStyle = FontBoldWeight.BOLD;
+            ObjData.FontStyle = FontBoldWeight.Bold;
             SpecialTextList.Add(ObjData);
         }
         public void AddSpecialText(int colIndex, string CellValue, int RowHeight,int FontSize, MSExcel_HAlignment HA,  MSExcel_FontStyle FS, IndexedColors ForColour, IndexedColors BackColour,SysFontName Font)
@@ -386,27 +386,27 @@ namespace WebControlCS
             ObjData.FontSize = 8;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
             if (FS == MSExcel_FontStyle.BOLD)
             {
-                ObjData.FontStyle = FontBoldWeight.BOLD;
+                ObjData.FontStyle = FontBoldWeight.Bold;
             }
             else if (FS == MSExcel_FontStyle.REGULAR)
             {
-                ObjData.FontStyle = FontBoldWeight.NORMAL;
+                ObjData.FontStyle = FontBoldWeight.Normal;
             }
             ObjData.ForColour = ForColour;
             ObjData.BackColour = BackColour;
@@ -416,9 +416,9 @@ namespace WebControlCS
         {
             MSExcel_CellData ObjData = new MSExcel_CellData();
             ObjData.CellValue = CellValue;
-            ObjData.FontStyle = FontBoldWeight.BOLD;
-            ObjData.ForColour = IndexedColors.WHITE;
-            ObjData.BackColour = IndexedColors.GREY_40_PERCENT;
+            ObjData.FontStyle = FontBoldWeight.Bold;
+            ObjData.ForColour = IndexedColors.White;
+            ObjData.BackColour = IndexedColors.Grey40Percent;
             ObjData.Font = Font;
             ColumnList.Add(ObjData);
         }
@@ -427,9 +427,9 @@ namespace WebControlCS
             MSExcel_CellData ObjData = new MSExcel_CellData();
             ObjData.CellValue = CellValue;
             ObjData.ColumnWith = ColumnWith;
-            ObjData.FontStyle = FontBoldWeight.BOLD;
-            ObjData.ForColour = IndexedColors.WHITE;
-            ObjData.BackColour = IndexedColors.GREY_40_PERCENT;
+            ObjData.FontStyle = FontBoldWeight.Bold;
+            ObjData.ForColour = IndexedColors.White;
+            ObjData.BackColour = IndexedColors.Grey40Percent;
             ObjData.Font = Font;
             ColumnList.Add(ObjData);
         }
@@ -443,27 +443,27 @@ namespace WebControlCS
             ObjData.Font = Font;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
             if (FS == MSExcel_FontStyle.BOLD)
             {
-                ObjData.FontStyle = FontBoldWeight.BOLD;
+                ObjData.FontStyle = FontBoldWeight.Bold;
             }
             else if (FS == MSExcel_FontStyle.REGULAR)
             {
-                ObjData.FontStyle = FontBoldWeight.NORMAL;
+                ObjData.FontStyle = FontBoldWeight.Normal;
             }
             ObjData.ForColour = ForColour;
             ObjData.BackColour = BackColour;
@@ -511,27 +511,27 @@ namespace WebControlCS
             ObjData.Font = Font;
             if (HA == MSExcel_HAlignment.CENTER)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.CENTER;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
             }
             else if (HA == MSExcel_HAlignment.JUSTIFY)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.JUSTIFY;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Justify;
             }
             else if (HA == MSExcel_HAlignment.LEFT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.LEFT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Left;
             }
             else if (HA == MSExcel_HAlignment.RIGHT)
             {
-                ObjData.hHorizontalAlignment = HorizontalAlignment.RIGHT;
+                ObjData.hHorizontalAlignment = HorizontalAlignment.Right;
             }
             if (FS == MSExcel_FontStyle.BOLD)
             {
-                ObjData.FontStyle = FontBoldWeight.BOLD;
+                ObjData.FontStyle = FontBoldWeight.Bold;
             }
             else if (FS == MSExcel_FontStyle.REGULAR)
             {
-                ObjData.FontStyle = FontBoldWeight.NORMAL;
+                ObjData.FontStyle = FontBoldWeight.Normal;
             }
             DataList.Add(ObjData);
         }
@@ -671,7 +671,7 @@ namespace WebControlCS
                                                 + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
                                 DVConstraint constraint = DVConstraint.CreateExplicitListConstraint(ObjData.ListItemCollection);
                                 HSSFDataValidation dataValidate = new HSSFDataValidation(regions, constraint);
-                                dataValidate.DataValidationType=HSSFDataValidation.DataType.LIST;
+                                /* PORT: DataValidationType removed; explicit-list constraint already implies LIST */
                                 ((HSSFSheet)(sheet)).AddValidationData(dataValidate);
                             }
                             else
@@ -724,9 +724,9 @@ namespace WebControlCS
                 fontH.Boldweight =(Int16)ObjData.FontStyle; 
                 fontH.Color = ObjData.ForColour.Index;
                 styleH.Alignment = ObjData.hHorizontalAlignment;
-                styleH.VerticalAlignment = VerticalAlignment.CENTER;
+                styleH.VerticalAlignment = VerticalAlignment.Center;
                 styleH.FillForegroundColor = ObjData.BackColour.Index;
-                styleH.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                styleH.FillPattern = FillPattern.SolidForeground;
                 styleH.SetFont(fontH);
                 // "@" is the text format, so title content is displayed as typed.
                 styleH.DataFormat = exDFH.GetFormat("@");
@@ -739,19 +739,19 @@ namespace WebControlCS
                 fontC.Boldweight =(Int16)ObjData.FontStyle; ;
                 fontC.Color = ObjData.ForColour.Index;
                 styleC.Alignment = ObjData.hHorizontalAlignment;
-                styleC.VerticalAlignment = VerticalAlignment.CENTER;
+                styleC.VerticalAlignment = VerticalAlignment.Center;
                 styleC.FillForegroundColor = ObjData.BackColour.Index;
-                styleC.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                styleC.FillPattern = FillPattern.SolidForeground;
                 styleC.SetFont(fontC);
                 styleC.WrapText = true;
-                styleC.BorderRight = CellBorderType.MEDIUM;
-                styleC.RightBorderColor = IndexedColors.BLACK.Index;
-                styleC.BorderLeft = CellBorderType.MEDIUM;
-                styleC.LeftBorderColor = IndexedColors.BLACK.Index;
-                styleC.BorderTop = CellBorderType.MEDIUM;
-                styleC.TopBorderColor = IndexedColors.BLACK.Index;
-                styleC.BorderBottom = CellBorderType.MEDIUM;
-                styleC.BottomBorderColor = IndexedColors.BLACK.Index;
+                styleC.BorderRight = NPOI.SS.UserModel.BorderStyle.Medium;
+                styleC.RightBorderColor = IndexedColors.Black.Index;
+                styleC.BorderLeft = NPOI.SS.UserModel.BorderStyle.Medium;
+                styleC.LeftBorderColor = IndexedColors.Black.Index;
+                styleC.BorderTop = NPOI.SS.UserModel.BorderStyle.Medium;
+                styleC.TopBorderColor = IndexedColors.Black.Index;
+                styleC.BorderBottom = NPOI.SS.UserModel.BorderStyle.Medium;
+                styleC.BottomBorderColor = IndexedColors.Black.Index;
                 styleC.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Txt));
                 return styleC;
             }
@@ -765,18 +765,18 @@ namespace WebControlCS
                     fontD_R.FontName = GetFontName(ObjData.Font);
                     fontD_R.Color = ObjData.ForColour.Index;
                     fontD_R.Boldweight =(Int16)ObjData.FontStyle;
-                    styleD_R.Alignment = HorizontalAlignment.RIGHT;
+                    styleD_R.Alignment = HorizontalAlignment.Right;
                     styleD_R.FillForegroundColor = ObjData.BackColour.Index;
-                    styleD_R.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                    styleD_R.FillPattern = FillPattern.SolidForeground;
                     styleD_R.WrapText = true;
-                    styleD_R.BorderRight = CellBorderType.MEDIUM;
-                    styleD_R.RightBorderColor = IndexedColors.BLACK.Index;
-                    styleD_R.BorderLeft = CellBorderType.MEDIUM;
-                    styleD_R.LeftBorderColor = IndexedColors.BLACK.Index;
-                    styleD_R.BorderTop = CellBorderType.MEDIUM;
-                    styleD_R.TopBorderColor = IndexedColors.BLACK.Index;
-                    styleD_R.BorderBottom = CellBorderType.MEDIUM;
-                    styleD_R.BottomBorderColor = IndexedColors.BLACK.Index;
+                    styleD_R.BorderRight = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_R.RightBorderColor = IndexedColors.Black.Index;
+                    styleD_R.BorderLeft = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_R.LeftBorderColor = IndexedColors.Black.Index;
+                    styleD_R.BorderTop = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_R.TopBorderColor = IndexedColors.Black.Index;
+                    styleD_R.BorderBottom = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_R.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_R.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.DoubleNumber));
                     styleD_R.SetFont(fontD_R);
                     return styleD_R;
@@ -786,18 +786,18 @@ namespace WebControlCS
                     fontD_D.FontName = GetFontName(ObjData.Font);
                     fontD_D.Color = ObjData.ForColour.Index;
                     fontD_D.Boldweight =(Int16)ObjData.FontStyle; ;
-                    styleD_D.Alignment = HorizontalAlignment.RIGHT;
+                    styleD_D.Alignment = HorizontalAlignment.Right;
                     styleD_D.FillForegroundColor = ObjData.BackColour.Index;
-                    styleD_D.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                    styleD_D.FillPattern = FillPattern.SolidForeground;
                     styleD_D.WrapText = true;
-                    styleD_D.BorderRight = CellBorderType.MEDIUM;
-                    styleD_D.RightBorderColor = IndexedColors.BLACK.Index;
-                    styleD_D.BorderLeft = CellBorderType.MEDIUM;
-                    styleD_D.LeftBorderColor = IndexedColors.BLACK.Index;
-                    styleD_D.BorderTop = CellBorderType.MEDIUM;
-                    styleD_D.TopBorderColor = IndexedColors.BLACK.Index;
-                    styleD_D.BorderBottom = CellBorderType.MEDIUM;
-                    styleD_D.BottomBorderColor = IndexedColors.BLACK.Index;
+                    styleD_D.BorderRight = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_D.RightBorderColor = IndexedColors.Black.Index;
+                    styleD_D.BorderLeft = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_D.LeftBorderColor = IndexedColors.Black.Index;
+                    styleD_D.BorderTop = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_D.TopBorderColor = IndexedColors.Black.Index;
+                    styleD_D.BorderBottom = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_D.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_D.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Date));
                     styleD_D.SetFont(fontD_D);
                     return styleD_D;
@@ -807,18 +807,18 @@ namespace WebControlCS
                     fontD_L.FontName = GetFontName(ObjData.Font);
                     fontD_L.Color = ObjData.ForColour.Index;
                     fontD_L.Boldweight =(Int16)ObjData.FontStyle;
-                    styleD_L.Alignment = HorizontalAlignment.LEFT;
+                    styleD_L.Alignment = HorizontalAlignment.Left;
                     styleD_L.FillForegroundColor = ObjData.BackColour.Index;
-                    styleD_L.FillPattern = FillPatternType.SOLID_FOREGROUND;
+                    styleD_L.FillPattern = FillPattern.SolidForeground;
                     styleD_L.WrapText = true;
-                    styleD_L.BorderRight = CellBorderType.MEDIUM;
-                    styleD_L.RightBorderColor = IndexedColors.BLACK.Index;
-                    styleD_L.BorderLeft = CellBorderType.MEDIUM;
-                    styleD_L.LeftBorderColor = IndexedColors.BLACK.Index;
-                    styleD_L.BorderTop = CellBorderType.MEDIUM;
-                    styleD_L.TopBorderColor = IndexedColors.BLACK.Index;
-                    styleD_L.BorderBottom = CellBorderType.MEDIUM;
-                    styleD_L.BottomBorderColor = IndexedColors.BLACK.Index;
+                    styleD_L.BorderRight = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_L.RightBorderColor = IndexedColors.Black.Index;
+                    styleD_L.BorderLeft = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_L.LeftBorderColor = IndexedColors.Black.Index;
+                    styleD_L.BorderTop = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_L.TopBorderColor = IndexedColors.Black.Index;
+                    styleD_L.BorderBottom = NPOI.SS.UserModel.BorderStyle.Medium;
+                    styleD_L.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_L.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Txt));
                     styleD_L.SetFont(fontD_L);
                     return styleD_L;

@@ -12,17 +12,17 @@ namespace WebControlCS {
 
     public enum CellFormat
     {
-       General,Number,Currency,Date,Text,Dollars,Percent
+       General,Number,Currency,Date,Text,Dollars,Percent, Txt,Accounting,AccountCurrency,DateMonthYear,DateDayMonth,GeneralNumber,DoubleNumber,Fraction,TimeHHMM,TimeHHMMSS,TimeHHMMAMPM,TimeHHMMSSAMPM
     }
 
     public enum MSExcel_FontStyle
     {
-        NORMAL, BOLD, ITALIC_BOLD, ITALIC, UNDERLINED, STRIKETHROUGH
+        NORMAL, BOLD, ITALIC_BOLD, ITALIC, UNDERLINED, STRIKETHROUGH, REGULAR
     }
 
     public enum MSExcel_HAlignment
     {
-        CENTER,LEFT,RIGHT
+        CENTER,LEFT,RIGHT,JUSTIFY
     }
 
     public enum MSExcel_VAlignment
@@ -48,8 +48,8 @@ namespace WebControlCS {
         /// Every other constructor leaves Justify in place unless a vertical alignment is passed.
         /// </summary>
         NPOI.SS.UserModel.VerticalAlignment t_va= VerticalAlignment.Justify;
-        NPOI.SS.UserModel.IndexedColors t_FC=NPOI.SS.UserModel.IndexedColors.WHITE;
-        NPOI.SS.UserModel.IndexedColors t_Colour = NPOI.SS.UserModel.IndexedColors.BLACK;        
+        NPOI.SS.UserModel.IndexedColors t_FC=NPOI.SS.UserModel.IndexedColors.White;
+        NPOI.SS.UserModel.IndexedColors t_Colour = NPOI.SS.UserModel.IndexedColors.Black;        
         CellFormat t_Format=CellFormat.General;
         /// <summary>
         /// No initialiser, so it holds the enum's zero value. Only the parameterless constructor
@@ -82,8 +82,8 @@ namespace WebControlCS {
            t_FontStyle = NPOI.SS.UserModel.FontBoldWeight.Normal;
            t_ha = NPOI.SS.UserModel.HorizontalAlignment.General;
            t_va = NPOI.SS.UserModel.VerticalAlignment.Center;
-           t_FC = NPOI.SS.UserModel.IndexedColors.WHITE;
-           t_Colour = NPOI.SS.UserModel.IndexedColors.BLACK;
+           t_FC = NPOI.SS.UserModel.IndexedColors.White;
+           t_Colour = NPOI.SS.UserModel.IndexedColors.Black;
            t_Format = CellFormat.General;
            t_Font = SysFontName.Arial;
            t_ColIndex = 0;
@@ -336,40 +336,40 @@ namespace WebControlCS {
             WebControlCS.MSExcel Xl = new MSExcel("Test");
             // The last argument appears to be the header's row number, with 1 for the main header
             // and 2 for the sub header. The two headers differ only in text and sizes.
-            Xl.AddHeader("Test Header", 16, 16, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.WHITE, SysFontName.MSSansSerif, 1);
-            Xl.AddHeader("Sub Test Header", 13, 13, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.WHITE, SysFontName.MSSansSerif, 2);
+            Xl.AddHeader("Test Header", 16, 16, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.White, SysFontName.MSSansSerif, 1);
+            Xl.AddHeader("Sub Test Header", 13, 13, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.White, SysFontName.MSSansSerif, 2);
 
 
             // Five header columns, A to E, with the second argument rising by 10 each time (10,
             // 20, 30, 40, 50).
-            Xl.AddColumn("A", 10, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.WHITE, NPOI.SS.UserModel.IndexedColors.GREY_40_PERCENT, SysFontName.MSSansSerif);
-            Xl.AddColumn("B", 20, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.WHITE, NPOI.SS.UserModel.IndexedColors.GREY_40_PERCENT, SysFontName.MSSansSerif);
-            Xl.AddColumn("C", 30, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.WHITE, NPOI.SS.UserModel.IndexedColors.GREY_40_PERCENT, SysFontName.MSSansSerif);
-            Xl.AddColumn("D", 40, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.WHITE, NPOI.SS.UserModel.IndexedColors.GREY_40_PERCENT, SysFontName.MSSansSerif);
-            Xl.AddColumn("E", 50, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.WHITE, NPOI.SS.UserModel.IndexedColors.GREY_40_PERCENT, SysFontName.MSSansSerif);
+            Xl.AddColumn("A", 10, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.White, NPOI.SS.UserModel.IndexedColors.Grey40Percent, SysFontName.MSSansSerif);
+            Xl.AddColumn("B", 20, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.White, NPOI.SS.UserModel.IndexedColors.Grey40Percent, SysFontName.MSSansSerif);
+            Xl.AddColumn("C", 30, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.White, NPOI.SS.UserModel.IndexedColors.Grey40Percent, SysFontName.MSSansSerif);
+            Xl.AddColumn("D", 40, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.White, NPOI.SS.UserModel.IndexedColors.Grey40Percent, SysFontName.MSSansSerif);
+            Xl.AddColumn("E", 50, 12, 12, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, NPOI.SS.UserModel.IndexedColors.White, NPOI.SS.UserModel.IndexedColors.Grey40Percent, SysFontName.MSSansSerif);
             /* A1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* B1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* C1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* D1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* E1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             // Each row's cells must be added before AddRow, which ends the current row. The five
             // calls above fill A1 to E1 in order.
             Xl.AddRow();
             /* A2 */
-            Xl.AddCellData("22", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("22", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* B2 */
-            Xl.AddCellData("33", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("33", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* C2 */
-            Xl.AddCellData("44", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("44", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* D2 */
-            Xl.AddCellData("55", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("55", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* E2 */
-            Xl.AddCellData("66", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("66", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
 
             // This closes the second row. It must come before FillSheetData so that the row is
             // included.
@@ -381,26 +381,26 @@ namespace WebControlCS {
             // The second sheet gets no headers or columns, only cell data.
             Xl.AddNewSheet("rrrr");
             /* A1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* B1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* C1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* D1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* E1 */
-            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("11", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             Xl.AddRow();
             /* A2 */
-            Xl.AddCellData("22", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("22", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* B2 */
-            Xl.AddCellData("33", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("33", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* C2 */
-            Xl.AddCellData("44", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("44", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* D2 */
-            Xl.AddCellData("55", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("55", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
             /* E2 */
-            Xl.AddCellData("66", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.BLACK, NPOI.SS.UserModel.IndexedColors.AQUA, SysFontName.MSSansSerif);
+            Xl.AddCellData("66", MSExcel_HAlignment.RIGHT, MSExcel_FontStyle.NORMAL, CellFormat.General, NPOI.SS.UserModel.IndexedColors.Black, NPOI.SS.UserModel.IndexedColors.Aqua, SysFontName.MSSansSerif);
 
             Xl.AddRow();
             // Each sheet is filled separately, so this call covers only the second sheet.

@@ -112,7 +112,7 @@ namespace WebControlCS.SignPDF
             // WINCER_SIGNED selects the Windows certificate signature type for the key and chain
             // in pdfcert.
             wappearance.SetCrypto(pdfcert.Akp, pdfcert.Chain, null,
-                                  PdfSignatureAppearance.WINCER_SIGNED);
+                                  PdfSignatureAppearance.WincerSigned);
             wappearance.Reason = WebSignatureReason;
             wappearance.Contact = WebSignatureContact;
             wappearance.Location = WebSignatureLocation;
@@ -178,7 +178,7 @@ namespace WebControlCS.SignPDF
 
                     PdfSignatureAppearance wappearance = wstamper.SignatureAppearance;
                     wappearance.SetCrypto(pdfcert.Akp, pdfcert.Chain, null,
-                                          PdfSignatureAppearance.WINCER_SIGNED);
+                                          PdfSignatureAppearance.WincerSigned);
                     wappearance.Reason = WebSignatureReason;
                     wappearance.Contact = WebSigContact;
                     wappearance.Location = WebSigLocation;
@@ -300,7 +300,7 @@ namespace WebControlCS.SignPDF
             wstamper.XmpMetadata = this.pdfmetadata.getStreamedMetaData();
             PdfSignatureAppearance wappearance = wstamper.SignatureAppearance;
             wappearance.SetCrypto(pdfcert.Akp, pdfcert.Chain, null,
-                                  PdfSignatureAppearance.WINCER_SIGNED);
+                                  PdfSignatureAppearance.WincerSigned);
             // Sets no background image. With Acro6Layers set to false, iText builds its older
             // layered signature appearance.
             wappearance.Image = null;

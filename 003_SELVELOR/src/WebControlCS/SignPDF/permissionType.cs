@@ -123,11 +123,11 @@ public enum permissionType
             signatureAppearance.SetCrypto(null, this.chain, null, null);
             signatureAppearance.Reason = Reason;
             signatureAppearance.Location = Location;
-            PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
             {
                 Date = new PdfDate(signatureAppearance.SignDate)
             };
-            dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+            dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
             if (signatureAppearance.Reason != null)
             {
                 dic.Reason = signatureAppearance.Reason;
@@ -139,8 +139,8 @@ public enum permissionType
             signatureAppearance.CryptoDictionary = dic;
 
             int num = 4000;
-            Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-            exc[PdfName.CONTENTS] = num * 2 + 2;
+            var exc = new System.util.NullValueDictionary<PdfName, int>();
+            exc[PdfName.Contents] = num * 2 + 2;
             signatureAppearance.PreClose(exc);
             HashAlgorithm shA = new SHA1CryptoServiceProvider();
             Stream rangeStream = signatureAppearance.RangeStream;
@@ -155,7 +155,7 @@ public enum permissionType
             byte[] destinationArray = new byte[num];
             PdfDictionary inform = new PdfDictionary();
             Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-            inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+            inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
             signatureAppearance.Close(inform);
             reader = null;
             pdfStamper = null;
@@ -220,11 +220,11 @@ public enum permissionType
                     signatureAppearance.SetCrypto(null, this.chain, null, null);
                     signatureAppearance.Reason = Reason;
                     signatureAppearance.Location = Location;
-                    PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+                    PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
                     {
                         Date = new PdfDate(signatureAppearance.SignDate)
                     };
-                    dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+                    dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
                     if (signatureAppearance.Reason != null)
                     {
                         dic.Reason = signatureAppearance.Reason;
@@ -237,8 +237,8 @@ public enum permissionType
 
                     signatureAppearance.CryptoDictionary = dic;
                     int num = 4000;
-                    Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                    exc[PdfName.CONTENTS] = num * 2 + 2;
+                    var exc = new System.util.NullValueDictionary<PdfName, int>();
+                    exc[PdfName.Contents] = num * 2 + 2;
                     signatureAppearance.PreClose(exc);
                     HashAlgorithm shA = new SHA1CryptoServiceProvider();
                     Stream rangeStream = signatureAppearance.RangeStream;
@@ -253,7 +253,7 @@ public enum permissionType
                     byte[] destinationArray = new byte[num];
                     PdfDictionary inform = new PdfDictionary();
                     Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-                    inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+                    inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                     signatureAppearance.Close(inform);
                     reader = null;
                     pdfStamper = null;
@@ -360,11 +360,11 @@ public enum permissionType
                 signatureAppearance.SetCrypto(null, this.chain, null, null);
                 signatureAppearance.Reason = Reason;
                 signatureAppearance.Location = Location;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
                 {
                     Date = new PdfDate(signatureAppearance.SignDate)
                 };
-                dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+                dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
                 if (signatureAppearance.Reason != null)
                 {
                     dic.Reason = signatureAppearance.Reason;
@@ -375,8 +375,8 @@ public enum permissionType
                 }
                 signatureAppearance.CryptoDictionary = dic;
                 int num = 4000;
-                Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                exc[PdfName.CONTENTS] = num * 2 + 2;
+                var exc = new System.util.NullValueDictionary<PdfName, int>();
+                exc[PdfName.Contents] = num * 2 + 2;
                 signatureAppearance.PreClose(exc);
                 HashAlgorithm shA = new SHA1CryptoServiceProvider();
                 Stream rangeStream = signatureAppearance.RangeStream;
@@ -392,7 +392,7 @@ public enum permissionType
                 byte[] destinationArray = new byte[num];
                 PdfDictionary inform = new PdfDictionary();
                 Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-                inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+                inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                 signatureAppearance.Close(inform);
                 reader = null;
                 fs = null;
