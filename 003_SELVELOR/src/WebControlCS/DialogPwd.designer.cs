@@ -32,7 +32,7 @@ namespace WebControlCS
           this.webOKBtn = new System.Windows.Forms.Button();
           this.webCancelBtn = new System.Windows.Forms.Button();
           this.label1 = new System.Windows.Forms.Label();
-          this.webGradientPanel1 = new System.Windows.Forms.Panel();
+          this.webGradientPanel1 = new WebControlCS.RegionControl.WebGradientPanel();
           this.webGradientPanel1.SuspendLayout();
           this.SuspendLayout();
           // 
@@ -122,6 +122,6 @@ namespace WebControlCS
       private System.Windows.Forms.Button webOKBtn;
       private System.Windows.Forms.Button webCancelBtn;
       private System.Windows.Forms.Label label1;
-      private System.Windows.Forms.Panel webGradientPanel1;
+      private WebControlCS.RegionControl.WebGradientPanel webGradientPanel1;
     }
 }

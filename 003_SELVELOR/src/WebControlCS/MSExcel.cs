@@ -660,19 +660,18 @@ namespace WebControlCS
                                 cellD = rowD.CreateCell(ColumnIndex);
                                 cellD.SetCellValue(ObjData.CellValue);
                                 cellD.CellStyle = CreateStyles(ObjData, "Data");
-                                ColumnIndex++;
-                                // Adds list validation so the cells in the range offer
+                                // Adds list validation so the list cell offers
                                 // ListItemCollection as drop-down choices.
                                 CellRangeAddressList regions = new CellRangeAddressList();
                                 regions.AddCellRangeAddress(CellRangeAddress.ValueOf((("$" 
                                                 + (GetAlpha(ColumnIndex) 
                                                 + ("$" 
                                                 + ((RowIndex + 1) 
-                                                + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
+                                                + (":$" + (GetAlpha(ColumnIndex) + ("$" + (RowIndex + 1)))))))))));
                                 DVConstraint constraint = DVConstraint.CreateExplicitListConstraint(ObjData.ListItemCollection);
                                 HSSFDataValidation dataValidate = new HSSFDataValidation(regions, constraint);
-                                /* PORT: DataValidationType removed; explicit-list constraint already implies LIST */
                                 ((HSSFSheet)(sheet)).AddValidationData(dataValidate);
+                                ColumnIndex++;
                             }
                             else
                             {

@@ -99,10 +99,10 @@ namespace WebControlCS.SignPDF
             // The '\0' version keeps the PDF version of the file. With no temp file and append set
             // to true, the signature is written as an incremental update, so earlier revisions
             // stay unchanged.
+            System.IO.Stream wsigned = new FileStream(Webinpdffile, FileMode.Create, FileAccess.Write);
             PdfStamper wstamper = PdfStamper.CreateSignature(
                        wread,
-                      new FileStream(
-                         Webinpdffile, FileMode.Create, FileAccess.Write),
+                       wsigned,
                         '\0',null, true);
 
             wstamper.MoreInfo = this.pdfmetadata.getMetaData();
@@ -125,6 +125,7 @@ namespace WebControlCS.SignPDF
 
             // Close writes the signature, so every appearance setting must come before it.
             wstamper.Close();
+            wsigned.Close();
             wread.Close();
 
             wread = null; wstamper = null; wappearance = null;
@@ -167,10 +168,10 @@ namespace WebControlCS.SignPDF
                 // below.
                 if (wread.NumberOfPages >= WebPageNo)
                 {
+                    System.IO.Stream wsigned = new FileStream(Webpdfsrc, FileMode.Create, FileAccess.Write);
                     PdfStamper wstamper = PdfStamper.CreateSignature(
                                wread,
-                               new FileStream(
-                               Webpdfsrc, FileMode.Create, FileAccess.Write),
+                               wsigned,
                             '\0', null, true);
 
                     wstamper.MoreInfo = this.pdfmetadata.getMetaData();
@@ -200,6 +201,7 @@ namespace WebControlCS.SignPDF
                     }
 
                     wstamper.Close();
+                    wsigned.Close();
                     wread.Close();
 
                     wread = null; wstamper = null; wappearance = null;
@@ -290,10 +292,10 @@ namespace WebControlCS.SignPDF
                 wread = new PdfReader(Weboutpdffile);
             }
             
+            System.IO.Stream wsigned = new FileStream(Webinpdffile, FileMode.Create, FileAccess.Write);
             PdfStamper wstamper = PdfStamper.CreateSignature(
                       wread,
-                      new FileStream(
-                      Webinpdffile, FileMode.Create, FileAccess.Write),
+                      wsigned,
                       '\0', null,true);
 
             wstamper.MoreInfo = this.pdfmetadata.getMetaData();
@@ -320,6 +322,7 @@ namespace WebControlCS.SignPDF
             }
             
             wstamper.Close();
+            wsigned.Close();
             wread.Close();
             
             wread = null; wstamper = null; wappearance = null;

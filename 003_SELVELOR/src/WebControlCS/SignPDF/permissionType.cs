@@ -116,7 +116,8 @@ public enum permissionType
                 GC.Collect();
                 reader = new PdfReader(Webdest);
             }
-            PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, new FileStream(Websrc, FileMode.Create, FileAccess.Write), '\0', null, true);
+            Stream signedStream = new FileStream(Websrc, FileMode.Create, FileAccess.Write);
+            PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, signedStream, '\0', null, true);
             PdfSignatureAppearance signatureAppearance = pdfStamper.SignatureAppearance;
             signatureAppearance.SetVisibleSignature(new Rectangle(220, 400, 370, 450), 1, null);
             signatureAppearance.SignDate = DateTime.Now;
@@ -157,6 +158,7 @@ public enum permissionType
             Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
             inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
             signatureAppearance.Close(inform);
+            signedStream.Close();
             reader = null;
             pdfStamper = null;
             signatureAppearance = null;
@@ -208,7 +210,8 @@ public enum permissionType
                 }
                 if (reader.NumberOfPages >= WebPageNo)
                 {
-                    PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, new FileStream(Websrc, FileMode.Create, FileAccess.Write), '\0', null, true);
+                    Stream signedStream = new FileStream(Websrc, FileMode.Create, FileAccess.Write);
+                    PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, signedStream, '\0', null, true);
 
                     PdfSignatureAppearance signatureAppearance = pdfStamper.SignatureAppearance;
                     if (WebPageNo == -1)
@@ -255,6 +258,7 @@ public enum permissionType
                     Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
                     inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                     signatureAppearance.Close(inform);
+                    signedStream.Close();
                     reader = null;
                     pdfStamper = null;
                     signatureAppearance = null;
@@ -394,6 +398,7 @@ public enum permissionType
                 Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
                 inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                 signatureAppearance.Close(inform);
+                fs.Close();
                 reader = null;
                 fs = null;
                 pdfStamper = null;
