@@ -31,6 +31,7 @@ namespace SelvelorTests
     /// <summary>
     /// The jobs of 003's WebControlCS, WebMultiColumnComboBox and WinTheme folders.
     /// </summary>
+    [Collection("WinForms")]
     public class WebControlTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "webctl-" + Guid.NewGuid().ToString("N"));
@@ -430,20 +431,16 @@ namespace SelvelorTests
                 int middle = spans.GroupBy(s => s.Webline).Max(g => g.Count());
                 Assert.True(middle >= 3);
             }
-            edge_OnBlankImage_LeavesNoSpans();
             form.Dispose();
-        }
-
-        static void edge_OnBlankImage_LeavesNoSpans()
-        {
-            var edge = new ControlEdge();
-            using (var bmp = new Bitmap(5, 5))
+            // A lone pixel is one run; preparing a blank image afterwards leaves none.
+            var single = new ControlEdge();
+            using (var dot = new Bitmap(5, 5))
             {
-                bmp.SetPixel(2, 2, Color.Red);
-                edge.Prepare(bmp);
-                Assert.Single(edge.Spans);
-                edge.Prepare(new Bitmap(5, 5));
-                Assert.Empty(edge.Spans);
+                dot.SetPixel(2, 2, Color.Red);
+                single.Prepare(dot);
+                Assert.Single(single.Spans);
+                single.Prepare(new Bitmap(5, 5));
+                Assert.Empty(single.Spans);
             }
         }
 
