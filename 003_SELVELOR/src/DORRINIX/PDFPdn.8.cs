@@ -1,10 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Drawing.Imaging;
+using pc = DORRINIX.COp;
 
 namespace DORRINIX
 {
-   public partial class PDFPdn : COp
+   public partial class PDFPdn : CFct
    {
       internal bool PreProcess(bool UsableInPath)
       {
@@ -551,7 +552,8 @@ namespace DORRINIX
          for (int i = 0; i < nlongs; i++)
          {
             var l = pc.MakeUint(pData, ref off);
-            checkSum += l;
+            // The words are big-endian in the font, so each is swapped before it is added.
+            checkSum += FixLong(l);
          }
 
          return checkSum;
