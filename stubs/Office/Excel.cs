@@ -70,7 +70,6 @@ namespace Microsoft.Office.Interop.Excel
         internal readonly Dictionary<long, object> Values = new Dictionary<long, object>();
         /// <summary>Format settings in the order they were made: a later one covering a cell wins.</summary>
         internal readonly List<KeyValuePair<Range, KeyValuePair<string, object>>> Formats = new List<KeyValuePair<Range, KeyValuePair<string, object>>>();
-        internal readonly List<Range> Merged = new List<Range>();
         public string Name { get; set; }
         public bool Active { get; private set; }
         public Range Cells { get { return new Range(this, 1, 1, 1048576, 16384); } }
@@ -154,7 +153,6 @@ namespace Microsoft.Office.Interop.Excel
         public object NumberFormat { get { return Get("NumberFormat"); } set { Set("NumberFormat", value); } }
         public object NumberFormatLocal { get { return Get("NumberFormat"); } set { Set("NumberFormat", value); } }
         public object ColumnWidth { get { return Get("ColumnWidth"); } set { EntireColumn.Set("ColumnWidth", value); } }
-        public bool MergeCells { get { return Sheet.Merged.Exists(m => m.Covers(Row, Column)); } }
 
         /// <summary>Merges the range into one cell that keeps the upper-left value.</summary>
         public void Merge(object Across)
@@ -162,7 +160,6 @@ namespace Microsoft.Office.Interop.Excel
             object keep = Value2;
             Value2 = null;
             ((Range)this[1, 1]).Value2 = keep;
-            Sheet.Merged.Add(this);
         }
     }
 

@@ -71,7 +71,6 @@ namespace Microsoft.Office.Interop.Word
         public void Activate() { }
         /// <summary>The main story: one range over the whole text.</summary>
         public IEnumerable<Range> StoryRanges { get { yield return new Range(this); } }
-        public Range Content { get { return new Range(this); } }
 
         public void Save()
         {
@@ -109,7 +108,6 @@ namespace Microsoft.Office.Interop.Word
         internal int Start, End;
         internal Range(Document document) { doc = document; End = document.Text.Length; Find = new Find(this); }
         public Find Find { get; }
-        public string Text { get { return doc.Text.Substring(Start, End - Start); } }
         internal Document Document { get { return doc; } }
         public void Select() { }
         /// <summary>Puts the clipboard text in place of the range.</summary>
