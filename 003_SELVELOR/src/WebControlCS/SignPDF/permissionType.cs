@@ -116,18 +116,19 @@ public enum permissionType
                 GC.Collect();
                 reader = new PdfReader(Webdest);
             }
-            PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, new FileStream(Websrc, FileMode.Create, FileAccess.Write), '\0', null, true);
+            Stream signedStream = new FileStream(Websrc, FileMode.Create, FileAccess.Write);
+            PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, signedStream, '\0', null, true);
             PdfSignatureAppearance signatureAppearance = pdfStamper.SignatureAppearance;
             signatureAppearance.SetVisibleSignature(new Rectangle(220, 400, 370, 450), 1, null);
             signatureAppearance.SignDate = DateTime.Now;
             signatureAppearance.SetCrypto(null, this.chain, null, null);
             signatureAppearance.Reason = Reason;
             signatureAppearance.Location = Location;
-            PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
             {
                 Date = new PdfDate(signatureAppearance.SignDate)
             };
-            dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+            dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
             if (signatureAppearance.Reason != null)
             {
                 dic.Reason = signatureAppearance.Reason;
@@ -139,8 +140,8 @@ public enum permissionType
             signatureAppearance.CryptoDictionary = dic;
 
             int num = 4000;
-            Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-            exc[PdfName.CONTENTS] = num * 2 + 2;
+            var exc = new System.util.NullValueDictionary<PdfName, int>();
+            exc[PdfName.Contents] = num * 2 + 2;
             signatureAppearance.PreClose(exc);
             HashAlgorithm shA = new SHA1CryptoServiceProvider();
             Stream rangeStream = signatureAppearance.RangeStream;
@@ -155,8 +156,9 @@ public enum permissionType
             byte[] destinationArray = new byte[num];
             PdfDictionary inform = new PdfDictionary();
             Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-            inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+            inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
             signatureAppearance.Close(inform);
+            signedStream.Close();
             reader = null;
             pdfStamper = null;
             signatureAppearance = null;
@@ -208,7 +210,8 @@ public enum permissionType
                 }
                 if (reader.NumberOfPages >= WebPageNo)
                 {
-                    PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, new FileStream(Websrc, FileMode.Create, FileAccess.Write), '\0', null, true);
+                    Stream signedStream = new FileStream(Websrc, FileMode.Create, FileAccess.Write);
+                    PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, signedStream, '\0', null, true);
 
                     PdfSignatureAppearance signatureAppearance = pdfStamper.SignatureAppearance;
                     if (WebPageNo == -1)
@@ -220,11 +223,11 @@ public enum permissionType
                     signatureAppearance.SetCrypto(null, this.chain, null, null);
                     signatureAppearance.Reason = Reason;
                     signatureAppearance.Location = Location;
-                    PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+                    PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
                     {
                         Date = new PdfDate(signatureAppearance.SignDate)
                     };
-                    dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+                    dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
                     if (signatureAppearance.Reason != null)
                     {
                         dic.Reason = signatureAppearance.Reason;
@@ -237,8 +240,8 @@ public enum permissionType
 
                     signatureAppearance.CryptoDictionary = dic;
                     int num = 4000;
-                    Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                    exc[PdfName.CONTENTS] = num * 2 + 2;
+                    var exc = new System.util.NullValueDictionary<PdfName, int>();
+                    exc[PdfName.Contents] = num * 2 + 2;
                     signatureAppearance.PreClose(exc);
                     HashAlgorithm shA = new SHA1CryptoServiceProvider();
                     Stream rangeStream = signatureAppearance.RangeStream;
@@ -253,8 +256,9 @@ public enum permissionType
                     byte[] destinationArray = new byte[num];
                     PdfDictionary inform = new PdfDictionary();
                     Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-                    inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+                    inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                     signatureAppearance.Close(inform);
+                    signedStream.Close();
                     reader = null;
                     pdfStamper = null;
                     signatureAppearance = null;
@@ -360,11 +364,11 @@ public enum permissionType
                 signatureAppearance.SetCrypto(null, this.chain, null, null);
                 signatureAppearance.Reason = Reason;
                 signatureAppearance.Location = Location;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1)
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1)
                 {
                     Date = new PdfDate(signatureAppearance.SignDate)
                 };
-                dic.Name = PdfPKCS7.GetSubjectFields(this.chain[0]).GetField("CN");
+                dic.Name = PdfPkcs7.GetSubjectFields(this.chain[0]).GetField("CN");
                 if (signatureAppearance.Reason != null)
                 {
                     dic.Reason = signatureAppearance.Reason;
@@ -375,8 +379,8 @@ public enum permissionType
                 }
                 signatureAppearance.CryptoDictionary = dic;
                 int num = 4000;
-                Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                exc[PdfName.CONTENTS] = num * 2 + 2;
+                var exc = new System.util.NullValueDictionary<PdfName, int>();
+                exc[PdfName.Contents] = num * 2 + 2;
                 signatureAppearance.PreClose(exc);
                 HashAlgorithm shA = new SHA1CryptoServiceProvider();
                 Stream rangeStream = signatureAppearance.RangeStream;
@@ -392,8 +396,9 @@ public enum permissionType
                 byte[] destinationArray = new byte[num];
                 PdfDictionary inform = new PdfDictionary();
                 Array.Copy(this.pk, 0, destinationArray, 0, this.pk.Length);
-                inform.Put(PdfName.CONTENTS, new PdfString(destinationArray).SetHexWriting(true));
+                inform.Put(PdfName.Contents, new PdfString(destinationArray).SetHexWriting(true));
                 signatureAppearance.Close(inform);
+                fs.Close();
                 reader = null;
                 fs = null;
                 pdfStamper = null;
