@@ -153,20 +153,6 @@ namespace WindowsApplication1
                 {
                     objHttpWebRequest.Headers.Add(Header[i], Header[i + 1]);
                 }
-                if (!string.IsNullOrEmpty(PostData))
-                {
-                    using (var stream = objHttpWebRequest.GetRequestStream())
-                    {
-                        var buffer = Encoding.ASCII.GetBytes(PostData);
-                        stream.Write(buffer, 0, buffer.Length);
-                        stream.Close();
-                    }
-                }
-
-                // The proxy is read and applied after the body is written. HttpWebRequest opens
-                // the connection in GetRequestStream, so for a POST the proxy set below is
-                // assigned too late and the request fails into the catch. Only requests without a
-                // body get the proxy.
                 string proxyName = "";
                 int proxyPort = 80;
                 string proxyUName = "";
@@ -194,6 +180,16 @@ namespace WindowsApplication1
 
                     objHttpWebRequest.Proxy = proxy_details;
                 }
+                if (!string.IsNullOrEmpty(PostData))
+                {
+                    using (var stream = objHttpWebRequest.GetRequestStream())
+                    {
+                        var buffer = Encoding.ASCII.GetBytes(PostData);
+                        stream.Write(buffer, 0, buffer.Length);
+                        stream.Close();
+                    }
+                }
+
                 // A 60 second timeout covers getting the response, but not the body write above,
                 // which uses the request's default timeout.
                 objHttpWebRequest.Timeout = 60000;
@@ -264,16 +260,6 @@ namespace WindowsApplication1
                 {
                     objHttpWebRequest.Headers.Add(Header[i], Header[i + 1]);
                 }
-                if (!string.IsNullOrEmpty(PostData))
-                {
-                    using (var stream = objHttpWebRequest.GetRequestStream())
-                    {
-                        var buffer = Encoding.ASCII.GetBytes(PostData);
-                        stream.Write(buffer, 0, buffer.Length);
-                        stream.Close();
-                    }
-                }
-
                 string proxyName = "";
                 int proxyPort = 80;
                 string proxyUName = "";
@@ -296,6 +282,16 @@ namespace WindowsApplication1
 
                     objHttpWebRequest.Proxy = proxy_details;
                 }
+                if (!string.IsNullOrEmpty(PostData))
+                {
+                    using (var stream = objHttpWebRequest.GetRequestStream())
+                    {
+                        var buffer = Encoding.ASCII.GetBytes(PostData);
+                        stream.Write(buffer, 0, buffer.Length);
+                        stream.Close();
+                    }
+                }
+
                 objHttpWebRequest.Timeout = 62000;
                 HttpWebResponse objHttpWebResponse = (HttpWebResponse)objHttpWebRequest.GetResponse();
                 string pageContenet = null;

@@ -24,7 +24,8 @@ namespace StandInServer
             string path = root;
             foreach (string part in request.Path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                path = Directory.Exists(path) ? Directory.GetFileSystemEntries(path).FirstOrDefault(e => Path.GetFileName(e).Equals(part, StringComparison.OrdinalIgnoreCase)) : null;
+                string[] entries = Directory.Exists(path) ? Directory.GetFileSystemEntries(path) : new string[0];
+                path = entries.FirstOrDefault(e => Path.GetFileName(e) == part) ?? entries.FirstOrDefault(e => Path.GetFileName(e).Equals(part, StringComparison.OrdinalIgnoreCase));
                 if (path == null)
                     break;
             }
