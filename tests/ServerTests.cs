@@ -95,7 +95,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void ValidatePan2020AcceptsAHeldPanAndAsksAgainForAnUnknownOrMalformedOne()
+    public void ValidatePan2020AcceptsHeldPansAndAsksAgainForAnUnknownOrMalformedOne()
     {
         Put(Startup + "/Urls.xml", "<urls><url key=\"PanVerification\" value=\"http://127.0.0.1:" + server.Port + EfilingPortal.PagePath + "\" /></urls>");
         Remove(Startup + "/Data/AdpMain.xml");
@@ -107,6 +107,11 @@ public class ServerTests : IDisposable
         Assert.True(valid);
         Assert.False(retry);
         Assert.Contains("<ACK_IND>Y</ACK_IND><PAN>AAAPL1234C</PAN><NAME>RAVI KUMAR SHARMA</NAME>", File.ReadAllText(Startup + "/Logs/AAAPL1234C_pan_verViewstatevalidation_rtv.html"));
+
+        // A company: its registered name is read and sent back in the company's form of the verification post.
+        Assert.Empty(Dialogs.Run(() => valid = cls_static.ValidatePAN_2020("AABCT5678K", out retry)));
+        Assert.True(valid);
+        Assert.Contains("<NAME>TULSI TRADERS PRIVATE LIMITED</NAME>", File.ReadAllText(Startup + "/Logs/AABCT5678K_pan_verViewstatevalidation_rtv.html"));
 
         // Not held: the name stays blank through the two re-posts, so the caller may ask again.
         Assert.Empty(Dialogs.Run(() => valid = cls_static.ValidatePAN_2020("ZZZPZ9999Z", out retry)));
