@@ -92,7 +92,7 @@ namespace WindowsApplication1
                 }
                 catch (Exception ee1)
                 {
-                    Holder391.azf("exit exception: " + ee1.Message);
+                    cls_static.WriteLog("exit exception: " + ee1.Message);
                 }
             }
             Environment.Exit(0);
@@ -153,20 +153,6 @@ namespace WindowsApplication1
                 {
                     objHttpWebRequest.Headers.Add(Header[i], Header[i + 1]);
                 }
-                if (!string.IsNullOrEmpty(PostData))
-                {
-                    using (var stream = objHttpWebRequest.GetRequestStream())
-                    {
-                        var buffer = Encoding.ASCII.GetBytes(PostData);
-                        stream.Write(buffer, 0, buffer.Length);
-                        stream.Close();
-                    }
-                }
-
-                // The proxy is read and applied after the body is written. HttpWebRequest opens
-                // the connection in GetRequestStream, so for a POST the proxy set below is
-                // assigned too late and the request fails into the catch. Only requests without a
-                // body get the proxy.
                 string proxyName = "";
                 int proxyPort = 80;
                 string proxyUName = "";
@@ -174,7 +160,7 @@ namespace WindowsApplication1
                 string proxyDomain = "";
                 // Holder389.avx fills the five proxy values from files under the startup folder.
                 // An empty or blank proxyName leaves the request on the default system proxy.
-                Holder389.avx(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
+                cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
                 if (proxyName.Trim().Length > 0)
                 {
                     WebProxy proxy_details = new WebProxy("http://" + proxyName + ((proxyPort > 0) ? (":" + proxyPort.ToString()) : ""), false);
@@ -194,6 +180,16 @@ namespace WindowsApplication1
 
                     objHttpWebRequest.Proxy = proxy_details;
                 }
+                if (!string.IsNullOrEmpty(PostData))
+                {
+                    using (var stream = objHttpWebRequest.GetRequestStream())
+                    {
+                        var buffer = Encoding.ASCII.GetBytes(PostData);
+                        stream.Write(buffer, 0, buffer.Length);
+                        stream.Close();
+                    }
+                }
+
                 // A 60 second timeout covers getting the response, but not the body write above,
                 // which uses the request's default timeout.
                 objHttpWebRequest.Timeout = 60000;
@@ -264,22 +260,12 @@ namespace WindowsApplication1
                 {
                     objHttpWebRequest.Headers.Add(Header[i], Header[i + 1]);
                 }
-                if (!string.IsNullOrEmpty(PostData))
-                {
-                    using (var stream = objHttpWebRequest.GetRequestStream())
-                    {
-                        var buffer = Encoding.ASCII.GetBytes(PostData);
-                        stream.Write(buffer, 0, buffer.Length);
-                        stream.Close();
-                    }
-                }
-
                 string proxyName = "";
                 int proxyPort = 80;
                 string proxyUName = "";
                 string proxyPwd = "";
                 string proxyDomain = "";
-                Holder389.avx(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
+                cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
                 if (proxyName.Trim().Length > 0)
                 {
                     WebProxy proxy_details = new WebProxy("http://" + proxyName + ((proxyPort > 0) ? (":" + proxyPort.ToString()) : ""), false);
@@ -296,6 +282,16 @@ namespace WindowsApplication1
 
                     objHttpWebRequest.Proxy = proxy_details;
                 }
+                if (!string.IsNullOrEmpty(PostData))
+                {
+                    using (var stream = objHttpWebRequest.GetRequestStream())
+                    {
+                        var buffer = Encoding.ASCII.GetBytes(PostData);
+                        stream.Write(buffer, 0, buffer.Length);
+                        stream.Close();
+                    }
+                }
+
                 objHttpWebRequest.Timeout = 62000;
                 HttpWebResponse objHttpWebResponse = (HttpWebResponse)objHttpWebRequest.GetResponse();
                 string pageContenet = null;
@@ -490,7 +486,7 @@ namespace WindowsApplication1
             }
             catch (Exception e)
             {
-                Holder391.azf("validate PAN exception: " + e.Message);
+                cls_static.WriteLog("validate PAN exception: " + e.Message);
                 retry = false;
                 return false;
             }
