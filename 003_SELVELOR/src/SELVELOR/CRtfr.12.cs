@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 
+using WebControlCS;
 
 namespace SELVELOR
 {

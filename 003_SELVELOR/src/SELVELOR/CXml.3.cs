@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using WebControlCS;
 namespace SELVELOR
 {
     partial class CXml
