@@ -1,102 +1,1302 @@
+// Written for issue 7: layout. Fonts are measured through System.Drawing, lines are wrapped at the
+// width of their page text area (or their cell) and put on pages of the section's text height.
+// Screen units are pixels at ScrResX/ScrResY; "units" are the device units of the current output
+// (UnitResX/UnitResY while printing, the screen otherwise).
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace SELVELOR
 {
+    public partial class PDFTextControl
+    {
+        // whether the vertical scroll bar takes part in scrolling (EnableVScrollBar)
+        internal bool VScrollEnabled;
+    }
+
     internal partial class COp
     {
-        internal bool FlushRtfLine(tc.ClsRtfOut rtf) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsRtfSameFont(tc.ClsRtfOut rtf, int FontId, int OrigFont) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetTextExtentPoint(System.Drawing.Graphics gr, System.Drawing.Font font, string str, int len, out SIZE size) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int RtlX(int p0, int p1, int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal System.Drawing.Color PageColor() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsSectionBorder(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int LwrCharWidth(int p0, bool p1, char p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetTextExtentPoint(System.Drawing.Graphics p0, System.IntPtr p1, string p2, int p3, out COp.SIZE p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ScrLineHeight(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerTextExtentX(object p0, string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int UnitToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerWrapWidth(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int FrameRotateX(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int FrameRotateY(int p0, int p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int RowColToAbs(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void AbsToRowCol(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FrameRotateRect(ref COp.RECT p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ScrToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int UnitToScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ScrToUnitY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void EnableVScrollBar(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool LineSelected(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int LineTextAngle(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RecreateFonts(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RtlRect(ref COp.RECT p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToOrigScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ColToUnits(int p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void DrawDragFrameTabs() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FrameNoRotateDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FrameRotateDC(System.Drawing.Graphics p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetLineHeight(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetRowHeight(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetStoryFont(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsHiddenLine(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool LineTo(IntPtr p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int LineToUnits(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void OurSetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RefreshFrames(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SetFontFieldId(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetScrollBars() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SumPageScrHeight(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerMousePos(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TwipsToOrigScrY(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void AdjustHiddenPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void AdjustHtmlPictWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void AdjustHtmlRulerWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ChangeLineTextStyle(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetCellColumn(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetCurPage(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetFrameSpace(int p0, object p1, out int p2, out int p3, out int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal ushort[] GetLineCharWidth(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal tc.StrLineSeg[] GetLineSeg(int p0, object p1, out int p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal tc.StrLineSeg[] GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetLineSpacing(object p0, int p1, out int p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetLineSpacing2(int p0, object p1, out int p2, out int p3, out int p4, out int p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetLineWidth2(int p0, bool p1, bool p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetNewStoryFont(ushort p0, object p1, int p2, object p3, int p4, int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetRulerLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetScrPageHt(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool HilightCellFrame(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool HilightTableCol(object p0, bool p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void HorScrollCheck() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsLineVisible(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int LastScrollBeginLine() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void NextTextPos(ref int p0, ref int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PageHdrSect(object p0, out tc.StrHdrFtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PageTextWidth() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void PgmPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PointsToScrX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int PointsToUnitX(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void PreviewPageVert(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RecreateSections() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ReposPageHdrFtr(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ScrollText() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SetCurLangFont2(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerPosLine2(object p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerSplitLine(int p0, object p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void UnitToTwipsX(object p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int UnitsToLine(object p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        // bit of ParaFrame.flags2: a line object runs from bottom-left to top-right
+        internal const int PARA_FRAME_LINE_RISING = 0x40000000;
+
+        // ---- fonts
+
+        // a Graphics to measure with when the control has none of its own
+        private static Graphics MeasureGr;
+
+        private Graphics MeasureGraphics()
+        {
+            if (e.TerGr != null) return e.TerGr;
+            if (MeasureGr == null) MeasureGr = Graphics.FromImage(new Bitmap(1, 1));
+            return MeasureGr;
+        }
+
+        private static FontStyle DrawingStyle(int style)
+        {
+            FontStyle fs = FontStyle.Regular;
+            if ((style & 2) != 0) fs |= FontStyle.Bold;
+            if ((style & 4) != 0) fs |= FontStyle.Italic;
+            if ((style & 8) != 0) fs |= FontStyle.Underline;
+            if ((style & 16) != 0) fs |= FontStyle.Strikeout;
+            return fs;
+        }
+
+        private bool IsPictFont(int f) { return True(e.TerFont[f].style & 0x80); }
+
+        // makes the System.Drawing font of a font id with its height and the widths of the first
+        // 256 characters in screen pixels
+        private void MakeScrFont(int f)
+        {
+            if (IsPictFont(f))
+            {
+                if (e.TerFont[f].height == 0) e.TerFont[f].height = e.TerFont[f].BaseHeight = TwipsToScrY(e.TerFont[f].PictHeight);
+                return;
+            }
+            if (e.TerFont[f].font != null && e.TerFont[f].CharWidth != null && e.TerFont[f].CharWidth.Length >= 256) return;
+            float pt = (e.TerFont[f].TwipsSize > 0 ? e.TerFont[f].TwipsSize : e.TerArg.PointSize * 20) / 20f;
+            Font font;
+            try { font = new Font(string.IsNullOrEmpty(e.TerFont[f].TypeFace) ? e.TerArg.FontTypeFace : e.TerFont[f].TypeFace, pt, DrawingStyle((int)(uint)e.TerFont[f].style), GraphicsUnit.Point); }
+            catch (ArgumentException) { font = new Font(FontFamily.GenericSansSerif, pt, GraphicsUnit.Point); }
+            e.TerFont[f].font = font;
+            Graphics gr = MeasureGraphics();
+            int[] width = new int[256];
+            for (int c = 0; c < 256; c++) width[c] = MeasureChar(gr, font, (char)c);
+            e.TerFont[f].CharWidth = width;
+            e.TerFont[f].height = (int)Math.Ceiling(font.GetHeight(e.ScrResY));
+            FontFamily fam = font.FontFamily;
+            e.TerFont[f].BaseHeight = (int)Math.Round(e.TerFont[f].height * (double)fam.GetCellAscent(font.Style) / fam.GetLineSpacing(font.Style));
+            try { e.TerFont[f].hFont = font.ToHfont(); } catch (Exception) { e.TerFont[f].hFont = IntPtr.Zero; }
+        }
+
+        private static readonly StringFormat MeasureFormat = MakeMeasureFormat();
+        private static StringFormat MakeMeasureFormat()
+        {
+            StringFormat sf = (StringFormat)StringFormat.GenericTypographic.Clone();
+            sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+            return sf;
+        }
+
+        // the width of one character in screen pixels; control characters take none
+        private int MeasureChar(Graphics gr, Font font, char c)
+        {
+            if (c < 32) return 0;
+            float w = gr.MeasureString(c.ToString(), font, PointF.Empty, MeasureFormat).Width;
+            return (int)Math.Round(w * e.ScrResX / gr.DpiX);
+        }
+
+        // the screen width of a character in a font
+        private int ScrCharWidth(int f, char c)
+        {
+            if (f < 0 || f >= e.TotalFonts) f = 0;
+            if (IsPictFont(f)) return TwipsToScrX(e.TerFont[f].PictWidth);
+            MakeScrFont(f);
+            if (c == '\t') return e.TerFont[f].CharWidth[' '];
+            if (c < 256) return e.TerFont[f].CharWidth[c];
+            return MeasureChar(MeasureGraphics(), e.TerFont[f].font, c);
+        }
+
+        // remakes the screen fonts of all font ids in use
+        internal void RecreateFonts(object p0)
+        {
+            for (int i = 0; i < e.TotalFonts; i++)
+            {
+                if (!e.TerFont[i].InUse) continue;
+                e.TerFont[i].font = null;
+                e.TerFont[i].CharWidth = IsPictFont(i) ? e.TerFont[i].CharWidth : null;
+                MakeScrFont(i);
+            }
+            e.FontsReleased = false;
+        }
+
+        // selects a font into the output: the text that follows is drawn with it; returns the font
+        // selected before
+        internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1)
+        {
+            IntPtr old = e.hTerCurFont;
+            for (int i = 0; i < e.TotalFonts; i++)
+                if (e.TerFont[i].InUse && e.TerFont[i].hFont == p1) { e.TerCurFont = e.TerFont[i].font; break; }
+            if (p1 == e.hRulerFont && e.RulerFont != null) e.TerCurFont = e.RulerFont;
+            e.hTerCurFont = p1;
+            return old;
+        }
+
+        // a font id with the given properties: an equal font in use is shared, else a new one is made
+        internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20)
+        {
+            tc.StrFont nf = e.TerFont[p1];
+            nf.TypeFace = p2;
+            nf.TwipsSize = p3;
+            nf.style = (uint)p4;
+            if (p5 is Color) nf.TextColor = (Color)p5;
+            if (p6 is Color) nf.TextBkColor = (Color)p6;
+            if (p7 is Color) nf.UlineColor = (Color)p7;
+            nf.offset = p8;
+            nf.expand = p10;
+            nf.CharStyId = p11;
+            nf.ParaStyId = p12;
+            nf.FieldId = p14;
+            nf.FieldCode = p16 as string;
+            nf.TextAngle = Convert.ToInt32(p20);
+            for (int i = 0; i < e.TotalFonts; i++)
+            {
+                tc.StrFont f = e.TerFont[i];
+                if (f.InUse && !IsPictFont(i) && strcmpi(f.TypeFace, nf.TypeFace) == 0 && f.TwipsSize == nf.TwipsSize && f.style == nf.style
+                    && IsSameColor(f.TextColor, nf.TextColor) && IsSameColor(f.TextBkColor, nf.TextBkColor) && IsSameColor(f.UlineColor, nf.UlineColor)
+                    && f.offset == nf.offset && f.expand == nf.expand && f.CharStyId == nf.CharStyId && f.ParaStyId == nf.ParaStyId
+                    && f.FieldId == nf.FieldId && IsSameFieldCode(f.FieldCode, nf.FieldCode) && f.TextAngle == nf.TextAngle && f.StoryIds == nf.StoryIds)
+                    return i;
+            }
+            int id = NewFontSlot();
+            nf.font = null;
+            nf.CharWidth = null;
+            nf.hFont = IntPtr.Zero;
+            nf.InUse = true;
+            e.TerFont[id] = nf;
+            MakeScrFont(id);
+            return id;
+        }
+
+        private int NewFontSlot()
+        {
+            if (e.TotalFonts >= e.MaxFonts) ExpandFontTable(e.MaxFonts + e.MaxFonts / 3 + 1);
+            return e.TotalFonts++;
+        }
+
+        // a copy of a font with other field id and field code
+        internal int SetFontFieldId(int p0, object p1, object p2)
+        {
+            tc.StrFont f = e.TerFont[p0];
+            return GetNewFont(e.TerGr, p0, f.TypeFace, f.TwipsSize, (int)(uint)f.style, f.TextColor, f.TextBkColor, f.UlineColor, f.offset, 0, f.expand,
+                f.CharStyId, f.ParaStyId, 0, Convert.ToInt32(p1), 0, p2, 0, 0, 0, f.TextAngle);
+        }
+
+        // a copy of a font that belongs to the given comment stories
+        internal int GetStoryFont(int p0, object p1)
+        {
+            string ids = p1 as string ?? "";
+            for (int i = 0; i < e.TotalFonts; i++)
+                if (e.TerFont[i].InUse && IsSameStoryIds(e.TerFont[i].StoryIds, ids) && SameFontBut(i, p0)) return i;
+            int id = NewFontSlot();
+            e.TerFont[id] = e.TerFont[p0];
+            e.TerFont[id].StoryIds = ids;
+            e.TerFont[id].InUse = true;
+            return id;
+        }
+
+        private bool SameFontBut(int a, int b)
+        {
+            tc.StrFont x = e.TerFont[a], y = e.TerFont[b];
+            return strcmpi(x.TypeFace, y.TypeFace) == 0 && x.TwipsSize == y.TwipsSize && x.style == y.style && IsSameColor(x.TextColor, y.TextColor)
+                && IsSameColor(x.TextBkColor, y.TextBkColor) && x.FieldId == y.FieldId && IsSameFieldCode(x.FieldCode, y.FieldCode)
+                && x.CharStyId == y.CharStyId && x.ParaStyId == y.ParaStyId && x.offset == y.offset;
+        }
+
+        // a font whose story ids get one more story added
+        internal int GetNewStoryFont(ushort p0, object p1, int p2, object p3, int p4, int p5)
+        {
+            string ids = e.TerFont[p0].StoryIds ?? "";
+            string add = Convert.ToString(p1);
+            if (!string.IsNullOrEmpty(add) && ("," + ids + ",").IndexOf("," + add + ",") < 0)
+                ids = ids.Length > 0 ? ids + "," + add : add;
+            return GetStoryFont(p0, ids);
+        }
+
+        // the font of a comment: the default face at 8 points, bold for the author line
+        internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2)
+        {
+            tc.StrFont f = e.TerFont[0];
+            int id = GetNewFont(p0, 0, f.TypeFace, 160, p2 ? 2 : 0, Color.Black, e.CommentBkColor, tc.CLR_AUTO, 0, 0, 0, 1, 0, 0, 0, 0, null, 0, 0, 0, 0);
+            if (e.PrtFont != null && id < e.PrtFont.Length)
+            {
+                e.PrtFont[id].font = e.TerFont[id].font;
+                e.PrtFont[id].hFont = e.TerFont[id].hFont;
+                e.PrtFont[id].height = TwipsToUnitY(160);
+            }
+            return id;
+        }
+
+        // the font for text typed in another input language: the current font with that language
+        internal int SetCurLangFont2(int p0, object p1)
+        {
+            int lang = Convert.ToInt32(p1);
+            if (e.TerFont[p0].lang == lang || lang == 0) return p0;
+            for (int i = 0; i < e.TotalFonts; i++)
+                if (e.TerFont[i].InUse && e.TerFont[i].lang == lang && SameFontBut(i, p0) && e.TerFont[i].StoryIds == e.TerFont[p0].StoryIds) return i;
+            int id = NewFontSlot();
+            e.TerFont[id] = e.TerFont[p0];
+            e.TerFont[id].lang = lang;
+            e.TerFont[id].rtl = IsRtlLang(lang);
+            e.TerFont[id].InUse = true;
+            return id;
+        }
+
+        // whether two fonts look the same in a document (face, size, style, colors, offset)
+        internal bool IsRtfSameFont(tc.ClsRtfOut rtf, int FontId, int OrigFont)
+        {
+            if (OrigFont < 0 || OrigFont >= e.TotalFonts) return false;
+            return SameFontBut(FontId, OrigFont) && IsSameColor(e.TerFont[FontId].UlineColor, e.TerFont[OrigFont].UlineColor) && e.TerFont[FontId].expand == e.TerFont[OrigFont].expand;
+        }
+
+        // writes the text waiting in the output's line buffer
+        internal bool FlushRtfLine(tc.ClsRtfOut rtf)
+        {
+            if (rtf.TextLen <= 0) return true;
+            return e.Xmo.WriteRtfBytes(rtf, rtf.ByteText, rtf.TextLen);
+        }
+
+        // a paragraph given another style: its characters take the style's font
+        internal void ChangeLineTextStyle(int p0, object p1)
+        {
+            int sty = Convert.ToInt32(p1);
+            ushort[] fmt = OpenCfmt(p0);
+            for (int i = 0; i < e.text[p0].len; i++)
+            {
+                int f = fmt[i];
+                if (e.TerFont[f].ParaStyId == sty || IsPictFont(f)) continue;
+                tc.StrFont ft = e.TerFont[f];
+                fmt[i] = (ushort)GetNewFont(e.TerGr, f, ft.TypeFace, ft.TwipsSize, (int)(uint)ft.style, ft.TextColor, ft.TextBkColor, ft.UlineColor, ft.offset, 0, ft.expand,
+                    ft.CharStyId, sty, 0, ft.FieldId, 0, ft.FieldCode, 0, 0, 0, ft.TextAngle);
+            }
+            CloseCfmt(p0);
+        }
+
+        // ---- measuring
+
+        internal void GetTextExtentPoint(System.Drawing.Graphics gr, System.Drawing.Font font, string str, int len, out SIZE size)
+        {
+            size = new SIZE();
+            if (font == null || str == null) return;
+            if (gr == null) gr = MeasureGraphics();
+            SizeF s = gr.MeasureString(str.Substring(0, Math.Min(len, str.Length)), font, PointF.Empty, MeasureFormat);
+            size.cx = (int)Math.Round(s.Width);
+            size.cy = (int)Math.Ceiling(font.GetHeight(gr));
+        }
+
+        internal void GetTextExtentPoint(System.Drawing.Graphics p0, System.IntPtr p1, string p2, int p3, out COp.SIZE p4)
+        {
+            Font font = p1 == e.hRulerFont ? e.RulerFont : null;
+            for (int i = 0; font == null && i < e.TotalFonts; i++)
+                if (e.TerFont[i].InUse && e.TerFont[i].hFont == p1) font = e.TerFont[i].font;
+            if (font == null && p1 != IntPtr.Zero) font = Font.FromHfont(p1);
+            GetTextExtentPoint(p0, font ?? e.TerCurFont, p2, p3, out p4);
+        }
+
+        internal int TerTextExtentX(object p0, string p1, int p2)
+        {
+            SIZE size;
+            GetTextExtentPoint(p0 as Graphics, e.TerCurFont ?? e.StatusFont, p1, p2, out size);
+            return size.cx;
+        }
+
+        // the width of a character in the current output
+        internal int LwrCharWidth(int p0, bool p1, char p2)
+        {
+            int w = ScrCharWidth(p0, p2);
+            return e.InPrinting && !p1 ? ScrToUnitX(w) : w;
+        }
+
+        // the widths of the characters of a text in one font; given widths are taken as they are
+        internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3)
+        {
+            int f = Convert.ToInt32(p0);
+            int[] w = new int[p2];
+            for (int i = 0; i < p2; i++) w[i] = p3 != null && i < p3.Length ? p3[i] : ScrCharWidth(f, p1[i]);
+            return w;
+        }
+
+        // the screen widths of the characters of a line
+        internal ushort[] GetLineCharWidth(int p0)
+        {
+            tc.ClsLinePtr l = e.text[p0];
+            ushort[] fmt = OpenCfmt(p0);
+            ushort[] w = new ushort[l.len + 1];
+            for (int i = 0; i < l.len; i++) w[i] = (ushort)ScrCharWidth(fmt[i], l.txt[i]);
+            CloseCfmt(p0);
+            return w;
+        }
+
+        // the height of a run of text, its ascent (base height) and its descent
+        internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5)
+        {
+            ushort[] fmt = (ushort[])p1;
+            int height = 0, bas = 0;
+            for (int i = 0; i < p2 && fmt != null && i < fmt.Length; i++)
+            {
+                int f = fmt[i];
+                MakeScrFont(f);
+                int h = e.TerFont[f].height, b = e.TerFont[f].BaseHeight;
+                if (e.InPrinting && !p3) { h = ScrToUnitY(h); b = ScrToUnitY(b); }
+                height = Math.Max(height, h);
+                bas = Math.Max(bas, b);
+            }
+            if (height == 0)
+            {
+                MakeScrFont(0);
+                height = e.InPrinting && !p3 ? ScrToUnitY(e.TerFont[0].height) : e.TerFont[0].height;
+                bas = e.InPrinting && !p3 ? ScrToUnitY(e.TerFont[0].BaseHeight) : e.TerFont[0].BaseHeight;
+            }
+            p4 = bas;
+            p5 = height - bas;
+            return height;
+        }
+
+        // the height of a line's text (the tallest font) with its ascent and descent
+        internal int GetLineHeight(int p0, out int p1, out int p2)
+        {
+            tc.ClsLinePtr l = e.text[p0];
+            ushort[] fmt = OpenCfmt(p0);
+            int h = GetTextHeight(l.txt, fmt, l.len, true, out p1, out p2);
+            CloseCfmt(p0);
+            return h;
+        }
+
+        // the height the row of a line was given when it was laid out
+        internal int GetRowHeight(object p0)
+        {
+            int line = Convert.ToInt32(p0);
+            if (e.text[line].height > 0) return e.text[line].height;
+            int a, b;
+            return GetLineHeight(line, out a, out b);
+        }
+
+        // the space before and after a line in screen pixels: the paragraph's space before goes to
+        // its first line, the space after to its last; line spacing adds to each line
+        internal void GetLineSpacing(object p0, int p1, out int p2, out int p3, bool p4)
+        {
+            int fs, hc, hs, ht;
+            GetLineSpacing2(Convert.ToInt32(p0), p1, out fs, out hc, out hs, out ht, p4);
+            p2 = fs;
+            p3 = hc;
+        }
+
+        internal void GetLineSpacing2(int p0, object p1, out int p2, out int p3, out int p4, out int p5, bool p6)
+        {
+            int height = Convert.ToInt32(p1);
+            tc.StrPfmt pf = e.PfmtId[e.text[p0].pfmt];
+            bool first = p0 == 0 || LineEndsInBreak(p0 - 1), last = LineEndsInBreak(p0);
+            int bef = first ? pf.SpaceBefore : 0, aft = last ? pf.SpaceAfter : 0;
+            int between = 0;
+            if (pf.SpaceBetween > 0) between = Math.Max(0, TwipsToScrY(pf.SpaceBetween) - height);
+            else if (pf.SpaceBetween < 0) between = TwipsToScrY(-pf.SpaceBetween) - height;
+            else if (pf.LineSpacing > 0) between = MulDiv(height, pf.LineSpacing - 100, 100);
+            p4 = p6 ? TwipsToScrY(bef) : TwipsToUnitY(bef);
+            p5 = p6 ? TwipsToScrY(aft) : TwipsToUnitY(aft);
+            p2 = p4 + (between > 0 ? between : 0);
+            p3 = p5 + (between < 0 ? between : 0);
+        }
+
+        // the full screen height of a line: its text with (p1) or without the spacing around it
+        internal int ScrLineHeight(int p0, bool p1)
+        {
+            int height = GetRowHeight(p0);
+            if (!p1) return height;
+            int above, below;
+            GetLineSpacing(p0, height, out above, out below, true);
+            return height + above + below;
+        }
+
+        // the width of a line's text: the sum of its character widths, without the break character
+        internal int GetLineWidth2(int p0, bool p1, bool p2, bool p3)
+        {
+            ushort[] w = GetLineCharWidth(p0);
+            tc.ClsLinePtr l = e.text[p0];
+            int len = l.len;
+            if (p3 && len > 0 && LineEndsInBreak(p0)) len--;
+            if (p2) while (len > 0 && l.txt[len - 1] == ' ') len--;
+            int width = 0;
+            for (int i = 0; i < len; i++) width += w[i];
+            return p1 ? width : ScrToUnitX(width);
+        }
+
+        // the next tab stop after x (screen pixels) from the paragraph's tab table or the default
+        // tab width: its position, the width up to it and its flags (leader)
+        internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6)
+        {
+            tc.StrTab tab = (tc.StrTab)p1;
+            int x = ScrToTwipsX(p2);
+            for (int i = 0; tab.pos != null && i < tab.count; i++)
+            {
+                if (tab.pos[i] > x)
+                {
+                    p3 = p6 ? TwipsToScrX(tab.pos[i]) : TwipsToUnitX(tab.pos[i]);
+                    p4 = p3 - (p6 ? p2 : ScrToUnitX(p2));
+                    p5 = (byte)(tab.flags != null ? tab.flags[i] : 0);
+                    return;
+                }
+            }
+            int def = e.DefTabWidth > 0 ? e.DefTabWidth : 720;
+            int pos = (x / def + 1) * def;
+            p3 = p6 ? TwipsToScrX(pos) : TwipsToUnitX(pos);
+            p4 = p3 - (p6 ? p2 : ScrToUnitX(p2));
+            p5 = 0;
+        }
+
+        // ---- unit conversions
+
+        private int UnitResX { get { return e.InPrinting && e.UnitResX > 0 ? e.UnitResX : e.ScrResX; } }
+        private int UnitResY { get { return e.InPrinting && e.UnitResY > 0 ? e.UnitResY : e.ScrResY; } }
+
+        internal int TwipsToUnitX(int p0) { return MulDiv(p0, UnitResX, 1440); }
+        internal int TwipsToUnitY(int p0) { return MulDiv(p0, UnitResY, 1440); }
+        internal int UnitToScrX(int p0) { return MulDiv(p0, e.ScrResX, UnitResX); }
+        internal int UnitToScrY(int p0) { return MulDiv(p0, e.ScrResY, UnitResY); }
+        internal int ScrToUnitX(int p0) { return MulDiv(p0, UnitResX, e.ScrResX); }
+        internal int ScrToUnitY(int p0) { return MulDiv(p0, UnitResY, e.ScrResY); }
+        internal int PointsToScrX(int p0) { return MulDiv(p0, e.ScrResX, 72); }
+        internal int PointsToUnitX(int p0) { return MulDiv(p0, UnitResX, 72); }
+        // at the screen resolution the control started with, before any zoom
+        internal int TwipsToOrigScrX(int p0) { return MulDiv(p0, e.OrigScrResX, 1440); }
+        internal int TwipsToOrigScrY(int p0) { return MulDiv(p0, e.OrigScrResY, 1440); }
+
+        internal int UnitToTwipsX(object p0) { return MulDiv(Convert.ToInt32(p0), 1440, UnitResX); }
+
+        // ---- positions in the text
+
+        // the position of a line and column counted in characters from the start of the document
+        internal int RowColToAbs(int p0, int p1)
+        {
+            int abs = 0;
+            for (int i = 0; i < p0 && i < e.TotalLines; i++) abs += e.text[i].len;
+            return abs + p1;
+        }
+
+        internal void AbsToRowCol(int p0, out int p1, out int p2)
+        {
+            int line = 0;
+            while (line < e.TotalLines - 1 && p0 >= e.text[line].len)
+            {
+                p0 -= e.text[line].len;
+                line++;
+            }
+            p1 = line;
+            p2 = Math.Min(p0, Math.Max(0, e.text[line].len - 1));
+        }
+
+        // the next character position: the next column, or the first column of the next line
+        internal void NextTextPos(ref int p0, ref int p1)
+        {
+            p1++;
+            if (p1 >= e.text[p0].len && p0 < e.TotalLines - 1)
+            {
+                p0++;
+                p1 = 0;
+            }
+        }
+
+        // the x of a column of a line in units from the line's left edge; Margin.RIGHT gives the
+        // right edge of the column's character
+        internal int ColToUnits(int p0, int p1, int p2)
+        {
+            ushort[] w = GetLineCharWidth(p1);
+            int x = LineIndent(p1, p1 == 0 || LineEndsInBreak(p1 - 1));
+            for (int i = 0; i < p0 && i < e.text[p1].len; i++) x += w[i];
+            if (p2 != 0 && p0 < e.text[p1].len) x += w[p0];
+            return ScrToUnitX(x);
+        }
+
+        // the y of a line in units from the top of its page
+        internal int LineToUnits(int p0)
+        {
+            if (p0 < 0) return ScrToUnitY(e.TerWinRect.bottom - e.StatusBarHeight);
+            int first = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[Math.Min(e.text[p0].page, e.TotalPages - 1)].FirstLine : 0;
+            int y = 0;
+            for (int i = first; i < p0; i++) y += ScrLineHeight(i, true);
+            return ScrToUnitY(y);
+        }
+
+        // the line at a y (units) within a frame's page: the first line whose bottom is below y
+        internal int UnitsToLine(object p0, object p1)
+        {
+            int y = UnitToScrY(Convert.ToInt32(p1));
+            int page = 0, top = 0;
+            while (e.PageInfo != null && page < e.TotalPages - 1 && top + GetScrPageHt(page) <= y) top += GetScrPageHt(page++);
+            int first = e.PageInfo != null && e.TotalPages > 0 ? e.PageInfo[page].FirstLine : 0;
+            for (int i = first; i < e.TotalLines; i++)
+            {
+                top += ScrLineHeight(i, true);
+                if (top > y) return i;
+            }
+            return e.TotalLines - 1;
+        }
+
+        // the line that is drawn on the ruler: the current line
+        internal int GetRulerLine() { return Math.Min(e.CurLine, e.TotalLines - 1); }
+
+        // ---- word wrap and pages
+
+        // the text width a line wraps at (screen pixels): the width of its cell, else of its
+        // section's page (or column) between the margins; p1 < 0 takes the line's own section
+        internal int TerWrapWidth(int p0, int p1)
+        {
+            int cl = p0 >= 0 && p0 < e.TotalLines ? e.text[p0].cid : 0;
+            if (cl > 0 && e.cell[cl].width > 0)
+                return Math.Max(1, TwipsToScrX(e.cell[cl].width - 2 * e.cell[cl].margin));
+            int sect = p1 >= 0 ? p1 : GetSection(Math.Max(p0, 0));
+            return SectTextWidth(sect);
+        }
+
+        private int SectTextWidth(int sect)
+        {
+            tc.StrSect s = e.TerSect[sect];
+            float pg = e.TerSect1[sect].PgWidth > 0 ? e.TerSect1[sect].PgWidth : s.PprWidth;
+            int width = InchesToTwips(pg - s.LeftMargin - s.RightMargin);
+            if (s.columns > 1) width = (width - InchesToTwips(s.ColumnSpace) * (s.columns - 1)) / s.columns;
+            return Math.Max(1, TwipsToScrX(width));
+        }
+
+        private int SectTextHeight(int sect)
+        {
+            tc.StrSect s = e.TerSect[sect];
+            float pg = e.TerSect1[sect].PgHeight > 0 ? e.TerSect1[sect].PgHeight : s.PprHeight;
+            return Math.Max(1, TwipsToScrY(InchesToTwips(pg - s.TopMargin - s.BotMargin)));
+        }
+
+        // the text width of the current page
+        internal int PageTextWidth()
+        {
+            int sect = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[Math.Min(Math.Max(e.CurPage, 0), e.TotalPages - 1)].TopSect : GetSection(e.CurLine);
+            return SectTextWidth(sect);
+        }
+
+        // the left indent of a line in screen pixels: a paragraph's first line adds the first indent
+        private int LineIndent(int line, bool first)
+        {
+            tc.StrPfmt pf = e.PfmtId[e.text[line].pfmt];
+            return TwipsToScrX(pf.LeftIndentTwips + (first ? pf.FirstIndentTwips : 0));
+        }
+
+        // The wrap point of a line: the column after the last space that still fits in the width,
+        // or the last character that fits when no space does; len when the whole line fits.
+        private int WrapCol(int line, int width)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            ushort[] w = GetLineCharWidth(line);
+            int x = 0, space = -1;
+            for (int i = 0; i < l.len; i++)
+            {
+                if (l.txt[i] == '\t')
+                {
+                    int pos, gap;
+                    byte flags;
+                    GetTabPos(l.pfmt, e.TerTab[e.PfmtId[l.pfmt].TabId], x, out pos, out gap, out flags, true);
+                    x = pos;
+                }
+                else x += w[i];
+                if (x > width && i > 0 && l.txt[i] != ' ' && !lstrchr(e.BreakChars, l.txt[i]))
+                    return space > 0 ? space : i;
+                if (l.txt[i] == ' ') space = i + 1;
+            }
+            return l.len;
+        }
+
+        // Splits the lines from FirstLine to LastLine at their wrap width, so that each line fits
+        // between the margins (or in its cell); returns the number of lines added.
+        internal int WrapLines(int FirstLine, int LastLine)
+        {
+            int added = 0;
+            int sect = GetSection(Math.Max(FirstLine, 0));
+            for (int i = Math.Max(FirstLine, 0); i <= LastLine + added && i < e.TotalLines; i++)
+            {
+                bool first = i == 0 || LineEndsInBreak(i - 1);
+                int cl = e.text[i].cid;
+                int width = (cl > 0 ? TerWrapWidth(i, sect) : SectTextWidth(sect)) - LineIndent(i, first) - TwipsToScrX(e.PfmtId[e.text[i].pfmt].RightIndentTwips);
+                int col = WrapCol(i, Math.Max(width, 1));
+                if (col < e.text[i].len && col > 0)
+                {
+                    SplitLineAt(i, col);
+                    added++;
+                }
+                tc.ClsLinePtr l = e.text[i];
+                if (l.len > 0 && l.txt[l.len - 1] == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
+            }
+            return added;
+        }
+
+        // moves the characters of a line from col on to a new line after it; the new line ends
+        // the paragraph (it keeps the line's paragraph id, cell, frame and tab info)
+        private void SplitLineAt(int line, int col)
+        {
+            ushort[] fmt = OpenCfmt(line);
+            tc.ClsLinePtr l = e.text[line];
+            int NewLine = MoveLineArrays(line, 1, 'A');
+            tc.ClsLinePtr n = e.text[NewLine];
+            int rest = l.len - col;
+            n.txt = new char[rest];
+            n.fmt = new ushort[rest + 1];
+            Array.Copy(l.txt, col, n.txt, 0, rest);
+            Array.Copy(fmt, col, n.fmt, 0, rest);
+            n.len = rest;
+            n.pfmt = l.pfmt;
+            n.cid = l.cid;
+            n.fid = l.fid;
+            n.flags = l.flags;
+            n.flags2 = l.flags2;
+            n.tabw = l.tabw;
+            l.tabw = null;
+            l.len = col;
+            l.txt = CopyArray(l.txt, 0, col);
+            l.fmt = CopyArray(fmt, 0, col + 1);
+            CompressCfmt(line);
+            CompressCfmt(NewLine);
+        }
+
+        // splits the current line at the current column (the caret's line ends there and the text
+        // after it goes to a new line); the caret moves to the start of the new line
+        internal bool TerSplitLine(int p0, object p1, bool p2)
+        {
+            int line = e.CurLine, col = Math.Min(e.CurCol, e.text[line].len);
+            if (col <= 0) return true;
+            if (col >= e.text[line].len)
+            {
+                int NewLine = MoveLineArrays(line, 1, 'A');
+                e.text[NewLine].pfmt = e.text[line].pfmt;
+                e.text[NewLine].cid = e.text[line].cid;
+                e.text[NewLine].fid = e.text[line].fid;
+                e.text[NewLine].UniFmt = (ushort)GetCurCfmt(line, col - 1);
+            }
+            else SplitLineAt(line, col);
+            e.CurLine = line + 1;
+            e.CurCol = 0;
+            if (p2 && e.TerArg.WordWrap) RequestPagination(true);
+            return true;
+        }
+
+        // Puts the lines on pages: a page takes lines while they fit in its section's text height;
+        // a page break, a section break or a line past the bottom starts the next page. Header and
+        // footer lines take no room on the page.
+        internal void PaginateLines()
+        {
+            if (e.PageInfo == null || e.PageInfo.Length < 2) e.PageInfo = new tc.StrPageInfo[10];
+            int page = 0, sect = 0, y = 0;
+            int height = SectTextHeight(0);
+            e.PageInfo[0] = new tc.StrPageInfo();
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                tc.ClsLinePtr l = e.text[i];
+                if (True(e.PfmtId[l.pfmt].flags & PAGE_HDR_FTR) || True(l.flags & LFLAG_HDR_FTR))
+                {
+                    l.page = page;
+                    continue;
+                }
+                int h = ScrLineHeight(i, true);
+                l.height = GetRowHeight(i);
+                if (y > 0 && y + h > height)
+                {
+                    NewPage(ref page, i, sect);
+                    y = 0;
+                }
+                l.y = y;
+                l.page = page;
+                y += h;
+                e.PageInfo[page].LastLine = i;
+                char last = l.len > 0 ? l.txt[l.len - 1] : (char)0;
+                if ((last == tc.PAGE_CHAR || last == tc.SECT_CHAR) && i < e.TotalLines - 1)
+                {
+                    if (last == tc.SECT_CHAR && sect < e.TotalSects - 1) height = SectTextHeight(++sect);
+                    NewPage(ref page, i + 1, sect);
+                    y = 0;
+                }
+            }
+            e.TotalPages = page + 1;
+            if (e.CurPage >= e.TotalPages) e.CurPage = e.TotalPages - 1;
+        }
+
+        private void NewPage(ref int page, int FirstLine, int sect)
+        {
+            page++;
+            if (page >= e.PageInfo.Length) e.PageInfo = ReAlloc(e.PageInfo, e.PageInfo.Length * 2);
+            e.PageInfo[page] = new tc.StrPageInfo();
+            e.PageInfo[page].FirstLine = e.PageInfo[page].LastLine = FirstLine;
+            e.PageInfo[page].TopSect = sect;
+            e.PageInfo[page].DispNbr = page + 1;
+        }
+
+        // the page that holds a line
+        internal int GetCurPage(object p0)
+        {
+            int line = Convert.ToInt32(p0);
+            for (int p = e.TotalPages - 1; p > 0; p--)
+                if (e.PageInfo[p].FirstLine <= line) return p;
+            return 0;
+        }
+
+        // the screen height of a page with the gap drawn between pages
+        internal int GetScrPageHt(int p0)
+        {
+            int sect = e.PageInfo != null && p0 < e.TotalPages ? e.PageInfo[p0].TopSect : 0;
+            float pg = e.TerSect1[sect].PgHeight > 0 ? e.TerSect1[sect].PgHeight : e.TerSect[sect].PprHeight;
+            return TwipsToScrY(InchesToTwips(pg));
+        }
+
+        // the screen height of count pages from a first page
+        internal int SumPageScrHeight(int p0, object p1)
+        {
+            int count = Convert.ToInt32(p1), height = 0;
+            for (int p = p0; p < p0 + count && p < Math.Max(e.TotalPages, 1); p++) height += GetScrPageHt(p);
+            return height;
+        }
+
+        // the section whose header and footer the page shows, with the header's line range;
+        // -1 when the section has no header
+        internal int PageHdrSect(object p0, out tc.StrHdrFtr p1)
+        {
+            int page = Convert.ToInt32(p0);
+            int sect = e.PageInfo != null && page < e.TotalPages ? e.PageInfo[page].TopSect : 0;
+            p1 = page == 0 && e.TerSect1[sect].fhdr.FirstLine > 0 ? e.TerSect1[sect].fhdr : e.TerSect1[sect].hdr;
+            if (p1.LastLine < p1.FirstLine || (p1.FirstLine == 0 && p1.LastLine == 0)) return -1;
+            return sect;
+        }
+
+        // the header and footer line ranges of each section, from the header/footer lines
+        internal void ReposPageHdrFtr(bool p0)
+        {
+            for (int s = 0; s < e.TotalSects; s++)
+            {
+                e.TerSect1[s].hdr = e.TerSect1[s].ftr = e.TerSect1[s].fhdr = e.TerSect1[s].fftr = new tc.StrHdrFtr();
+                e.TerSect1[s].hdr.FirstLine = e.TerSect1[s].ftr.FirstLine = -1;
+                e.TerSect1[s].hdr.LastLine = e.TerSect1[s].ftr.LastLine = -2;
+            }
+            int sect = 0, first = -1;
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                tc.ClsLinePtr l = e.text[i];
+                bool hf = True(e.PfmtId[l.pfmt].flags & PAGE_HDR_FTR);
+                if (hf && first < 0) first = i;
+                char c = l.len > 0 ? l.txt[l.len - 1] : (char)0;
+                if (hf && IsHdrFtrChar(c))
+                {
+                    tc.StrHdrFtr r = new tc.StrHdrFtr { FirstLine = first, LastLine = i };
+                    if (c == tc.PHA_HEADER) e.TerSect1[sect].hdr = r;
+                    else if (c == tc.PHA_FOOTER) e.TerSect1[sect].ftr = r;
+                    else if (c == tc.PHA_FP_FIRST) e.TerSect1[sect].fhdr = r;
+                    else if (c == tc.PHA_FP_FDR_FIRST) e.TerSect1[sect].fftr = r;
+                    first = -1;
+                }
+                if (!hf) first = -1;
+                if (c == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
+            }
+        }
+
+        // the sections' page sizes again after their paper or margins changed
+        internal void RecreateSections()
+        {
+            SetSectPageSize();
+            for (int s = 0; s < e.TotalSects; s++)
+                if (e.TerSect[s].columns < 1) e.TerSect[s].columns = 1;
+            e.WrapPending = true;
+        }
+
+        // ---- frames
+
+        // the screen frame that shows a line; 0 (the page's text frame) when none does
+        internal int GetFrame(int p0)
+        {
+            for (int f = e.TotalFrames - 1; f > 0; f--)
+                if (e.frame != null && !e.frame[f].empty && e.frame[f].ScrFirstLine <= p0 && p0 <= e.frame[f].ScrLastLine) return f;
+            return 0;
+        }
+
+        // makes the screen frames again: one frame for the text of each page, stacked as the
+        // pages are drawn; false keeps the frames of the pages already made
+        internal void RefreshFrames(bool p0)
+        {
+            if (!p0 && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
+            if (e.TotalPages < 1) PaginateLines();
+            e.frame = new tc.StrFrame[e.TotalPages];
+            int y = 0;
+            for (int p = 0; p < e.TotalPages; p++)
+            {
+                int sect = e.PageInfo[p].TopSect;
+                e.frame[p].x = TwipsToScrX(InchesToTwips(e.TerSect[sect].LeftMargin));
+                e.frame[p].y = y + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin));
+                e.frame[p].width = SectTextWidth(sect);
+                e.frame[p].height = SectTextHeight(sect);
+                e.frame[p].ScrFirstLine = e.frame[p].PageFirstLine = e.PageInfo[p].FirstLine;
+                e.frame[p].ScrLastLine = e.frame[p].PageLastLine = e.PageInfo[p].LastLine;
+                e.frame[p].LimitY = e.frame[p].y + e.frame[p].height;
+                e.frame[p].PageNo = p;
+                e.frame[p].sect = sect;
+                y += GetScrPageHt(p);
+            }
+            e.TotalFrames = e.TotalPages;
+            e.FirstFramePage = 0;
+            e.LastFramePage = e.TotalPages - 1;
+        }
+
+        // the room a paragraph frame takes beside the text of the current line (units): its x and
+        // width from the line's left edge and the shading width around it
+        internal void GetFrameSpace(int p0, object p1, out int p2, out int p3, out int p4)
+        {
+            int line = p0 < 0 ? e.CurLine : p0;
+            p2 = p3 = p4 = 0;
+            tc.StrTabw tabw = e.text[line].tabw;
+            if (tabw == null || tabw.FrameWidth == 0) return;
+            p2 = tabw.FrameX;
+            p3 = tabw.FrameWidth;
+            int fid = e.text[line].fid;
+            if (fid > 0 && e.ParaFrame[fid].LineWdth > 0) p4 = TwipsToUnitX(e.ParaFrame[fid].LineWdth);
+        }
+
+        // the end points of a line object: from its frame's rectangle (p0 > 0, screen frame) or
+        // from the given rectangle (p0 = -paragraph frame id); a rising line goes bottom-left to
+        // top-right
+        internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4)
+        {
+            int pfid = p0 > 0 ? e.frame[p0].ParaFrameId : -p0;
+            if (p0 > 0)
+            {
+                p1 = e.frame[p0].x;
+                p2 = e.frame[p0].y;
+                p3 = p1 + e.frame[p0].width;
+                p4 = p2 + e.frame[p0].height;
+            }
+            if (pfid > 0 && True(e.ParaFrame[pfid].flags2 & PARA_FRAME_LINE_RISING))
+                SwapInts(ref p2, ref p4);
+        }
+
+        // turns the end points of a line object into its frame's rectangle and direction
+        internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4)
+        {
+            int pfid = Convert.ToInt32(p0);
+            int x1 = Convert.ToInt32(p1), y1 = Convert.ToInt32(p2), x2 = Convert.ToInt32(p3), y2 = Convert.ToInt32(p4);
+            bool rising = (x2 - x1) * (long)(y2 - y1) < 0;
+            e.ParaFrame[pfid].x = Math.Min(x1, x2);
+            e.ParaFrame[pfid].ParaY = e.ParaFrame[pfid].y = Math.Min(y1, y2);
+            e.ParaFrame[pfid].width = Math.Abs(x2 - x1);
+            e.ParaFrame[pfid].height = e.ParaFrame[pfid].MinHeight = Math.Abs(y2 - y1);
+            if (rising) e.ParaFrame[pfid].flags2 |= PARA_FRAME_LINE_RISING;
+            else tc.ResetUintFlag(ref e.ParaFrame[pfid].flags2, PARA_FRAME_LINE_RISING);
+        }
+
+        // the angle of the text of a line (or of screen frame -p0): its cell's text angle
+        internal int LineTextAngle(int p0)
+        {
+            int cl = p0 < 0 ? e.frame[-p0].CellId : (p0 < e.TotalLines ? e.text[p0].cid : 0);
+            return cl > 0 ? e.cell[cl].TextAngle : 0;
+        }
+
+        // rotated text frames turn their contents by the cell's text angle about the frame's corner
+        private void FrameAngle(object frame, out int angle, out int ox, out int oy)
+        {
+            int f = Convert.ToInt32(frame);
+            angle = f >= 0 && e.frame != null && f < e.TotalFrames ? LineTextAngle(-f) : 0;
+            ox = angle != 0 ? e.frame[f].x : 0;
+            oy = angle != 0 ? e.frame[f].y : 0;
+        }
+
+        internal int FrameRotateX(int p0, int p1, object p2)
+        {
+            int angle, ox, oy;
+            FrameAngle(p2, out angle, out ox, out oy);
+            if (angle == 90) return ox + (p1 - oy);
+            if (angle == 270) return ox + e.frame[Convert.ToInt32(p2)].width - (p1 - oy);
+            return p0;
+        }
+
+        internal int FrameRotateY(int p0, int p1, object p2)
+        {
+            int angle, ox, oy;
+            FrameAngle(p2, out angle, out ox, out oy);
+            if (angle == 90) return oy + e.frame[Convert.ToInt32(p2)].height - (p0 - ox);
+            if (angle == 270) return oy + (p0 - ox);
+            return p1;
+        }
+
+        internal void FrameRotateRect(ref COp.RECT p0, object p1)
+        {
+            int x1 = FrameRotateX(p0.left, p0.top, p1), y1 = FrameRotateY(p0.left, p0.top, p1);
+            int x2 = FrameRotateX(p0.right, p0.bottom, p1), y2 = FrameRotateY(p0.right, p0.bottom, p1);
+            p0.left = Math.Min(x1, x2);
+            p0.right = Math.Max(x1, x2);
+            p0.top = Math.Min(y1, y2);
+            p0.bottom = Math.Max(y1, y2);
+        }
+
+        // turns the output for a rotated frame: what is drawn next is drawn turned
+        internal void FrameRotateDC(System.Drawing.Graphics p0, object p1)
+        {
+            int angle, ox, oy;
+            FrameAngle(p1, out angle, out ox, out oy);
+            e.ScrFrameAngle = angle;
+            if (p0 == null || angle == 0) return;
+            p0.ResetTransform();
+            p0.TranslateTransform(ox, oy);
+            p0.RotateTransform(-angle);
+            p0.TranslateTransform(-ox, -oy);
+        }
+
+        internal void FrameNoRotateDC(System.Drawing.Graphics p0)
+        {
+            e.ScrFrameAngle = 0;
+            if (p0 != null) p0.ResetTransform();
+        }
+
+        // right-to-left: x mirrored within the frame (or the line segment), for an object of width p1
+        internal int RtlX(int p0, int p1, int p2, object p3)
+        {
+            int left, right;
+            RtlSpan(p2, p3, out left, out right);
+            return left + right - p0 - p1;
+        }
+
+        private void RtlSpan(object frame, object seg, out int left, out int right)
+        {
+            int f = Convert.ToInt32(frame);
+            if (e.frame != null && f >= 0 && f < e.TotalFrames)
+            {
+                left = e.frame[f].x + e.frame[f].SpaceLeft;
+                right = e.frame[f].x + e.frame[f].width - e.frame[f].SpaceRight;
+            }
+            else
+            {
+                left = e.TerWinRect.left;
+                right = e.TerWinRect.right;
+            }
+        }
+
+        internal void RtlRect(ref COp.RECT p0, object p1, object p2)
+        {
+            int left = RtlX(p0.right, 0, Convert.ToInt32(p1), p2), right = RtlX(p0.left, 0, Convert.ToInt32(p1), p2);
+            p0.left = left;
+            p0.right = right;
+        }
+
+        // ---- lines
+
+        // the line-info bits of a line (LineInfo) hidden text: a line all of hidden characters
+        internal bool IsHiddenLine(int p0)
+        {
+            tc.ClsLinePtr l = e.text[p0];
+            if (l.len == 0) return false;
+            ushort[] fmt = OpenCfmt(p0);
+            bool hidden = true;
+            for (int i = 0; i < l.len && hidden; i++)
+                if (!lstrchr(e.BreakChars, l.txt[i]) && False(e.TerFont[fmt[i]].style & tc.CFM_HIDDEN)) hidden = false;
+            CloseCfmt(p0);
+            return hidden && True(e.TerFont[GetCurCfmt(p0, 0)].style & tc.CFM_HIDDEN);
+        }
+
+        // whether a line (of a table row) is shown: not hidden and inside the window
+        internal bool IsLineVisible(int p0)
+        {
+            if (p0 < 0 || p0 >= e.TotalLines || IsHiddenLine(p0)) return false;
+            if (e.TerWinHeight <= 0) return true;
+            int y = e.text[p0].y - e.TerWinOrgY;
+            return y + ScrLineHeight(p0, true) > 0 && y < e.TerWinHeight;
+        }
+
+        // whether a line lies in the selection
+        internal bool LineSelected(int p0)
+        {
+            if (e.HilightType == 0) return false;
+            int beg = e.HilightBegRow, end = e.HilightEndRow;
+            if (beg > end) SwapInts(ref beg, ref end);
+            return p0 >= beg && p0 <= end && e.text[p0].len > 0;
+        }
+
+        // the segments of a line with right-to-left text: runs of one direction with their x
+        internal tc.StrLineSeg[] GetLineSeg(int p0, object p1, out int p2, object p3)
+        {
+            tc.ClsLinePtr l = e.text[p0];
+            return GetLineSeg2(p0, (ushort[])p1, out p2, l.len, Convert.ToInt32(p3), l.txt, OpenCfmt(p0), 0);
+        }
+
+        internal tc.StrLineSeg[] GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7)
+        {
+            char[] txt = (char[])p5;
+            ushort[] fmt = (ushort[])p6;
+            System.Collections.Generic.List<tc.StrLineSeg> segs = new System.Collections.Generic.List<tc.StrLineSeg>();
+            int x = Convert.ToInt32(p4);
+            for (int i = 0; i < p3; )
+            {
+                bool rtl = IsRtlChar(txt[i], fmt != null && i < fmt.Length ? fmt[i] : 0);
+                tc.StrLineSeg seg = new tc.StrLineSeg();
+                seg.col = i;
+                seg.rtl = rtl;
+                seg.x = x;
+                while (i < p3 && IsRtlChar(txt[i], fmt != null && i < fmt.Length ? fmt[i] : 0) == rtl)
+                {
+                    x += p1 != null && i < p1.Length ? p1[i] : 0;
+                    i++;
+                }
+                seg.count = i - seg.col;
+                segs.Add(seg);
+            }
+            p2 = segs.Count;
+            return segs.ToArray();
+        }
+
+        private bool IsRtlChar(char c, int font)
+        {
+            return (c >= 0x0590 && c <= 0x08FF) || (c == ' ' && e.TerFont[font].rtl) || (c >= 0xFB1D && c <= 0xFEFC);
+        }
+
+        // the column (0-based) of a cell in its row; p1 counts spanned columns
+        internal int GetCellColumn(object p0, bool p1)
+        {
+            int cl = Convert.ToInt32(p0), col = 0;
+            for (int c = e.TableRow[e.cell[cl].row].FirstCell; c > 0 && c != cl; c = e.cell[c].NextCell)
+                col += p1 && e.cell[c].ColSpan > 1 ? e.cell[c].ColSpan : 1;
+            return col;
+        }
+
+        // the RTF page border types (\pgbrdrt ...) as against paragraph borders
+        internal bool IsSectionBorder(int p0)
+        {
+            return p0 == tc.BRDR_TYPE_PAGE_TOP || p0 == tc.BRDR_TYPE_PAGE_BOT || p0 == tc.BRDR_TYPE_PAGE_LEFT || p0 == tc.BRDR_TYPE_PAGE_RIGHT;
+        }
+
+        // ---- screen, caret and scrolling
+
+        internal System.Drawing.Color PageColor()
+        {
+            return e.PageBkColor.IsEmpty || IsSameColor(e.PageBkColor, tc.CLR_AUTO) ? e.TextDefBkColor : e.PageBkColor;
+        }
+
+        internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3)
+        {
+            using (Brush b = new SolidBrush(p3)) p0.FillRectangle(b, p1, p2, 1, 1);
+        }
+
+        internal bool LineTo(IntPtr p0, int p1, int p2) { return Win32.LineTo(p0, p1, p2); }
+
+        // the caret to the x and y of the current line and column in the window
+        internal void OurSetCaretPos()
+        {
+            if (e.CurLine >= e.TotalLines) e.CurLine = e.TotalLines - 1;
+            int x = UnitToScrX(ColToUnits(e.CurCol, e.CurLine, 0)) - e.TerWinOrgX + e.TerWinRect.left;
+            int y = e.text[e.CurLine].y - e.TerWinOrgY + e.TerWinRect.top;
+            e.CurLineY = y;
+            e.PrevCursLine = e.CurLine;
+            e.PrevCursCol = e.CurCol;
+            e.PrevCursLineY = y;
+            e.MouseX = x;
+        }
+
+        // the line and column under the mouse position (lParam: x low word, y high word)
+        internal void TerMousePos(int p0, bool p1)
+        {
+            int x = (short)(p0 & 0xFFFF) - e.TerWinRect.left + e.TerWinOrgX, y = (short)HIWORD(p0) - e.TerWinRect.top + e.TerWinOrgY;
+            e.MouseX = x;
+            e.MouseY = y;
+            int page = 0, top = 0;
+            while (e.PageInfo != null && page < e.TotalPages - 1 && top + GetScrPageHt(page) <= y) top += GetScrPageHt(page++);
+            int line = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[page].FirstLine : 0;
+            for (; line < e.TotalLines - 1; line++)
+            {
+                int h = ScrLineHeight(line, true);
+                if (top + h > y) break;
+                top += h;
+            }
+            ushort[] w = GetLineCharWidth(line);
+            int col = 0, cx = LineIndent(line, line == 0 || LineEndsInBreak(line - 1));
+            while (col < e.text[line].len - 1 && cx + w[col] / 2 < x) cx += w[col++];
+            e.MouseLine = line;
+            e.MouseCol = col;
+            e.MouseOnTextLine = y >= top;
+            if (p1)
+            {
+                e.CurLine = line;
+                e.CurCol = col;
+            }
+        }
+
+        // the caret moves out of hidden text to the next shown character
+        internal void AdjustHiddenPos()
+        {
+            while (e.CurLine < e.TotalLines - 1 && IsHiddenLine(e.CurLine))
+            {
+                e.CurLine++;
+                e.CurCol = 0;
+            }
+            while (e.CurCol < e.text[e.CurLine].len - 1 && True(e.TerFont[GetCurCfmt(e.CurLine, e.CurCol)].style & tc.CFM_HIDDEN)) e.CurCol++;
+        }
+
+        // the window origin follows the caret sideways
+        internal void HorScrollCheck()
+        {
+            int x = UnitToScrX(ColToUnits(e.CurCol, e.CurLine, 0));
+            if (x < e.TerWinOrgX) e.TerWinOrgX = Math.Max(0, x - e.TerWinWidth / 4);
+            else if (e.TerWinWidth > 0 && x >= e.TerWinOrgX + e.TerWinWidth) e.TerWinOrgX = x - e.TerWinWidth * 3 / 4;
+        }
+
+        internal void EnableVScrollBar(bool p0) { e.VScrollEnabled = p0; }
+
+        // the scroll position and thumb size from the window origin and the text height
+        internal void SetScrollBars()
+        {
+            int total = e.TerArg.PageMode || e.TotalPages > 0 ? SumPageScrHeight(0, Math.Max(e.TotalPages, 1)) : e.CurTextHeight;
+            if (total <= 0) total = 1;
+            e.VerScrollPos = MulDiv(e.TerWinOrgY, 1000, total);
+            e.VerThumbSize = Math.Max(e.MinThumbHt, MulDiv(e.TerWinHeight, 1000, total));
+            EnableVScrollBar(total > e.TerWinHeight || e.TerWinOrgY > 0);
+        }
+
+        // scrolls the window to the scroll position and repaints
+        internal void ScrollText()
+        {
+            int total = SumPageScrHeight(0, Math.Max(e.TotalPages, 1));
+            e.TerWinOrgY = Math.Max(0, Math.Min(MulDiv(e.VerScrollPos, total, 1000), Math.Max(0, total - e.TerWinHeight)));
+            e.BeginLine = UnitsToLine(0, ScrToUnitY(e.TerWinOrgY));
+            e.PaintFlag = 0;
+            PaintTer();
+        }
+
+        // the last line that can start the window: the line from which the rest fills one window
+        internal int LastScrollBeginLine()
+        {
+            int y = 0, line = e.TotalLines - 1;
+            for (; line > 0; line--)
+            {
+                y += ScrLineHeight(line, true);
+                if (y >= e.TerWinHeight) break;
+            }
+            return line;
+        }
+
+        // scrolls so that a line starts the window
+        internal void TerPosLine2(object p0, bool p1)
+        {
+            int line = Math.Max(0, Math.Min(Convert.ToInt32(p0) - 1, e.TotalLines - 1));
+            e.BeginLine = line;
+            e.CurPage = GetCurPage(line);
+            int y = SumPageScrHeight(0, e.CurPage) + e.text[line].y;
+            e.TerWinOrgY = y;
+            if (p1)
+            {
+                e.CurLine = line;
+                e.CurCol = 0;
+            }
+            PaintTer();
+        }
+
+        // page mode: the thumb position (0..1000) picks the page shown
+        internal void PgmPageVert(object p0)
+        {
+            int pos = Convert.ToInt32(p0);
+            int total = SumPageScrHeight(0, Math.Max(e.TotalPages, 1));
+            e.TerWinOrgY = MulDiv(pos, Math.Max(0, total - e.TerWinHeight), 1000);
+            e.CurPage = 0;
+            for (int y = GetScrPageHt(0); e.CurPage < e.TotalPages - 1 && y <= e.TerWinOrgY; y += GetScrPageHt(++e.CurPage)) ;
+            e.CurLine = e.PageInfo[e.CurPage].FirstLine;
+            e.CurCol = 0;
+            PaintTer();
+        }
+
+        // print preview: the thumb position picks the page previewed
+        internal void PreviewPageVert(object p0)
+        {
+            int pos = Convert.ToInt32(p0);
+            e.PrtCurPage = Math.Min(Math.Max(e.TotalPages, 1) - 1, MulDiv(pos, Math.Max(e.TotalPages, 1), 1001));
+            PaintTer();
+        }
+
+        internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { return e.PointToClient(p0); }
+
+        // the height of the text line (and the room after it) used for the ruler and status area
+        internal void DrawDragFrameTabs()
+        {
+            if (e.frame == null || e.CurFrame < 0 || e.CurFrame >= e.TotalFrames) return;
+            e.FrameTabsHilighted = !e.FrameTabsHilighted;
+            e.DirtyRect.left = e.frame[e.CurFrame].x - e.TerWinOrgX;
+            e.DirtyRect.top = e.frame[e.CurFrame].y - e.TerWinOrgY;
+            e.DirtyRect.right = e.DirtyRect.left + e.frame[e.CurFrame].width;
+            e.DirtyRect.bottom = e.DirtyRect.top + e.frame[e.CurFrame].height;
+        }
+
+        // a click on a cell frame selects the cell: true when the frame is a cell's
+        internal bool HilightCellFrame(int p0)
+        {
+            int cl = e.frame[p0].CellId;
+            if (cl <= 0 || !e.cell[cl].InUse) return false;
+            int first = -1, last = -1;
+            for (int i = 0; i < e.TotalLines; i++)
+                if (e.text[i].cid == cl) { if (first < 0) first = i; last = i; }
+            if (first < 0) return false;
+            e.HilightType = HILIGHT_CHAR;
+            e.HilightBegRow = first;
+            e.HilightBegCol = 0;
+            e.HilightEndRow = last;
+            e.HilightEndCol = e.text[last].len;
+            return true;
+        }
+
+        // selects the table column of the cell that holds a line
+        internal bool HilightTableCol(object p0, bool p1, bool p2)
+        {
+            int line = Convert.ToInt32(p0), cl = e.text[line].cid;
+            if (cl <= 0) return false;
+            int col = GetCellColumn(cl, false), first = -1, last = -1;
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                int c = e.text[i].cid;
+                if (c > 0 && e.cell[c].level == e.cell[cl].level && GetCellColumn(c, false) == col)
+                {
+                    if (first < 0) first = i;
+                    last = i;
+                }
+            }
+            e.HilightType = HILIGHT_CHAR;
+            e.HilightBegRow = first;
+            e.HilightBegCol = 0;
+            e.HilightEndRow = last;
+            e.HilightEndCol = e.text[last].len;
+            e.HilightWithColCursor = p2;
+            return true;
+        }
+
+        // ---- html layout: pictures and rules no wider than the page
+
+        internal void AdjustHtmlPictWidth()
+        {
+            int width = ScrToTwipsX(PageTextWidth());
+            for (int i = 0; i < e.TotalFonts; i++)
+            {
+                if (!e.TerFont[i].InUse || !IsPictFont(i) || e.TerFont[i].PictWidth <= width) continue;
+                e.TerFont[i].PictHeight = MulDiv(e.TerFont[i].PictHeight, width, e.TerFont[i].PictWidth);
+                e.TerFont[i].PictWidth = width;
+                SetPictSize(i, 0, 0, true);
+            }
+        }
+
+        internal void AdjustHtmlRulerWidth()
+        {
+            int width = ScrToTwipsX(PageTextWidth());
+            for (int i = 1; i < e.TotalParaFrames; i++)
+                if (e.ParaFrame[i].InUse && e.ParaFrame[i].ShapeType == 0 && e.ParaFrame[i].width > width) e.ParaFrame[i].width = width;
+        }
+
+        // ---- printing
+
+        // prints one line of text: the characters are drawn run by run in their fonts from x, the
+        // baseline at y plus the line's ascent; lastChar gets the count of characters printed
+        internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22)
+        {
+            char[] txt = (char[])p4;
+            ushort[] fmt = (ushort[])p5;
+            int x = Convert.ToInt32(p2), y = p3;
+            for (int i = 0; i < p6; )
+            {
+                int f = fmt[i], j = i;
+                while (j < p6 && fmt[j] == f) j++;
+                int len = j - i;
+                while (len > 0 && lstrchr(e.BreakChars, txt[i + len - 1])) len--;
+                MakeScrFont(f);
+                int width = 0;
+                for (int k = i; k < j; k++) width += p17 != null && k < p17.Length ? p17[k] : LwrCharWidth(f, false, txt[k]);
+                if (len > 0 && p1 != null && !IsPictFont(f))
+                {
+                    Color clr = IsSameColor(e.TerFont[f].TextColor, tc.CLR_AUTO) ? e.TextDefColor : e.TerFont[f].TextColor;
+                    using (Brush b = new SolidBrush(clr))
+                        p1.DrawString(new string(txt, i, len), e.TerFont[f].font, b, x, y + p8 - ScrToUnitY(e.TerFont[f].BaseHeight), MeasureFormat);
+                }
+                else if (IsPictFont(f) && p1 != null && e.TerFont[f].image != null)
+                    p1.DrawImage(e.TerFont[f].image, x, y + p8 - TwipsToUnitY(e.TerFont[f].PictHeight), TwipsToUnitX(e.TerFont[f].PictWidth), TwipsToUnitY(e.TerFont[f].PictHeight));
+                x += width;
+                i = j;
+            }
+            e.NextX = x;
+            p22 = p6;
+        }
     }
 }
