@@ -412,8 +412,8 @@ namespace SELVELOR
         // the control shows no toolbar while it reads and writes documents
         internal void UpdateToolBar(bool force) { }
 
-        // pagination is done by the layout engine when the control lays out its pages
-        internal void RequestPagination(bool force) { }
+        // the lines are put on pages by the layout engine
+        internal void RequestPagination(bool force) { PaginateLines(); }
 
         // the characters that mark the end of a header or footer line
         internal bool IsHdrFtrChar(char c)
@@ -575,8 +575,8 @@ namespace SELVELOR
         }
 
         // Joins the pieces the readers put in separate lines, so that each line runs up to its
-        // break character; lines of different cells or frames stay apart. The control keeps no
-        // page width of its own, so a paragraph is not split further into screen lines.
+        // break character; lines of different cells or frames stay apart. The paragraphs are then
+        // split again into lines that fit their page or cell width (WrapLines).
         internal void WordWrap(int FirstLine, int count)
         {
             int last = Math.Min(e.TotalLines, FirstLine + count) - 1;
@@ -613,6 +613,7 @@ namespace SELVELOR
                 MoveLineArrays(i + 1, j - i, 'D');
                 last -= j - i;
             }
+            WrapLines(FirstLine, last);
         }
     }
 }

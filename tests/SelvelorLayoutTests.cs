@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using SELVELOR;
+using Xunit;
+
+namespace Tests
+{
+    // SELVELOR layout: a document read into the control is wrapped into lines at its page text
+    // width and put on pages of its page text height.
+    public class SelvelorLayoutTests
+    {
+        static readonly string[] Words = ("the quick brown fox jumps over a lazy dog while seven wise owls " +
+            "watch from an old oak tree near the river bank").Split(' ');
+
+        static string Paragraph(int n)
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < 70; i++) sb.Append(i > 0 ? " " : "").Append(Words[(i + n) % Words.Length]);
+            return sb.ToString() + ".";
+        }
+
+        // paragraphs of text on paper of the given width and height (twips), one inch margins
+        static string Rtf(int paperw, int paperh, int paras, string extra = "")
+        {
+            var sb = new StringBuilder(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw" + paperw + @"\paperh" + paperh +
+                @"\margl1440\margr1440\margt1440\margb1440\f0\fs24 ");
+            for (int i = 0; i < paras; i++) sb.Append(Paragraph(i)).Append(@"\par ").Append(i == 1 ? extra : "");
+            return sb.Append("}").ToString();
+        }
+
+        static PDFTextControl Read(string rtf)
+        {
+            string f = Path.Combine(Path.GetTempPath(), "selvelor_layout_" + Guid.NewGuid().ToString("N") + ".rtf");
+            File.WriteAllText(f, rtf);
+            var t = new PDFTextControl();
+            Assert.True(t.ReadTerFile(f));
+            return t;
+        }
+
+        static List<string> Lines(PDFTextControl t)
+        {
+            var lines = new List<string>();
+            string text;
+            int[] fonts;
+            for (int i = 0; t.TerGetLine(i, out text, out fonts) >= 0; i++) lines.Add(text);
+            return lines;
+        }
+
+        // the paragraphs put together again from the lines: a paragraph ends in the paragraph mark
+        static List<string> Paragraphs(List<string> lines)
+        {
+            var paras = new List<string>();
+            var sb = new StringBuilder();
+            foreach (string l in lines)
+            {
+                sb.Append(l.TrimEnd('\u0015', '\u000c'));
+                if (l.EndsWith("\u0015")) { paras.Add(sb.ToString()); sb.Clear(); }
+            }
+            return paras;
+        }
+
+        [Fact]
+        public void WrapsIntoMoreLinesAndPagesWhenThePageIsNarrower()
+        {
+            var wide = Read(Rtf(12240, 15840, 12));     // 8.5 x 11 in: 6.5 in of text
+            var narrow = Read(Rtf(7200, 15840, 12));    // 5 in wide: 3 in of text
+            List<string> wl = Lines(wide), nl = Lines(narrow);
+
+            // each paragraph takes several lines, broken between words, and no text is lost
+            Assert.True(wl.Count >= 12 * 4, "lines at 6.5 in: " + wl.Count);
+            Assert.True(nl.Count > wl.Count * 3 / 2, "lines at 3 in: " + nl.Count + ", at 6.5 in: " + wl.Count);
+            foreach (var lines in new[] { wl, nl })
+            {
+                Assert.Equal(12, Paragraphs(lines).Count);
+                for (int p = 0; p < 12; p++) Assert.Equal(Paragraph(p), Paragraphs(lines)[p]);
+                foreach (string l in lines)
+                    if (!l.EndsWith("\u0015")) Assert.EndsWith(" ", l);
+            }
+
+            // the narrower page holds as many lines, so the longer text takes more pages
+            Assert.True(wide.TotalPages >= 2, "pages at 6.5 in: " + wide.TotalPages);
+            Assert.True(narrow.TotalPages > wide.TotalPages, "pages at 3 in: " + narrow.TotalPages + ", at 6.5 in: " + wide.TotalPages);
+            AssertPages(narrow);
+        }
+
+        // pages follow one another without gaps and each holds the lines that fit its text height
+        static void AssertPages(PDFTextControl t)
+        {
+            Assert.Equal(0, t.PageInfo[0].FirstLine);
+            for (int p = 1; p < t.TotalPages; p++) Assert.Equal(t.PageInfo[p - 1].LastLine + 1, t.PageInfo[p].FirstLine);
+            Assert.Equal(Lines(t).Count - 1, t.PageInfo[t.TotalPages - 1].LastLine);
+        }
+
+        [Fact]
+        public void ShorterPageTakesMorePagesAndPageBreakStartsAPage()
+        {
+            var tall = Read(Rtf(7200, 15840, 12));
+            var shorter = Read(Rtf(7200, 8640, 12));     // 5 x 6 in: 4 in of text height
+            Assert.Equal(Lines(tall).Count, Lines(shorter).Count);
+            Assert.True(shorter.TotalPages > tall.TotalPages, "pages 5.5 in high: " + shorter.TotalPages + ", 11 in high: " + tall.TotalPages);
+            AssertPages(shorter);
+
+            // a page break after the second paragraph: the third starts a page
+            var broken = Read(Rtf(12240, 15840, 3, @"\page "));
+            int third = Lines(broken).FindIndex(l => l.StartsWith(Paragraph(2).Substring(0, 20)));
+            Assert.True(third > 0);
+            Assert.Equal(2, broken.TotalPages);
+            Assert.Equal(third, broken.PageInfo[1].FirstLine);
+        }
+    }
+}
