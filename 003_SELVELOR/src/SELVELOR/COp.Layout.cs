@@ -21,8 +21,9 @@ namespace SELVELOR
 
         // ---- fonts
 
-        // a Graphics to measure with when the control has none of its own
-        private static Graphics MeasureGr;
+        // a Graphics to measure with when the control has none of its own; one per thread, as a
+        // Graphics may not be used by two threads at once
+        [ThreadStatic] private static Graphics MeasureGr;
 
         private Graphics MeasureGraphics()
         {
@@ -68,12 +69,18 @@ namespace SELVELOR
             try { e.TerFont[f].hFont = font.ToHfont(); } catch (Exception) { e.TerFont[f].hFont = IntPtr.Zero; }
         }
 
-        private static readonly StringFormat MeasureFormat = MakeMeasureFormat();
-        private static StringFormat MakeMeasureFormat()
+        [ThreadStatic] private static StringFormat MeasureFormatOfThread;
+        private static StringFormat MeasureFormat
         {
-            StringFormat sf = (StringFormat)StringFormat.GenericTypographic.Clone();
-            sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-            return sf;
+            get
+            {
+                if (MeasureFormatOfThread == null)
+                {
+                    MeasureFormatOfThread = (StringFormat)StringFormat.GenericTypographic.Clone();
+                    MeasureFormatOfThread.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+                }
+                return MeasureFormatOfThread;
+            }
         }
 
         // the width of one character in screen pixels; control characters take none
