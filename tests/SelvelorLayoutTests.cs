@@ -109,5 +109,26 @@ namespace Tests
             Assert.Equal(2, broken.TotalPages);
             Assert.Equal(third, broken.PageInfo[1].FirstLine);
         }
+    
+        [Fact]
+        public void TextInACellWrapsAtTheCellWidthAndALongWordIsBrokenWhereItOverflows()
+        {
+            string word = new string('m', 60);
+            string text = Paragraph(0);
+            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs24 " + text + @"\par\trowd\cellx1440\intbl " + text + @"\cell\row\pard " + word + @"\par}");
+            List<string> lines = Lines(t);
+            int cellFirst = lines.FindIndex(l => l.EndsWith("\u0015")) + 1;
+            int cellLast = lines.FindIndex(l => l.EndsWith("\u0013"));
+            int paraLines = cellFirst;
+            // the 1 in cell takes more lines than the 6.5 in page text width
+            Assert.True(cellLast - cellFirst + 1 > paraLines * 4, "cell lines: " + (cellLast - cellFirst + 1) + ", paragraph lines: " + paraLines);
+            Assert.Equal(text, string.Concat(lines.GetRange(cellFirst, cellLast - cellFirst + 1)).TrimEnd('\u0013'));
+
+            // a word wider than the page is split where it overflows, keeping all its letters
+            int w = lines.FindIndex(l => l.StartsWith("mmm"));
+            Assert.True(w > cellLast);
+            Assert.True(lines.Count - w > 1 && lines[w].Length > 10);
+            Assert.Equal(word, string.Concat(lines.GetRange(w, lines.Count - w)).TrimEnd('\u0015'));
+        }
     }
 }
