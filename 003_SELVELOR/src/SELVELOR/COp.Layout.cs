@@ -504,7 +504,7 @@ namespace SELVELOR
         // the y of a line in units from the top of its page
         internal int LineToUnits(int p0)
         {
-            if (p0 < 0) return ScrToUnitY(e.TerWinRect.bottom - e.StatusBarHeight);
+            if (p0 < 0) return ScrToUnitY(e.TerWinOrgY + e.TerWinHeight);   // the status bar top
             int first = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[Math.Min(e.text[p0].page, e.TotalPages - 1)].FirstLine : 0;
             int y = 0;
             for (int i = first; i < p0; i++) y += ScrLineHeight(i, true);
@@ -1077,8 +1077,10 @@ namespace SELVELOR
             e.PrevCursLine = e.CurLine;
             e.PrevCursCol = e.CurCol;
             e.PrevCursLineY = y;
-            e.MouseX = x;
+            if (e.CaretEngaged) SetCaretPos(x, y);
         }
+
+        [DllImport("user32.dll")] private static extern bool SetCaretPos(int x, int y);
 
         // the line and column under the mouse position (lParam: x low word, y high word)
         internal void TerMousePos(int p0, bool p1)
@@ -1200,15 +1202,26 @@ namespace SELVELOR
 
         internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { return e.PointToClient(p0); }
 
-        // the height of the text line (and the room after it) used for the ruler and status area
+        // the drag tabs of the current frame: small squares at its corners and side middles, drawn
+        // when they are shown and the frame's area marked for repainting when they go
         internal void DrawDragFrameTabs()
         {
             if (e.frame == null || e.CurFrame < 0 || e.CurFrame >= e.TotalFrames) return;
+            int left = e.frame[e.CurFrame].x - e.TerWinOrgX, top = e.frame[e.CurFrame].y - e.TerWinOrgY;
+            int right = left + e.frame[e.CurFrame].width, bottom = top + e.frame[e.CurFrame].height;
             e.FrameTabsHilighted = !e.FrameTabsHilighted;
-            e.DirtyRect.left = e.frame[e.CurFrame].x - e.TerWinOrgX;
-            e.DirtyRect.top = e.frame[e.CurFrame].y - e.TerWinOrgY;
-            e.DirtyRect.right = e.DirtyRect.left + e.frame[e.CurFrame].width;
-            e.DirtyRect.bottom = e.DirtyRect.top + e.frame[e.CurFrame].height;
+            if (e.FrameTabsHilighted && e.TerGr != null)
+            {
+                int size = TwipsToScrX(60);
+                int[] xs = { left, (left + right) / 2, right }, ys = { top, (top + bottom) / 2, bottom };
+                foreach (int x in xs)
+                    foreach (int y in ys)
+                        if (x != xs[1] || y != ys[1]) e.TerGr.FillRectangle(Brushes.Black, x - size / 2, y - size / 2, size, size);
+            }
+            e.DirtyRect.left = left;
+            e.DirtyRect.top = top;
+            e.DirtyRect.right = right;
+            e.DirtyRect.bottom = bottom;
         }
 
         // a click on a cell frame selects the cell: true when the frame is a cell's
