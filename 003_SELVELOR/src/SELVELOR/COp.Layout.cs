@@ -677,6 +677,7 @@ namespace SELVELOR
             int page = 0, sect = 0, y = 0;
             int height = SectTextHeight(0);
             e.PageInfo[0] = new tc.StrPageInfo();
+            e.PageInfo[0].DispNbr = 1;
             for (int i = 0; i < e.TotalLines; i++)
             {
                 tc.ClsLinePtr l = e.text[i];
