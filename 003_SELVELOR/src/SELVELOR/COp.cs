@@ -117,7 +117,7 @@ namespace SELVELOR
         internal const int RTF_REVISED = 128;
         internal const int SRCCOPY = 13369376;
         internal const int FNOTEALL = 1;
-        internal const int HILIGHT_CHAR = 1;
+        internal const int HILIGHT_CHAR = 2;
         internal const int LFLAG_HDRS = 262144;
         internal const int LFLAG_HDR_FTR = 786432;
         internal const int OPAQUE = 2;
@@ -175,7 +175,7 @@ namespace SELVELOR
         internal const int ELFX_BORDER = 4194304;
         internal const int FLAGS2_INLINE = 1;
         internal const int FPFLAGS_ABSCOL = 2;
-        internal const int HTYP_NONE = 1;
+        internal const int HTYP_NONE = 0;
         internal const int ID_INSERT_CHECKBOX = 2;
         internal const int LFLAG_FHDR_FFTR = 3145728;
         internal const int MSG_STATUS_PAGE = 16;

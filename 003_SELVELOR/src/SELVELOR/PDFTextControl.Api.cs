@@ -1,3 +1,6 @@
+// Written for issue 7 (editing): the control's API for editing, positions, fonts, pictures and
+// searching. Positions are line/column pairs; a negative column means the line argument is an
+// absolute position (characters from the start of the document).
 using System;
 using System.Runtime.InteropServices;
 
@@ -5,46 +8,623 @@ namespace SELVELOR
 {
     public partial class PDFTextControl
     {
-        internal void TerCreateControl() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool DeselectTerText(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool SelectTerText(int p0, int p1, int p2, int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SendMessageToParent(object p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool SetTerCursorPos(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool FireDoDNS(PDFTextControl p0, int p1, int p2, string p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool InsertTerText(string p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerAdjustHtmlTable() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerDeleteBlock(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerInsertPictureFile(string p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerLocateFieldChar(int p0, object p1, bool p2, ref int p3, ref int p4, bool p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerPictAltInfo(object p0, bool p1, ref string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerPictLinkName(object p0, bool p1, ref string p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerPixToTextPos(int p0, int p1, int p2, out int p3, ref int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerTextPosToPix(int p0, int p1, int p2, out int p3, out int p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Validate() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void FirePostPaint(PDFTextControl p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string GetTerBuffer() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool InDesignMode() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool InsertRtfBuf(string p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetTerCharStyle(int p0, bool p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetTerDefaultFont(object p0, object p1, object p2, object p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerAbsToRowCol(int p0, out int p1, out int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerCommand(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerEnableTracking(bool p0, string p1, bool p2, int p3, System.Drawing.Color p4, int p5, System.Drawing.Color p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetCaretPos() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetCurFont(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetEffectiveFont() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetLineParam(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerGetParam(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerGetReadOnly() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerInsertText(string p0, int p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerLocateStyleChar(int p0, bool p1, ref int p2, ref int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerPastePicture(string p0, object p1, int p2, int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerRepaginate(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerRepaint(bool p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int TerRowColToAbs(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool TerSearchReplace(ref string p0, string p1, int p2, int p3, ref int p4, out int p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerSetBkPictId(int p0, int p1, bool p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerSetFlags(bool p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TerSetPictSize(int p0, object p1, object p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        // TerCommand ids
+        public const int TE_UNDO = 1, TE_REDO = 2, TE_CUT = 3, TE_COPY = 4, TE_PASTE = 5, TE_DEL = 6,
+            TE_SELECT_ALL = 7, TE_PRINT_PREVIEW = 8, TE_PRINT_OPTIONS = 9, TE_REPAGINATE = 10;
+
+        // TerSearchReplace flags
+        public const int SRCH_CASE = 1, SRCH_REPLACE = 2, SRCH_ALL = 4, SRCH_RETURN_TEXT = 8, SRCH_BACKWARD = 16;
+
+        /// <summary>Asked before a change made for the dictation side (type 1 delete, 2 insert); false vetoes it.</summary>
+        public event Func<PDFTextControl, int, int, string, bool> DoDNS;
+        /// <summary>Raised after the control painted itself.</summary>
+        public event Action<PDFTextControl, object> PostPaint;
+
+        [DllImport("user32.dll")] private static extern IntPtr SendMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam);
+        [DllImport("user32.dll")] private static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        // the redo steps: the text before each undo, as an undo record of its own
+        internal System.Collections.Generic.List<tc.ClsLinePtr[]> RedoText = new System.Collections.Generic.List<tc.ClsLinePtr[]>();
+
+        // the window the control draws into
+        internal void TerCreateControl()
+        {
+            if (!IsHandleCreated) CreateHandle();
+            hTerWnd = Handle;
+        }
+
+        public bool DeselectTerText(bool p0) { return Draw.DeselectTerText(p0); }
+
+        public bool SelectTerText(int p0, int p1, int p2, int p3, bool p4) { return Draw.SelectTerText(p0, p1, p2, p3, p4); }
+
+        // sends (post false) or posts a message to the parent window
+        internal int SendMessageToParent(object p0, int p1, int p2, bool p3)
+        {
+            if (Parent == null || !Parent.IsHandleCreated) return 0;
+            int msg = Convert.ToInt32(p0);
+            if (p3) return PostMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2) ? 1 : 0;
+            return (int)SendMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2);
+        }
+
+        /// <summary>Moves the caret to line/col (col &lt; 0: line is an absolute position); false for a line that does not exist.</summary>
+        public bool SetTerCursorPos(int p0, int p1, bool p2)
+        {
+            if (p1 < 0) Draw.EditRowCol(p0, out p0, out p1);
+            if (p0 < 0 || p0 >= TotalLines) return false;
+            CurLine = p0;
+            CurCol = Math.Max(0, Math.Min(p1, text[p0].len - (Draw.LineEndsInBreak(p0) ? 1 : 0)));
+            if (p2) Draw.PaintTer();
+            return true;
+        }
+
+        internal bool FireDoDNS(PDFTextControl p0, int p1, int p2, string p3)
+        {
+            Func<PDFTextControl, int, int, string, bool> handler = DoDNS;
+            return handler == null || handler(p0, p1, p2, p3);
+        }
+
+        /// <summary>Types text at the caret: the selection, if any, is replaced.</summary>
+        public bool InsertTerText(string p0, bool p1)
+        {
+            if (TerArg.ReadOnly || p0 == null) return false;
+            int UndoRefNow = UndoRef;
+            if (HilightType != 0) DeleteSelection();
+            UndoRef = UndoRefNow;
+            bool ok = InsertText(p0, -1, -1);
+            UndoRef++;
+            if (p1) Draw.PaintTer();
+            return ok;
+        }
+
+        // HTML tables: the cells of a row wider than the text width of its section are narrowed in proportion
+        internal void TerAdjustHtmlTable()
+        {
+            for (int row = 1; row < TotalTableRows; row++)
+            {
+                if (!TableRow[row].InUse) continue;
+                int width = 0, line = -1;
+                for (int c = TableRow[row].FirstCell; c > 0; c = cell[c].NextCell) width += cell[c].width;
+                for (int i = 0; i < TotalLines && line < 0; i++)
+                    if (text[i].cid > 0 && cell[Draw.LevelCell(0, i)].row == row) line = i;
+                int sect = line >= 0 ? Draw.GetSection(line) : 0;
+                int avail = (int)((TerSect1[sect].PgWidth - TerSect[sect].LeftMargin - TerSect[sect].RightMargin) * 1440) - TableRow[row].indent;
+                if (width <= avail || width <= 0 || avail <= 0) continue;
+                for (int c = TableRow[row].FirstCell; c > 0; c = cell[c].NextCell)
+                    cell[c].width = (int)((long)cell[c].width * avail / width);
+            }
+            ReformatTable = true;
+            Draw.RequestPagination(true);
+        }
+
+        /// <summary>Deletes the selected text; false when nothing is selected.</summary>
+        public bool TerDeleteBlock(bool p0)
+        {
+            if (TerArg.ReadOnly || HilightType == 0) return false;
+            DeleteSelection();
+            UndoRef++;
+            if (p0) Draw.PaintTer();
+            return true;
+        }
+
+        private void DeleteSelection()
+        {
+            int r1 = HilightBegRow, c1 = HilightBegCol, r2 = HilightEndRow, c2 = HilightEndCol;
+            if (HilightType == 1) { c1 = 0; c2 = text[Math.Min(r2, TotalLines - 1)].len; }
+            int beg = Draw.EditAbs(r1, c1), end = Draw.EditAbs(r2, c2);
+            if (beg > end) { int t = beg; beg = end; end = t; }
+            HilightType = 0;
+            if (end > beg)
+            {
+                Draw.EditRowCol(beg, out r1, out c1);
+                Draw.EditRowCol(end - 1, out r2, out c2);
+                Draw.SaveUndo(r1, c1, r2, c2, 'D');
+                Draw.DeleteTextBlock(beg, end, false);
+            }
+            Draw.EditRowCol(beg, out CurLine, out CurCol);
+        }
+
+        // inserts text at the caret and moves the caret after it; font -1 takes the font at the caret
+        private bool InsertText(string str, int font, int para)
+        {
+            if (str.Length == 0) return true;
+            int line = CurLine, col = CurCol;
+            if (line < 0 || line >= TotalLines) return false;
+            col = Math.Max(0, Math.Min(col, text[line].len - (Draw.LineEndsInBreak(line) ? 1 : 0)));
+            if (font < 0 || font >= TotalFonts) font = TerGetEffectiveFont();
+            int end = Draw.InsertTextAt(line, col, str, font, para);
+            int beg = Draw.EditAbs(line, col);
+            int r1, c1, r2, c2;
+            Draw.EditRowCol(beg, out r1, out c1);
+            Draw.EditRowCol(end - 1, out r2, out c2);
+            Draw.SaveUndo(r1, c1, r2, c2, 'I');
+            Draw.EditRowCol(end, out CurLine, out CurCol);
+            return true;
+        }
+
+        /// <summary>Inserts a picture file at the caret; returns its picture id, 0 when the file is no image.</summary>
+        public int TerInsertPictureFile(string p0, bool p1, int p2, bool p3)
+        {
+            System.Drawing.Image image;
+            try
+            {
+                image = System.Drawing.Image.FromFile(p0);
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+            int pict = Draw.PictFromImage(image, p2, !p1, p0);
+            if (p1) TerFont[pict].LinkFile = p0;
+            InsertPicture(pict, p3);
+            return pict;
+        }
+
+        private void InsertPicture(int pict, bool repaint)
+        {
+            InsertText(tc.PICT_CHAR.ToString(), pict, -1);
+            UndoRef++;
+            if (repaint) Draw.PaintTer();
+        }
+
+        // Finds the next (forward) or previous character that has (present) or has not the field
+        // FieldId (with the field code FieldCode unless null), from line/col; false when none.
+        internal bool TerLocateFieldChar(int p0, object p1, bool p2, ref int p3, ref int p4, bool p5)
+        {
+            string code = p1 as string;
+            return LocateChar(ref p3, ref p4, p5, font => (TerFont[font].FieldId == p0 && (code == null || Draw.IsSameFieldCode(TerFont[font].FieldCode, code))) == p2);
+        }
+
+        private bool LocateChar(ref int line, ref int col, bool forward, Func<int, bool> match)
+        {
+            if (line < 0) { line = CurLine; col = CurCol; }
+            if (col < 0) Draw.EditRowCol(line, out line, out col);
+            int pos = Draw.EditAbs(line, col), total = Draw.EditAbs(TotalLines - 1, text[TotalLines - 1].len);
+            for (int p = forward ? pos : pos - 1; p >= 0 && p < total; p += forward ? 1 : -1)
+            {
+                int l, c;
+                Draw.EditRowCol(p, out l, out c);
+                if (c < text[l].len && match(Draw.GetCurCfmt(l, c)))
+                {
+                    line = l;
+                    col = c;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // sets (set) or gets the alternate text of a picture
+        internal void TerPictAltInfo(object p0, bool p1, ref string p2)
+        {
+            int pict = Convert.ToInt32(p0);
+            if (!IsPicture(pict)) return;
+            if (p1) TerFont[pict].PictAlt = p2;
+            else p2 = TerFont[pict].PictAlt ?? "";
+        }
+
+        private bool IsPicture(int pict) { return pict > 0 && pict < TotalFonts && TerFont[pict].InUse && (TerFont[pict].style & 0x80) != 0; }
+
+        // sets (set) or gets the file a picture is linked to; false when pict is no picture
+        internal bool TerPictLinkName(object p0, bool p1, ref string p2)
+        {
+            int pict = Convert.ToInt32(p0);
+            if (!IsPicture(pict)) return false;
+            if (p1) TerFont[pict].LinkFile = p2;
+            else p2 = TerFont[pict].LinkFile ?? TerFont[pict].PictFile ?? "";
+            return true;
+        }
+
+        // The text position at a point (RelativeTo 0: the document, 2: the window, whose scroll
+        // origin is added): the line whose top is above y and the column whose characters reach x.
+        internal void TerPixToTextPos(int p0, int p1, int p2, out int p3, ref int p4)
+        {
+            int x = p1, y = p2;
+            if (p0 != 0) { x += TerWinOrgX; y += TerWinOrgY; }
+            p3 = BeginLine >= 0 && BeginLine < TotalLines ? BeginLine : 0;
+            for (int i = 0; i < TotalLines; i++)
+                if (text[i].y <= y) p3 = i; else if (i > p3) break;
+            ushort[] widths = Draw.GetLineCharWidth(p3);
+            int cx = text[p3].x;
+            for (p4 = 0; p4 < text[p3].len - 1; p4++)
+            {
+                int w = widths != null && p4 < widths.Length ? widths[p4] : 0;
+                if (cx + w / 2 > x) break;
+                cx += w;
+            }
+        }
+
+        // the point of a text position (the inverse of TerPixToTextPos); false for a line that does not exist
+        internal bool TerTextPosToPix(int p0, int p1, int p2, out int p3, out int p4)
+        {
+            p3 = p4 = 0;
+            if (p2 < 0) Draw.EditRowCol(p1, out p1, out p2);
+            if (p1 < 0 || p1 >= TotalLines) return false;
+            ushort[] widths = Draw.GetLineCharWidth(p1);
+            p3 = text[p1].x;
+            for (int i = 0; i < p2 && i < text[p1].len; i++) p3 += widths != null && i < widths.Length ? widths[i] : 0;
+            p4 = text[p1].y;
+            if (p0 != 0) { p3 -= TerWinOrgX; p4 -= TerWinOrgY; }
+            return true;
+        }
+
+        // the window is drawn: no paint message is needed for it
+        internal void Validate()
+        {
+            if (!IsHandleCreated) return;
+            COp.RECT rect = new COp.RECT { left = 0, top = 0, right = ClientSize.Width, bottom = ClientSize.Height };
+            COp.Win32.ValidateRect(Handle, ref rect);
+        }
+
+        internal void FirePostPaint(PDFTextControl p0, object p1)
+        {
+            Action<PDFTextControl, object> handler = PostPaint;
+            if (handler != null) handler(p0, p1);
+        }
+
+        /// <summary>The document's text, one character per text position, paragraph and cell ends as '\n'.</summary>
+        public string GetTerBuffer()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = 0; i < TotalLines; i++)
+                for (int j = 0; j < text[i].len; j++)
+                {
+                    char c = text[i].txt[j];
+                    sb.Append(BreakChars.IndexOf(c) >= 0 ? '\n' : c);
+                }
+            return sb.ToString();
+        }
+
+        internal bool InDesignMode()
+        {
+            return DesignMode || System.ComponentModel.LicenseManager.UsageMode == System.ComponentModel.LicenseUsageMode.Designtime;
+        }
+
+        /// <summary>Inserts RTF text at line/col (line -1: the caret, -2: the end of the text).</summary>
+        public bool InsertRtfBuf(string p0, int p1, int p2, bool p3)
+        {
+            if (p0 == null) return false;
+            bool ok = Rtfr.InsertRtfBuf(p0, p0.Length, p1, p2, p3);
+            UndoRef++;
+            return ok;
+        }
+
+        // Sets (set) or clears character style bits on the selected text, or on the font the next
+        // typed text takes when nothing is selected.
+        public void SetTerCharStyle(int p0, bool p1, bool p2)
+        {
+            if (HilightType == 0)
+            {
+                InputFontId = StyledFont(TerGetEffectiveFont(), p0, p1);
+            }
+            else
+            {
+                int beg = Draw.EditAbs(HilightBegRow, HilightType == 1 ? 0 : HilightBegCol);
+                int end = Draw.EditAbs(HilightEndRow, HilightType == 1 ? text[HilightEndRow].len : HilightEndCol);
+                if (beg > end) { int t = beg; beg = end; end = t; }
+                int r1, c1, r2, c2;
+                Draw.EditRowCol(beg, out r1, out c1);
+                Draw.EditRowCol(Math.Max(beg, end - 1), out r2, out c2);
+                Draw.SaveUndo(r1, c1, r2, c2, 'F');
+                for (int p = beg; p < end; p++)
+                {
+                    int l, c;
+                    Draw.EditRowCol(p, out l, out c);
+                    ushort[] fmt = Draw.OpenCfmt(l);
+                    if (BreakChars.IndexOf(text[l].txt[c]) < 0 && (TerFont[fmt[c]].style & 0x80) == 0)
+                        fmt[c] = (ushort)StyledFont(fmt[c], p0, p1);
+                }
+                for (int l = r1; l <= r2; l++) Draw.CompressCfmt(l);
+                UndoRef++;
+            }
+            if (p2) Draw.PaintTer();
+        }
+
+        // a font like font with the style bits set or cleared: an existing one, or a new slot
+        private int StyledFont(int font, int style, bool set)
+        {
+            tc.StrFont f = TerFont[font];
+            int NewStyle = set ? (f.style | style) : (f.style & ~style);
+            for (int i = 0; i < TotalFonts; i++)
+            {
+                tc.StrFont o = TerFont[i];
+                if (o.InUse && o.style == NewStyle && o.TypeFace == f.TypeFace && o.TwipsSize == f.TwipsSize
+                    && o.TextColor == f.TextColor && o.TextBkColor == f.TextBkColor && o.FieldId == f.FieldId
+                    && o.CharStyId == f.CharStyId && o.ParaStyId == f.ParaStyId && o.InsRev == f.InsRev && o.DelRev == f.DelRev)
+                    return i;
+            }
+            int slot = Draw.FindOpenSlot();
+            TerFont[slot] = f;
+            TerFont[slot].CharWidth = null;
+            TerFont[slot].hFont = IntPtr.Zero;
+            TerFont[slot].font = null;
+            TerFont[slot].style = NewStyle;
+            return slot;
+        }
+
+        // the type face, point size, style bits and colour of the default font (font 0)
+        internal void SetTerDefaultFont(object p0, object p1, object p2, object p3, bool p4)
+        {
+            string face = p0 as string;
+            if (!string.IsNullOrEmpty(face)) TerArg.FontTypeFace = TerFont[0].TypeFace = face;
+            int size = Convert.ToInt32(p1);
+            if (size > 0) { TerArg.PointSize = size; TerFont[0].TwipsSize = size * 20; }
+            TerFont[0].style = Convert.ToInt32(p2);
+            if (p3 is System.Drawing.Color) TerFont[0].TextColor = (System.Drawing.Color)p3;
+            StyleId[0].TypeFace = TerFont[0].TypeFace;
+            StyleId[0].TwipsSize = TerFont[0].TwipsSize;
+            if (p4) Draw.PaintTer();
+        }
+
+        /// <summary>The line and column of an absolute position.</summary>
+        public void TerAbsToRowCol(int p0, out int p1, out int p2) { Draw.AbsToRowCol(p0, out p1, out p2); }
+
+        /// <summary>Runs an editing command (TE_UNDO, TE_REDO, TE_CUT, TE_COPY, TE_PASTE, TE_DEL, TE_SELECT_ALL ...).</summary>
+        public void TerCommand(int p0)
+        {
+            switch (p0)
+            {
+                case TE_UNDO:
+                    int count = TotalLines;
+                    tc.ClsLinePtr[] before = new tc.ClsLinePtr[count];
+                    for (int i = 0; i < count; i++) before[i] = COp.CopyLine(text[i]);
+                    if (Draw.UndoLast()) RedoText.Add(before);
+                    break;
+                case TE_REDO:
+                    if (RedoText.Count == 0) break;
+                    tc.ClsLinePtr[] lines = RedoText[RedoText.Count - 1];
+                    RedoText.RemoveAt(RedoText.Count - 1);
+                    Draw.SaveUndo(0, 0, TotalLines - 1, text[TotalLines - 1].len - 1, 'R');
+                    Draw.CheckLineLimit(lines.Length);
+                    for (int i = 0; i < Math.Max(lines.Length, TotalLines); i++) text[i] = i < lines.Length ? lines[i] : null;
+                    TotalLines = lines.Length;
+                    Draw.RepairTable(false);
+                    SetTerCursorPos(Math.Min(CurLine, TotalLines - 1), CurCol, false);
+                    UndoRef++;
+                    break;
+                case TE_COPY:
+                case TE_CUT:
+                    if (HilightType == 0) break;
+                    System.Windows.Forms.Clipboard.SetText(SelectedText());
+                    if (p0 == TE_CUT) TerDeleteBlock(false);
+                    break;
+                case TE_PASTE:
+                    if (System.Windows.Forms.Clipboard.ContainsText()) InsertTerText(System.Windows.Forms.Clipboard.GetText(), false);
+                    break;
+                case TE_DEL:
+                    if (HilightType != 0) TerDeleteBlock(false);
+                    else if (CurCol < text[CurLine].len - 1 || CurLine < TotalLines - 1)
+                    {
+                        SelectTerText(CurLine, CurCol, CurLine, CurCol + 1, false);
+                        if (CurCol + 1 > text[CurLine].len - 1 && Draw.LineEndsInBreak(CurLine)) HilightEndCol = text[CurLine].len;
+                        TerDeleteBlock(false);
+                    }
+                    break;
+                case TE_SELECT_ALL:
+                    SelectTerText(0, 0, TotalLines - 1, text[TotalLines - 1].len - 1, false);
+                    break;
+                case TE_PRINT_PREVIEW:
+                    InPrintPreview = true;
+                    Draw.PaintPrintPreview();
+                    break;
+                case TE_PRINT_OPTIONS:
+                    using (System.Windows.Forms.PageSetupDialog dlg = new System.Windows.Forms.PageSetupDialog())
+                    {
+                        dlg.PageSettings = new System.Drawing.Printing.PageSettings();
+                        dlg.PageSettings.Landscape = !TerSect[0].IsPortrait;
+                        if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+                        {
+                            TerSect[0].IsPortrait = !dlg.PageSettings.Landscape;
+                            Draw.SetSectPageSize();
+                            Draw.RequestPagination(true);
+                        }
+                    }
+                    break;
+                case TE_REPAGINATE:
+                    TerRepaginate(false);
+                    break;
+            }
+        }
+
+        private string SelectedText()
+        {
+            int beg = Draw.EditAbs(HilightBegRow, HilightBegCol), end = Draw.EditAbs(HilightEndRow, HilightEndCol);
+            if (HilightType == 1) { beg = Draw.EditAbs(HilightBegRow, 0); end = Draw.EditAbs(HilightEndRow, text[HilightEndRow].len); }
+            string all = GetTerBuffer();
+            if (beg > end) { int t = beg; beg = end; end = t; }
+            return all.Substring(beg, Math.Min(end, all.Length) - beg).Replace("\n", "\r\n");
+        }
+
+        // Turns change tracking on or off for a reviewer (empty name: the anonymous one), with the
+        // style and colour of insertions and deletions; show false hides the tracked changes.
+        internal void TerEnableTracking(bool p0, string p1, bool p2, int p3, System.Drawing.Color p4, int p5, System.Drawing.Color p6)
+        {
+            TrackChanges = p0;
+            HideChanges = !p2;
+            int rev = 0;
+            if (!string.IsNullOrEmpty(p1))
+            {
+                for (rev = 1; rev < TotalReviewers; rev++)
+                    if (string.Equals(reviewer[rev].name, p1, StringComparison.OrdinalIgnoreCase)) break;
+                if (rev == TotalReviewers)
+                {
+                    rev = Draw.GetReviewerSlot();
+                    reviewer[rev].name = p1;
+                }
+            }
+            reviewer[rev].InsStyle = p3;
+            reviewer[rev].InsColor = p4;
+            reviewer[rev].DelStyle = p5;
+            reviewer[rev].DelColor = p6;
+            TrackRev = rev;
+            TrackTime = new tc.ClsDateTime { dt = DateTime.Now };
+        }
+
+        /// <summary>The caret's absolute position.</summary>
+        public int TerGetCaretPos() { return Draw.RowColToAbs(CurLine, CurCol); }
+
+        /// <summary>The font id at line/col (line &lt; 0: the caret).</summary>
+        public int TerGetCurFont(int p0, int p1)
+        {
+            if (p0 < 0) { p0 = CurLine; p1 = CurCol; }
+            return Draw.GetCurCfmt(p0, p1);
+        }
+
+        /// <summary>The font typed text takes at the caret: the chosen input font, else the character before the caret.</summary>
+        public int TerGetEffectiveFont()
+        {
+            if (InputFontId > 0 && InputFontId < TotalFonts && TerFont[InputFontId].InUse) return InputFontId;
+            int font = Draw.GetCurCfmt(CurLine, CurCol > 0 ? CurCol - 1 : CurCol);
+            return (TerFont[font].style & 0x80) != 0 ? 0 : font;
+        }
+
+        /// <summary>A value of a line: 1 length, 2 paragraph id, 3 cell id, 4 frame id, 5 page, 6 flags, 7 table level.</summary>
+        public int TerGetLineParam(int p0, int p1)
+        {
+            if (p0 < 0 || p0 >= TotalLines) return -1;
+            switch (p1)
+            {
+                case 1: return text[p0].len;
+                case 2: return text[p0].pfmt;
+                case 3: return text[p0].cid;
+                case 4: return text[p0].fid;
+                case 5: return text[p0].page;
+                case 6: return text[p0].flags;
+                case 7: return Draw.TableLevel(p0);
+                default: return -1;
+            }
+        }
+
+        /// <summary>A value of the control: 1 lines, 2 caret line, 3 caret column, 4 current page, 5 pages, 6 change count, 7 undo steps, 8 selection type, 60 the default character set.</summary>
+        public int TerGetParam(int p0)
+        {
+            switch (p0)
+            {
+                case 1: return TotalLines;
+                case 2: return CurLine;
+                case 3: return CurCol;
+                case 4: return CurPage;
+                case 5: return Math.Max(TotalPages, 1);
+                case 6: return TerArg.modified;
+                case 7: return UndoCount;
+                case 8: return HilightType;
+                case 60: return RtfDefCharSet;
+                default: return -1;
+            }
+        }
+
+        public bool TerGetReadOnly() { return TerArg.ReadOnly; }
+
+        /// <summary>Inserts text at the caret in font FontId (-1: the font at the caret) with paragraph id ParaId (-1: unchanged).</summary>
+        public bool TerInsertText(string p0, int p1, int p2, bool p3)
+        {
+            if (TerArg.ReadOnly || p0 == null) return false;
+            HilightType = 0;
+            bool ok = InsertText(p0, p1, p2);
+            UndoRef++;
+            if (p3) Draw.PaintTer();
+            return ok;
+        }
+
+        /// <summary>Finds the next (forward) or previous character that has (present) or has not all the style bits; false when none.</summary>
+        public bool TerLocateStyleChar(int p0, bool p1, ref int p2, ref int p3, bool p4)
+        {
+            return LocateChar(ref p2, ref p3, p4, font => ((TerFont[font].style & p0) == p0) == p1);
+        }
+
+        // a picture from an image (p1) or an image file (p0); inserted at the caret when insert (p3) is not 0
+        internal int TerPastePicture(string p0, object p1, int p2, int p3, bool p4)
+        {
+            System.Drawing.Image image = p1 as System.Drawing.Image;
+            if (image == null && !string.IsNullOrEmpty(p0))
+            {
+                try { image = System.Drawing.Image.FromFile(p0); }
+                catch (Exception) { return 0; }
+            }
+            if (image == null) return 0;
+            int pict = Draw.PictFromImage((System.Drawing.Image)image.Clone(), p2, true, string.IsNullOrEmpty(p0) ? null : p0);
+            if (p3 != 0) InsertPicture(pict, p4);
+            return pict;
+        }
+
+        public void TerRepaginate(bool p0)
+        {
+            Draw.Repaginate(false, false, 0, true);
+            if (p0) Draw.PaintTer();
+        }
+
+        public void TerRepaint(bool p0) { Draw.TerRepaint(p0); }
+
+        /// <summary>The absolute position of line/col.</summary>
+        public int TerRowColToAbs(int p0, int p1) { return Draw.RowColToAbs(p0, p1); }
+
+        /// <summary>
+        /// Searches text from StartPos to EndPos (-1: the end; with SRCH_BACKWARD the search goes
+        /// from EndPos back to StartPos). SRCH_REPLACE replaces the match (SRCH_ALL: every match),
+        /// otherwise the match is selected. EndPos returns the position after the (last) match;
+        /// with SRCH_RETURN_TEXT search returns the text found and BufLen its length.
+        /// </summary>
+        public bool TerSearchReplace(ref string p0, string p1, int p2, int p3, ref int p4, out int p5)
+        {
+            p5 = 0;
+            if (string.IsNullOrEmpty(p0)) return false;
+            StringComparison cmp = (p2 & SRCH_CASE) != 0 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            bool replace = (p2 & SRCH_REPLACE) != 0 && !TerArg.ReadOnly, back = (p2 & SRCH_BACKWARD) != 0;
+            string search = p0, buf = GetTerBuffer();
+            int start = Math.Max(0, p3), end = p4 < 0 || p4 > buf.Length ? buf.Length : p4, after = -1;
+            int UndoRefNow = UndoRef;
+            while (start <= end)
+            {
+                int at = back ? (end - start >= search.Length ? buf.LastIndexOf(search, end - 1, end - start, cmp) : -1)
+                    : buf.IndexOf(search, start, end - start, cmp);
+                if (at < 0) break;
+                if ((p2 & SRCH_RETURN_TEXT) != 0) { p0 = buf.Substring(at, search.Length); p5 = p0.Length; }
+                int r1, c1, r2, c2;
+                Draw.EditRowCol(at, out r1, out c1);
+                Draw.EditRowCol(at + search.Length, out r2, out c2);
+                SelectTerText(r1, c1, r2, c2, false);
+                after = at + search.Length;
+                if (!replace) { CurLine = r2; CurCol = c2; break; }
+                int font = Draw.GetCurCfmt(r1, c1);
+                DeleteSelection();
+                UndoRef = UndoRefNow;
+                if (!string.IsNullOrEmpty(p1)) InsertText(p1, font, -1);
+                int NewLen = p1 == null ? 0 : p1.Length;
+                after = at + NewLen;
+                if ((p2 & SRCH_ALL) == 0 || back) break;
+                buf = GetTerBuffer();
+                end += NewLen - search.Length;
+                start = after;
+            }
+            if (after < 0) return false;
+            if (replace) UndoRef++;
+            p4 = after;
+            return true;
+        }
+
+        // the picture drawn behind the text (0: none) and how (flag: 1 tiled, 2 stretched ...)
+        internal void TerSetBkPictId(int p0, int p1, bool p2)
+        {
+            BkPictId = IsPicture(p0) ? p0 : 0;
+            BkPictFlag = p1;
+            if (p2) Draw.PaintTer();
+        }
+
+        // sets (set) or clears bits of TerFlags
+        internal void TerSetFlags(bool p0, object p1)
+        {
+            int bits = Convert.ToInt32(p1);
+            if (p0) TerFlags |= bits;
+            else TerFlags &= ~bits;
+        }
+
+        // the screen size of a picture in pixels (0 keeps the size), and its size in twips with it
+        internal void TerSetPictSize(int p0, object p1, object p2)
+        {
+            if (!IsPicture(p0)) return;
+            int width = Convert.ToInt32(p1), height = Convert.ToInt32(p2);
+            if (width > 0) TerFont[p0].PictWidth = Draw.ScrToTwipsX(width);
+            if (height > 0) TerFont[p0].PictHeight = Draw.ScrToTwipsY(height);
+            Draw.SetPictSize(p0, height, width, true);
+        }
     }
 }

@@ -1627,6 +1627,7 @@ internal StrTab Copy() { StrTab c = this; if (type != null) c.type = (int[])type
             internal int TblInd;
             internal int TblIndType;
             internal int id;
+            internal int CellSpacing;   // issue 7: the space between the cells (twips), as HTML tables have it
 internal StrTableRow init() { this = new StrTableRow(); BorderWidth = new int[32]; BorderColor = new System.Drawing.Color[21]; return this; }
 internal StrTableRow Copy() { StrTableRow c = this; if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (BorderColor != null) c.BorderColor = (System.Drawing.Color[])BorderColor.Clone(); return c; }
         }
@@ -1718,6 +1719,13 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
         internal struct StrUndo
         {
             internal int type;
+            // issue 7 (editing): where the change lies, and the lines as they were before it
+            internal int UndoRef;
+            internal int BegPos;
+            internal int EndPos;
+            internal int FirstLine;
+            internal int TotalLines;
+            internal tc.ClsLinePtr[] lines;
         }
 
         internal struct StrXmlFont
