@@ -486,11 +486,8 @@ namespace SELVELOR
             return row;
         }
 
-        // a character at which a line may end: a space, tab or hyphen, or one of the break characters
-        internal bool IsBreakChar(char p0)
-        {
-            return p0 == ' ' || p0 == '\t' || p0 == '-' || lstrchr(e.BreakChars, p0);
-        }
+        // a character that ends a line: a paragraph, cell, row, section, page, column or line break
+        internal bool IsBreakChar(char p0) { return lstrchr(e.BreakChars, p0); }
 
         internal bool IsFirstTableRow(int p0)
         {
@@ -529,8 +526,8 @@ namespace SELVELOR
             return true;
         }
 
-        // Refreshes the text of the page fields (FieldId 2: page number, 3: page count) on a line;
-        // page 0 takes the page the line is on.
+        // Refreshes the text of the page fields (FieldId 1: PAGE, 5: NUMPAGES, 17: SECTIONPAGES, as
+        // the RTF reader sets them) on a line; page 0 takes the page the line is on.
         internal void UpdateDynField(int p0, int p1)
         {
             if (p0 < 0 || p0 >= e.TotalLines) return;
@@ -541,9 +538,9 @@ namespace SELVELOR
                 int font = fmt[i], FieldId = e.TerFont[font].FieldId;
                 int j = i;
                 while (j < e.text[p0].len && fmt[j] == font) j++;
-                if (FieldId == 2 || FieldId == 3)
+                if (FieldId == 1 || FieldId == 5 || FieldId == 17)
                 {
-                    string val = (FieldId == 2 ? page + 1 : Math.Max(e.TotalPages, 1)).ToString();
+                    string val = (FieldId == 1 ? page + 1 : FieldId == 5 ? Math.Max(e.TotalPages, 1) : SectionPages(GetSection(p0))).ToString();
                     if (val.Length != j - i)
                     {
                         MoveLineData(p0, i, j - i, 'D');
@@ -636,15 +633,15 @@ namespace SELVELOR
             return x;
         }
 
-        // Opens the hyperlink under line/col (a FieldId 1 font's code, "HYPERLINK url"); with
-        // check false only reports whether there is one.
+        // Opens the hyperlink under line/col (a FieldId 14 font's code, "HYPERLINK url"); with
+        // invoke false only reports whether there is one.
         internal bool InvokeTextLink(bool p0, object p1, object p2)
         {
             int line = Convert.ToInt32(p1), col = Convert.ToInt32(p2);
             if (line < 0 || line >= e.TotalLines || col < 0 || col >= e.text[line].len) return false;
             int font = GetCurCfmt(line, col);
             string code = e.TerFont[font].FieldCode ?? "";
-            if (e.TerFont[font].FieldId != 1 && code.IndexOf("HYPERLINK", StringComparison.OrdinalIgnoreCase) < 0) return false;
+            if (e.TerFont[font].FieldId != 14 && code.IndexOf("HYPERLINK", StringComparison.OrdinalIgnoreCase) < 0) return false;
             if (!p0) return true;
             string url = ExtractQuotedText(code.Replace("HYPERLINK", "").Trim());
             if (url.Length == 0) url = e.TerFont[font].LinkFile;
@@ -653,11 +650,24 @@ namespace SELVELOR
             return true;
         }
 
-        // fields whose text the control computes when it shows them: page number, page count, date
+        // fields whose text the control computes when it shows them: PAGE, NUMPAGES, SECTIONPAGES,
+        // DATE/TIME and PRINTDATE
         internal bool IsDynField(object p0)
         {
             int id = Convert.ToInt32(p0);
-            return id == 2 || id == 3 || id == 8;
+            return id == 1 || id == 5 || id == 17 || id == 8 || id == 10;
+        }
+
+        // the number of pages the lines of a section are on
+        private int SectionPages(int sect)
+        {
+            int first = int.MaxValue, last = -1, cur = 0;
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                if (cur == sect) { first = Math.Min(first, e.text[i].page); last = Math.Max(last, e.text[i].page); }
+                if (e.text[i].len > 0 && e.text[i].txt[e.text[i].len - 1] == tc.SECT_CHAR) cur++;
+            }
+            return last < 0 ? 1 : last - first + 1;
         }
 
         // the code page of a double byte character set; 0 for single byte sets
@@ -859,7 +869,7 @@ namespace SELVELOR
             string who = rev < e.TotalReviewers ? e.reviewer[rev].name : "";
             p2 = (e.TerFont[font].InsRev > 0 ? "Inserted" : "Deleted") + (string.IsNullOrEmpty(who) ? "" : " by " + who);
             tc.ClsDateTime t = e.TerFont[font].InsRev > 0 ? e.TerFont[font].InsTime : e.TerFont[font].DelTime;
-            if (t != null) p2 += " " + t.ToString();
+            if (t != null) p2 += " " + t.dt.ToString("g");
             return true;
         }
 
