@@ -18,6 +18,9 @@ namespace SELVELOR
         [DllImport("gdi32.dll")] private static extern IntPtr GetStockObject(int obj);
         private const int NULL_PEN = 8, NULL_BRUSH = 5;
 
+        // an int argument passed as object: an int, a flag word or any other number
+        internal static int ArgInt(object o) { return o is tc.FlagWord ? (int)(tc.FlagWord)o : Convert.ToInt32(o); }
+
         // a free reviewer slot (slot 0 is the anonymous reviewer)
         internal int GetReviewerSlot()
         {
@@ -391,7 +394,7 @@ namespace SELVELOR
         // a column (type 11, id a row) or cell (type 10, id a cell) drag handle: a vertical strip at x
         internal void CreateCellDragObj(int p0, object p1, int p2, int p3, int p4)
         {
-            int slot = NewDragObj(p0, Convert.ToInt32(p1));
+            int slot = NewDragObj(p0, COp.ArgInt(p1));
             if (slot < 0) return;
             int w = Math.Max(1, TwipsToScrX(40));
             e.DragObj[slot].HotRect[0] = new RECT { left = p2 - w, top = p3, right = p2 + w, bottom = p4 };
@@ -447,7 +450,7 @@ namespace SELVELOR
         internal bool GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2)
         {
             p2 = new tc.StrListLevel();
-            int ls = Convert.ToInt32(p0), lvl = Convert.ToInt32(p1);
+            int ls = COp.ArgInt(p0), lvl = COp.ArgInt(p1);
             if (lvl < 0) return false;
             if (ls > 0 && ls < e.TotalListOr && e.ListOr[ls].InUse)
             {
@@ -474,7 +477,7 @@ namespace SELVELOR
         // whether two cells lie in one table (their outermost cells are in rows of one chain of rows)
         internal bool InSameTable(object p0, object p1)
         {
-            int c1 = LevelCell(0, -Convert.ToInt32(p0)), c2 = LevelCell(0, -Convert.ToInt32(p1));
+            int c1 = LevelCell(0, -COp.ArgInt(p0)), c2 = LevelCell(0, -COp.ArgInt(p1));
             if (c1 <= 0 || c2 <= 0) return false;
             int r1 = FirstTableRow(e.cell[c1].row), r2 = FirstTableRow(e.cell[c2].row);
             return r1 == r2;
@@ -506,7 +509,7 @@ namespace SELVELOR
         // whether a row is split across pages: begun on an earlier page (top) or going on to a later one
         internal bool IsPartRow(bool p0, object p1, object p2)
         {
-            int row = Convert.ToInt32(p1), page = Convert.ToInt32(p2);
+            int row = COp.ArgInt(p1), page = COp.ArgInt(p2);
             if (row <= 0 || row >= e.TotalTableRows || e.TableAux == null || row >= e.TableAux.Length) return false;
             return p0 ? e.TableAux[row].FirstPage < page : e.TableAux[row].LastPage > page;
         }
@@ -559,7 +562,7 @@ namespace SELVELOR
         // the row drag handle (type 12) of a cell: a horizontal strip at the row's bottom from x1 to x2
         internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4)
         {
-            int slot = NewDragObj(p0, Convert.ToInt32(p1));
+            int slot = NewDragObj(p0, COp.ArgInt(p1));
             if (slot < 0) return;
             int h = Math.Max(1, TwipsToScrY(40));
             e.DragObj[slot].HotRect[0] = new RECT { left = Math.Min(p2, p3), top = p4 - h, right = Math.Max(p2, p3), bottom = p4 + h };
@@ -637,7 +640,7 @@ namespace SELVELOR
         // invoke false only reports whether there is one.
         internal bool InvokeTextLink(bool p0, object p1, object p2)
         {
-            int line = Convert.ToInt32(p1), col = Convert.ToInt32(p2);
+            int line = COp.ArgInt(p1), col = COp.ArgInt(p2);
             if (line < 0 || line >= e.TotalLines || col < 0 || col >= e.text[line].len) return false;
             int font = GetCurCfmt(line, col);
             string code = e.TerFont[font].FieldCode ?? "";
@@ -654,7 +657,7 @@ namespace SELVELOR
         // DATE/TIME and PRINTDATE
         internal bool IsDynField(object p0)
         {
-            int id = Convert.ToInt32(p0);
+            int id = COp.ArgInt(p0);
             return id == 1 || id == 5 || id == 17 || id == 8 || id == 10;
         }
 
@@ -696,7 +699,7 @@ namespace SELVELOR
         // a paragraph whose format change is tracked
         internal bool IsTrackChangePara(object p0)
         {
-            int pfmt = Convert.ToInt32(p0);
+            int pfmt = COp.ArgInt(p0);
             return pfmt >= 0 && pfmt < e.TotalPfmts && e.PfmtId[pfmt].FmtRev > 0;
         }
 
@@ -813,7 +816,7 @@ namespace SELVELOR
         internal int SetParaParam(int p0, int p1, object p2)
         {
             tc.StrPfmt p = e.PfmtId[p0].Copy();
-            int v = p2 is System.Drawing.Color ? ToColorRef((System.Drawing.Color)p2) : Convert.ToInt32(p2);
+            int v = p2 is System.Drawing.Color ? ToColorRef((System.Drawing.Color)p2) : COp.ArgInt(p2);
             switch (p1)
             {
                 case 1: p.LeftIndentTwips = v; p.LeftIndent = TwipsToScrX(v); break;
@@ -861,7 +864,7 @@ namespace SELVELOR
         internal bool TrackingComment(object p0, object p1, out string p2)
         {
             p2 = "";
-            int line = Convert.ToInt32(p0), col = Convert.ToInt32(p1);
+            int line = COp.ArgInt(p0), col = COp.ArgInt(p1);
             if (line < 0 || line >= e.TotalLines || col < 0 || col >= e.text[line].len) return false;
             int font = GetCurCfmt(line, col);
             int rev = e.TerFont[font].InsRev > 0 ? e.TerFont[font].InsRev : e.TerFont[font].DelRev;

@@ -41,7 +41,7 @@ namespace SELVELOR
         internal int SendMessageToParent(object p0, int p1, int p2, bool p3)
         {
             if (Parent == null || !Parent.IsHandleCreated) return 0;
-            int msg = Convert.ToInt32(p0);
+            int msg = COp.ArgInt(p0);
             if (p3) return PostMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2) ? 1 : 0;
             return (int)SendMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2);
         }
@@ -196,7 +196,7 @@ namespace SELVELOR
         // sets (set) or gets the alternate text of a picture
         internal void TerPictAltInfo(object p0, bool p1, ref string p2)
         {
-            int pict = Convert.ToInt32(p0);
+            int pict = COp.ArgInt(p0);
             if (!IsPicture(pict)) return;
             if (p1) TerFont[pict].PictAlt = p2;
             else p2 = TerFont[pict].PictAlt ?? "";
@@ -207,7 +207,7 @@ namespace SELVELOR
         // sets (set) or gets the file a picture is linked to; false when pict is no picture
         internal bool TerPictLinkName(object p0, bool p1, ref string p2)
         {
-            int pict = Convert.ToInt32(p0);
+            int pict = COp.ArgInt(p0);
             if (!IsPicture(pict)) return false;
             if (p1) TerFont[pict].LinkFile = p2;
             else p2 = TerFont[pict].LinkFile ?? TerFont[pict].PictFile ?? "";
@@ -215,14 +215,13 @@ namespace SELVELOR
         }
 
         // The text position at a point (RelativeTo 0: the document, 2: the window, whose scroll
-        // origin is added): the line whose top is above y and the column whose characters reach x.
+        // origin is added): the first line that reaches down to y and the column whose characters reach x.
         internal void TerPixToTextPos(int p0, int p1, int p2, out int p3, ref int p4)
         {
             int x = p1, y = p2;
             if (p0 != 0) { x += TerWinOrgX; y += TerWinOrgY; }
-            p3 = BeginLine >= 0 && BeginLine < TotalLines ? BeginLine : 0;
-            for (int i = 0; i < TotalLines; i++)
-                if (text[i].y <= y) p3 = i; else if (i > p3) break;
+            for (p3 = 0; p3 < TotalLines - 1; p3++)
+                if (text[p3].y + text[p3].height > y || text[p3].y >= y) break;
             ushort[] widths = Draw.GetLineCharWidth(p3);
             int cx = text[p3].x;
             for (p4 = 0; p4 < text[p3].len - 1; p4++)
@@ -346,9 +345,9 @@ namespace SELVELOR
         {
             string face = p0 as string;
             if (!string.IsNullOrEmpty(face)) TerArg.FontTypeFace = TerFont[0].TypeFace = face;
-            int size = Convert.ToInt32(p1);
+            int size = COp.ArgInt(p1);
             if (size > 0) { TerArg.PointSize = size; TerFont[0].TwipsSize = size * 20; }
-            TerFont[0].style = Convert.ToInt32(p2);
+            TerFont[0].style = COp.ArgInt(p2);
             if (p3 is System.Drawing.Color) TerFont[0].TextColor = (System.Drawing.Color)p3;
             StyleId[0].TypeFace = TerFont[0].TypeFace;
             StyleId[0].TwipsSize = TerFont[0].TwipsSize;
@@ -612,7 +611,7 @@ namespace SELVELOR
         // sets (set) or clears bits of TerFlags
         internal void TerSetFlags(bool p0, object p1)
         {
-            int bits = Convert.ToInt32(p1);
+            int bits = COp.ArgInt(p1);
             if (p0) TerFlags |= bits;
             else TerFlags &= ~bits;
         }
@@ -621,7 +620,7 @@ namespace SELVELOR
         internal void TerSetPictSize(int p0, object p1, object p2)
         {
             if (!IsPicture(p0)) return;
-            int width = Convert.ToInt32(p1), height = Convert.ToInt32(p2);
+            int width = COp.ArgInt(p1), height = COp.ArgInt(p2);
             if (width > 0) TerFont[p0].PictWidth = Draw.ScrToTwipsX(width);
             if (height > 0) TerFont[p0].PictHeight = Draw.ScrToTwipsY(height);
             Draw.SetPictSize(p0, height, width, true);
