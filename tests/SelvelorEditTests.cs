@@ -110,6 +110,13 @@ namespace Tests
             t.TerCommand(PDFTextControl.TE_UNDO);
             Assert.Equal(orig, Texts(t));
             Assert.Equal(t.TerGetLineParam(2, 3), t.TerGetLineParam(3, 3));  // the row end keeps its cell
+
+            // a block from the text before the table into a cell keeps the paragraph end before it
+            Assert.True(t.SelectTerText(0, 3, 1, 1, false));
+            Assert.True(t.TerDeleteBlock(false));
+            Assert.Equal(new[] { "Bef" + Para, "1" + Cell }, new[] { Texts(t)[0], Texts(t)[1] });
+            t.TerCommand(PDFTextControl.TE_UNDO);
+            Assert.Equal(orig, Texts(t));
         }
 
         [Fact]

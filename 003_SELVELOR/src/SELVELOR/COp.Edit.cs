@@ -248,8 +248,9 @@ namespace SELVELOR
             return StartsRow && EndsRow;
         }
 
-        // Deletes the characters from BegPos to EndPos (excluded). Cell and row ends stay unless all
-        // is set or the block covers whole rows, so that a block across cells empties them. The
+        // Deletes the characters from BegPos to EndPos (excluded). Cell and row ends, and the break
+        // that ends the text next to a table, stay unless all is set or the block covers whole
+        // rows, so that a block across cells empties them. The
         // lines left without a break are joined to the next line of the same cell.
         internal void DeleteTextBlock(int BegPos, int EndPos, bool all)
         {
@@ -272,7 +273,9 @@ namespace SELVELOR
                 ushort[] nf = new ushort[l.len + 1];
                 for (int i = 0; i < l.len; i++)
                 {
-                    bool keep = i < from || i >= to || (!all && (l.txt[i] == e.CellChar || l.txt[i] == tc.TABLE_CHAR));
+                    // the break before a table, or after one, stays too: the lines cannot be joined
+                    bool keep = i < from || i >= to || (!all && (l.txt[i] == e.CellChar || l.txt[i] == tc.TABLE_CHAR
+                        || (i == l.len - 1 && r + 1 < e.TotalLines && e.text[r + 1].cid != l.cid && lstrchr(e.BreakChars, l.txt[i]))));
                     if (!keep) continue;
                     txt[n] = l.txt[i];
                     nf[n++] = fmt[i];
