@@ -10,13 +10,17 @@ namespace SELVELOR
         // the text colour SetTextColor gives the next ExtTextOut/TextOut calls
         private System.Drawing.Color CurTextColor = System.Drawing.Color.Black;
 
-        [DllImport("gdi32.dll")] private static extern bool StrokeAndFillPath(IntPtr hdc);
-        [DllImport("gdi32.dll")] private static extern bool StrokePath(IntPtr hdc);
-        [DllImport("gdi32.dll")] private static extern bool FillPath(IntPtr hdc);
-        [DllImport("gdi32.dll")] private static extern IntPtr CreateSolidBrush(int color);
-        [DllImport("gdi32.dll", EntryPoint = "CreatePen")] private static extern IntPtr GdiCreatePen(int style, int width, int color);
-        [DllImport("gdi32.dll")] private static extern IntPtr GetStockObject(int obj);
-        private const int NULL_PEN = 8, NULL_BRUSH = 5;
+        // the GDI path calls StrokeAndFillPath makes
+        private static class PathGdi
+        {
+            [DllImport("gdi32.dll")] internal static extern bool StrokeAndFillPath(IntPtr hdc);
+            [DllImport("gdi32.dll")] internal static extern bool StrokePath(IntPtr hdc);
+            [DllImport("gdi32.dll")] internal static extern bool FillPath(IntPtr hdc);
+            [DllImport("gdi32.dll")] internal static extern IntPtr CreateSolidBrush(int color);
+            [DllImport("gdi32.dll")] internal static extern IntPtr CreatePen(int style, int width, int color);
+            [DllImport("gdi32.dll")] internal static extern IntPtr GetStockObject(int obj);
+            internal const int NULL_PEN = 8, NULL_BRUSH = 5;
+        }
 
         // an int argument passed as object: an int, a flag word or any other number
         internal static int ArgInt(object o) { return o is tc.FlagWord ? (int)(tc.FlagWord)o : Convert.ToInt32(o); }
@@ -843,12 +847,12 @@ namespace SELVELOR
         // fills and/or outlines the path begun on the device context
         internal void StrokeAndFillPath(IntPtr p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3)
         {
-            IntPtr brush = p1 ? CreateSolidBrush(ToColorRef(p2)) : GetStockObject(NULL_BRUSH);
-            IntPtr pen = p3 != null ? GdiCreatePen(0, (int)Math.Max(1, p3.Width), ToColorRef(p3.Color)) : GetStockObject(NULL_PEN);
+            IntPtr brush = p1 ? PathGdi.CreateSolidBrush(ToColorRef(p2)) : PathGdi.GetStockObject(PathGdi.NULL_BRUSH);
+            IntPtr pen = p3 != null ? PathGdi.CreatePen(0, (int)Math.Max(1, p3.Width), ToColorRef(p3.Color)) : PathGdi.GetStockObject(PathGdi.NULL_PEN);
             IntPtr OldBrush = Win32.SelectObject(p0, brush), OldPen = Win32.SelectObject(p0, pen);
-            if (p1 && p3 != null) StrokeAndFillPath(p0);
-            else if (p1) FillPath(p0);
-            else StrokePath(p0);
+            if (p1 && p3 != null) PathGdi.StrokeAndFillPath(p0);
+            else if (p1) PathGdi.FillPath(p0);
+            else PathGdi.StrokePath(p0);
             Win32.SelectObject(p0, OldBrush);
             Win32.SelectObject(p0, OldPen);
             if (p1) Win32.DeleteObject(brush);
