@@ -54,6 +54,7 @@ namespace SELVELOR
             fmt = ExtractQuotedText(fmt.Trim());
             if (fmt.Length == 0) fmt = "M/d/yyyy";
             fmt = fmt.Replace("am/pm", "tt").Replace("AM/PM", "tt").Replace("am/PM", "tt");
+            if (fmt.Length == 1) fmt = "%" + fmt;      // one letter is a picture, not a standard format
             try
             {
                 result = dt.ToString(fmt, System.Globalization.CultureInfo.CurrentCulture);
