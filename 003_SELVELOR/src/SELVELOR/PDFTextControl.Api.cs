@@ -131,8 +131,8 @@ namespace SELVELOR
             if (line < 0 || line >= TotalLines) return false;
             col = Math.Max(0, Math.Min(col, text[line].len - (Draw.LineEndsInBreak(line) ? 1 : 0)));
             if (font < 0 || font >= TotalFonts) font = TerGetEffectiveFont();
-            int end = Draw.InsertTextAt(line, col, str, font, para);
             int beg = Draw.EditAbs(line, col);
+            int end = Draw.InsertTextAt(line, col, str, font, para);
             int r1, c1, r2, c2;
             Draw.EditRowCol(beg, out r1, out c1);
             Draw.EditRowCol(end - 1, out r2, out c2);
