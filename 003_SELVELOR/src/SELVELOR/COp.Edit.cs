@@ -165,20 +165,6 @@ namespace SELVELOR
             return c;
         }
 
-        // the text position counted in characters from the start of the document
-        internal int EditAbs(int line, int col)
-        {
-            int abs = 0;
-            for (int i = 0; i < line && i < e.TotalLines; i++) abs += e.text[i].len;
-            return abs + col;
-        }
-
-        internal void EditRowCol(int abs, out int line, out int col)
-        {
-            for (line = 0; line < e.TotalLines - 1 && abs >= e.text[line].len; line++) abs -= e.text[line].len;
-            col = Math.Max(0, Math.Min(abs, e.text[line].len));
-        }
-
         // Records an undo step for the block BegRow,BegCol .. EndRow,EndCol (EndCol included). Types
         // 'I' and 'S' are saved after the text was inserted: undo removes the block. Other types
         // ('D' before a deletion, 'T' before table rows are pasted over, 'F' before formatting)
@@ -193,8 +179,8 @@ namespace SELVELOR
             tc.StrUndo u = new tc.StrUndo();
             u.type = p4;
             u.UndoRef = e.UndoRef;
-            u.BegPos = EditAbs(p0, p1);
-            u.EndPos = EditAbs(p2, p3);
+            u.BegPos = RowColToAbs(p0, p1);
+            u.EndPos = RowColToAbs(p2, p3);
             if (p4 != 'I' && p4 != 'S')
             {
                 int first = p0, last = p2;
@@ -230,7 +216,7 @@ namespace SELVELOR
                     for (int i = 0; i < u.lines.Length; i++) e.text[u.FirstLine + i] = CopyLine(u.lines[i]);
                     RepairTable(false);
                 }
-                EditRowCol(u.BegPos, out e.CurLine, out e.CurCol);
+                AbsToRowCol(u.BegPos, out e.CurLine, out e.CurCol);
                 e.undo[e.UndoCount] = new tc.StrUndo();
             }
             e.InUndo = false;
@@ -260,12 +246,11 @@ namespace SELVELOR
         internal void DeleteTextBlock(int BegPos, int EndPos, bool all)
         {
             int r1, c1, r2, c2;
-            int total = EditAbs(e.TotalLines - 1, e.text[e.TotalLines - 1].len);
+            int total = RowColToAbs(e.TotalLines - 1, e.text[e.TotalLines - 1].len);
             if (EndPos > total - 1) EndPos = total - 1;     // the last paragraph mark stays
             if (EndPos <= BegPos) return;
-            EditRowCol(BegPos, out r1, out c1);
-            EditRowCol(EndPos, out r2, out c2);
-            if (c2 == e.text[r2].len && r2 < e.TotalLines - 1) { r2++; c2 = 0; }
+            AbsToRowCol(BegPos, out r1, out c1);
+            AbsToRowCol(EndPos, out r2, out c2);
             if (!all) all = CoversWholeRows(r1, c1, r2, c2);
             for (int r = r2; r >= r1; r--)
             {
@@ -326,7 +311,7 @@ namespace SELVELOR
         {
             tc.ClsLinePtr l = e.text[line];
             ushort[] fmt = OpenCfmt(line);
-            int BegPos = EditAbs(line, col);
+            int BegPos = RowColToAbs(line, col);
             System.Text.StringBuilder ins = new System.Text.StringBuilder();
             for (int i = 0; i < str.Length; i++)
             {
@@ -384,7 +369,7 @@ namespace SELVELOR
         internal void AdjustBlockForTable(ref int p0, ref int p1, ref int p2, ref int p3, bool p4)
         {
             if (p0 < 0 || p2 < 0 || p0 >= e.TotalLines || p2 >= e.TotalLines) return;
-            if (EditAbs(p0, p1) > EditAbs(p2, p3)) { SwapInts(ref p0, ref p2); SwapInts(ref p1, ref p3); }
+            if (RowColToAbs(p0, p1) > RowColToAbs(p2, p3)) { SwapInts(ref p0, ref p2); SwapInts(ref p1, ref p3); }
             int cb = e.text[p0].cid, ce = e.text[p2].cid;
             if (cb == ce && !p4) return;       // both ends in one cell or outside tables
             if (cb > 0)

@@ -49,7 +49,7 @@ namespace SELVELOR
         /// <summary>Moves the caret to line/col (col &lt; 0: line is an absolute position); false for a line that does not exist.</summary>
         public bool SetTerCursorPos(int p0, int p1, bool p2)
         {
-            if (p1 < 0) Draw.EditRowCol(p0, out p0, out p1);
+            if (p1 < 0) Draw.AbsToRowCol(p0, out p0, out p1);
             if (p0 < 0 || p0 >= TotalLines) return false;
             CurLine = p0;
             CurCol = Math.Max(0, Math.Min(p1, text[p0].len - (Draw.LineEndsInBreak(p0) ? 1 : 0)));
@@ -110,17 +110,17 @@ namespace SELVELOR
         {
             int r1 = HilightBegRow, c1 = HilightBegCol, r2 = HilightEndRow, c2 = HilightEndCol;
             if (HilightType == 1) { c1 = 0; c2 = text[Math.Min(r2, TotalLines - 1)].len; }
-            int beg = Draw.EditAbs(r1, c1), end = Draw.EditAbs(r2, c2);
+            int beg = Draw.RowColToAbs(r1, c1), end = Draw.RowColToAbs(r2, c2);
             if (beg > end) { int t = beg; beg = end; end = t; }
             HilightType = 0;
             if (end > beg)
             {
-                Draw.EditRowCol(beg, out r1, out c1);
-                Draw.EditRowCol(end - 1, out r2, out c2);
+                Draw.AbsToRowCol(beg, out r1, out c1);
+                Draw.AbsToRowCol(end - 1, out r2, out c2);
                 Draw.SaveUndo(r1, c1, r2, c2, 'D');
                 Draw.DeleteTextBlock(beg, end, false);
             }
-            Draw.EditRowCol(beg, out CurLine, out CurCol);
+            Draw.AbsToRowCol(beg, out CurLine, out CurCol);
         }
 
         // inserts text at the caret and moves the caret after it; font -1 takes the font at the caret
@@ -131,13 +131,13 @@ namespace SELVELOR
             if (line < 0 || line >= TotalLines) return false;
             col = Math.Max(0, Math.Min(col, text[line].len - (Draw.LineEndsInBreak(line) ? 1 : 0)));
             if (font < 0 || font >= TotalFonts) font = TerGetEffectiveFont();
-            int beg = Draw.EditAbs(line, col);
+            int beg = Draw.RowColToAbs(line, col);
             int end = Draw.InsertTextAt(line, col, str, font, para);
             int r1, c1, r2, c2;
-            Draw.EditRowCol(beg, out r1, out c1);
-            Draw.EditRowCol(end - 1, out r2, out c2);
+            Draw.AbsToRowCol(beg, out r1, out c1);
+            Draw.AbsToRowCol(end - 1, out r2, out c2);
             Draw.SaveUndo(r1, c1, r2, c2, 'I');
-            Draw.EditRowCol(end, out CurLine, out CurCol);
+            Draw.AbsToRowCol(end, out CurLine, out CurCol);
             return true;
         }
 
@@ -177,12 +177,12 @@ namespace SELVELOR
         private bool LocateChar(ref int line, ref int col, bool forward, Func<int, bool> match)
         {
             if (line < 0) { line = CurLine; col = CurCol; }
-            if (col < 0) Draw.EditRowCol(line, out line, out col);
-            int pos = Draw.EditAbs(line, col), total = Draw.EditAbs(TotalLines - 1, text[TotalLines - 1].len);
+            if (col < 0) Draw.AbsToRowCol(line, out line, out col);
+            int pos = Draw.RowColToAbs(line, col), total = Draw.RowColToAbs(TotalLines - 1, text[TotalLines - 1].len);
             for (int p = forward ? pos : pos - 1; p >= 0 && p < total; p += forward ? 1 : -1)
             {
                 int l, c;
-                Draw.EditRowCol(p, out l, out c);
+                Draw.AbsToRowCol(p, out l, out c);
                 if (c < text[l].len && match(Draw.GetCurCfmt(l, c)))
                 {
                     line = l;
@@ -236,7 +236,7 @@ namespace SELVELOR
         internal bool TerTextPosToPix(int p0, int p1, int p2, out int p3, out int p4)
         {
             p3 = p4 = 0;
-            if (p2 < 0) Draw.EditRowCol(p1, out p1, out p2);
+            if (p2 < 0) Draw.AbsToRowCol(p1, out p1, out p2);
             if (p1 < 0 || p1 >= TotalLines) return false;
             ushort[] widths = Draw.GetLineCharWidth(p1);
             p3 = text[p1].x;
@@ -297,17 +297,17 @@ namespace SELVELOR
             }
             else
             {
-                int beg = Draw.EditAbs(HilightBegRow, HilightType == 1 ? 0 : HilightBegCol);
-                int end = Draw.EditAbs(HilightEndRow, HilightType == 1 ? text[HilightEndRow].len : HilightEndCol);
+                int beg = Draw.RowColToAbs(HilightBegRow, HilightType == 1 ? 0 : HilightBegCol);
+                int end = Draw.RowColToAbs(HilightEndRow, HilightType == 1 ? text[HilightEndRow].len : HilightEndCol);
                 if (beg > end) { int t = beg; beg = end; end = t; }
                 int r1, c1, r2, c2;
-                Draw.EditRowCol(beg, out r1, out c1);
-                Draw.EditRowCol(Math.Max(beg, end - 1), out r2, out c2);
+                Draw.AbsToRowCol(beg, out r1, out c1);
+                Draw.AbsToRowCol(Math.Max(beg, end - 1), out r2, out c2);
                 Draw.SaveUndo(r1, c1, r2, c2, 'F');
                 for (int p = beg; p < end; p++)
                 {
                     int l, c;
-                    Draw.EditRowCol(p, out l, out c);
+                    Draw.AbsToRowCol(p, out l, out c);
                     ushort[] fmt = Draw.OpenCfmt(l);
                     if (BreakChars.IndexOf(text[l].txt[c]) < 0 && (TerFont[fmt[c]].style & 0x80) == 0)
                         fmt[c] = (ushort)StyledFont(fmt[c], p0, p1);
@@ -426,8 +426,8 @@ namespace SELVELOR
 
         private string SelectedText()
         {
-            int beg = Draw.EditAbs(HilightBegRow, HilightBegCol), end = Draw.EditAbs(HilightEndRow, HilightEndCol);
-            if (HilightType == 1) { beg = Draw.EditAbs(HilightBegRow, 0); end = Draw.EditAbs(HilightEndRow, text[HilightEndRow].len); }
+            int beg = Draw.RowColToAbs(HilightBegRow, HilightBegCol), end = Draw.RowColToAbs(HilightEndRow, HilightEndCol);
+            if (HilightType == 1) { beg = Draw.RowColToAbs(HilightBegRow, 0); end = Draw.RowColToAbs(HilightEndRow, text[HilightEndRow].len); }
             string all = GetTerBuffer();
             if (beg > end) { int t = beg; beg = end; end = t; }
             return all.Substring(beg, Math.Min(end, all.Length) - beg).Replace("\n", "\r\n");
@@ -578,8 +578,8 @@ namespace SELVELOR
                 if (at < 0) break;
                 if ((p2 & SRCH_RETURN_TEXT) != 0) { p0 = buf.Substring(at, search.Length); p5 = p0.Length; }
                 int r1, c1, r2, c2;
-                Draw.EditRowCol(at, out r1, out c1);
-                Draw.EditRowCol(at + search.Length, out r2, out c2);
+                Draw.AbsToRowCol(at, out r1, out c1);
+                Draw.AbsToRowCol(at + search.Length, out r2, out c2);
                 SelectTerText(r1, c1, r2, c2, false);
                 after = at + search.Length;
                 if (!replace) { CurLine = r2; CurCol = c2; break; }
