@@ -35,7 +35,7 @@ namespace SELVELOR
         internal static int LOWORD(int v) { return v & 0xFFFF; }
         // the part number idx (from 0) of a string whose parts are separated by sep; "" when there is none
         internal string GetStringField(string str, int idx, char sep) { if (str == null) return ""; string[] parts = str.Split(sep); return idx >= 0 && idx < parts.Length ? parts[idx] : ""; }
-        internal static class Win32 {
+        internal static partial class Win32 {
         internal const int FILE_MAP_ALL_ACCESS = 0xF001F;
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)] internal static extern IntPtr OpenFileMappingW(int access, bool inherit, string name);
         [DllImport("kernel32.dll")] internal static extern IntPtr MapViewOfFile(IntPtr hMap, int access, int offHigh, int offLow, int size);
@@ -204,7 +204,7 @@ namespace SELVELOR
         internal const int PMASK_SPACING = 16384;
         internal const int PMASK_TABS = 32768;
         internal const int PMASK_WIDOWCTRL = 65536;
-        internal const int PM_NOREMOVE = 1;
+        internal const int PM_NOREMOVE = 0;
         internal const int PM_NOYIELD = 2;
         internal const int PS_JOIN_MASK = 61440;
         internal const int RTF_FTNNRN = 16384;

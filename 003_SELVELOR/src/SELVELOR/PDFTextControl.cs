@@ -362,6 +362,7 @@ namespace SELVELOR
         internal bool ScrSegNonText;
         internal bool ShowPageBreak;
         internal bool SpellPending;
+        internal Func<string, bool> SpellWordChecker;    // issue 7: the word checker behind the auto spell check (true: the word is right)
         internal System.Drawing.Font StatusFont;
         internal int TabFlags;
         internal bool TblSelCursShowing;
