@@ -16,7 +16,8 @@ namespace SELVELOR
         private const int MAX_DOBJ_RECTS = 8;
         private const int MAX_DOBJ_POINTS = 8;
 
-        internal static partial class Win32 {
+        // the GDI and user32 calls of this part that COp.Win32 does not declare
+        internal static class Win32Draw {
         internal const int NULL_BRUSH = 5;
         internal const int NULL_PEN = 8;
         internal const int PS_SOLID = 0;
@@ -148,7 +149,7 @@ namespace SELVELOR
             System.Drawing.Color old = e.CurBackColor;
             e.CurBackColor = color;
             if (gr != null && OpDCIsOpen(gr))
-                Win32.SetBkColor(GetOpDC(gr), ToColorRef(color));
+                Win32Draw.SetBkColor(GetOpDC(gr), ToColorRef(color));
             return old;
         }
 
@@ -158,8 +159,8 @@ namespace SELVELOR
             IntPtr hdc = GetOpDC(gr);
             IntPtr hpen = CreatePen(pen);
             IntPtr OldPen = Win32.SelectObject(hdc, hpen);
-            IntPtr OldBrush = Win32.SelectObject(hdc, Win32.GetStockObject(Win32.NULL_BRUSH));
-            Win32.Rectangle(hdc, x, y, x + width + 1, y + height + 1);
+            IntPtr OldBrush = Win32.SelectObject(hdc, Win32Draw.GetStockObject(Win32Draw.NULL_BRUSH));
+            Win32Draw.Rectangle(hdc, x, y, x + width + 1, y + height + 1);
             Win32.SelectObject(hdc, OldBrush);
             Win32.SelectObject(hdc, OldPen);
             Win32.DeleteObject(hpen);
@@ -168,8 +169,8 @@ namespace SELVELOR
         internal void FillRect(System.Drawing.Graphics gr, System.Drawing.Color color, ref COp.RECT rect)
         {
             IntPtr hdc = GetOpDC(gr);
-            IntPtr hBrush = Win32.CreateSolidBrush(ToColorRef(color));
-            Win32.FillRect(hdc, ref rect, hBrush);
+            IntPtr hBrush = Win32Draw.CreateSolidBrush(ToColorRef(color));
+            Win32Draw.FillRect(hdc, ref rect, hBrush);
             Win32.DeleteObject(hBrush);
         }
 
@@ -178,11 +179,11 @@ namespace SELVELOR
         {
             COp.RECT rect = (COp.RECT)r;
             IntPtr hdc = GetOpDC(gr);
-            IntPtr hBrush = fill ? Win32.CreateSolidBrush(ToColorRef(BrushColor)) : IntPtr.Zero;
+            IntPtr hBrush = fill ? Win32Draw.CreateSolidBrush(ToColorRef(BrushColor)) : IntPtr.Zero;
             IntPtr hpen = pen != null ? CreatePen(pen) : IntPtr.Zero;
-            IntPtr OldBrush = Win32.SelectObject(hdc, fill ? hBrush : Win32.GetStockObject(Win32.NULL_BRUSH));
-            IntPtr OldPen = Win32.SelectObject(hdc, pen != null ? hpen : Win32.GetStockObject(Win32.NULL_PEN));
-            Win32.RoundRect(hdc, rect.left, rect.top, rect.right, rect.bottom, ArcWidth, ArcHeight);
+            IntPtr OldBrush = Win32.SelectObject(hdc, fill ? hBrush : Win32Draw.GetStockObject(Win32Draw.NULL_BRUSH));
+            IntPtr OldPen = Win32.SelectObject(hdc, pen != null ? hpen : Win32Draw.GetStockObject(Win32Draw.NULL_PEN));
+            Win32Draw.RoundRect(hdc, rect.left, rect.top, rect.right, rect.bottom, ArcWidth, ArcHeight);
             Win32.SelectObject(hdc, OldPen);
             Win32.SelectObject(hdc, OldBrush);
             if (hpen != IntPtr.Zero) Win32.DeleteObject(hpen);
@@ -193,11 +194,11 @@ namespace SELVELOR
         {
             switch (pen.DashStyle)
             {
-                case System.Drawing.Drawing2D.DashStyle.Dash: return Win32.PS_DASH;
-                case System.Drawing.Drawing2D.DashStyle.Dot: return Win32.PS_DOT;
-                case System.Drawing.Drawing2D.DashStyle.DashDot: return Win32.PS_DASHDOT;
-                case System.Drawing.Drawing2D.DashStyle.DashDotDot: return Win32.PS_DASHDOTDOT;
-                default: return Win32.PS_SOLID;
+                case System.Drawing.Drawing2D.DashStyle.Dash: return Win32Draw.PS_DASH;
+                case System.Drawing.Drawing2D.DashStyle.Dot: return Win32Draw.PS_DOT;
+                case System.Drawing.Drawing2D.DashStyle.DashDot: return Win32Draw.PS_DASHDOT;
+                case System.Drawing.Drawing2D.DashStyle.DashDotDot: return Win32Draw.PS_DASHDOTDOT;
+                default: return Win32Draw.PS_SOLID;
             }
         }
 
@@ -205,17 +206,17 @@ namespace SELVELOR
         internal IntPtr CreatePen(System.Drawing.Pen pen)
         {
             int width = (int)Math.Round(pen.Width);
-            return Win32.CreatePen(PenStyle(pen), width < 1 ? 1 : width, ToColorRef(pen.Color));
+            return Win32Draw.CreatePen(PenStyle(pen), width < 1 ? 1 : width, ToColorRef(pen.Color));
         }
 
         // a geometric GDI pen with flat ends, so a line stops exactly at its end points
         internal IntPtr ExtCreatePen(System.Drawing.Pen pen)
         {
             int width = (int)Math.Round(pen.Width);
-            Win32.LOGBRUSH lb = new Win32.LOGBRUSH();
-            lb.lbStyle = Win32.BS_SOLID;
+            Win32Draw.LOGBRUSH lb = new Win32Draw.LOGBRUSH();
+            lb.lbStyle = Win32Draw.BS_SOLID;
             lb.lbColor = ToColorRef(pen.Color);
-            return Win32.ExtCreatePen(Win32.PS_GEOMETRIC | PenStyle(pen) | Win32.PS_ENDCAP_FLAT | Win32.PS_JOIN_MITER,
+            return Win32Draw.ExtCreatePen(Win32Draw.PS_GEOMETRIC | PenStyle(pen) | Win32Draw.PS_ENDCAP_FLAT | Win32Draw.PS_JOIN_MITER,
                 width < 1 ? 1 : width, ref lb, 0, IntPtr.Zero);
         }
 
@@ -225,7 +226,7 @@ namespace SELVELOR
             System.Drawing.Graphics gr = (System.Drawing.Graphics)g;
             IntPtr hdc = GetOpDC(gr);
             for (int i = 0; i < e.TotalHlSegs; i++)
-                Win32.PatBlt(hdc, e.HlSeg[i].x, e.HlSeg[i].y, e.HlSeg[i].width, e.HlSeg[i].height, Win32.DSTINVERT);
+                Win32Draw.PatBlt(hdc, e.HlSeg[i].x, e.HlSeg[i].y, e.HlSeg[i].width, e.HlSeg[i].height, Win32Draw.DSTINVERT);
             ReleaseOpDC(gr);
         }
 
@@ -261,15 +262,15 @@ namespace SELVELOR
         // true when a message in first..last waits for the window; 'remove' as Win32 PeekMessage
         internal bool PeekMessage(out COp.MSG msg, IntPtr hwnd, int first, int last, int remove)
         {
-            Win32.NATIVEMSG m;
-            bool found = Win32.PeekMessage(out m, hwnd, first, last, remove);
+            Win32Draw.NATIVEMSG m;
+            bool found = Win32Draw.PeekMessage(out m, hwnd, first, last, remove);
             msg = new COp.MSG();
             return found;
         }
 
-        internal void ShowCaret(object hwnd) { Win32.ShowCaret((IntPtr)hwnd); }
+        internal void ShowCaret(object hwnd) { Win32Draw.ShowCaret((IntPtr)hwnd); }
 
-        internal void HideCaret(object hwnd) { Win32.HideCaret((IntPtr)hwnd); }
+        internal void HideCaret(object hwnd) { Win32Draw.HideCaret((IntPtr)hwnd); }
 
         // a new caret as tall as the current text (the caret is one per thread, so it is made anew
         // whenever the window origin or the font changes), placed at the cursor position
@@ -278,7 +279,7 @@ namespace SELVELOR
             if (!e.UseWin || !e.Focused) return;
             int height = e.CurTextHeight > 0 ? e.CurTextHeight : e.TerFont[0].height;
             if (height <= 0) height = TwipsToScrY(e.TerArg.PointSize * 20);
-            Win32.CreateCaret(e.hTerWnd, IntPtr.Zero, 2, height);
+            Win32Draw.CreateCaret(e.hTerWnd, IntPtr.Zero, 2, height);
             e.CaretEnabled = true;
             OurSetCaretPos();
             if (!e.CaretHidden) ShowCaret(e.hTerWnd);
@@ -287,7 +288,7 @@ namespace SELVELOR
         internal void TerDestroyCaret()
         {
             if (!e.CaretEnabled) return;
-            Win32.DestroyCaret();
+            Win32Draw.DestroyCaret();
             e.CaretEnabled = false;
         }
 
@@ -297,13 +298,20 @@ namespace SELVELOR
             e.CaretEngaged = false;
         }
 
-        // the mouse pointer for the point in lParam (client x in the low word, y in the high word):
-        // the wheel pointer while wheel scrolling, a beam over the text area, an arrow elsewhere;
+        // the mouse pointer for the point in lParam (client x in the low word, y in the high word; 0:
+        // where the mouse is): the wheel pointer while wheel scrolling, a beam over the text area, an arrow elsewhere;
         // 'now' also sets it at once instead of at the next mouse move
         internal void TerSetCursorShape(int lParam, bool now)
         {
             System.Windows.Forms.Cursor cur;
             int x = (short)LOWORD(lParam), y = (short)HIWORD(lParam);
+            if (lParam == 0)
+            {
+                // no point given: where the mouse is now
+                System.Drawing.Point pt = e.PointToClient(System.Windows.Forms.Cursor.Position);
+                x = pt.X;
+                y = pt.Y;
+            }
             if (e.WheelShowing && e.WheelCur != null)
                 cur = e.WheelCur;
             else if (x >= e.TerWinRect.left && x < e.TerWinRect.right && y >= e.TerWinRect.top && y < e.TerWinRect.bottom)
@@ -397,10 +405,11 @@ namespace SELVELOR
         // takes them away again; PictureHilighted tells which state is on the screen
         internal void DrawDragPictRect()
         {
+            e.PictureHilighted = !e.PictureHilighted;
             if (!e.UseWin || e.DragObj == null) return;
             IntPtr hdc = GetOpDC(e.TerGr);
-            int OldRop = Win32.SetROP2(hdc, Win32.R2_NOT);
-            IntPtr OldBrush = Win32.SelectObject(hdc, Win32.GetStockObject(Win32.NULL_BRUSH));
+            int OldRop = Win32Draw.SetROP2(hdc, Win32Draw.R2_NOT);
+            IntPtr OldBrush = Win32.SelectObject(hdc, Win32Draw.GetStockObject(Win32Draw.NULL_BRUSH));
             for (int i = 0; i < e.DragObj.Length; i++)
             {
                 if (!e.DragObj[i].InUse || e.DragObj[i].type < DOBJ_PICT || e.DragObj[i].type > DOBJ_PICT_SIDE) continue;
@@ -408,15 +417,14 @@ namespace SELVELOR
                 {
                     COp.RECT r = e.DragObj[i].HotRect[k];
                     if (e.DragObj[i].type == DOBJ_PICT)
-                        Win32.Rectangle(hdc, r.left, r.top, r.right, r.bottom);
+                        Win32Draw.Rectangle(hdc, r.left, r.top, r.right, r.bottom);
                     else
-                        Win32.PatBlt(hdc, r.left, r.top, r.right - r.left, r.bottom - r.top, Win32.DSTINVERT);
+                        Win32Draw.PatBlt(hdc, r.left, r.top, r.right - r.left, r.bottom - r.top, Win32Draw.DSTINVERT);
                 }
             }
             Win32.SelectObject(hdc, OldBrush);
-            Win32.SetROP2(hdc, OldRop);
+            Win32Draw.SetROP2(hdc, OldRop);
             ReleaseOpDC(e.TerGr);
-            e.PictureHilighted = !e.PictureHilighted;
         }
 
         // an embedded control just placed gets a drag object over its frame (type 4, id1 the

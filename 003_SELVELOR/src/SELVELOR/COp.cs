@@ -35,7 +35,7 @@ namespace SELVELOR
         internal static int LOWORD(int v) { return v & 0xFFFF; }
         // the part number idx (from 0) of a string whose parts are separated by sep; "" when there is none
         internal string GetStringField(string str, int idx, char sep) { if (str == null) return ""; string[] parts = str.Split(sep); return idx >= 0 && idx < parts.Length ? parts[idx] : ""; }
-        internal static partial class Win32 {
+        internal static class Win32 {
         internal const int FILE_MAP_ALL_ACCESS = 0xF001F;
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)] internal static extern IntPtr OpenFileMappingW(int access, bool inherit, string name);
         [DllImport("kernel32.dll")] internal static extern IntPtr MapViewOfFile(IntPtr hMap, int access, int offHigh, int offLow, int size);
