@@ -109,7 +109,8 @@ namespace SELVELOR
         }
 
         // the font like 'font' but with the text colour 'color' (a COLORREF): an existing entry is
-        // reused, otherwise a copy is made in a free slot
+        // reused, otherwise a copy is made in a free slot (the bullet caller's other arguments, 0, "",
+        // its line and 0, choose nothing more)
         internal int GetNewColor(ushort font, object color, int p2, string p3, int p4, int p5)
         {
             System.Drawing.Color NewColor = ToColor(Convert.ToInt32(color));
@@ -126,7 +127,11 @@ namespace SELVELOR
             if (e.TerFont[font].CharWidth != null) e.TerFont[fid].CharWidth = (int[])e.TerFont[font].CharWidth.Clone();
             e.TerFont[fid].TextColor = NewColor;
             e.TerFont[fid].InUse = true;
-            if (!CreateOneFont(e.TerGr, fid, true)) return font;
+            if (!CreateOneFont(e.TerGr, fid, true))
+            {
+                e.TerFont[fid].InUse = false;
+                return font;
+            }
             return fid;
         }
 
