@@ -204,7 +204,7 @@ namespace SELVELOR
         internal const int PMASK_SPACING = 16384;
         internal const int PMASK_TABS = 32768;
         internal const int PMASK_WIDOWCTRL = 65536;
-        internal const int PM_NOREMOVE = 1;
+        internal const int PM_NOREMOVE = 0;
         internal const int PM_NOYIELD = 2;
         internal const int PS_JOIN_MASK = 61440;
         internal const int RTF_FTNNRN = 16384;
