@@ -1,54 +1,713 @@
+// Written for issue 7 from the callers in this folder: the operation DC of a graphics and the GDI calls
+// made on it, timers, comment stories, character tags, form controls, list numbers and pagination.
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace SELVELOR
 {
     internal partial class COp
     {
-        internal int SetBkMode(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool OpDCIsOpen(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetBitVal(uint p0, int p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ReleaseOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ReleaseOpDC(System.Drawing.Graphics p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool CheckForCommentChange(bool p0, int p1, int p2, bool p3, int p4, int p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal IntPtr GetOpDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void KillTimer(object p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ResetTerOpFlag(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string AlphaFormat(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal IntPtr SelectObject(IntPtr p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SetTimer(object p0, object p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string romanize(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string AddStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool BitBlt(System.Drawing.Graphics p0, object p1, object p2, object p3, object p4, object p5, object p6, object p7, object p8) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool BitBlt(System.Drawing.Graphics p0, int p1, int p2, int p3, int p4, System.Drawing.Graphics p5, System.Drawing.Bitmap p6, int p7, int p8, int p9) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetStorySlot() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RealizeControl(int p0, object p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal string RemoveStoryId(int p0, string p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool IsControl(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool MoveToEx(IntPtr p0, int p1, int p2, IntPtr p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Polygon(System.Drawing.Graphics p0, System.Drawing.Color p1, System.Drawing.Point[] p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Polygon(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, System.Drawing.Point[] p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Repaginate(bool p0, bool p1, int p2, bool p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ResetTerFlag4(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ResetTerOpFlag2(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SelectClipRgn(System.Drawing.Graphics p0, IntPtr p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetAnimTimer(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void SetTag(int p0, int p1, int p2, string p3, object p4, object p5) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool AllSelected() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Arc(System.Drawing.Graphics p0, System.Drawing.Pen p1, object p2, int p3, int p4, int p5, int p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void CloseCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void Ellipse(System.Drawing.Graphics p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3, object p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int ExtractFootnote(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, bool p5, bool p6) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetBkMode(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void GetDatestring(string p0, out string p1, int p2) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetFirstIndent(int p0, out int p1, out bool p2, out int p3, bool p4) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int GetObjSpcBef(int p0, bool p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal bool HasComments(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void LPtoDP(System.Drawing.Graphics p0, System.Drawing.Point[] p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal ushort[] OpenCtid(int p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void RestoreDC(System.Drawing.Graphics p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal int SaveDC(System.Drawing.Graphics p0) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void ToggleViewHdrFtr() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
-        internal void TransferTags(int p0, int p1) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        // the GDI and user32 calls of this part that COp.Win32 does not declare
+        internal static class Win32Misc {
+        internal const int NULL_BRUSH = 5;
+        internal const int NULL_PEN = 8;
+        [DllImport("gdi32.dll")] internal static extern int SetBkMode(IntPtr hdc, int mode);
+        [DllImport("gdi32.dll")] internal static extern int SelectClipRgn(IntPtr hdc, IntPtr rgn);
+        [DllImport("gdi32.dll")] internal static extern bool Polygon(IntPtr hdc, OP_POINT[] pt, int count);
+        [DllImport("gdi32.dll")] internal static extern bool Ellipse(IntPtr hdc, int left, int top, int right, int bottom);
+        [DllImport("gdi32.dll")] internal static extern bool Arc(IntPtr hdc, int left, int top, int right, int bottom, int x1, int y1, int x2, int y2);
+        [DllImport("gdi32.dll")] internal static extern IntPtr CreateSolidBrush(int color);
+        [DllImport("gdi32.dll")] internal static extern IntPtr GetStockObject(int obj);
+        [DllImport("gdi32.dll")] internal static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+        [DllImport("user32.dll")] internal static extern IntPtr SetTimer(IntPtr hwnd, IntPtr id, int msec, IntPtr proc);
+        [DllImport("user32.dll")] internal static extern bool KillTimer(IntPtr hwnd, IntPtr id);
+        }
+
+        // ---- the operation DC: the HDC of a graphics, open while drawing goes through GDI (e.OpGr)
+
+        private int OpGrSlot(Graphics gr)
+        {
+            if (gr == null) return -1;
+            for (int i = 0; i < e.TotalOpGrs; i++)
+                if (e.OpGr[i].gr == gr) return i;
+            return -1;
+        }
+
+        // the HDC of gr, opened on the first call and kept open until it is released
+        internal IntPtr GetOpDC(Graphics gr)
+        {
+            int i = OpGrSlot(gr);
+            if (i < 0)
+            {
+                for (i = 0; i < e.TotalOpGrs; i++)
+                    if (e.OpGr[i].gr == null) break;
+                if (i == e.TotalOpGrs)
+                {
+                    if (e.OpGr == null || i >= e.OpGr.Length) e.OpGr = ReAlloc(e.OpGr, i + 4);
+                    e.TotalOpGrs++;
+                }
+                e.OpGr[i].gr = gr;
+                e.OpGr[i].hDC = IntPtr.Zero;
+            }
+            if (e.OpGr[i].hDC == IntPtr.Zero) e.OpGr[i].hDC = gr.GetHdc();
+            return e.OpGr[i].hDC;
+        }
+
+        internal bool OpDCIsOpen(Graphics gr)
+        {
+            int i = OpGrSlot(gr);
+            return i >= 0 && e.OpGr[i].hDC != IntPtr.Zero;
+        }
+
+        // while a paint runs (CloseDC off) the DC stays open for the next GDI call
+        internal void ReleaseOpDC(Graphics gr) { ReleaseOpDC(gr, e.CloseDC); }
+
+        // force: released even inside a paint, before the graphics is used through GDI+ again
+        internal void ReleaseOpDC(Graphics gr, bool force)
+        {
+            int i = OpGrSlot(gr);
+            if (!force || i < 0 || e.OpGr[i].hDC == IntPtr.Zero) return;
+            gr.ReleaseHdc(e.OpGr[i].hDC);
+            e.OpGr[i].hDC = IntPtr.Zero;
+        }
+
+        internal IntPtr SelectObject(IntPtr hdc, IntPtr obj) { return Win32.SelectObject(hdc, obj); }
+        internal bool MoveToEx(IntPtr hdc, int x, int y, IntPtr pt) { return Win32.MoveToEx(hdc, x, y, pt); }
+
+        // the background mode of each graphics (GDI starts with OPAQUE); set on its DC as well when open
+        private static readonly ConditionalWeakTable<Graphics, StrongBox<int>> BkModes = new ConditionalWeakTable<Graphics, StrongBox<int>>();
+
+        internal int GetBkMode(Graphics gr)
+        {
+            StrongBox<int> mode;
+            return gr != null && BkModes.TryGetValue(gr, out mode) ? mode.Value : OPAQUE;
+        }
+
+        // the previous mode is returned
+        internal int SetBkMode(Graphics gr, int mode)
+        {
+            int old = GetBkMode(gr);
+            if (gr == null) return old;
+            BkModes.GetOrCreateValue(gr).Value = mode;
+            if (OpDCIsOpen(gr)) Win32Misc.SetBkMode(GetOpDC(gr), mode);
+            return old;
+        }
+
+        // the states saved on each graphics, their ids counting from 1
+        private static readonly ConditionalWeakTable<Graphics, List<System.Drawing.Drawing2D.GraphicsState>> SavedStates =
+            new ConditionalWeakTable<Graphics, List<System.Drawing.Drawing2D.GraphicsState>>();
+
+        internal int SaveDC(Graphics gr)
+        {
+            if (OpDCIsOpen(gr)) return Win32.SaveDC(GetOpDC(gr));
+            List<System.Drawing.Drawing2D.GraphicsState> states = SavedStates.GetOrCreateValue(gr);
+            states.Add(gr.Save());
+            return states.Count;
+        }
+
+        // back to the state saved under id; the states saved after it are dropped
+        internal void RestoreDC(Graphics gr, int id)
+        {
+            if (OpDCIsOpen(gr)) { Win32.RestoreDC(GetOpDC(gr), id); return; }
+            List<System.Drawing.Drawing2D.GraphicsState> states;
+            if (id <= 0 || !SavedStates.TryGetValue(gr, out states) || id > states.Count) return;
+            gr.Restore(states[id - 1]);
+            states.RemoveRange(id - 1, states.Count - id + 1);
+        }
+
+        // the clip region given in device units; no region clears the clip
+        internal void SelectClipRgn(Graphics gr, IntPtr hRgn)
+        {
+            if (OpDCIsOpen(gr)) { Win32Misc.SelectClipRgn(GetOpDC(gr), hRgn); return; }
+            if (hRgn == IntPtr.Zero) { gr.ResetClip(); return; }
+            Region rgn = Region.FromHrgn(hRgn);
+            using (System.Drawing.Drawing2D.Matrix m = gr.Transform)
+            {
+                m.Invert();
+                rgn.Transform(m);
+            }
+            gr.Clip = rgn;
+        }
+
+        // logical (world) points to device points
+        internal void LPtoDP(Graphics gr, Point[] pt)
+        {
+            gr.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Device, System.Drawing.Drawing2D.CoordinateSpace.World, pt);
+        }
+
+        private static int ColorRef(Color c) { return c.R | (c.G << 8) | (c.B << 16); }
+
+        // selects a solid brush (or none) and a pen (or none) into the DC, runs draw, puts the old ones back
+        private void WithBrushAndPen(Graphics gr, bool fill, Color BrushColor, Pen pen, Action<IntPtr> draw)
+        {
+            IntPtr hdc = GetOpDC(gr);
+            IntPtr hBrush = fill ? Win32Misc.CreateSolidBrush(ColorRef(BrushColor)) : IntPtr.Zero;
+            IntPtr hPen = pen != null ? CreatePen(pen) : IntPtr.Zero;
+            IntPtr OldBrush = Win32.SelectObject(hdc, fill ? hBrush : Win32Misc.GetStockObject(Win32Misc.NULL_BRUSH));
+            IntPtr OldPen = Win32.SelectObject(hdc, pen != null ? hPen : Win32Misc.GetStockObject(Win32Misc.NULL_PEN));
+            draw(hdc);
+            Win32.SelectObject(hdc, OldPen);
+            Win32.SelectObject(hdc, OldBrush);
+            if (hPen != IntPtr.Zero) Win32.DeleteObject(hPen);
+            if (hBrush != IntPtr.Zero) Win32.DeleteObject(hBrush);
+        }
+
+        private static OP_POINT[] ToOpPoints(Point[] pt)
+        {
+            OP_POINT[] p = new OP_POINT[pt.Length];
+            for (int i = 0; i < pt.Length; i++) { p[i].x = pt[i].X; p[i].y = pt[i].Y; }
+            return p;
+        }
+
+        // a filled polygon without outline
+        internal void Polygon(Graphics gr, Color BrushColor, Point[] pt) { Polygon(gr, true, BrushColor, null, pt); }
+
+        internal void Polygon(Graphics gr, bool fill, Color BrushColor, Pen pen, Point[] pt)
+        {
+            OP_POINT[] p = ToOpPoints(pt);
+            WithBrushAndPen(gr, fill, BrushColor, pen, hdc => Win32Misc.Polygon(hdc, p, p.Length));
+        }
+
+        internal void Ellipse(Graphics gr, bool fill, Color BrushColor, Pen pen, object r)
+        {
+            RECT rect = (RECT)r;
+            WithBrushAndPen(gr, fill, BrushColor, pen, hdc => Win32Misc.Ellipse(hdc, rect.left, rect.top, rect.right, rect.bottom));
+        }
+
+        // the arc of the ellipse in rect, counter-clockwise from the ray through Beg to the ray through End
+        internal void Arc(Graphics gr, Pen pen, object r, int BegX, int BegY, int EndX, int EndY)
+        {
+            RECT rect = (RECT)r;
+            WithBrushAndPen(gr, false, Color.Empty, pen, hdc => Win32Misc.Arc(hdc, rect.left, rect.top, rect.right, rect.bottom, BegX, BegY, EndX, EndY));
+        }
+
+        // a block from a source DC to gr
+        internal bool BitBlt(Graphics gr, object x, object y, object width, object height, object hSrcDC, object SrcX, object SrcY, object rop)
+        {
+            bool WasOpen = OpDCIsOpen(gr);
+            IntPtr hdc = GetOpDC(gr);
+            bool done = Win32.BitBlt(hdc, Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(width), Convert.ToInt32(height),
+                (IntPtr)hSrcDC, Convert.ToInt32(SrcX), Convert.ToInt32(SrcY), Convert.ToInt32(rop));
+            if (!WasOpen) ReleaseOpDC(gr, true);
+            return done;
+        }
+
+        // a block from a source graphics or bitmap to gr: a plain copy of a bitmap is drawn through GDI+,
+        // any other raster operation goes through GDI
+        internal bool BitBlt(Graphics gr, int x, int y, int width, int height, Graphics SrcGr, Bitmap SrcBM, int SrcX, int SrcY, int rop)
+        {
+            if (SrcBM != null && rop == SRCCOPY && !OpDCIsOpen(gr))
+            {
+                gr.DrawImage(SrcBM, new Rectangle(x, y, width, height), SrcX, SrcY, width, height, GraphicsUnit.Pixel);
+                return true;
+            }
+            bool WasOpen = OpDCIsOpen(gr);
+            IntPtr hdc = GetOpDC(gr), hSrc, hBmp = IntPtr.Zero, hOld = IntPtr.Zero;
+            bool SrcWasOpen = SrcGr != null && OpDCIsOpen(SrcGr);
+            if (SrcGr != null)
+                hSrc = GetOpDC(SrcGr);
+            else
+            {
+                hSrc = Win32Misc.CreateCompatibleDC(hdc);
+                hBmp = SrcBM.GetHbitmap();
+                hOld = Win32.SelectObject(hSrc, hBmp);
+            }
+            bool done = Win32.BitBlt(hdc, x, y, width, height, hSrc, SrcX, SrcY, rop);
+            if (SrcGr != null)
+            {
+                if (!SrcWasOpen) ReleaseOpDC(SrcGr, true);
+            }
+            else
+            {
+                Win32.SelectObject(hSrc, hOld);
+                Win32.DeleteObject(hBmp);
+                Win32.DeleteDC(hSrc);
+            }
+            if (!WasOpen) ReleaseOpDC(gr, true);
+            return done;
+        }
+
+        // ---- timers: WM_TIMER with the timer id goes to the control's window
+
+        private static IntPtr ToHandle(object h) { return h is IntPtr ? (IntPtr)h : new IntPtr(Convert.ToInt64(h)); }
+
+        // the timer id, or 0 when no timer could be set
+        internal int SetTimer(object hwnd, object id, int msec)
+        {
+            return (int)Win32Misc.SetTimer(ToHandle(hwnd), new IntPtr(Convert.ToInt32(id)), msec, IntPtr.Zero);
+        }
+
+        internal void KillTimer(object hwnd, int id) { Win32Misc.KillTimer(ToHandle(hwnd), new IntPtr(id)); }
+
+        // the timer that shows the next frame of an animated picture (id TIMER_ANIM + picture, one at a
+        // time), after the current frame's own delay (a GIF's frame delay, in 1/100 s) or 100 ms
+        internal void SetAnimTimer(int pict)
+        {
+            if (pict < 0 || pict >= e.TotalFonts || !e.TerFont[pict].InUse || e.TerFont[pict].anim.TimerId != 0) return;
+            int cur = e.TerFont[pict].anim.CurAnim > 0 ? e.TerFont[pict].anim.CurAnim : pict;
+            int delay = 100;
+            Image image = cur < e.TotalFonts ? e.TerFont[cur].image : null;
+            if (image != null && Array.IndexOf(image.PropertyIdList, 0x5100) >= 0)
+            {
+                byte[] d = image.GetPropertyItem(0x5100).Value;
+                if (d != null && d.Length >= 4 && BitConverter.ToInt32(d, 0) > 0) delay = BitConverter.ToInt32(d, 0) * 10;
+            }
+            if (SetTimer(e.hTerWnd, TIMER_ANIM + pict, delay) != 0)
+                e.TerFont[pict].anim.TimerId = TIMER_ANIM + pict;
+        }
+
+        // ---- flags
+
+        internal int ResetTerOpFlag(int mask) { return ResetUintFlag(ref e.TerOpFlags, mask); }
+        internal void ResetTerOpFlag2(int mask) { ResetUintFlag(ref e.TerOpFlags2, mask); }
+        internal void ResetTerFlag4(int mask) { ResetUintFlag(ref e.TerFlags4, mask); }
+
+        // width bits of val that end at bit end (bit 0 the lowest)
+        internal int GetBitVal(uint val, int end, int width)
+        {
+            return (int)((val >> (end - width + 1)) & ((1u << width) - 1));
+        }
+
+        internal void GetDatestring(string format, out string result, int date) { GetDateString(format, out result, date); }
+
+        // ---- list and note numbers
+
+        // 1 A .. 26 Z, 27 AA, 28 BB ...
+        internal string AlphaFormat(int num, bool upper)
+        {
+            if (num <= 0) return num.ToString();
+            char c = (char)((upper ? 'A' : 'a') + (num - 1) % 26);
+            return new string(c, (num - 1) / 26 + 1);
+        }
+
+        internal string romanize(int num, bool upper)
+        {
+            if (num <= 0) return num.ToString();
+            int[] val = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
+            string[] sym = { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = 0; i < val.Length; i++)
+                for (; num >= val[i]; num -= val[i]) sb.Append(sym[i]);
+            return upper ? sb.ToString() : sb.ToString().ToLower();
+        }
+
+        // ---- comment stories: a font's StoryIds lists the stories (comments) its text belongs to,
+        // as story numbers in rising order separated by commas
+
+        private static List<int> StoryIdList(string ids)
+        {
+            List<int> list = new List<int>();
+            if (string.IsNullOrEmpty(ids)) return list;
+            foreach (string s in ids.Split(','))
+            {
+                int id;
+                if (int.TryParse(s, out id) && !list.Contains(id)) list.Add(id);
+            }
+            list.Sort();
+            return list;
+        }
+
+        private static string StoryIdString(List<int> list) { return string.Join(",", list); }
+
+        internal string AddStoryId(int id, string ids)
+        {
+            List<int> list = StoryIdList(ids);
+            if (!list.Contains(id)) { list.Add(id); list.Sort(); }
+            return StoryIdString(list);
+        }
+
+        internal string RemoveStoryId(int id, string ids)
+        {
+            List<int> list = StoryIdList(ids);
+            list.Remove(id);
+            return StoryIdString(list);
+        }
+
+        // a free story slot, cleared; slot 0 is never given out
+        internal int GetStorySlot()
+        {
+            int i;
+            for (i = 1; i < e.TotalStories; i++)
+                if (e.story[i] == null || !e.story[i].InUse) break;
+            if (i >= e.TotalStories)
+            {
+                i = Math.Max(e.TotalStories, 1);
+                e.TotalStories = i + 1;
+                e.story = ReAlloc(e.story, e.TotalStories);
+                if (e.story[0] == null) e.story[0] = new tc.ClsStory();
+            }
+            e.story[i] = new tc.ClsStory();
+            return i;
+        }
+
+        private bool IsComment(int id)
+        {
+            return id > 0 && id < e.TotalStories && e.story[id] != null && e.story[id].InUse && e.story[id].type == 1;
+        }
+
+        internal bool HasComments(int font)
+        {
+            if (font < 0 || font >= e.TotalFonts) return false;
+            foreach (int id in StoryIdList(e.TerFont[font].StoryIds))
+                if (IsComment(id)) return true;
+            return false;
+        }
+
+        // Whether a comment begins (begin) at the character at line/col, or ends there: the character
+        // carries a comment that the character before (after) it does not. The comments that do are
+        // flagged 1 (begin) or 2 (end) for the DOCX writer; at an end, unless writing, the comment's
+        // anchor is kept at this character, and a drawn end mark's point (x, y) with it.
+        internal bool CheckForCommentChange(bool begin, int line, int col, bool draw, int x, int y, bool writing)
+        {
+            if (line < 0 || line >= e.TotalLines || e.text[line] == null || col < 0 || col >= e.text[line].len) return false;
+            List<int> ids = StoryIdList(e.TerFont[GetCurCfmt(line, col)].StoryIds);
+            int NearLine = line, NearCol = begin ? col - 1 : col + 1;
+            if (NearCol < 0) { NearLine--; NearCol = NearLine >= 0 ? e.text[NearLine].len - 1 : -1; }
+            else if (NearCol >= e.text[line].len) { NearLine++; NearCol = 0; }
+            List<int> near = NearLine >= 0 && NearLine < e.TotalLines && NearCol >= 0 && NearCol < e.text[NearLine].len
+                ? StoryIdList(e.TerFont[GetCurCfmt(NearLine, NearCol)].StoryIds) : new List<int>();
+            int flag = begin ? 1 : 2;
+            bool found = false;
+            for (int id = 1; id < e.TotalStories; id++)
+            {
+                if (!IsComment(id)) continue;
+                if (!ids.Contains(id) || near.Contains(id))
+                {
+                    ResetUintFlag(ref e.story[id].flags, flag);
+                    continue;
+                }
+                found = true;
+                e.story[id].flags |= flag;
+                if (!begin && !writing)
+                {
+                    e.story[id].line = line;
+                    e.story[id].col = col;
+                    if (draw) { e.story[id].x1 = x; e.story[id].y1 = y; }
+                }
+            }
+            return found;
+        }
+
+        // ---- character tags: text[line].tag holds, for each character, the first of its chain of tags
+
+        private void TagToChain(int line, int col, int tag)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            if (l.tag == null || l.tag.Length < l.len) l.tag = ReAlloc(l.tag, Math.Max(l.len, 1));
+            if (l.tag[col] <= 0) { l.tag[col] = tag; return; }
+            int t = l.tag[col];
+            while (e.CharTag[t].next > 0 && e.CharTag[t].next != tag) t = e.CharTag[t].next;
+            if (t != tag) e.CharTag[t].next = tag;
+        }
+
+        // a new tag of the type, name, text and number at the character, after any tag it has
+        internal void SetTag(int line, int col, int type, string name, object AuxText, object AuxInt)
+        {
+            int tag = GetTagSlot();
+            if (tag <= 0) return;
+            e.CharTag[tag].type = type;
+            e.CharTag[tag].name = name;
+            e.CharTag[tag].AuxText = AuxText as string;
+            e.CharTag[tag].AuxInt = AuxInt == null ? 0 : Convert.ToInt32(AuxInt);
+            e.CharTag[tag].next = 0;
+            TagToChain(line, col, tag);
+        }
+
+        // the character tag ids of a line, one for each character, to be set and then given back by CloseCtid
+        private ushort[] CtidBuf;
+        private int CtidLine = -1;
+
+        internal ushort[] OpenCtid(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            CtidBuf = new ushort[Math.Max(l.len, 1)];
+            CtidLine = line;
+            if (l.tag != null)
+                for (int i = 0; i < CtidBuf.Length && i < l.tag.Length; i++) CtidBuf[i] = (ushort)l.tag[i];
+            return CtidBuf;
+        }
+
+        internal void CloseCtid(int line)
+        {
+            if (line != CtidLine || CtidBuf == null) return;
+            tc.ClsLinePtr l = e.text[line];
+            bool any = false;
+            int[] tag = new int[Math.Max(l.len, 1)];
+            for (int i = 0; i < tag.Length && i < CtidBuf.Length; i++) { tag[i] = CtidBuf[i]; any |= tag[i] != 0; }
+            l.tag = any ? tag : null;
+            CtidBuf = null;
+            CtidLine = -1;
+        }
+
+        // the tags of a character about to be deleted go to the character after it (or before it at the
+        // end of the text)
+        internal void TransferTags(int line, int col)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            if (l.tag == null || col >= l.tag.Length || l.tag[col] <= 0) return;
+            int tag = l.tag[col];
+            l.tag[col] = 0;
+            if (col + 1 < l.len) TagToChain(line, col + 1, tag);
+            else if (line + 1 < e.TotalLines && e.text[line + 1].len > 0) TagToChain(line + 1, 0, tag);
+            else if (col > 0) TagToChain(line, col - 1, tag);
+        }
+
+        // ---- form fields and other controls
+
+        internal bool IsControl(int pict) { return pict >= 0 && pict < e.TotalFonts && e.TerFont[pict].ctl != null; }
+
+        // Makes the window control of a form field picture (check box, drop-down list or text box) from its
+        // form data and places it, hidden until painted, in the parent (the control itself when none).
+        // A picture without a size takes the control's own size.
+        internal void RealizeControl(int pict, object parent)
+        {
+            tc.ClsForm form = e.TerFont[pict].form;
+            if (form == null || e.TerFont[pict].ctl != null) return;
+            System.Windows.Forms.Control ctl;
+            if (form.CtlClass == "CheckBox")
+                ctl = new System.Windows.Forms.CheckBox { Checked = form.InitNum != 0 };
+            else if (form.CtlClass == "ComboBox")
+            {
+                System.Windows.Forms.ComboBox combo = new System.Windows.Forms.ComboBox();
+                combo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+                if (!string.IsNullOrEmpty(form.ListItems)) combo.Items.AddRange(form.ListItems.Split('|'));
+                if (form.InitNum >= 0 && form.InitNum < combo.Items.Count) combo.SelectedIndex = form.InitNum;
+                ctl = combo;
+            }
+            else
+            {
+                System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox();
+                if (form.MaxLen > 0) box.MaxLength = form.MaxLen;
+                box.Text = form.InitText ?? "";
+                ctl = box;
+            }
+            ctl.Name = form.name ?? "";
+            if (form.FontId > 0 && form.FontId < e.TotalFonts && e.TerFont[form.FontId].font != null) ctl.Font = e.TerFont[form.FontId].font;
+            ctl.Visible = false;
+            if (e.TerFont[pict].PictWidth <= 0) e.TerFont[pict].PictWidth = ScrToTwipsX(ctl.Width);
+            if (e.TerFont[pict].PictHeight <= 0) e.TerFont[pict].PictHeight = ScrToTwipsY(ctl.Height);
+            ctl.Width = TwipsToScrX(e.TerFont[pict].PictWidth);
+            ctl.Height = TwipsToScrY(e.TerFont[pict].PictHeight);
+            ((parent as System.Windows.Forms.Control) ?? e).Controls.Add(ctl);
+            e.TerFont[pict].ctl = ctl;
+            SetPictSize(pict, ctl.Height, ctl.Width, true);
+        }
+
+        // ---- selection, paragraphs and notes
+
+        // whether the selection runs from the start to the end of the document
+        internal bool AllSelected()
+        {
+            if (e.HilightType == 0 || e.TotalLines == 0) return false;
+            int BegRow = e.HilightBegRow, BegCol = e.HilightBegCol, EndRow = e.HilightEndRow, EndCol = e.HilightEndCol;
+            if (EndRow < BegRow || (EndRow == BegRow && EndCol < BegCol))
+            {
+                BegRow = e.HilightEndRow; BegCol = e.HilightEndCol; EndRow = e.HilightBegRow; EndCol = e.HilightBegCol;
+            }
+            int last = e.TotalLines - 1;
+            return BegRow == 0 && BegCol == 0 && (EndRow > last || (EndRow == last && EndCol >= e.text[last].len));
+        }
+
+        private int TwipsToX(int twips, bool screen) { return screen ? TwipsToScrX(twips) : TwipsToUnitX(twips); }
+        private int TwipsToY(int twips, bool screen) { return screen ? TwipsToScrY(twips) : TwipsToUnitY(twips); }
+
+        // The offset of the first line of a paragraph from its left indent. With a bullet or number, the
+        // bullet goes at the first line indent (bullet_left from the text start less IndentLeft) and the
+        // text after it: back at the left indent for a hanging indent, else one default tab further.
+        internal int GetFirstIndent(int line, out int IndentLeft, out bool bullet, out int bullet_left, bool screen)
+        {
+            int pfmt = e.text[line].pfmt;
+            int first = TwipsToX(e.PfmtId[pfmt].FirstIndentTwips, screen);
+            int blt = e.PfmtId[pfmt].BltId;
+            bullet = blt > 0 && blt < e.TotalBlts;
+            bullet_left = 0;
+            IndentLeft = 0;
+            if (!bullet) return first;
+            IndentLeft = first < 0 ? -first : TwipsToX(e.DefTabWidth, screen);
+            return first + IndentLeft;
+        }
+
+        // The space kept above a line for the picture or drawing objects anchored at it that stand above
+        // the text (a frame object at or above its paragraph's top): the tallest of them with its bottom margin.
+        internal int GetObjSpcBef(int line, bool screen)
+        {
+            int space = 0;
+            for (int i = 1; i < e.TotalParaFrames; i++)
+            {
+                tc.StrParaFrame f = e.ParaFrame[i];
+                if (!f.InUse || f.FirstLine != line || False(f.flags & PARA_FRAME_OBJECT) || True(f.flags & ParaFrame.FlagsEnum.OPF_INVISIBLE) || f.ParaY > 0)
+                    continue;
+                space = Math.Max(space, f.height + f.BotMarg);
+            }
+            return space > 0 ? TwipsToY(space, screen) : 0;
+        }
+
+        // Draws (draw) the footnote text of a line at x, y in its fonts and returns the height it takes.
+        internal int ExtractFootnote(Graphics gr, int x, int y, int line, int sect, bool screen, bool draw)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            int height = 0;
+            for (int col = 0; col < l.len; )
+            {
+                int font = GetCurCfmt(line, col), end = col;
+                while (end < l.len && GetCurCfmt(line, end) == font) end++;
+                if (True(e.TerFont[font].style & 2048))
+                {
+                    string run = new string(l.txt, col, end - col).TrimEnd(e.ParaChar, e.CellChar);
+                    int h = screen ? e.TerFont[font].height : e.PrtFont[font].height;
+                    if (h <= 0) h = TwipsToY(e.TerFont[font].TwipsSize, screen);
+                    height = Math.Max(height, h);
+                    if (draw && run.Length > 0)
+                    {
+                        SIZE size;
+                        System.Drawing.Font f = screen ? e.TerFont[font].font : e.PrtFont[font].font;
+                        OurSetFont(gr, screen ? e.TerFont[font].hFont : e.PrtFont[font].hFont);
+                        SetTextColor(gr, e.TerFont[font].TextColor);
+                        TextOut(gr, x, y, run, run.Length);
+                        GetTextExtentPoint(gr, f, run, run.Length, out size);
+                        x += size.cx;
+                    }
+                }
+                col = end;
+            }
+            return height;
+        }
+
+        // shows or hides the page headers and footers in page mode; the pages are laid out again
+        internal void ToggleViewHdrFtr()
+        {
+            e.ViewPageHdrFtr = !e.ViewPageHdrFtr;
+            if (!e.ViewPageHdrFtr) e.EditPageHdrFtr = false;
+            RequestPagination(true);
+            PaintTer();
+        }
+
+        // ---- pagination
+
+        // the height of a line in twips: its tallest font or picture (a font at 1.2 times its size), with
+        // the paragraph's space before its first line and after its last
+        private int LineHeightTwips(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            int h = 0;
+            for (int col = 0; col < Math.Max(l.len, 1); col++)
+            {
+                int font = GetCurCfmt(line, col);
+                int fh = True(e.TerFont[font].style & 0x80) ? e.TerFont[font].PictHeight : e.TerFont[font].TwipsSize * 6 / 5;
+                h = Math.Max(h, fh);
+            }
+            if (True(l.flags & 4)) h += e.PfmtId[l.pfmt].SpaceBefore;
+            if (True(l.flags & 1) || LineEndsInBreak(line)) h += e.PfmtId[l.pfmt].SpaceAfter;
+            return h;
+        }
+
+        // the row of the outermost table holding a line; -1 outside tables
+        private int TopRow(int line)
+        {
+            int cl = e.text[line].cid;
+            if (cl <= 0 || cl >= e.TotalCells) return -1;
+            while (e.cell[cl].level > 0 && e.cell[cl].ParentCell > 0) cl = e.cell[cl].ParentCell;
+            return e.cell[cl].row;
+        }
+
+        // One layout pass: gives each line its page (text[].page) and each page its lines (PageInfo).
+        // A page holds the lines that fit in its section's page height less the top and bottom margins;
+        // a table row is kept on one page, its height that of its tallest cell; a page or section break
+        // ends a page. Header and footer lines take no room. Whether any line changed page is returned.
+        private bool PaginatePass(int FirstLine)
+        {
+            bool changed = false;
+            int page = FirstLine > 0 ? e.text[FirstLine].page : 0;
+            int sect = GetSection(FirstLine), y = 0;
+            List<tc.StrPageInfo> pages = new List<tc.StrPageInfo>();
+            for (int p = 0; p < page && e.PageInfo != null && p < e.PageInfo.Length; p++) pages.Add(e.PageInfo[p]);
+            tc.StrPageInfo info = new tc.StrPageInfo { FirstLine = FirstLine, TopSect = sect };
+            for (int line = FirstLine; line < e.TotalLines; )
+            {
+                int last = line, h;
+                int row = TopRow(line);
+                if (True(e.text[line].flags & LFLAG_HDR_FTR))
+                    h = 0;
+                else if (row < 0)
+                    h = LineHeightTwips(line);
+                else
+                {
+                    // the lines of the row, and the height of each of its cells
+                    Dictionary<int, int> CellHeight = new Dictionary<int, int>();
+                    for (last = line; last < e.TotalLines && TopRow(last) == row; last++)
+                    {
+                        int cid = e.text[last].cid, ch;
+                        CellHeight.TryGetValue(cid, out ch);
+                        CellHeight[cid] = ch + LineHeightTwips(last);
+                    }
+                    last--;
+                    h = 0;
+                    foreach (int ch in CellHeight.Values) h = Math.Max(h, ch);
+                }
+                int avail = InchesToTwips(e.TerSect1[sect].PgHeight - e.TerSect[sect].TopMargin - e.TerSect[sect].BotMargin);
+                if (y > 0 && y + h > avail)
+                {
+                    info.LastLine = line - 1;
+                    pages.Add(info);
+                    page++;
+                    info = new tc.StrPageInfo { FirstLine = line, TopSect = sect };
+                    y = 0;
+                }
+                y += h;
+                bool NewPage = false;
+                for (int i = line; i <= last; i++)
+                {
+                    changed |= e.text[i].page != page;
+                    e.text[i].page = page;
+                    tc.ClsLinePtr l = e.text[i];
+                    char end = l.len > 0 ? l.txt[l.len - 1] : (char)0;
+                    if (end == tc.SECT_CHAR) { sect = Math.Min(sect + 1, e.TotalSects - 1); NewPage = true; }
+                    else if (end == tc.PAGE_CHAR) NewPage = true;
+                }
+                line = last + 1;
+                if (NewPage && line < e.TotalLines)
+                {
+                    info.LastLine = last;
+                    pages.Add(info);
+                    page++;
+                    info = new tc.StrPageInfo { FirstLine = line, TopSect = sect };
+                    y = 0;
+                }
+            }
+            info.LastLine = e.TotalLines - 1;
+            pages.Add(info);
+            for (int p = 0; p < pages.Count; p++)
+            {
+                tc.StrPageInfo pi = pages[p];
+                pi.DispNbr = p + 1;
+                pages[p] = pi;
+            }
+            changed |= e.TotalPages != pages.Count;
+            e.PageInfo = pages.ToArray();
+            e.TotalPages = pages.Count;
+            return changed;
+        }
+
+        // Lays the document out in pages: the lines are word-wrapped first (wrap), then paged in passes
+        // until no line changes page or MaxIter passes (0: no limit) have run; FromCurPage starts at the
+        // first line of the caret's page. The caret's page is updated and the control repainted (repaint).
+        internal void Repaginate(bool repaint, bool FromCurPage, int MaxIter, bool wrap)
+        {
+            if (wrap && e.TerArg.WordWrap) WordWrap(0, e.TotalLines);
+            if (e.TotalLines <= 0) return;
+            int first = 0;
+            if (FromCurPage && e.PageInfo != null && e.CurLine >= 0 && e.CurLine < e.TotalLines)
+            {
+                int page = e.text[e.CurLine].page;
+                if (page >= 0 && page < e.TotalPages && page < e.PageInfo.Length) first = e.PageInfo[page].FirstLine;
+            }
+            for (int pass = 0; MaxIter <= 0 || pass < MaxIter; pass++)
+                if (!PaginatePass(first)) break;
+            if (e.CurLine >= 0 && e.CurLine < e.TotalLines) e.CurPage = e.text[e.CurLine].page;
+            if (repaint) PaintTer();
+        }
     }
 }

@@ -300,7 +300,7 @@ namespace SELVELOR
         internal const int SIDFLAG_CHAR = 2;
         internal const int STYLE_EMBOSS = 4;
         internal const int STYLE_PICTURE = 8;
-        internal const int TAG_START = 1;
+        internal const int TAG_START = 4;
         internal const int TBKPAT_NONE = 1;
         internal const int TER_FIELD_HIDDEN = 16;
         internal const int TER_FIELD_HYPERLINK = 32;
@@ -383,7 +383,7 @@ namespace SELVELOR
             internal int bfReserved2;
             internal uint bfSize;
             internal int bfType;
-            internal byte[] GetBytes() { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+            internal byte[] GetBytes() { byte[] b = new byte[14]; BitConverter.GetBytes((ushort)bfType).CopyTo(b, 0); BitConverter.GetBytes(bfSize).CopyTo(b, 2); BitConverter.GetBytes((ushort)bfReserved1).CopyTo(b, 6); BitConverter.GetBytes((ushort)bfReserved2).CopyTo(b, 8); BitConverter.GetBytes(bfOffBits).CopyTo(b, 10); return b; }
         }
 
         internal struct BITMAPINFOHEADER
@@ -650,8 +650,8 @@ namespace SELVELOR
 
         internal static class TagType
         {
-            internal const int TAG_SECTION = 1;
-            internal const int TAG_BOOK = 2;
+            internal const int TAG_SECTION = 3;
+            internal const int TAG_BOOK = tc.STAG_BOOKMARK;
         }
 
         internal static class TerShapeType

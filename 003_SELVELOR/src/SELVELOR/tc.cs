@@ -185,11 +185,12 @@ namespace SELVELOR
         internal const int DTFLOW_LEFT = 1;
         internal const int DTFLOW_RIGHT = 2;
         internal const int FLOATING_OBJECT = 1;
-        internal const int FNOTE_ARABIC = 1;
+        // the number formats FmtRtfFootnoteNbr writes: 1 and 2 upper and lower letters, 3 and 4 upper and lower roman
+        internal const int FNOTE_ARABIC = 0;
         internal const int FNOTE_LOWER_ALPHA = 2;
         internal const int FNOTE_LOWER_ROMAN = 4;
-        internal const int FNOTE_UPPER_ALPHA = 8;
-        internal const int FNOTE_UPPER_ROMAN = 16;
+        internal const int FNOTE_UPPER_ALPHA = 1;
+        internal const int FNOTE_UPPER_ROMAN = 3;
         internal const int F_RTF_PICT = 32;
         internal const int F_TS_BEHIND_TEXT = 64;
         internal const int F_TS_MARGIN_FRAME = 128;
@@ -432,7 +433,7 @@ namespace SELVELOR
         internal static bool disable;
         internal static int[] DefPaperSize;
         internal static int ER_fopen;
-        internal static int GetCharSeg(int p0, int p1, object p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal static int GetCharSeg(int line, int col, object total, object segs) { StrLineSeg[] seg = (StrLineSeg[])segs; int n = Math.Min(Convert.ToInt32(total), seg.Length); for (int i = 0; i < n; i++) if (col >= seg[i].col && col < seg[i].col + seg[i].count) return i; return col < 0 || n == 0 ? 0 : n - 1; }
 
         internal class ClsDateTime
         {
