@@ -591,12 +591,14 @@ namespace SELVELOR
                 char[] txt = new char[len];
                 ushort[] fmt = new ushort[len + 1];
                 int pos = 0, flags = 0, flags2 = 0;
+                int[] tag = null;   // the character tags (bookmarks) of the pieces
                 for (int k = i; k <= j; k++)
                 {
                     tc.ClsLinePtr l = e.text[k];
                     ushort[] cfmt = OpenCfmt(k);
                     Array.Copy(l.txt, 0, txt, pos, l.len);
                     Array.Copy(cfmt, 0, fmt, pos, l.len);
+                    if (l.tag != null) { if (tag == null) tag = new int[len]; Array.Copy(l.tag, 0, tag, pos, Math.Min(l.len, l.tag.Length)); }
                     pos += l.len;
                     flags |= l.flags;
                     flags2 |= l.flags2;
@@ -607,6 +609,7 @@ namespace SELVELOR
                 first.len = len;
                 first.flags = flags;
                 first.flags2 = flags2;
+                first.tag = tag;
                 first.tabw = end.tabw;
                 first.pfmt = end.pfmt;
                 CompressCfmt(i);

@@ -587,126 +587,25 @@ namespace SELVELOR
 
         // ---- pagination
 
-        // the height of a line in twips: its tallest font or picture (a font at 1.2 times its size), with
-        // the paragraph's space before its first line and after its last
-        private int LineHeightTwips(int line)
-        {
-            tc.ClsLinePtr l = e.text[line];
-            int h = 0;
-            for (int col = 0; col < Math.Max(l.len, 1); col++)
-            {
-                int font = GetCurCfmt(line, col);
-                int fh = True(e.TerFont[font].style & 0x80) ? e.TerFont[font].PictHeight : e.TerFont[font].TwipsSize * 6 / 5;
-                h = Math.Max(h, fh);
-            }
-            if (True(l.flags & 4)) h += e.PfmtId[l.pfmt].SpaceBefore;
-            if (True(l.flags & 1) || LineEndsInBreak(line)) h += e.PfmtId[l.pfmt].SpaceAfter;
-            return h;
-        }
-
-        // the row of the outermost table holding a line; -1 outside tables
-        private int TopRow(int line)
-        {
-            int cl = e.text[line].cid;
-            if (cl <= 0 || cl >= e.TotalCells) return -1;
-            while (e.cell[cl].level > 0 && e.cell[cl].ParentCell > 0) cl = e.cell[cl].ParentCell;
-            return e.cell[cl].row;
-        }
-
-        // One layout pass: gives each line its page (text[].page) and each page its lines (PageInfo).
-        // A page holds the lines that fit in its section's page height less the top and bottom margins;
-        // a table row is kept on one page, its height that of its tallest cell; a page or section break
-        // ends a page. Header and footer lines take no room. Whether any line changed page is returned.
-        private bool PaginatePass(int FirstLine)
-        {
-            bool changed = false;
-            int page = FirstLine > 0 ? e.text[FirstLine].page : 0;
-            int sect = GetSection(FirstLine), y = 0;
-            List<tc.StrPageInfo> pages = new List<tc.StrPageInfo>();
-            for (int p = 0; p < page && e.PageInfo != null && p < e.PageInfo.Length; p++) pages.Add(e.PageInfo[p]);
-            tc.StrPageInfo info = new tc.StrPageInfo { FirstLine = FirstLine, TopSect = sect };
-            for (int line = FirstLine; line < e.TotalLines; )
-            {
-                int last = line, h;
-                int row = TopRow(line);
-                if (True(e.text[line].flags & LFLAG_HDR_FTR))
-                    h = 0;
-                else if (row < 0)
-                    h = LineHeightTwips(line);
-                else
-                {
-                    // the lines of the row, and the height of each of its cells
-                    Dictionary<int, int> CellHeight = new Dictionary<int, int>();
-                    for (last = line; last < e.TotalLines && TopRow(last) == row; last++)
-                    {
-                        int cid = e.text[last].cid, ch;
-                        CellHeight.TryGetValue(cid, out ch);
-                        CellHeight[cid] = ch + LineHeightTwips(last);
-                    }
-                    last--;
-                    h = 0;
-                    foreach (int ch in CellHeight.Values) h = Math.Max(h, ch);
-                }
-                int avail = InchesToTwips(e.TerSect1[sect].PgHeight - e.TerSect[sect].TopMargin - e.TerSect[sect].BotMargin);
-                if (y > 0 && y + h > avail)
-                {
-                    info.LastLine = line - 1;
-                    pages.Add(info);
-                    page++;
-                    info = new tc.StrPageInfo { FirstLine = line, TopSect = sect };
-                    y = 0;
-                }
-                y += h;
-                bool NewPage = false;
-                for (int i = line; i <= last; i++)
-                {
-                    changed |= e.text[i].page != page;
-                    e.text[i].page = page;
-                    tc.ClsLinePtr l = e.text[i];
-                    char end = l.len > 0 ? l.txt[l.len - 1] : (char)0;
-                    if (end == tc.SECT_CHAR) { sect = Math.Min(sect + 1, e.TotalSects - 1); NewPage = true; }
-                    else if (end == tc.PAGE_CHAR) NewPage = true;
-                }
-                line = last + 1;
-                if (NewPage && line < e.TotalLines)
-                {
-                    info.LastLine = last;
-                    pages.Add(info);
-                    page++;
-                    info = new tc.StrPageInfo { FirstLine = line, TopSect = sect };
-                    y = 0;
-                }
-            }
-            info.LastLine = e.TotalLines - 1;
-            pages.Add(info);
-            for (int p = 0; p < pages.Count; p++)
-            {
-                tc.StrPageInfo pi = pages[p];
-                pi.DispNbr = p + 1;
-                pages[p] = pi;
-            }
-            changed |= e.TotalPages != pages.Count;
-            e.PageInfo = pages.ToArray();
-            e.TotalPages = pages.Count;
-            return changed;
-        }
-
-        // Lays the document out in pages: the lines are word-wrapped first (wrap), then paged in passes
-        // until no line changes page or MaxIter passes (0: no limit) have run; FromCurPage starts at the
-        // first line of the caret's page. The caret's page is updated and the control repainted (repaint).
-        internal void Repaginate(bool repaint, bool FromCurPage, int MaxIter, bool wrap)
+        // Lays the document out in pages: the lines are word-wrapped first (wrap), then paged by the
+        // layout engine (RequestPagination) again until no line changes page or MaxIter passes (0: no
+        // limit) have run. The caret's page is updated; ToCaret brings the first line of that page to
+        // the top of the window; repaint repaints the control.
+        internal void Repaginate(bool repaint, bool ToCaret, int MaxIter, bool wrap)
         {
             if (wrap && e.TerArg.WordWrap) WordWrap(0, e.TotalLines);
-            if (e.TotalLines <= 0) return;
-            int first = 0;
-            if (FromCurPage && e.PageInfo != null && e.CurLine >= 0 && e.CurLine < e.TotalLines)
-            {
-                int page = e.text[e.CurLine].page;
-                if (page >= 0 && page < e.TotalPages && page < e.PageInfo.Length) first = e.PageInfo[page].FirstLine;
-            }
             for (int pass = 0; MaxIter <= 0 || pass < MaxIter; pass++)
-                if (!PaginatePass(first)) break;
+            {
+                int[] before = new int[e.TotalLines];
+                for (int i = 0; i < e.TotalLines; i++) before[i] = e.text[i].page;
+                int pages = e.TotalPages;
+                RequestPagination(true);
+                bool changed = pages != e.TotalPages || before.Length != e.TotalLines;
+                for (int i = 0; !changed && i < e.TotalLines; i++) changed = before[i] != e.text[i].page;
+                if (!changed) break;
+            }
             if (e.CurLine >= 0 && e.CurLine < e.TotalLines) e.CurPage = e.text[e.CurLine].page;
+            if (ToCaret && e.PageInfo != null && e.CurPage >= 0 && e.CurPage < e.TotalPages) e.BeginLine = e.PageInfo[e.CurPage].FirstLine;
             if (repaint) PaintTer();
         }
     }

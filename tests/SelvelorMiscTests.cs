@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using SELVELOR;
+using Xunit;
+
+namespace Tests
+{
+    // SELVELOR engine parts outside layout, editing and drawing, as a caller of the control sees them:
+    // note numbers, comment anchors, DIB pictures.
+    public class SelvelorMiscTests
+    {
+        const char Para = '\u0015';
+        const int Picture = 128;   // the style bit of a picture object
+
+        static PDFTextControl Read(string rtf)
+        {
+            string f = Path.Combine(Path.GetTempPath(), "selvelor_misc_" + Guid.NewGuid().ToString("N") + ".rtf");
+            File.WriteAllText(f, rtf);
+            var t = new PDFTextControl();
+            Assert.True(t.ReadTerFile(f));
+            return t;
+        }
+
+        static string[] Texts(PDFTextControl t)
+        {
+            var lines = new List<string>();
+            string text;
+            int[] fonts;
+            for (int i = 0; t.TerGetLine(i, out text, out fonts) >= 0; i++)
+                lines.Add(text);
+            return lines.ToArray();
+        }
+
+        // a part of the DOCX file the control writes (a zip entry, stored or deflated)
+        static string DocxPart(PDFTextControl t, string part)
+        {
+            string f = Path.Combine(Path.GetTempPath(), "selvelor_misc_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(f));
+            byte[] zip = File.ReadAllBytes(f);
+            for (int i = 0; i + 30 < zip.Length; i++)
+            {
+                if (BitConverter.ToUInt32(zip, i) != 0x04034b50) continue;
+                int method = BitConverter.ToUInt16(zip, i + 8), size = BitConverter.ToInt32(zip, i + 18);
+                int NameLen = BitConverter.ToUInt16(zip, i + 26), ExtraLen = BitConverter.ToUInt16(zip, i + 28);
+                if (Encoding.UTF8.GetString(zip, i + 30, NameLen) != part) continue;
+                var data = new MemoryStream(zip, i + 30 + NameLen + ExtraLen, zip.Length - (i + 30 + NameLen + ExtraLen));
+                Stream s = method == 8 ? (Stream)new DeflateStream(data, CompressionMode.Decompress) : data;
+                using (var r = new StreamReader(s)) return method == 8 ? r.ReadToEnd() : r.ReadToEnd().Substring(0, size);
+            }
+            return null;
+        }
+
+        const string Notes = @"{\fonttbl{\f0 Arial;}}\f0 One{\super\chftn}{\footnote\pard{\super\chftn} A.}, two{\super\chftn}{\footnote\pard{\super\chftn} B.}.\par}";
+
+        [Fact]
+        public void NumbersFootnotesInTheDocumentsFormat()
+        {
+            // each note's number stands at its reference and again before its text, which the reader keeps inline
+            Assert.Equal("One11 A., two22 B.." + Para, Texts(Read(@"{\rtf1\ansi" + Notes))[0]);
+            Assert.Equal("OneII A., twoIIII B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnruc" + Notes))[0]);
+            Assert.Equal("Oneii A., twoiiii B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnrlc" + Notes))[0]);
+            Assert.Equal("OneAA A., twoBB B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnauc" + Notes))[0]);
+            Assert.Equal("Oneaa A., twobb B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnalc" + Notes))[0]);
+        }
+
+        [Fact]
+        public void WritesCommentAroundTheCommentedTextOnly()
+        {
+            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Plain {\*\atrfstart 7}commented{\*\atrfend 7}{\*\atnid AB}{\*\atnauthor Ann}\chatn" +
+                @"{\*\annotation{\*\atnref 7}Check.} plain {\*\atrfstart 8}again{\*\atrfend 8}{\*\atnid CD}{\*\atnauthor Bob}\chatn{\*\annotation{\*\atnref 8}More.}.\par}");
+            Assert.Equal("Plain commented plain again." + Para, Texts(t)[0].Replace("  ", " "));
+            string doc = DocxPart(t, "word/document.xml");
+            int start1 = doc.IndexOf("<w:commentRangeStart w:id=\"1\""), end1 = doc.IndexOf("<w:commentRangeEnd w:id=\"1\"");
+            int start2 = doc.IndexOf("<w:commentRangeStart w:id=\"2\""), end2 = doc.IndexOf("<w:commentRangeEnd w:id=\"2\"");
+            Assert.True(doc.IndexOf(">Plain <") < start1 && start1 < doc.IndexOf(">commented<") && doc.IndexOf(">commented<") < end1);
+            Assert.True(end1 < doc.IndexOf("> plain <") && doc.IndexOf("> plain <") < start2 && start2 < doc.IndexOf(">again<") && doc.IndexOf(">again<") < end2);
+            Assert.Contains("<w:commentReference w:id=\"1\"", doc);
+            Assert.Contains("<w:commentReference w:id=\"2\"", doc);
+            string comments = DocxPart(t, "word/comments.xml");
+            Assert.Contains("w:id=\"1\" w:author=\"Ann\" w:initials=\"AB\"", comments);
+            Assert.Contains("w:id=\"2\" w:author=\"Bob\" w:initials=\"CD\"", comments);
+        }
+
+        [Fact]
+        public void ReadsDeviceIndependentBitmapPicture()
+        {
+            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Pic:{\pict\dibitmap0\picw2\pich2\picwgoal300\pichgoal300 " +
+                "280000000200000002000000010018000000000010000000000000000000000000000000000000000000ff00ff000000ff0000ffffff0000" + @"}\par}");
+            string text;
+            int[] fonts;
+            Assert.True(t.TerGetLine(0, out text, out fonts) >= 0);
+            int pict = text.IndexOf('\u0018');
+            Assert.True(pict > 0);
+            string face;
+            int size, style;
+            Assert.True(t.GetFontInfo(fonts[pict], out face, out size, out style));
+            Assert.Equal(Picture, style & Picture);
+        }
+    }
+}
