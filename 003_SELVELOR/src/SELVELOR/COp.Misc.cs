@@ -556,15 +556,16 @@ namespace SELVELOR
                 while (end < l.len && GetCurCfmt(line, end) == font) end++;
                 if (True(e.TerFont[font].style & 2048))
                 {
+                    bool prt = !screen && e.PrtFont != null && font < e.PrtFont.Length;
                     string run = new string(l.txt, col, end - col).TrimEnd(e.ParaChar, e.CellChar);
-                    int h = screen ? e.TerFont[font].height : e.PrtFont[font].height;
+                    int h = prt ? e.PrtFont[font].height : e.TerFont[font].height;
                     if (h <= 0) h = TwipsToY(e.TerFont[font].TwipsSize, screen);
                     height = Math.Max(height, h);
                     if (draw && run.Length > 0)
                     {
                         SIZE size;
-                        System.Drawing.Font f = screen ? e.TerFont[font].font : e.PrtFont[font].font;
-                        OurSetFont(gr, screen ? e.TerFont[font].hFont : e.PrtFont[font].hFont);
+                        System.Drawing.Font f = prt ? e.PrtFont[font].font : e.TerFont[font].font;
+                        OurSetFont(gr, prt ? e.PrtFont[font].hFont : e.TerFont[font].hFont);
                         SetTextColor(gr, e.TerFont[font].TextColor);
                         TextOut(gr, x, y, run, run.Length);
                         GetTextExtentPoint(gr, f, run, run.Length, out size);
