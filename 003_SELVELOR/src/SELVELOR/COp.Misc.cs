@@ -10,17 +10,13 @@ namespace SELVELOR
 {
     internal partial class COp
     {
-        // the GDI and user32 calls of this part that COp.Win32 does not declare
+        // the GDI and user32 calls of this part that COp.Win32 and COp.Win32Draw do not declare
         internal static class Win32Misc {
-        internal const int NULL_BRUSH = 5;
-        internal const int NULL_PEN = 8;
         [DllImport("gdi32.dll")] internal static extern int SetBkMode(IntPtr hdc, int mode);
         [DllImport("gdi32.dll")] internal static extern int SelectClipRgn(IntPtr hdc, IntPtr rgn);
         [DllImport("gdi32.dll")] internal static extern bool Polygon(IntPtr hdc, OP_POINT[] pt, int count);
         [DllImport("gdi32.dll")] internal static extern bool Ellipse(IntPtr hdc, int left, int top, int right, int bottom);
         [DllImport("gdi32.dll")] internal static extern bool Arc(IntPtr hdc, int left, int top, int right, int bottom, int x1, int y1, int x2, int y2);
-        [DllImport("gdi32.dll")] internal static extern IntPtr CreateSolidBrush(int color);
-        [DllImport("gdi32.dll")] internal static extern IntPtr GetStockObject(int obj);
         [DllImport("gdi32.dll")] internal static extern IntPtr CreateCompatibleDC(IntPtr hdc);
         [DllImport("user32.dll")] internal static extern IntPtr SetTimer(IntPtr hwnd, IntPtr id, int msec, IntPtr proc);
         [DllImport("user32.dll")] internal static extern bool KillTimer(IntPtr hwnd, IntPtr id);
@@ -138,16 +134,14 @@ namespace SELVELOR
             gr.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Device, System.Drawing.Drawing2D.CoordinateSpace.World, pt);
         }
 
-        private static int ColorRef(Color c) { return c.R | (c.G << 8) | (c.B << 16); }
-
         // selects a solid brush (or none) and a pen (or none) into the DC, runs draw, puts the old ones back
         private void WithBrushAndPen(Graphics gr, bool fill, Color BrushColor, Pen pen, Action<IntPtr> draw)
         {
             IntPtr hdc = GetOpDC(gr);
-            IntPtr hBrush = fill ? Win32Misc.CreateSolidBrush(ColorRef(BrushColor)) : IntPtr.Zero;
+            IntPtr hBrush = fill ? Win32Draw.CreateSolidBrush(ToColorRef(BrushColor)) : IntPtr.Zero;
             IntPtr hPen = pen != null ? CreatePen(pen) : IntPtr.Zero;
-            IntPtr OldBrush = Win32.SelectObject(hdc, fill ? hBrush : Win32Misc.GetStockObject(Win32Misc.NULL_BRUSH));
-            IntPtr OldPen = Win32.SelectObject(hdc, pen != null ? hPen : Win32Misc.GetStockObject(Win32Misc.NULL_PEN));
+            IntPtr OldBrush = Win32.SelectObject(hdc, fill ? hBrush : Win32Draw.GetStockObject(Win32Draw.NULL_BRUSH));
+            IntPtr OldPen = Win32.SelectObject(hdc, pen != null ? hPen : Win32Draw.GetStockObject(Win32Draw.NULL_PEN));
             draw(hdc);
             Win32.SelectObject(hdc, OldPen);
             Win32.SelectObject(hdc, OldBrush);
