@@ -185,11 +185,12 @@ namespace SELVELOR
         internal const int DTFLOW_LEFT = 1;
         internal const int DTFLOW_RIGHT = 2;
         internal const int FLOATING_OBJECT = 1;
-        internal const int FNOTE_ARABIC = 1;
+        // the number formats FmtRtfFootnoteNbr writes: 1 and 2 upper and lower letters, 3 and 4 upper and lower roman
+        internal const int FNOTE_ARABIC = 0;
         internal const int FNOTE_LOWER_ALPHA = 2;
         internal const int FNOTE_LOWER_ROMAN = 4;
-        internal const int FNOTE_UPPER_ALPHA = 8;
-        internal const int FNOTE_UPPER_ROMAN = 16;
+        internal const int FNOTE_UPPER_ALPHA = 1;
+        internal const int FNOTE_UPPER_ROMAN = 3;
         internal const int F_RTF_PICT = 32;
         internal const int F_TS_BEHIND_TEXT = 64;
         internal const int F_TS_MARGIN_FRAME = 128;
@@ -432,7 +433,7 @@ namespace SELVELOR
         internal static bool disable;
         internal static int[] DefPaperSize;
         internal static int ER_fopen;
-        internal static int GetCharSeg(int p0, int p1, object p2, object p3) { throw new NotImplementedException("issue 7: SELVELOR engine: layout, drawing, printing and editing"); }
+        internal static int GetCharSeg(int line, int col, object total, object segs) { StrLineSeg[] seg = (StrLineSeg[])segs; int n = Math.Min(Convert.ToInt32(total), seg.Length); for (int i = 0; i < n; i++) if (col >= seg[i].col && col < seg[i].col + seg[i].count) return i; return col < 0 || n == 0 ? 0 : n - 1; }
 
         internal class ClsDateTime
         {
@@ -1627,6 +1628,7 @@ internal StrTab Copy() { StrTab c = this; if (type != null) c.type = (int[])type
             internal int TblInd;
             internal int TblIndType;
             internal int id;
+            internal int CellSpacing;   // issue 7: the space between the cells (twips), as HTML tables have it
 internal StrTableRow init() { this = new StrTableRow(); BorderWidth = new int[32]; BorderColor = new System.Drawing.Color[21]; return this; }
 internal StrTableRow Copy() { StrTableRow c = this; if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (BorderColor != null) c.BorderColor = (System.Drawing.Color[])BorderColor.Clone(); return c; }
         }
@@ -1718,6 +1720,13 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
         internal struct StrUndo
         {
             internal int type;
+            // issue 7 (editing): where the change lies, and the lines as they were before it
+            internal int UndoRef;
+            internal int BegPos;
+            internal int EndPos;
+            internal int FirstLine;
+            internal int TotalLines;
+            internal tc.ClsLinePtr[] lines;
         }
 
         internal struct StrXmlFont
