@@ -11,6 +11,7 @@ namespace Tests
     // width and put on pages of its page text height.
     public class SelvelorLayoutTests
     {
+        const int Pages = 5;    // TerGetParam: the page count
         static readonly string[] Words = ("the quick brown fox jumps over a lazy dog while seven wise owls " +
             "watch from an old oak tree near the river bank").Split(' ');
 
@@ -80,8 +81,8 @@ namespace Tests
             }
 
             // the narrower page holds as many lines, so the longer text takes more pages
-            Assert.True(wide.TotalPages >= 2, "pages at 6.5 in: " + wide.TotalPages);
-            Assert.True(narrow.TotalPages > wide.TotalPages, "pages at 3 in: " + narrow.TotalPages + ", at 6.5 in: " + wide.TotalPages);
+            Assert.True(wide.TerGetParam(Pages) >= 2, "pages at 6.5 in: " + wide.TerGetParam(Pages));
+            Assert.True(narrow.TerGetParam(Pages) > wide.TerGetParam(Pages), "pages at 3 in: " + narrow.TerGetParam(Pages) + ", at 6.5 in: " + wide.TerGetParam(Pages));
             AssertPages(narrow);
         }
 
@@ -99,14 +100,14 @@ namespace Tests
             var tall = Read(Rtf(7200, 15840, 12));
             var shorter = Read(Rtf(7200, 8640, 12));     // 5 x 6 in: 4 in of text height
             Assert.Equal(Lines(tall).Count, Lines(shorter).Count);
-            Assert.True(shorter.TotalPages > tall.TotalPages, "pages 5.5 in high: " + shorter.TotalPages + ", 11 in high: " + tall.TotalPages);
+            Assert.True(shorter.TerGetParam(Pages) > tall.TerGetParam(Pages), "pages 6 in high: " + shorter.TerGetParam(Pages) + ", 11 in high: " + tall.TerGetParam(Pages));
             AssertPages(shorter);
 
             // a page break after the second paragraph: the third starts a page
             var broken = Read(Rtf(12240, 15840, 3, @"\page "));
             int third = Lines(broken).FindIndex(l => l.StartsWith(Paragraph(2).Substring(0, 20)));
             Assert.True(third > 0);
-            Assert.Equal(2, broken.TotalPages);
+            Assert.Equal(2, broken.TerGetParam(Pages));
             Assert.Equal(third, broken.PageInfo[1].FirstLine);
         }
     
