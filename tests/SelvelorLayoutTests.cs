@@ -23,10 +23,10 @@ namespace Tests
         }
 
         // paragraphs of text on paper of the given width and height (twips), one inch margins
-        static string Rtf(int paperw, int paperh, int paras, string extra = "")
+        static string Rtf(int paperw, int paperh, int paras, string extra = "", string para = "")
         {
             var sb = new StringBuilder(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw" + paperw + @"\paperh" + paperh +
-                @"\margl1440\margr1440\margt1440\margb1440\f0\fs24 ");
+                @"\margl1440\margr1440\margt1440\margb1440\f0\fs24" + para + " ");
             for (int i = 0; i < paras; i++) sb.Append(Paragraph(i)).Append(@"\par ").Append(i == 1 ? extra : "");
             return sb.Append("}").ToString();
         }
@@ -102,6 +102,11 @@ namespace Tests
             Assert.Equal(Lines(tall).Count, Lines(shorter).Count);
             Assert.True(shorter.TerGetParam(Pages) > tall.TerGetParam(Pages), "pages 6 in high: " + shorter.TerGetParam(Pages) + ", 11 in high: " + tall.TerGetParam(Pages));
             AssertPages(shorter);
+
+            // double line spacing: the same lines take more pages
+            var dbl = Read(Rtf(7200, 15840, 12, "", @"\sl480\slmult1"));
+            Assert.Equal(Lines(tall).Count, Lines(dbl).Count);
+            Assert.True(dbl.TerGetParam(Pages) > tall.TerGetParam(Pages), "pages double spaced: " + dbl.TerGetParam(Pages) + ", single: " + tall.TerGetParam(Pages));
 
             // a page break after the second paragraph: the third starts a page
             var broken = Read(Rtf(12240, 15840, 3, @"\page "));

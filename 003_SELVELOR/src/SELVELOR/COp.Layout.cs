@@ -385,7 +385,7 @@ namespace SELVELOR
             int between = 0;
             if (pf.SpaceBetween > 0) between = Math.Max(0, TwipsToScrY(pf.SpaceBetween) - height);
             else if (pf.SpaceBetween < 0) between = TwipsToScrY(-pf.SpaceBetween) - height;
-            else if (pf.LineSpacing > 0) between = MulDiv(height, pf.LineSpacing - 100, 100);
+            else if (pf.LineSpacing != 0) between = MulDiv(height, pf.LineSpacing, 100);   // percent added to single spacing
             p4 = p6 ? TwipsToScrY(bef) : TwipsToUnitY(bef);
             p5 = p6 ? TwipsToScrY(aft) : TwipsToUnitY(aft);
             p2 = p4 + (between > 0 ? between : 0);
