@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using htmlpdf;
-using WebControl;
-using utilctl;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;

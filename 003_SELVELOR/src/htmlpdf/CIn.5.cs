@@ -2,9 +2,7 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
-using pdftoolz;
 using SELVELOR;
-using hc = htmlpdf.COp.HtsConst;
 
 namespace htmlpdf
 {
@@ -187,9 +185,9 @@ namespace htmlpdf
     {
       switch (fld.type)
       {
-        case tern.TFLD_TYPE_TEXT:
-        case tern.TFLD_TYPE_TEXTAREA:
-  	    case tern.TFLD_TYPE_PASSWORD:
+        case tc.TFLD_TYPE_TEXT:
+        case tc.TFLD_TYPE_TEXTAREA:
+  	    case tc.TFLD_TYPE_PASSWORD:
           {
             int fontsize;
 
@@ -222,21 +220,21 @@ namespace htmlpdf
             }
            }
            break;
-        case tern.TFLD_TYPE_RADIO:
+        case tc.TFLD_TYPE_RADIO:
           {
             RadioButton ctl = (RadioButton)fld.ctl;
             ctl.Text = fld.pData;
             ctl.Checked = True(fld.iData);
           }
           break;
-        case tern.TFLD_TYPE_CHECKBOX:
+        case tc.TFLD_TYPE_CHECKBOX:
           {
             CheckBox ctl = (CheckBox)fld.ctl;
             ctl.Text = fld.pData;
             ctl.Checked = True(fld.iData);
           }
           break;
-        case tern.TFLD_TYPE_BUTTON:
+        case tc.TFLD_TYPE_BUTTON:
           {
             Button ctl = (Button)fld.ctl;
             if (True(fld.pData))
@@ -245,7 +243,7 @@ namespace htmlpdf
               ctl.Text = "Submit";
           }
           break;
-        case tern.TFLD_TYPE_RESET:
+        case tc.TFLD_TYPE_RESET:
           {
             Button ctl = (Button)fld.ctl;
             if (True(fld.pData))
@@ -254,7 +252,7 @@ namespace htmlpdf
               ctl.Text = "Reset";
           }
           break;
-        case tern.TFLD_TYPE_SELECT:
+        case tc.TFLD_TYPE_SELECT:
           {
             int j;
             hc.ClsSelectItem []items = fld.pItem;

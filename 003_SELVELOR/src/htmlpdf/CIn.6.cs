@@ -2,8 +2,6 @@
 
 using System;
 using SELVELOR;
-using PDFXYZFS;
-using WebCtr1;
 
 namespace htmlpdf
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using Microsoft.VisualBasic.CompilerServices;
 
-using hc = WebControl.HtmlConstants;
 using SELVELOR;
 namespace htmlpdf
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using tc = SELVELOR.tc;
+using SELVELOR;
 
 namespace htmlpdf
 {

@@ -1,7 +1,6 @@
 namespace htmlpdf
 {
 using System.Runtime.CompilerServices;
-using HgTidy;
 
 	/// <summary>
 	/// Script part of a PDFSubMain. Each method returns true without reading its arguments, so

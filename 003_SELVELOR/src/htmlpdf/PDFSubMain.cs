@@ -2,7 +2,6 @@ namespace htmlpdf
 {
 using System;
 using System.Runtime.CompilerServices;
-using HgTidy;
 using System.Drawing;
 
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Imaging;
-using Vestris.ResourceLib;
 using SELVELOR;
 using System.IO;
 

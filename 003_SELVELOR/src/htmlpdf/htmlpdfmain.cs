@@ -12,6 +12,16 @@ namespace htmlpdf
 	using System.Threading;
 	using Microsoft.Win32;
 	using System.Windows.Forms;
+	using RECT = DORRINIX.COp.RECT;
+	using StrPdfHlink = DORRINIX.COp.StrPdfHlink;
+	using StrPdfBkm = DORRINIX.COp.StrPdfBkm;
+	using StrBitBlt = DORRINIX.COp.StrBitBlt;
+	using StrStretchBlt = DORRINIX.COp.StrStretchBlt;
+	using StrAlphaBlend = DORRINIX.COp.StrAlphaBlend;
+	using StrStretchDIBits = DORRINIX.COp.StrStretchDiBits;
+	using StrMaskBlt = DORRINIX.COp.StrMaskBlt;
+	using StrExtTextOut = DORRINIX.COp.StrExtTextOut;
+	using StrPolygon16 = DORRINIX.COp.StrPolygon16;
 
 	public class HtmlPDFMain
 	{

@@ -1,0 +1,9 @@
+namespace htmlpdf
+{
+	internal class CImg : COp
+	{
+		internal CImg(PDFSubMain Htn) : base(Htn)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace htmlpdf
+{
+	internal class CInit : COp
+	{
+		internal CInit(PDFSubMain Htn) : base(Htn)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace htmlpdf
+{
+	internal class COut : COp
+	{
+		internal COut(PDFSubMain Htn) : base(Htn)
+		{
+		}
+	}
+}
