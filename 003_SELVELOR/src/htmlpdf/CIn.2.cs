@@ -338,7 +338,7 @@ namespace htmlpdf
                             string ClassSuffix = html.ClassSuffix + string.Format("{0,2}", html.FrameNo);
                             PDFSubMain NewJsChildWnd = Frame.htn = new PDFSubMain(View, ArghWindow, html.WinPath, ClassSuffix, html.ScriptObject);
                             SetFrameTop(NewJsChildWnd, html.TopHtn);
-                            SetFrameParent(NewJsChildWnd, (html == html.TopHtn) ? html.TopHtn : (object)html);
+                            SetFrameParent(NewJsChildWnd, (html == html.TopHtn) ? html.TopHtn : html);
                             NewJsChildWnd.HtsSetFrameName(Frame.name);
                             NewJsChildWnd.HtsSetDefaultTarget(Frame.target);
                             SetTopHtn(NewJsChildWnd, html.TopHtn);

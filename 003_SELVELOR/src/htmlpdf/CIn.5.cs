@@ -83,7 +83,7 @@ namespace htmlpdf
         }
 
         int LeftIndent = group.LeftIndent;
-        if (group.font == htmlctl.PFONT_SYMBOL && hi.InTable)
+        if (group.font == hc.PFONT_SYMBOL && hi.InTable)
           LeftIndent -= e.TABLE_LIST_INDENT;
 
         if (LeftIndent < 0)

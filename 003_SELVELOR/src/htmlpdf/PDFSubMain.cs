@@ -13,6 +13,10 @@ using System.Drawing;
 	{
 
 		internal PDFSubMain ActiveHtn;
+		// HtsFlags bits and the list indent taken back inside a table (read by CIn)
+		internal readonly int HTS_FLAG_NO_FORM_SHADING = 0x10000;
+		internal readonly int HTS_FLAG_USE_LEFT_LIST_TEXT_ALIGN = 0x20000;
+		internal readonly int TABLE_LIST_INDENT = 360;
 		internal int		HtsFlags;
 
 		internal hc.ClsTag			[]TagTbl;

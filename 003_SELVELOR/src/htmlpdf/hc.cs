@@ -57,7 +57,7 @@ namespace htmlpdf
 			HTM_PARA_NORMAL = 164, HTM_PARA_SPACE = 165, HTM_PARA_FORM = 166, HTM_PRE = 167, HTM_ADDRESS = 168,
 			HTM_BLOCKQUOTE = 169, HTM_HDR1 = 171, HTM_HDR2 = 172, HTM_HDR3 = 173, HTM_HDR4 = 174, HTM_HDR5 = 175,
 			HTM_HDR6 = 176, HTM_HDR7 = 177, HTM_LIST_UL = 180, HTM_LIST_OL = 181, HTM_LIST_DT = 182, HTM_LIST_DD = 183,
-			HTM_LIST_UNORDER = 184, HTM_NEW_LIST_ITEM = 185, HTM_LIST_LVL1 = 191, HTM_LIST_LVL2 = 192, HTM_LIST_LVL3 = 193,
+			HTM_NEW_LIST_ITEM = 185, HTM_LIST_LVL1 = 191, HTM_LIST_LVL2 = 192, HTM_LIST_LVL3 = 193,
 			HTM_LIST_LVL4 = 194, HTM_LIST_LVL5 = 195, HTM_LIST_LVL6 = 196, HTM_LIST_LVL7 = 197,
 			HTM_INSERT_LINK = 200, HTM_INSERT_PICT = 201, HTM_INSERT_RULE = 202, HTM_INSERT_TEXT_FIELD = 203,
 			HTM_INSERT_SELECT_FIELD = 204, HTM_INSERT_BUTTON_FIELD = 205, HTM_INSERT_IMAGE_FIELD = 206,
@@ -76,6 +76,8 @@ namespace htmlpdf
 		internal const int PICT_NONE = 0;
 		internal const int PICT_FILTERED = -1;
 		internal const int WM_MBUTTONUP = 0x0208;
+		internal const int HTM_LIST_UNORDER = 2;      // the list type of ul (CIn.ProcessHtmlControl)
+		internal const int PFONT_SYMBOL = 10;         // the reader's font id of a bulleted (menu) list
 		internal static readonly Color CLR_AUTO = Color.FromArgb(0, 0, 0, 1);
 		internal static readonly Color CLR_BLACK = Color.FromArgb(0, 0, 0);
 		internal static readonly Color CLR_WHITE = Color.FromArgb(255, 255, 255);
@@ -131,14 +133,14 @@ namespace htmlpdf
 			return c1.ToArgb() == c2.ToArgb();
 		}
 
-		internal static bool True(int val) { return val != 0; }
-		internal static bool True(uint val) { return val != 0; }
-		internal static bool True(string val) { return val != null && val.Length > 0; }
-		internal static bool True(object val) { return val != null; }
-		internal static bool False(int val) { return val == 0; }
-		internal static bool False(uint val) { return val == 0; }
-		internal static bool False(string val) { return val == null || val.Length == 0; }
-		internal static bool False(bool val) { return !val; }
+		internal bool True(int val) { return val != 0; }
+		internal bool True(uint val) { return val != 0; }
+		internal bool True(string val) { return val != null && val.Length > 0; }
+		internal bool True(object val) { return val != null; }
+		internal bool False(int val) { return val == 0; }
+		internal bool False(uint val) { return val == 0; }
+		internal bool False(string val) { return val == null || val.Length == 0; }
+		internal bool False(bool val) { return !val; }
 
 		/// <summary>Clears the bits of mask in flag and returns the result.</summary>
 		internal static int ResetUintFlag(ref int flag, int mask) { flag &= ~mask; return flag; }
@@ -190,18 +192,18 @@ namespace htmlpdf
 			internal Color BulletColor;
 			internal int CharFlow;
 			internal int ControlCount;
-			internal string ControlWord;
-			internal string CopyCtrlArgs;
+			internal string ControlWord = "";
+			internal string CopyCtrlArgs = "";
 			internal Color DivBkColor;
 			internal int DivGroup;
 			internal int DivId;
 			internal int DivRtl;
 			internal bool DivToTable;
-			internal string EleClass;
-			internal string EleId;
-			internal string EleName;
+			internal string EleClass = "";
+			internal string EleId = "";
+			internal string EleName = "";
 			internal int FirstIndent;
-			internal string FontFace;
+			internal string FontFace = "";
 			internal int FontSize;
 			internal ClsFrame FrameSet;
 			internal int GrpStyProp2Used;
@@ -270,6 +272,11 @@ namespace htmlpdf
 			internal ClsHtsStyle sty;
 			internal int style;
 			internal int width;
+			/// <summary>A copy for a nested group: the values are copied, the style record is shared.</summary>
+			internal ClsHtmlGroup Copy()
+			{
+				return (ClsHtmlGroup)MemberwiseClone();
+			}
 			internal struct StrSaveGroup
 			{
 				internal int AuxFlags;
@@ -310,7 +317,7 @@ namespace htmlpdf
 			internal int BltStyle;
 			internal int BufLen;
 			internal string CtrlArgs;
-			internal uint CurChar;
+			internal char CurChar;
 			internal int CurCharSet;
 			internal int CurField;
 			internal int CurForm;
@@ -368,7 +375,7 @@ namespace htmlpdf
 			internal ClsHtmlGroup[] group;
 			internal System.IO.FileStream hFile;
 			internal byte[] pBase64;
-			internal string stack;
+			internal char[] stack = new char[100];
 			internal hc.ClsHtmlTable[] table;
 			internal struct StrTableStack
 			{
@@ -391,9 +398,9 @@ namespace htmlpdf
 			internal int BrdrRightWidth;
 			internal Color BrdrTopColor;
 			internal int BrdrTopWidth;
-			internal string EleClass;
-			internal string EleId;
-			internal int EmUsed;
+			internal string EleClass = "";
+			internal string EleId = "";
+			internal uint EmUsed;
 			internal int FirstIndent;
 			internal int FontStyles;
 			internal int InitIndent;
@@ -404,21 +411,26 @@ namespace htmlpdf
 			internal int PaddingRight;
 			internal int PaddingTop;
 			internal int ParaFlags;
-			internal int Prop2Used;
-			internal int PropUsed;
+			internal uint Prop2Used;
+			internal uint PropUsed;
 			internal int RightIndent;
 			internal int SpaceAfter;
 			internal int SpaceBefore;
 			internal int TwipsSize;
-			internal string TypeFace;
+			internal string TypeFace = "";
 			internal Color color;
-			internal string element;
+			internal string element = "";
 			internal int expand;
 			internal int flow;
-			internal uint height;
-			internal string parent;
-			internal int valign;
-			internal uint width;
+			internal int height;
+			internal string parent = "";
+			internal uint valign;
+			internal int width;
+
+			internal ClsHtsStyle Copy()
+			{
+				return (ClsHtsStyle)MemberwiseClone();
+			}
 		}
 		public class ClsHtmlTable
 		{
@@ -479,13 +491,19 @@ namespace htmlpdf
 			internal int type;
 			internal int x;
 			internal int y;
+
+			internal ClsField init()
+			{
+				name = CtlName = pData = OnChange = OnClick = "";
+				return this;
+			}
 		}
 		public class ClsFrame
 		{
 			internal bool IsFrameSet;
 			internal int MaxFrames;
 			internal int TotalFrames;
-			internal char[] child;
+			internal ClsFrame[] child;
 			internal int flags;
 			internal int height;
 			internal PDFSubMain htn;
@@ -497,6 +515,12 @@ namespace htmlpdf
 			internal int width;
 			internal int x;
 			internal int y;
+
+			internal ClsFrame init()
+			{
+				name = src = target = "";
+				return this;
+			}
 		}
 		public class ClsTag
 		{
@@ -514,6 +538,12 @@ namespace htmlpdf
 			internal string action;
 			internal int method;
 			internal string name;
+
+			internal ClsForm init()
+			{
+				action = name = "";
+				return this;
+			}
 		}
 		public class ClsSaveHtml
 		{
@@ -528,6 +558,12 @@ namespace htmlpdf
 			internal string pText;
 			internal string pValue;
 			internal bool selected;
+
+			internal ClsSelectItem init()
+			{
+				pText = pValue = "";
+				return this;
+			}
 		}
 		public class ClsCaption
 		{
@@ -536,8 +572,22 @@ namespace htmlpdf
 			internal ClsCaption pNext;
 			internal string pText;
 		}
+		/// <summary>A list box item: the text shown and the value behind it.</summary>
 		public class ClsBox
 		{
+			internal string text;
+			internal int val;
+
+			internal ClsBox(string text, int val)
+			{
+				this.text = text;
+				this.val = val;
+			}
+
+			public override string ToString()
+			{
+				return text;
+			}
 		}
 		public struct StrFont
 		{
@@ -558,6 +608,13 @@ namespace htmlpdf
 			internal Color TextBkColor;
 			internal Color TextColor;
 			internal int style;
+
+			internal StrStackFont init()
+			{
+				StrStackFont f = new StrStackFont();
+				f.FontFace = "";
+				return f;
+			}
 		}
 		public struct StrHtmlCell
 		{
@@ -585,6 +642,7 @@ namespace htmlpdf
 			internal int SpanHeight;
 			internal int TextAngle;
 			internal int cellspacing;
+			internal int cellpadding;
 		}
 		public struct StrAnim
 		{
