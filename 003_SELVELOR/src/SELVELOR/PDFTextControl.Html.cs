@@ -1,11 +1,2045 @@
 // Written for issue 8: the members of the text control that the HTML reader/editor (htmlpdf) and
-// HtmlPDFMain call.
+// HtmlPDFMain call, from their callers. The document lives in the control's own tables: lines
+// (text, with a font id per character, a paragraph id and a cell id), fonts (TerFont; pictures and
+// embedded controls are fonts too), paragraph ids (PfmtId), cells (cell) and rows (TableRow), lists
+// (list, ListOr) and bullets (TerBlt). Text is appended at the end, the way the HTML reader builds a
+// document; a line ends after a paragraph, cell, row, page or line-break character.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
 
 namespace SELVELOR
 {
     public partial class PDFTextControl
     {
+        // line-ending characters
+        internal const char HTML_PARA_CHAR = (char)21, HTML_CELL_CHAR = (char)19, HTML_ROW_CHAR = (char)18,
+            HTML_PAGE_CHAR = (char)12, HTML_LINE_CHAR = (char)15, HTML_PICT_CHAR = (char)24;
+        // header and footer characters (HtmlPDFMain.HdrFtr)
+        private const char HDR_FIRST_CHAR = (char)0x19, FTR_FIRST_CHAR = (char)0x1A, HDR_CHAR = (char)0x11, FTR_CHAR = (char)0x10;
+        // TerFont.ObjectType of the fonts that stand for an object
+        private const int OBJ_PICT = 1, OBJ_CONTROL = 2;
+
+        private bool HtmlDocReady;
+        private readonly Dictionary<int, Image> HtmlPict = new Dictionary<int, Image>();
+        private readonly Dictionary<int, System.Windows.Forms.Control> HtmlCtl = new Dictionary<int, System.Windows.Forms.Control>();
+        private readonly Dictionary<string, int> HtmlImageMap = new Dictionary<string, int>();
+        private readonly List<List<string[]>> HtmlImageMapRect = new List<List<string[]>>();
+        private object HtnObject;
+        private System.Reflection.Assembly HtnAssembly;
+        private bool HtmlModified, HtmlReadOnly, HtmlPrintPreview, HtmlAutoSpacing;
+        private int HtmlOutputFormat;
+        private int HtmlNextParaAux1Id, HtmlNextFontAux1Id, HtmlDivCount;
+        private int[] HtmlFlags = new int[9];
+        private int HtmlPageW = 12240, HtmlPageH = 15840;          // letter, in twips
+        private int HtmlMargL = 1440, HtmlMargR = 1440, HtmlMargT = 1440, HtmlMargB = 1440, HtmlHdrY = 720, HtmlFtrY = 720;
+        private System.Drawing.Printing.PaperKind HtmlPaperKind = System.Drawing.Printing.PaperKind.Letter;
+        private int[] HtmlPageFirstLine = { 0 };
+        private readonly Dictionary<char, string> HtmlHdrFtr = new Dictionary<char, string>();
+        private char HtmlCurHdrFtr;
+        private readonly Dictionary<int, string> HtmlDocInfo = new Dictionary<int, string>();
+        private Color HtmlDefTextColor = Color.Black;
+
+        internal bool UseWindow = true;
+        internal bool InServer;
+        internal bool FittedView;
+        internal bool BorderMargin;
+        internal bool ReadOnlyMode;
+        internal bool VertScrollBar;
+
+        //================================ document tables ===========================
+        private void HtmlInit()
+        {
+            if (HtmlDocReady)
+                return;
+            HtmlDocReady = true;
+            ParaChar = HTML_PARA_CHAR;
+            CellChar = HTML_CELL_CHAR;
+            if (DefTabWidth == 0) DefTabWidth = 720;
+            TerFont = new tc.StrFont[20];
+            TotalFonts = 1;
+            TerFont[0].InUse = true;
+            TerFont[0].TypeFace = "Arial";
+            TerFont[0].TwipsSize = 240;
+            TerFont[0].TextColor = Color.Black;
+            TerFont[0].TextBkColor = Color.White;
+            PfmtId = new tc.StrPfmt[20];
+            TotalPfmts = 1;
+            PfmtId[0].BkColor = Color.White;
+            cell = new tc.StrCell[20];
+            TotalCells = 1;
+            TableRow = new tc.StrTableRow[20];
+            TotalTableRows = 1;
+            list = new tc.StrList[5];
+            TotalLists = 1;
+            ListOr = new tc.StrListOr[5];
+            TotalListOr = 1;
+            TerBlt = new tc.StrBlt[5];
+            TotalBlts = 1;
+            text = new tc.ClsLinePtr[50];
+            TotalLines = 1;
+            text[0] = NewHtmlLine(0, 0);
+            TotalPages = 1;
+        }
+
+        private static tc.ClsLinePtr NewHtmlLine(int pfmt, int cid)
+        {
+            tc.ClsLinePtr ln = new tc.ClsLinePtr();
+            ln.txt = new char[0];
+            ln.fmt = new ushort[0];
+            ln.pfmt = pfmt;
+            ln.cid = cid;
+            return ln;
+        }
+
+        private static bool IsHtmlLineEnd(char ch)
+        {
+            return ch == HTML_PARA_CHAR || ch == HTML_CELL_CHAR || ch == HTML_ROW_CHAR || ch == HTML_PAGE_CHAR || ch == HTML_LINE_CHAR;
+        }
+
+        private bool ValidLine(int line) { HtmlInit(); return line >= 0 && line < TotalLines; }
+        private bool ValidFont(int font) { HtmlInit(); return font >= 0 && font < TotalFonts && TerFont[font].InUse; }
+        private bool ValidPara(int pfmt) { HtmlInit(); return pfmt >= 0 && pfmt < TotalPfmts; }
+        private bool ValidCell(int c) { HtmlInit(); return c > 0 && c < TotalCells && cell[c].InUse; }
+
+        private int AddFont(tc.StrFont f)
+        {
+            if (TotalFonts >= TerFont.Length) Array.Resize(ref TerFont, TerFont.Length * 2);
+            f.InUse = true;
+            TerFont[TotalFonts] = f;
+            return TotalFonts++;
+        }
+
+        private static bool SameFont(tc.StrFont a, tc.StrFont b)
+        {
+            return a.ObjectType == 0 && b.ObjectType == 0 && string.Equals(a.TypeFace, b.TypeFace, StringComparison.OrdinalIgnoreCase)
+                && a.TwipsSize == b.TwipsSize && (int)a.style == (int)b.style && a.TextColor.ToArgb() == b.TextColor.ToArgb()
+                && a.TextBkColor.ToArgb() == b.TextBkColor.ToArgb() && a.FieldId == b.FieldId && a.FieldCode == b.FieldCode
+                && a.AuxId == b.AuxId && a.expand == b.expand && a.rtlch == b.rtlch && a.offset == b.offset && a.PictType == b.PictType;
+        }
+
+        /// <summary>The font f, found among the fonts or added.</summary>
+        private int FindOrAddFont(tc.StrFont f)
+        {
+            for (int i = 0; i < TotalFonts; i++)
+                if (TerFont[i].InUse && SameFont(TerFont[i], f))
+                    return i;
+            return AddFont(f);
+        }
+
+        private int AddPara(tc.StrPfmt p)
+        {
+            if (TotalPfmts >= PfmtId.Length) Array.Resize(ref PfmtId, PfmtId.Length * 2);
+            PfmtId[TotalPfmts] = p;
+            return TotalPfmts++;
+        }
+
+        private static bool SamePara(tc.StrPfmt a, tc.StrPfmt b)
+        {
+            return a.LeftIndent == b.LeftIndent && a.RightIndent == b.RightIndent && a.FirstIndent == b.FirstIndent
+                && a.TabId == b.TabId && a.BltId == b.BltId && a.AuxId == b.AuxId && a.shading == b.shading
+                && (int)a.pflags == (int)b.pflags && a.SpaceBefore == b.SpaceBefore && a.SpaceAfter == b.SpaceAfter
+                && a.SpaceBetween == b.SpaceBetween && (int)a.flags == (int)b.flags && a.BkColor.ToArgb() == b.BkColor.ToArgb()
+                && a.Aux1Id == b.Aux1Id && a.flow == b.flow && a.BorderColor.ToArgb() == b.BorderColor.ToArgb()
+                && a.BorderSpace == b.BorderSpace && a.StyId == b.StyId && a.LineSpacing == b.LineSpacing && a.OutlineLevel == b.OutlineLevel;
+        }
+
+        private int FindOrAddPara(tc.StrPfmt p)
+        {
+            for (int i = 0; i < TotalPfmts; i++)
+                if (SamePara(PfmtId[i], p))
+                    return i;
+            return AddPara(p);
+        }
+
+        private void SetModified()
+        {
+            HtmlModified = true;
+        }
+
+        //================================ text ===================================
+        /// <summary>
+        /// Appends text in font FontId at the end of the document. ParaId -1 keeps the paragraph
+        /// of the last line; CellId puts the text in that table cell.
+        /// </summary>
+        internal void TerAppendTextEx2(string str, int FontId, int ParaId, int CellId, int ParaFID, int InsertBefCell, object InsertBefFrame, bool repaint)
+        {
+            HtmlInit();
+            if (str == null) return;
+            if (!ValidFont(FontId)) FontId = 0;
+            tc.ClsLinePtr ln = text[TotalLines - 1];
+            if (ln.len > 0 && IsHtmlLineEnd(ln.txt[ln.len - 1]))
+                ln = StartLine(ln.pfmt, ln.cid);
+            if (ParaId >= 0 && ValidPara(ParaId))
+                ln.pfmt = ParaId;
+            ln.cid = CellId > 0 ? CellId : 0;
+            ln.fid = ParaFID;
+            foreach (char ch in str)
+            {
+                if (ln.len > 0 && IsHtmlLineEnd(ln.txt[ln.len - 1]))
+                    ln = StartLine(ln.pfmt, ln.cid);
+                AppendChar(ln, ch, FontId);
+            }
+            if (CellId > 0 && ValidCell(CellId))
+            {
+                if (cell[CellId].FirstLine <= 0 && TotalLines - 1 > 0 || cell[CellId].FirstLine == 0 && cell[CellId].LastLine == 0)
+                    cell[CellId].FirstLine = FirstLineOfCell(CellId);
+                cell[CellId].LastLine = TotalLines - 1;
+            }
+            SetModified();
+        }
+
+        private int FirstLineOfCell(int c)
+        {
+            for (int i = 0; i < TotalLines; i++)
+                if (text[i].cid == c) return i;
+            return TotalLines - 1;
+        }
+
+        private tc.ClsLinePtr StartLine(int pfmt, int cid)
+        {
+            if (TotalLines >= text.Length) Array.Resize(ref text, text.Length * 2);
+            tc.ClsLinePtr ln = NewHtmlLine(pfmt, cid);
+            text[TotalLines++] = ln;
+            return ln;
+        }
+
+        private static void AppendChar(tc.ClsLinePtr ln, char ch, int font)
+        {
+            if (ln.len >= ln.txt.Length)
+            {
+                Array.Resize(ref ln.txt, Math.Max(16, ln.txt.Length * 2));
+                Array.Resize(ref ln.fmt, ln.txt.Length);
+            }
+            ln.txt[ln.len] = ch;
+            ln.fmt[ln.len] = (ushort)font;
+            ln.len++;
+        }
+
+        /// <summary>The text of a line and the font id of each character; the result is its length.</summary>
+        internal int TerGetLine(int line, out string str, out int[] font)
+        {
+            str = "";
+            font = new int[0];
+            if (!ValidLine(line)) return 0;
+            tc.ClsLinePtr ln = text[line];
+            str = new string(ln.txt, 0, ln.len);
+            font = new int[ln.len];
+            for (int i = 0; i < ln.len; i++) font[i] = ln.fmt[i];
+            return ln.len;
+        }
+
+        /// <summary>Replaces the text of a line; with no font ids the line keeps its fonts (the last one for new characters).</summary>
+        internal void TerSetLine(int line, string str, int[] font)
+        {
+            if (!ValidLine(line)) return;
+            tc.ClsLinePtr ln = text[line];
+            str = str ?? "";
+            ushort last = ln.len > 0 ? ln.fmt[ln.len - 1] : (ushort)0;
+            char[] txt = str.ToCharArray();
+            ushort[] fmt = new ushort[txt.Length];
+            for (int i = 0; i < txt.Length; i++)
+                fmt[i] = font != null && i < font.Length ? (ushort)font[i] : (i < ln.len ? ln.fmt[i] : last);
+            ln.txt = txt;
+            ln.fmt = fmt;
+            ln.len = txt.Length;
+            SetModified();
+        }
+
+        /// <summary>The document as plain text, one line per paragraph, cells separated by tabs.</summary>
+        internal string GetHtmlDocText()
+        {
+            HtmlInit();
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < TotalLines; i++)
+            {
+                tc.ClsLinePtr ln = text[i];
+                for (int j = 0; j < ln.len; j++)
+                {
+                    char ch = ln.txt[j];
+                    if (ch == HTML_PARA_CHAR || ch == HTML_LINE_CHAR || ch == HTML_ROW_CHAR || ch == HTML_PAGE_CHAR) sb.Append("\r\n");
+                    else if (ch == HTML_CELL_CHAR) sb.Append('\t');
+                    else if (ch == (char)14) sb.Append(' ');
+                    else if (ch >= ' ') sb.Append(ch);
+                }
+            }
+            return sb.ToString();
+        }
+
+        internal bool InsertTerText(string str, bool repaint)
+        {
+            HtmlInit();
+            int font = TotalLines > 0 && text[TotalLines - 1].len > 0 ? text[TotalLines - 1].fmt[text[TotalLines - 1].len - 1] : 0;
+            TerInsertText(str, font, -1, repaint);
+            return true;
+        }
+
+        /// <summary>
+        /// Inserts text at the current line: at the end of the document, or into the header or
+        /// footer that TerPosHdrFtrEx selected.
+        /// </summary>
+        internal bool TerInsertText(string str, int font, int ParaId, bool repaint)
+        {
+            HtmlInit();
+            if (HtmlCurHdrFtr != '\0')
+            {
+                string old;
+                HtmlHdrFtr.TryGetValue(HtmlCurHdrFtr, out old);
+                HtmlHdrFtr[HtmlCurHdrFtr] = (old ?? "") + (str ?? "");
+                SetModified();
+                return true;
+            }
+            TerAppendTextEx2((str ?? "").Replace("\r\n", "\n").Replace('\n', HTML_PARA_CHAR), font, ParaId, 0, 0, 0, null, repaint);
+            return true;
+        }
+
+        internal void TerInsertObjectId(int obj, bool repaint)
+        {
+            if (ValidFont(obj))
+                TerAppendTextEx2(new string(HTML_PICT_CHAR, 1), obj, -1, text[TotalLines - 1].cid, 0, 0, null, repaint);
+        }
+
+        internal void TerPageBreak(bool repaint)
+        {
+            TerAppendTextEx2(new string(HTML_PAGE_CHAR, 1), 0, -1, 0, 0, 0, null, repaint);
+        }
+
+        /// <summary>The control's state: counts, the current line and its fonts, the selection, the modified flag.</summary>
+        internal bool GetTerFields(out tc.StrTerField f)
+        {
+            HtmlInit();
+            if (CurLine >= TotalLines) CurLine = TotalLines - 1;
+            GetTerFieldsAlt(out f, CurLine);
+            return true;
+        }
+
+        internal void GetTerFieldsAlt(out tc.StrTerField f, int line)
+        {
+            HtmlInit();
+            f = new tc.StrTerField();
+            f.TotalLines = TotalLines;
+            f.TotalFonts = TotalFonts;
+            f.CurLine = line;
+            f.CurCol = CurCol;
+            f.modified = HtmlModified;
+            f.HilightType = HilightType;
+            f.HilightBegRow = HilightBegRow;
+            f.HilightBegCol = HilightBegCol;
+            f.HilightEndRow = HilightEndRow;
+            f.HilightEndCol = HilightEndCol;
+            f.MouseX = MouseX;
+            f.MouseY = MouseY;
+            f.ShowParaMark = ShowParaMark;
+            f.ShowHiddenText = (TerFlags & 0x10) != 0;
+            f.TerWinRect = new Rectangle(0, 0, Width > 0 ? Width : 576, Height > 0 ? Height : 400);
+            f.font = new int[1];
+            if (ValidLine(line))
+            {
+                tc.ClsLinePtr ln = text[line];
+                f.LineLen = ln.len;
+                f.pfmt = ln.pfmt;
+                f.ParaCellId = ln.cid;
+                f.font = new int[ln.len + 1];
+                for (int i = 0; i < ln.len; i++) f.font[i] = ln.fmt[i];
+                if (ln.len > 0) f.font[ln.len] = ln.fmt[ln.len - 1];
+                if (ValidPara(ln.pfmt))
+                {
+                    f.ParaSpaceBefore = PfmtId[ln.pfmt].SpaceBefore;
+                    f.ParaSpaceAfter = PfmtId[ln.pfmt].SpaceAfter;
+                    f.ParaSpaceBetween = PfmtId[ln.pfmt].SpaceBetween;
+                }
+            }
+        }
+
+        internal void SetTerFields(tc.StrTerField f)
+        {
+            HtmlInit();
+            if (f.CurLine >= 0 && f.CurLine < TotalLines) CurLine = f.CurLine;
+            CurCol = f.CurCol;
+            HilightType = f.HilightType;
+            HilightBegRow = f.HilightBegRow;
+            HilightBegCol = f.HilightBegCol;
+            HilightEndRow = f.HilightEndRow;
+            HilightEndCol = f.HilightEndCol;
+            ShowParaMark = f.ShowParaMark;
+            HtmlModified = f.modified;
+        }
+
+        /// <summary>Line information: paragraph id, cell id, first font, length, page, column, line flags, row.</summary>
+        internal bool TerGetLineInfo(int line, out int pfmt, out int cid, out int font, out int len, out int page, out int col, out int flags, out int row)
+        {
+            pfmt = cid = font = len = page = col = flags = row = 0;
+            if (!ValidLine(line)) return false;
+            tc.ClsLinePtr ln = text[line];
+            pfmt = ln.pfmt;
+            cid = ln.cid;
+            font = ln.len > 0 ? ln.fmt[0] : 0;
+            len = ln.len;
+            page = PageOfLine(line);
+            col = 0;
+            row = cid > 0 && ValidCell(cid) ? cell[cid].row : 0;
+            flags = ValidPara(pfmt) ? PfmtId[pfmt].AuxId : 0;
+            if (ln.len > 0 && (ln.txt[ln.len - 1] == HTML_PARA_CHAR || ln.txt[ln.len - 1] == HTML_CELL_CHAR))
+                flags |= 256;
+            return true;
+        }
+
+        internal bool TerLineSelected(int line)
+        {
+            if (!ValidLine(line) || HilightType == 0) return false;
+            int b = Math.Min(HilightBegRow, HilightEndRow), e = Math.Max(HilightBegRow, HilightEndRow);
+            return line >= b && line <= e;
+        }
+
+        internal bool DeselectTerText(bool repaint)
+        {
+            HilightType = 0;
+            HilightBegRow = HilightEndRow = HilightBegCol = HilightEndCol = 0;
+            return true;
+        }
+
+        internal bool SetTerCursorPos(int line, int col, bool repaint)
+        {
+            if (!ValidLine(line)) return false;
+            CurLine = line;
+            CurCol = Math.Max(0, Math.Min(col, text[line].len));
+            return true;
+        }
+
+        internal void TerPosLineAtTop(int line, bool repaint)
+        {
+            if (ValidLine(line)) BeginLine = CurLine = line;
+        }
+
+        /// <summary>Brings a selection within one line to whole lines (the block the commands work on).</summary>
+        internal void TerNormalizeBlock()
+        {
+            if (HilightType == 0) return;
+            if (HilightBegRow > HilightEndRow || HilightBegRow == HilightEndRow && HilightBegCol > HilightEndCol)
+            {
+                int r = HilightBegRow, c = HilightBegCol;
+                HilightBegRow = HilightEndRow; HilightBegCol = HilightEndCol;
+                HilightEndRow = r; HilightEndCol = c;
+            }
+        }
+
+        internal bool TerSetModify(bool modified)
+        {
+            HtmlModified = modified;
+            return true;
+        }
+
+        internal bool TerGetReadOnly() { return HtmlReadOnly; }
+
+        internal bool TerSetReadOnly(bool ReadOnly)
+        {
+            bool old = HtmlReadOnly;
+            HtmlReadOnly = ReadOnly;
+            return old;
+        }
+
+        //================================ fonts ==================================
+        /// <summary>
+        /// A font: FontId -1 makes a new one (shared: an equal existing one is reused), otherwise
+        /// font FontId is changed. Sizes are in points.
+        /// </summary>
+        internal int TerCreateFont3(int FontId, bool shared, string typeface, int PointSize, int style, Color TextColor, Color TextBkColor,
+            int FieldId, int AuxId, int a9, int offset, int expand, int CharSet)
+        {
+            HtmlInit();
+            tc.StrFont f = new tc.StrFont();
+            f.TypeFace = string.IsNullOrEmpty(typeface) ? TerFont[0].TypeFace : typeface;
+            f.TwipsSize = (PointSize > 0 ? PointSize : TerFont[0].TwipsSize / 20) * 20;
+            f.style = style;
+            f.TextColor = TextColor;
+            f.TextBkColor = TextBkColor;
+            f.FieldId = FieldId;
+            f.FieldCode = "";
+            f.AuxId = AuxId != 0 ? AuxId : HtmlNextFontAux1Id;
+            HtmlNextFontAux1Id = 0;
+            f.offset = offset;
+            f.expand = expand;
+            f.PictType = CharSet;
+            if (FontId >= 0)
+            {
+                if (FontId >= TerFont.Length) Array.Resize(ref TerFont, FontId + 20);
+                f.InUse = true;
+                TerFont[FontId] = f;
+                if (FontId >= TotalFonts) TotalFonts = FontId + 1;
+                return FontId;
+            }
+            return shared ? FindOrAddFont(f) : AddFont(f);
+        }
+
+        /// <summary>Font name, size in points and style of a font.</summary>
+        internal bool GetFontInfo(int font, out string typeface, out int PointSize, out int style)
+        {
+            typeface = ""; PointSize = 0; style = 0;
+            if (!ValidFont(font)) return false;
+            typeface = TerFont[font].TypeFace;
+            PointSize = TerFont[font].TwipsSize / 20;
+            style = TerFont[font].style;
+            return true;
+        }
+
+        internal bool TerGetTextColor(int font, out Color TextColor, out Color TextBkColor)
+        {
+            TextColor = Color.Black; TextBkColor = Color.White;
+            if (!ValidFont(font)) return false;
+            TextColor = TerFont[font].TextColor;
+            TextBkColor = TerFont[font].TextBkColor;
+            return true;
+        }
+
+        /// <summary>The font like font but carrying a field (14 a hyperlink, 20 a picture link) and its code.</summary>
+        internal int TerGetFieldFont(int font, int FieldId, string FieldCode)
+        {
+            if (!ValidFont(font)) return font;
+            tc.StrFont f = TerFont[font];
+            f.FieldId = FieldId;
+            f.FieldCode = FieldCode ?? "";
+            if (f.ObjectType != 0) { TerFont[font] = f; return font; }
+            return FindOrAddFont(f);
+        }
+
+        internal int TerGetFlowFont(int font, int flow)
+        {
+            if (!ValidFont(font)) return font;
+            tc.StrFont f = TerFont[font];
+            f.rtlch = flow != 0;
+            return f.ObjectType != 0 ? font : FindOrAddFont(f);
+        }
+
+        internal int TerGetFontFieldId(int font) { return ValidFont(font) ? TerFont[font].FieldId : 0; }
+
+        internal void TerGetFontFieldCode(int font, out string code) { code = ValidFont(font) ? (TerFont[font].FieldCode ?? "") : ""; }
+
+        internal void TerSetFontField(int font, int FieldId, string code)
+        {
+            if (!ValidFont(font)) return;
+            TerFont[font].FieldId = FieldId;
+            TerFont[font].FieldCode = code ?? "";
+            SetModified();
+        }
+
+        internal int TerGetFontAux1Id(int font) { return ValidFont(font) ? TerFont[font].AuxId : 0; }
+
+        internal void TerSetNextFontAux1Id(int id) { HtmlNextFontAux1Id = id; }
+
+        /// <summary>Font parameters: 1 point size, 2 style, 3 field id, 4 aux id, 5 object type.</summary>
+        internal int TerGetFontParam(int font, int type)
+        {
+            if (!ValidFont(font)) return -1;
+            switch (type)
+            {
+                case 1: return TerFont[font].TwipsSize / 20;
+                case 2: return TerFont[font].style;
+                case 3: return TerFont[font].FieldId;
+                case 4: return TerFont[font].AuxId;
+                case 5: return TerFont[font].ObjectType;
+                default: return -1;
+            }
+        }
+
+        internal bool TerIsAvailableFont(string typeface)
+        {
+            if (string.IsNullOrEmpty(typeface)) return false;
+            foreach (FontFamily ff in FontFamily.Families)
+                if (string.Compare(ff.Name, typeface, true) == 0) return true;
+            return false;
+        }
+
+        internal void SetTerDefaultFont(string typeface, int PointSize, int style, Color TextColor, bool repaint)
+        {
+            HtmlInit();
+            TerFont[0].TypeFace = typeface;
+            TerFont[0].TwipsSize = PointSize * 20;
+            TerFont[0].style = style;
+            TerFont[0].TextColor = TextColor;
+        }
+
+        internal void TerSetDefTextColor(Color color, bool repaint)
+        {
+            HtmlInit();
+            HtmlDefTextColor = color;
+            for (int i = 0; i < TotalFonts; i++)
+                if (TerFont[i].InUse && TerFont[i].ObjectType == 0 && TerFont[i].TextColor.ToArgb() == Color.Black.ToArgb())
+                    TerFont[i].TextColor = color;
+        }
+
+        /// <summary>The font of the current position (or of the start of the selection).</summary>
+        internal int TerGetEffectiveFont()
+        {
+            HtmlInit();
+            int line = HilightType != 0 ? HilightBegRow : CurLine, col = HilightType != 0 ? HilightBegCol : CurCol;
+            return TerGetCurFont(line, col);
+        }
+
+        internal int TerGetCurFont(int line, int col)
+        {
+            if (!ValidLine(line)) return 0;
+            tc.ClsLinePtr ln = text[line];
+            if (ln.len == 0) return 0;
+            return ln.fmt[Math.Max(0, Math.Min(col, ln.len - 1))];
+        }
+
+        internal void TerSetEffectiveFont(int font) { TerSetFontId(font); }
+
+        /// <summary>Sets the font of the selected text (or of the current character).</summary>
+        internal bool TerSetFontId(int font)
+        {
+            if (!ValidFont(font)) return false;
+            ApplyToSelection(delegate (int old) { return font; });
+            return true;
+        }
+
+        /// <summary>Turns the style bits on (set) or off in the selected text.</summary>
+        internal void SetTerCharStyle(int style, bool set, bool repaint)
+        {
+            ApplyToSelection(delegate (int old)
+            {
+                tc.StrFont f = TerFont[old];
+                int s = f.style;
+                f.style = set ? (s | style) : (s & ~style);
+                return f.ObjectType != 0 ? old : FindOrAddFont(f);
+            });
+        }
+
+        internal void TerSetFontStyle(int style, int mask, bool repaint)
+        {
+            ApplyToSelection(delegate (int old)
+            {
+                tc.StrFont f = TerFont[old];
+                f.style = ((int)f.style & ~mask) | (style & mask);
+                return f.ObjectType != 0 ? old : FindOrAddFont(f);
+            });
+        }
+
+        private void ApplyToSelection(Func<int, int> change)
+        {
+            HtmlInit();
+            int br, bc, er, ec;
+            if (HilightType != 0)
+            {
+                br = HilightBegRow; bc = HilightBegCol; er = HilightEndRow; ec = HilightEndCol;
+                if (br > er || br == er && bc > ec) { int t = br; br = er; er = t; t = bc; bc = ec; ec = t; }
+            }
+            else
+            {
+                br = er = CurLine; bc = CurCol; ec = CurCol + 1;
+            }
+            for (int l = Math.Max(0, br); l <= er && l < TotalLines; l++)
+            {
+                tc.ClsLinePtr ln = text[l];
+                int from = l == br ? bc : 0, to = l == er ? ec : ln.len;
+                for (int c = Math.Max(0, from); c < to && c < ln.len; c++)
+                    ln.fmt[c] = (ushort)change(ln.fmt[c]);
+            }
+            SetModified();
+        }
+
+        //================================ paragraphs =============================
+        internal int TerCreateParaId(int ParaId, bool shared, int LeftIndent, int RightIndent, int FirstIndent, int TabId, int BltId,
+            int AuxId, int shading, int pflags, int SpaceBefore, int SpaceAfter, int SpaceBetween, int flags)
+        {
+            return TerCreateParaIdEx(ParaId, shared, LeftIndent, RightIndent, FirstIndent, TabId, BltId, AuxId, shading, pflags,
+                SpaceBefore, SpaceAfter, SpaceBetween, flags, 0, Color.White);
+        }
+
+        /// <summary>
+        /// A paragraph id: ParaId -1 makes a new one (shared: an equal existing one is reused),
+        /// otherwise ParaId is changed. Indents and spacing in twips; ListBulletId, when set, is the bullet.
+        /// </summary>
+        internal int TerCreateParaIdEx(int ParaId, bool shared, int LeftIndent, int RightIndent, int FirstIndent, int TabId, int BltId,
+            int AuxId, int shading, int pflags, int SpaceBefore, int SpaceAfter, int SpaceBetween, int flags, int ListBulletId, Color BkColor)
+        {
+            HtmlInit();
+            tc.StrPfmt p = new tc.StrPfmt();
+            p.LeftIndent = p.LeftIndentTwips = LeftIndent;
+            p.RightIndent = p.RightIndentTwips = RightIndent;
+            p.FirstIndent = p.FirstIndentTwips = FirstIndent;
+            p.TabId = TabId;
+            p.BltId = ListBulletId > 0 ? ListBulletId : BltId;
+            p.AuxId = AuxId;
+            p.shading = shading;
+            p.pflags = pflags;
+            p.SpaceBefore = SpaceBefore;
+            p.SpaceAfter = SpaceAfter;
+            p.SpaceBetween = SpaceBetween;
+            p.flags = flags;
+            p.BkColor = BkColor;
+            p.BorderColor = Color.Black;
+            p.Aux1Id = HtmlNextParaAux1Id;
+            HtmlNextParaAux1Id = 0;
+            if (ParaId >= 0 && ValidPara(ParaId))
+            {
+                PfmtId[ParaId] = p;
+                return ParaId;
+            }
+            return shared ? FindOrAddPara(p) : AddPara(p);
+        }
+
+        private int ChangePara(int ParaId, Func<tc.StrPfmt, tc.StrPfmt> change)
+        {
+            if (!ValidPara(ParaId)) return ParaId;
+            return FindOrAddPara(change(PfmtId[ParaId]));
+        }
+
+        internal int TerSetParaIdWidthHeight(int ParaId, int width, int height)
+        {
+            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.FmtOrigPara = width; p.LineSpacing = height; return p; });
+        }
+
+        internal int TerSetParaIdTextFlow(int ParaId, int flow)
+        {
+            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.flow = flow; return p; });
+        }
+
+        internal int TerSetParaIdBorderColor(int ParaId, Color color, int space)
+        {
+            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.BorderColor = color; p.BorderSpace = space; return p; });
+        }
+
+        internal int TerSetParaIdDiv(int ParaId, int DivId)
+        {
+            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.OutlineLevel = DivId; return p; });
+        }
+
+        /// <summary>A new div (block) id; its box (indents, border, colour) is kept on the paragraphs that name it.</summary>
+        internal int TerNewDivId2(int ParentDiv, int LeftIndent, int RightIndent, int border, Color BkColor, int flags)
+        {
+            return ++HtmlDivCount;
+        }
+
+        internal void TerSetNextParaAux1Id(int id) { HtmlNextParaAux1Id = id; }
+
+        /// <summary>
+        /// Paragraph information of a line: left, right and first indent, tab id, bullet id, aux
+        /// id, shading, pflags, space before/after/between, flags.
+        /// </summary>
+        internal bool TerGetParaInfo(int line, out int LeftIndent, out int RightIndent, out int FirstIndent, out int TabId, out int BltId,
+            out int AuxId, out int shading, out int pflags, out int SpaceBefore, out int SpaceAfter, out int SpaceBetween, out int flags)
+        {
+            LeftIndent = RightIndent = FirstIndent = TabId = BltId = AuxId = shading = pflags = SpaceBefore = SpaceAfter = SpaceBetween = flags = 0;
+            if (!ValidLine(line)) return false;
+            tc.StrPfmt p = PfmtId[text[line].pfmt];
+            LeftIndent = p.LeftIndent; RightIndent = p.RightIndent; FirstIndent = p.FirstIndent;
+            TabId = p.TabId; BltId = p.BltId; AuxId = p.AuxId; shading = p.shading; pflags = p.pflags;
+            SpaceBefore = p.SpaceBefore; SpaceAfter = p.SpaceAfter; SpaceBetween = p.SpaceBetween; flags = p.flags;
+            return true;
+        }
+
+        /// <summary>Sets the paragraph id of the lines from FirstLine to LastLine (-1: the current line).</summary>
+        internal void TerSetParaId(int ParaId, int FirstLine, int LastLine)
+        {
+            if (!ValidPara(ParaId)) return;
+            if (FirstLine < 0) FirstLine = LastLine = CurLine;
+            for (int l = FirstLine; l <= LastLine && l < TotalLines; l++)
+                text[l].pfmt = ParaId;
+            SetModified();
+        }
+
+        internal void TerSetParaAuxId(int AuxId, int FirstLine, int LastLine)
+        {
+            if (FirstLine < 0) FirstLine = LastLine = CurLine;
+            for (int l = FirstLine; l <= LastLine && ValidLine(l); l++)
+            {
+                int a = AuxId;
+                text[l].pfmt = ChangePara(text[l].pfmt, delegate (tc.StrPfmt p) { p.AuxId = a; return p; });
+            }
+            SetModified();
+        }
+
+        internal void TerSetParaSpacing(int SpaceBefore, int SpaceAfter, int SpaceBetween, bool repaint)
+        {
+            ChangeCurParas(delegate (tc.StrPfmt p) { p.SpaceBefore = SpaceBefore; p.SpaceAfter = SpaceAfter; p.SpaceBetween = SpaceBetween; return p; });
+        }
+
+        /// <summary>Sets (or clears) paragraph flag bits (alignment TFPA_*) in the current paragraphs.</summary>
+        internal void SetTerParaFmt(int flags, bool set, bool repaint)
+        {
+            ChangeCurParas(delegate (tc.StrPfmt p)
+            {
+                int f = p.flags;
+                if ((flags & tc.TFPA_ALIGN_MASK) != 0 && set) f &= ~tc.TFPA_ALIGN_MASK;
+                p.flags = set ? (f | flags) : (f & ~flags);
+                return p;
+            });
+        }
+
+        private void ChangeCurParas(Func<tc.StrPfmt, tc.StrPfmt> change)
+        {
+            HtmlInit();
+            int b = HilightType != 0 ? Math.Min(HilightBegRow, HilightEndRow) : CurLine;
+            int e = HilightType != 0 ? Math.Max(HilightBegRow, HilightEndRow) : CurLine;
+            for (int l = Math.Max(0, b); l <= e && l < TotalLines; l++)
+                text[l].pfmt = ChangePara(text[l].pfmt, change);
+            SetModified();
+        }
+
+        internal void TerSetDefTabWidth(int width, bool repaint) { DefTabWidth = width; }
+
+        //================================ lists and bullets ======================
+        /// <summary>Creates (or, with create false, changes) a list named name; returns its id.</summary>
+        internal int TerEditList(bool create, int ListId, bool del, string name, bool SingleLevel, int flags)
+        {
+            HtmlInit();
+            if (!create)
+            {
+                if (ListId <= 0 || ListId >= TotalLists) return -1;
+                if (del) { list[ListId].InUse = false; return ListId; }
+                list[ListId].name = name;
+                list[ListId].flags = flags;
+                return ListId;
+            }
+            if (TotalLists >= list.Length) Array.Resize(ref list, list.Length * 2);
+            tc.StrList l = new tc.StrList().init();
+            l.id = TotalLists;
+            l.InUse = true;
+            l.name = name ?? "";
+            l.flags = flags;
+            l.LevelCount = SingleLevel ? 1 : 9;
+            for (int i = 0; i < l.level.Length; i++) l.level[i] = new tc.StrListLevel().init();
+            list[TotalLists] = l;
+            return TotalLists++;
+        }
+
+        internal int TerGetListId(string name)
+        {
+            HtmlInit();
+            for (int i = 1; i < TotalLists; i++)
+                if (list[i].InUse && string.Compare(list[i].name, name, true) == 0) return i;
+            return -1;
+        }
+
+        internal void TerGetListInfo(int ListId, out string name, out int flags, out int LevelCount)
+        {
+            HtmlInit();
+            name = ""; flags = LevelCount = 0;
+            if (ListId <= 0 || ListId >= TotalLists) return;
+            name = list[ListId].name; flags = list[ListId].flags; LevelCount = list[ListId].LevelCount;
+        }
+
+        /// <summary>Creates (or changes) a list override of list ListId; returns its id.</summary>
+        internal int TerEditListOr(bool create, int ListOrId, bool del, int ListId, bool a4, int LevelCount)
+        {
+            HtmlInit();
+            if (!create)
+            {
+                if (ListOrId <= 0 || ListOrId >= TotalListOr) return -1;
+                if (del) ListOr[ListOrId].InUse = false;
+                else ListOr[ListOrId].ListIdx = ListId;
+                return ListOrId;
+            }
+            if (TotalListOr >= ListOr.Length) Array.Resize(ref ListOr, ListOr.Length * 2);
+            tc.StrListOr o = new tc.StrListOr().init();
+            o.InUse = true;
+            o.ListIdx = ListId;
+            o.LevelCount = LevelCount;
+            ListOr[TotalListOr] = o;
+            return TotalListOr++;
+        }
+
+        internal void TerGetListOrInfo(int ListOrId, out int ListId, out int LevelCount, out int flags)
+        {
+            HtmlInit();
+            ListId = LevelCount = flags = 0;
+            if (ListOrId <= 0 || ListOrId >= TotalListOr) return;
+            ListId = ListOr[ListOrId].ListIdx; LevelCount = ListOr[ListOrId].LevelCount;
+        }
+
+        /// <summary>Sets a level of a list (IsList) or list override: number type, start, text (~n~ the number), font, flags.</summary>
+        internal void TerEditListLevel(bool IsList, int id, int level, int start, int NumType, int CharAft, string LevelText, int font, int flags)
+        {
+            HtmlInit();
+            tc.StrListLevel[] levels = IsList ? (id > 0 && id < TotalLists ? list[id].level : null) : (id > 0 && id < TotalListOr ? ListOr[id].level : null);
+            if (levels == null || level < 0 || level >= levels.Length) return;
+            levels[level].start = start;
+            levels[level].NumType = NumType;
+            levels[level].CharAft = CharAft;
+            levels[level].text = (LevelText ?? "").ToCharArray();
+            levels[level].FontId = font;
+            levels[level].flags = flags;
+        }
+
+        internal bool TerGetListLevelInfo(bool IsList, int id, int level, out int start, out int NumType, out int CharAft, out string LevelText, out int font, out int flags)
+        {
+            HtmlInit();
+            start = NumType = CharAft = font = flags = 0;
+            LevelText = "";
+            tc.StrListLevel[] levels = IsList ? (id > 0 && id < TotalLists ? list[id].level : null) : (id > 0 && id < TotalListOr ? ListOr[id].level : null);
+            if (levels == null || level < 0 || level >= levels.Length) return false;
+            start = levels[level].start; NumType = levels[level].NumType; CharAft = levels[level].CharAft;
+            LevelText = levels[level].text == null ? "" : new string(levels[level].text).TrimEnd('\0');
+            font = levels[level].FontId; flags = levels[level].flags;
+            return true;
+        }
+
+        private int AddBullet(tc.StrBlt b)
+        {
+            HtmlInit();
+            for (int i = 1; i < TotalBlts; i++)
+                if (TerBlt[i].ls == b.ls && TerBlt[i].lvl == b.lvl && TerBlt[i].IsBullet == b.IsBullet && TerBlt[i].BulletChar == b.BulletChar
+                    && TerBlt[i].NumberType == b.NumberType && TerBlt[i].flags == b.flags)
+                    return i;
+            if (TotalBlts >= TerBlt.Length) Array.Resize(ref TerBlt, TerBlt.Length * 2);
+            TerBlt[TotalBlts] = b;
+            return TotalBlts++;
+        }
+
+        /// <summary>A plain bullet id (character BulletChar at level).</summary>
+        internal int TerCreateListBulletId(int BulletChar, int level)
+        {
+            tc.StrBlt b = new tc.StrBlt().init();
+            b.IsBullet = true;
+            b.BulletChar = BulletChar;
+            b.level = b.lvl = level;
+            return AddBullet(b);
+        }
+
+        /// <summary>A bullet id for a list override at level; align -1 keeps the list's text alignment.</summary>
+        internal int TerCreateListBulletId2(object ListOrId, object level, int align)
+        {
+            tc.StrBlt b = new tc.StrBlt().init();
+            b.ls = Convert.ToInt32(ListOrId);
+            b.level = b.lvl = Convert.ToInt32(level);
+            b.flags = align;
+            return AddBullet(b);
+        }
+
+        internal void TerGetBulletInfo(int line, int a1, out bool IsBullet, out int level, out int ListLevel, out int ListOrId, out int flags)
+        {
+            int ListId;
+            TerGetBulletInfo2(line, a1, out IsBullet, out level, out ListLevel, out ListId, out ListOrId, out flags);
+        }
+
+        /// <summary>The bullet of a paragraph id (line 0) or of a line: bullet or numbered, level, list and override. 0 when it has none.</summary>
+        internal int TerGetBulletInfo2(int IsLine, int id, out bool IsBullet, out int level, out int ListLevel, out int ListId, out int ListOrId, out int flags)
+        {
+            HtmlInit();
+            IsBullet = false; level = ListLevel = ListId = ListOrId = flags = 0;
+            int pfmt = IsLine != 0 ? (ValidLine(id) ? text[id].pfmt : -1) : id;
+            if (!ValidPara(pfmt)) return 0;
+            int blt = PfmtId[pfmt].BltId;
+            if (blt <= 0 || blt >= TotalBlts) return 0;
+            IsBullet = TerBlt[blt].IsBullet;
+            level = TerBlt[blt].level;
+            ListLevel = TerBlt[blt].lvl;
+            ListOrId = TerBlt[blt].ls;
+            if (ListOrId > 0 && ListOrId < TotalListOr) ListId = ListOr[ListOrId].ListIdx;
+            flags = TerBlt[blt].flags;
+            return blt;
+        }
+
+        //================================ tables =================================
+        /// <summary>
+        /// A new cell after PrevCell; NewRow starts a new row (aligned RowAlign, indented RowIndent,
+        /// at least RowHeight high). Widths and borders in twips.
+        /// </summary>
+        internal int TerCreateCellId(bool NewRow, int PrevCell, int RowAlign, object RowIndent, int RowHeight, int width, int a6,
+            int LeftBorder, int RightBorder, int TopBorder, int BotBorder, int RowSpan, int ColSpan, int flags)
+        {
+            HtmlInit();
+            int row;
+            if (NewRow || !ValidCell(PrevCell))
+            {
+                if (TotalTableRows >= TableRow.Length) Array.Resize(ref TableRow, TableRow.Length * 2);
+                tc.StrTableRow r = new tc.StrTableRow().init();
+                r.InUse = true;
+                r.id = TotalTableRows;
+                r.flags = RowAlign;
+                r.indent = Convert.ToInt32(RowIndent);
+                r.MinHeight = RowHeight;
+                if (ValidCell(PrevCell))
+                {
+                    r.PrevRow = cell[PrevCell].row;
+                    TableRow[r.PrevRow].NextRow = TotalTableRows;
+                }
+                TableRow[TotalTableRows] = r;
+                row = TotalTableRows++;
+                PrevCell = 0;
+            }
+            else
+                row = cell[PrevCell].row;
+
+            if (TotalCells >= cell.Length) Array.Resize(ref cell, cell.Length * 2);
+            tc.StrCell c = new tc.StrCell();
+            c.InUse = true;
+            c.row = row;
+            c.width = width;
+            c.FixWidth = width;
+            c.BorderWidth = new int[] { LeftBorder, RightBorder, TopBorder, BotBorder };
+            c.BorderColor = new Color[] { Color.Black, Color.Black, Color.Black, Color.Black };
+            c.RowSpan = RowSpan;
+            c.ColSpan = ColSpan;
+            c.flags = flags;
+            c.BackColor = Color.White;
+            c.PrevCell = PrevCell;
+            int id = TotalCells++;
+            cell[id] = c;
+            if (PrevCell > 0) cell[PrevCell].NextCell = id;
+            else TableRow[row].FirstCell = id;
+            TableRow[row].LastCell = id;
+            return id;
+        }
+
+        private void ChangeCell(int c, Action<int> change)
+        {
+            if (ValidCell(c)) { change(c); SetModified(); }
+        }
+
+        internal void TerSetCellInfo(int c, Color BackColor, int margin) { ChangeCell(c, delegate (int i) { cell[i].BackColor = BackColor; cell[i].margin = margin; }); }
+
+        internal void TerSetCellInfo2(int c, Color BackColor, int margin, int ParentCell)
+        {
+            ChangeCell(c, delegate (int i)
+            {
+                cell[i].BackColor = BackColor; cell[i].margin = margin; cell[i].ParentCell = ParentCell;
+                cell[i].level = ValidCell(ParentCell) ? cell[ParentCell].level + 1 : 0;
+            });
+        }
+
+        internal void TerCellColor(int c, Color BackColor, bool repaint) { ChangeCell(c, delegate (int i) { cell[i].BackColor = BackColor; }); }
+
+        internal void TerSetCellBorderColor(int c, Color top, Color bot, Color left, Color right)
+        {
+            ChangeCell(c, delegate (int i) { cell[i].BorderColor = new Color[] { left, right, top, bot }; });
+        }
+
+        /// <summary>Cell parameters: 1 text angle, 2 shading, 3 width, 4 row span, 5 column span, other: flags.</summary>
+        internal void TerSetCellParam(int c, int type, int value, bool repaint)
+        {
+            ChangeCell(c, delegate (int i)
+            {
+                switch (type)
+                {
+                    case 1: cell[i].TextAngle = value; break;
+                    case 2: cell[i].shading = value; break;
+                    case 3: cell[i].width = value; break;
+                    case 4: cell[i].RowSpan = value; break;
+                    case 5: cell[i].ColSpan = value; break;
+                    default: cell[i].flags = (int)cell[i].flags | value; break;
+                }
+            });
+        }
+
+        internal void TerSetHtmlCellPadding(int c, int top, int bot) { ChangeCell(c, delegate (int i) { cell[i].TopPad = top; cell[i].BotPad = bot; }); }
+
+        internal void TerSetHtmlCellPaddingH(int c, int left, int right) { ChangeCell(c, delegate (int i) { cell[i].LeftPad = left; cell[i].RightPad = right; }); }
+
+        internal void TerSetHtmlCellHeight(int c, object height)
+        {
+            ChangeCell(c, delegate (int i) { int r = cell[i].row; TableRow[r].MinHeight = Math.Max(TableRow[r].MinHeight, Convert.ToInt32(height)); });
+        }
+
+        internal void TerSetHtmlTblCellSpacing(int c, int spacing) { ChangeCell(c, delegate (int i) { TableRow[cell[i].row].CellMargin = spacing; }); }
+
+        internal bool TerSetHtmlTblWidth(int c, int width)
+        {
+            if (!ValidCell(c)) return false;
+            TableRow[cell[c].row].PrefWidth = width;
+            return true;
+        }
+
+        internal void TerHtmlCellWidthFlag(int c, int flag, bool set)
+        {
+            ChangeCell(c, delegate (int i) { cell[i].ClPadFlags = set ? (cell[i].ClPadFlags | flag) : (cell[i].ClPadFlags & ~flag); });
+        }
+
+        /// <summary>Row flags of the row of cell c (or of the rows of the table when all).</summary>
+        internal void TerSetRowFlags(int c, int flags, int a2, bool set)
+        {
+            ChangeCell(c, delegate (int i) { int r = cell[i].row; TableRow[r].flags = set ? (TableRow[r].flags | flags) : (TableRow[r].flags & ~flags); });
+        }
+
+        internal void TerSetRowKeep(int c, bool keep, bool repaint)
+        {
+            ChangeCell(c, delegate (int i) { int r = cell[i].row; TableRow[r].flow = keep ? 1 : 0; });
+        }
+
+        internal void TerSetSpannedCellProp(int c, bool set)
+        {
+            ChangeCell(c, delegate (int i) { cell[i].ClPadFlags = set ? (cell[i].ClPadFlags | 0x100) : (cell[i].ClPadFlags & ~0x100); });
+        }
+
+        internal void TerTableOutlineBorder(int c, int width, Color color, bool repaint)
+        {
+            TerTableOutlineBorder2(c, width, color, width, color, width, color, width, color, repaint);
+        }
+
+        /// <summary>Outline borders of the table of cell c: the outer edges of its rows' first, last, top and bottom cells.</summary>
+        internal void TerTableOutlineBorder2(int c, int top, Color TopColor, int bot, Color BotColor, int left, Color LeftColor, int right, Color RightColor, bool repaint)
+        {
+            if (!ValidCell(c)) return;
+            int r = cell[c].row;
+            while (TableRow[r].PrevRow > 0) r = TableRow[r].PrevRow;
+            int first = r;
+            for (; r > 0; r = TableRow[r].NextRow)
+            {
+                TableRow[r].BorderWidth[0] = left; TableRow[r].BorderWidth[1] = right;
+                TableRow[r].BorderColor[0] = LeftColor; TableRow[r].BorderColor[1] = RightColor;
+                if (r == first) { TableRow[r].BorderWidth[2] = top; TableRow[r].BorderColor[2] = TopColor; }
+                if (TableRow[r].NextRow == 0) { TableRow[r].BorderWidth[3] = bot; TableRow[r].BorderColor[3] = BotColor; }
+            }
+            SetModified();
+        }
+
+        /// <summary>Gives cells that span rows or columns the widths of what they cover and closes rows left short.</summary>
+        internal void TerAdjustHtmlTable()
+        {
+            HtmlInit();
+            for (int r = 1; r < TotalTableRows; r++)
+            {
+                if (!TableRow[r].InUse) continue;
+                int w = 0;
+                for (int c = TableRow[r].FirstCell; c > 0; c = cell[c].NextCell) w += cell[c].width;
+                if (TableRow[r].PrefWidth <= 0) TableRow[r].PrefWidth = w;
+            }
+        }
+
+        /// <summary>Makes the table of cell c2 as wide as that of cell c1.</summary>
+        internal void TerEquateHtmlTable(int c1, int c2)
+        {
+            if (ValidCell(c1) && ValidCell(c2))
+                TableRow[cell[c2].row].PrefWidth = TableRow[cell[c1].row].PrefWidth;
+        }
+
+        /// <summary>Appends a table of rows x cols empty cells.</summary>
+        internal void TerCreateTable(int rows, int cols, bool repaint)
+        {
+            int width = (HtmlPageW - HtmlMargL - HtmlMargR) / Math.Max(1, cols);
+            int prev = 0;
+            for (int r = 0; r < rows; r++)
+                for (int c = 0; c < cols; c++)
+                {
+                    prev = TerCreateCellId(c == 0, prev, 0, 0, 0, width, 0, 0, 0, 0, 0, 1, 1, 0);
+                    TerAppendTextEx2(new string(HTML_CELL_CHAR, 1), 0, 0, prev, 0, 0, null, false);
+                }
+            TerAppendTextEx2(new string(HTML_ROW_CHAR, 1), 0, 0, 0, 0, 0, null, repaint);
+        }
+
+        private int CurCellId() { HtmlInit(); return ValidLine(CurLine) ? text[CurLine].cid : 0; }
+
+        /// <summary>Inserts a row after the current one (or before it), with as many cells.</summary>
+        internal void TerInsertTableRow(bool after, bool repaint)
+        {
+            int c = CurCellId();
+            if (!ValidCell(c)) return;
+            int row = cell[c].row, prev = 0, last = -1;
+            List<tc.ClsLinePtr> lines = new List<tc.ClsLinePtr>();
+            for (int cc = TableRow[row].FirstCell; cc > 0; cc = cell[cc].NextCell)
+            {
+                prev = TerCreateCellId(prev == 0, prev, TableRow[row].flags, TableRow[row].indent, 0, cell[cc].width, 0, 0, 0, 0, 0, 1, 1, cell[cc].flags);
+                tc.ClsLinePtr ln = NewHtmlLine(0, prev);
+                AppendChar(ln, HTML_CELL_CHAR, 0);
+                lines.Add(ln);
+            }
+            for (int l = 0; l < TotalLines; l++)
+                if (text[l].cid > 0 && ValidCell(text[l].cid) && cell[text[l].cid].row == row) { if (!after && last < 0) { last = l - 1; break; } last = l; }
+            InsertLines(last + 1, lines);
+        }
+
+        /// <summary>Inserts a column after (or before) the current cell in each row of its table.</summary>
+        internal void TerInsertTableCol(bool after, bool AllRows, bool repaint)
+        {
+            int c = CurCellId();
+            if (!ValidCell(c)) return;
+            int col = 0;
+            for (int cc = TableRow[cell[c].row].FirstCell; cc > 0 && cc != c; cc = cell[cc].NextCell) col++;
+            if (after) col++;
+            int r = cell[c].row;
+            while (TableRow[r].PrevRow > 0) r = TableRow[r].PrevRow;
+            for (; r > 0; r = TableRow[r].NextRow)
+            {
+                int prev = 0, cc = TableRow[r].FirstCell;
+                for (int k = 0; k < col && cc > 0; k++) { prev = cc; cc = cell[cc].NextCell; }
+                int id = TerCreateCellId(false, prev > 0 ? prev : TableRow[r].FirstCell, 0, 0, 0, cell[c].width, 0, 0, 0, 0, 0, 1, 1, 0);
+                // link the new cell between prev and cc
+                TableRow[r].LastCell = cell[TableRow[r].LastCell].NextCell == id ? TableRow[r].LastCell : TableRow[r].LastCell;
+                if (prev > 0) cell[prev].NextCell = id; else { cell[id].NextCell = TableRow[r].FirstCell; TableRow[r].FirstCell = id; }
+                cell[id].PrevCell = prev;
+                cell[id].NextCell = cc;
+                cell[id].row = r;
+                if (cc > 0) cell[cc].PrevCell = id; else TableRow[r].LastCell = id;
+                int at = 0;
+                for (int l = 0; l < TotalLines; l++)
+                    if (text[l].cid == (prev > 0 ? prev : 0) && prev > 0) at = l + 1;
+                    else if (prev == 0 && cc > 0 && text[l].cid == cc) { at = l; break; }
+                tc.ClsLinePtr ln = NewHtmlLine(0, id);
+                AppendChar(ln, HTML_CELL_CHAR, 0);
+                InsertLines(at, new List<tc.ClsLinePtr> { ln });
+            }
+        }
+
+        /// <summary>Deletes the current row (TCTL_DEL_ROW 1) or column (TCTL_DEL_COL 2) of the table.</summary>
+        internal void TerDeleteCells(int what, bool repaint)
+        {
+            int c = CurCellId();
+            if (!ValidCell(c)) return;
+            HashSet<int> gone = new HashSet<int>();
+            if (what == 1)
+                for (int cc = TableRow[cell[c].row].FirstCell; cc > 0; cc = cell[cc].NextCell) gone.Add(cc);
+            else
+            {
+                int col = 0;
+                for (int cc = TableRow[cell[c].row].FirstCell; cc > 0 && cc != c; cc = cell[cc].NextCell) col++;
+                int r = cell[c].row;
+                while (TableRow[r].PrevRow > 0) r = TableRow[r].PrevRow;
+                for (; r > 0; r = TableRow[r].NextRow)
+                {
+                    int cc = TableRow[r].FirstCell;
+                    for (int k = 0; k < col && cc > 0; k++) cc = cell[cc].NextCell;
+                    if (cc > 0) gone.Add(cc);
+                }
+            }
+            foreach (int g in gone)
+            {
+                cell[g].InUse = false;
+                int p = cell[g].PrevCell, n = cell[g].NextCell, r = cell[g].row;
+                if (p > 0) cell[p].NextCell = n; else TableRow[r].FirstCell = n;
+                if (n > 0) cell[n].PrevCell = p; else TableRow[r].LastCell = p;
+                if (TableRow[r].FirstCell == 0) TableRow[r].InUse = false;
+            }
+            List<tc.ClsLinePtr> keep = new List<tc.ClsLinePtr>();
+            for (int l = 0; l < TotalLines; l++)
+                if (!gone.Contains(text[l].cid)) keep.Add(text[l]);
+            if (keep.Count == 0) keep.Add(NewHtmlLine(0, 0));
+            text = keep.ToArray();
+            TotalLines = keep.Count;
+            Array.Resize(ref text, Math.Max(TotalLines, 50));
+            if (CurLine >= TotalLines) CurLine = TotalLines - 1;
+            SetModified();
+        }
+
+        private void InsertLines(int at, List<tc.ClsLinePtr> lines)
+        {
+            at = Math.Max(0, Math.Min(at, TotalLines));
+            List<tc.ClsLinePtr> all = new List<tc.ClsLinePtr>(text);
+            all.RemoveRange(TotalLines, all.Count - TotalLines);
+            all.InsertRange(at, lines);
+            TotalLines = all.Count;
+            text = all.ToArray();
+            Array.Resize(ref text, Math.Max(TotalLines, 50));
+            SetModified();
+        }
+
+        //================================ frames, rules, shapes ==================
+        /// <summary>A horizontal rule: a paragraph drawn as a line (width in twips or percent, thickness in points).</summary>
+        internal int TerCreateHtmlRule(int width, int thickness, int align, Color color, int flags)
+        {
+            tc.StrFont f = new tc.StrFont();
+            f.ObjectType = OBJ_PICT;
+            f.FrameType = align;
+            f.PictWidth = width;
+            f.PictHeight = Math.Max(1, thickness);
+            f.TextColor = color;
+            f.TextBkColor = Color.White;
+            f.TypeFace = "";
+            f.flags = flags | 0x1000;
+            f.FieldCode = "";
+            return AddFont(f);
+        }
+
+        /// <summary>A drawing object (a box or line) kept as an object font; returns its id.</summary>
+        internal int TerCreateShape(int type, int x, int y, int width, int height, int LineWidth, int LineStyle, Color color, int a8, int a9, bool a10, out int ParaFID, bool repaint)
+        {
+            tc.StrFont f = new tc.StrFont();
+            f.ObjectType = OBJ_PICT;
+            f.FrameType = type;
+            f.PictX = x;
+            f.offset = y;
+            f.PictWidth = width;
+            f.PictHeight = height;
+            f.TextColor = color;
+            f.TypeFace = "";
+            f.FieldCode = "";
+            f.flags = LineWidth;
+            ParaFID = AddFont(f);
+            f.ParaFID = ParaFID;
+            TerFont[ParaFID] = f;
+            return ParaFID;
+        }
+
+        /// <summary>Frame parameters of object or frame id: 1 x, 2 y, 3 width, 4 height, other: type.</summary>
+        internal void TerSetFrameParam(int id, int type, int value)
+        {
+            if (!ValidFont(id)) return;
+            switch (type)
+            {
+                case 1: TerFont[id].PictX = value; break;
+                case 2: TerFont[id].offset = value; break;
+                case 3: TerFont[id].PictWidth = value; break;
+                case 4: TerFont[id].PictHeight = value; break;
+                default: TerFont[id].FrameType = value; break;
+            }
+        }
+
+        //================================ pictures and controls ==================
+        private int AddPicture(Image img, int align)
+        {
+            tc.StrFont f = new tc.StrFont();
+            f.ObjectType = OBJ_PICT;
+            f.TypeFace = "";
+            f.FieldCode = "";
+            f.FrameType = align;
+            f.TextColor = Color.Black;
+            f.TextBkColor = Color.White;
+            f.PictWidth = f.OrigPictWidth = img.Width;
+            f.PictHeight = f.OrigPictHeight = img.Height;
+            f.ImageType = img.RawFormat.Guid;
+            int id = AddFont(f);
+            HtmlPict[id] = img;
+            return id;
+        }
+
+        /// <summary>Reads a picture file into a picture object; 0 when the file cannot be read. insert puts it at the end of the text.</summary>
+        internal int TerInsertPictureFile(string file, bool embed, int align, bool insert)
+        {
+            HtmlInit();
+            Image img;
+            try
+            {
+                using (FileStream fs = File.OpenRead(file))
+                    img = Image.FromStream(new MemoryStream(ReadAll(fs)));
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+            int id = AddPicture(img, align);
+            TerFont[id].LinkFile = embed ? "" : file;
+            if (insert) TerInsertObjectId(id, false);
+            return id;
+        }
+
+        private static byte[] ReadAll(Stream s)
+        {
+            MemoryStream ms = new MemoryStream();
+            s.CopyTo(ms);
+            return ms.ToArray();
+        }
+
+        internal int TerPictFromImage(Image img, int align, bool insert, object a3)
+        {
+            HtmlInit();
+            if (img == null) return 0;
+            int id = AddPicture(img, align);
+            if (insert) TerInsertObjectId(id, false);
+            return id;
+        }
+
+        /// <summary>An embedded control (form field) as an object; returns its id.</summary>
+        internal int TerInsertControl(System.Windows.Forms.Control ctl, string name, int type, int id, bool insert)
+        {
+            HtmlInit();
+            if (ctl == null) return 0;
+            tc.StrFont f = new tc.StrFont();
+            f.ObjectType = OBJ_CONTROL;
+            f.TypeFace = name ?? "";
+            f.FieldCode = "";
+            f.FrameType = type;
+            f.AuxId = id;
+            f.PictWidth = ctl.Width;
+            f.PictHeight = ctl.Height;
+            f.TextColor = Color.Black;
+            f.TextBkColor = Color.White;
+            int pict = AddFont(f);
+            HtmlCtl[pict] = ctl;
+            if (insert) TerInsertObjectId(pict, false);
+            return pict;
+        }
+
+        internal void TerSetPictSize(int pict, int width, int height)
+        {
+            if (!ValidFont(pict)) return;
+            if (width >= 0) TerFont[pict].PictWidth = width;
+            if (height >= 0) TerFont[pict].PictHeight = height;
+            System.Windows.Forms.Control ctl;
+            if (HtmlCtl.TryGetValue(pict, out ctl))
+                ctl.Size = new Size(TerFont[pict].PictWidth, TerFont[pict].PictHeight);
+        }
+
+        internal void TerSetPictPctSize(int pict, int WidthPct, int HeightPct, bool a3, bool repaint)
+        {
+            if (!ValidFont(pict)) return;
+            if (WidthPct > 0) TerFont[pict].ScaleX = WidthPct;
+            if (HeightPct > 0) TerFont[pict].CropBot = HeightPct;
+        }
+
+        /// <summary>Picture info: style flags, its rectangle (x, y, width, height), alignment, aux id.</summary>
+        internal bool TerGetPictInfo(int pict, out int flags, out Rectangle rect, out int align, out int aux)
+        {
+            flags = align = aux = 0;
+            rect = Rectangle.Empty;
+            if (!ValidFont(pict)) return false;
+            flags = TerFont[pict].style;
+            rect = new Rectangle(TerFont[pict].PictX, TerFont[pict].offset, TerFont[pict].PictWidth, TerFont[pict].PictHeight);
+            align = TerFont[pict].FrameType;
+            aux = TerFont[pict].AuxId;
+            return true;
+        }
+
+        /// <summary>Picture parameters: 1 alignment, 2 aux id, 3 flags.</summary>
+        internal void TerSetPictInfo(int pict, int type, int value, int a3)
+        {
+            if (!ValidFont(pict)) return;
+            if (type == 1) TerFont[pict].FrameType = value;
+            else if (type == 2) TerFont[pict].AuxId = value;
+            else TerFont[pict].style = value;
+        }
+
+        internal void TerSetPictFrame(int pict, int frame, bool repaint)
+        {
+            if (ValidFont(pict)) TerFont[pict].FrameType = frame;
+        }
+
+        internal bool TerPictLinkName(int pict, bool get, ref string name)
+        {
+            if (!ValidFont(pict) || TerFont[pict].ObjectType != OBJ_PICT) return false;
+            if (get) name = TerFont[pict].LinkFile ?? "";
+            else TerFont[pict].LinkFile = name;
+            return true;
+        }
+
+        internal void TerPictAltInfo(int pict, bool get, ref string alt)
+        {
+            if (!ValidFont(pict)) return;
+            if (get) alt = TerFont[pict].PictAlt ?? "";
+            else TerFont[pict].PictAlt = alt;
+        }
+
+        internal void TerSavePict(int pict, string file, ImageFormat format)
+        {
+            TerSavePict2(pict, file, format, false);
+        }
+
+        internal bool TerSavePict2(int pict, string file, ImageFormat format, bool a3)
+        {
+            Image img;
+            if (!HtmlPict.TryGetValue(pict, out img)) return false;
+            try { img.Save(file, format); } catch (Exception) { return false; }
+            return true;
+        }
+
+        /// <summary>A background picture (picture id) for the page, with its placement flags.</summary>
+        internal void TerSetBkPictId(int pict, int flags, bool repaint)
+        {
+            BkPictId = pict;
+            BkPictFlag = flags;
+        }
+
+        internal void TerSetPageBkColor(Color color) { PageBkColor = color; }
+
+        //================================ image maps =============================
+        internal int TerCreateImageMap(string name)
+        {
+            HtmlImageMapRect.Add(new List<string[]>());
+            int id = HtmlImageMapRect.Count;
+            HtmlImageMap[name ?? ""] = id;
+            return id;
+        }
+
+        internal int TerImageMapNameToId(string name)
+        {
+            int id;
+            return name != null && HtmlImageMap.TryGetValue(name.TrimStart('#'), out id) ? id : 0;
+        }
+
+        internal void TerAddImageMapRect(int map, string shape, string href, string target, int x1, int y1, int x2, int y2)
+        {
+            if (map <= 0 || map > HtmlImageMapRect.Count) return;
+            HtmlImageMapRect[map - 1].Add(new string[] { shape, href, target, x1.ToString(), y1.ToString(), x2.ToString(), y2.ToString() });
+        }
+
+        internal void TerGetImageMapRectInfo(int map, int idx, out string shape, out string href, out string target, out int x1, out int y1, out int x2, out int y2)
+        {
+            shape = href = target = "";
+            x1 = y1 = x2 = y2 = 0;
+            if (map <= 0 || map > HtmlImageMapRect.Count || idx < 0 || idx >= HtmlImageMapRect[map - 1].Count) return;
+            string[] r = HtmlImageMapRect[map - 1][idx];
+            shape = r[0]; href = r[1]; target = r[2];
+            x1 = int.Parse(r[3]); y1 = int.Parse(r[4]); x2 = int.Parse(r[5]); y2 = int.Parse(r[6]);
+        }
+
+        internal void TerSetMapRectInfo(int map, int idx, string shape, string href, string target)
+        {
+            if (map <= 0 || map > HtmlImageMapRect.Count || idx < 0 || idx >= HtmlImageMapRect[map - 1].Count) return;
+            string[] r = HtmlImageMapRect[map - 1][idx];
+            r[0] = shape; r[1] = href; r[2] = target;
+        }
+
+        internal void TerSetPictMapId(int pict, int map) { if (ValidFont(pict)) TerFont[pict].StoryIds = map.ToString(); }
+
+        internal int TerGetPictMapId(int pict)
+        {
+            int map;
+            return ValidFont(pict) && int.TryParse(TerFont[pict].StoryIds, out map) ? map : 0;
+        }
+
+        //================================ hyperlinks =============================
+        /// <summary>The text and code of the hyperlink at the current position.</summary>
+        internal bool TerGetHypertextEx(out string text1, out string code, bool a2)
+        {
+            text1 = code = "";
+            int font = TerGetEffectiveFont();
+            if (!ValidFont(font) || TerFont[font].FieldId != 14 || !ValidLine(CurLine)) return false;
+            code = TerFont[font].FieldCode ?? "";
+            tc.ClsLinePtr ln = text[CurLine];
+            int b = Math.Min(CurCol, Math.Max(0, ln.len - 1)), e = b;
+            while (b > 0 && ln.fmt[b - 1] == font) b--;
+            while (e < ln.len && ln.fmt[e] == font) e++;
+            text1 = new string(ln.txt, b, e - b);
+            return true;
+        }
+
+        /// <summary>Appends hyperlink text (or picture PictNo) with the link code; the result is its font id, -1 on failure.</summary>
+        internal int TerInsertHyperlink(string text1, string code, int PictNo, bool repaint)
+        {
+            HtmlInit();
+            int font = PictNo > 0 && ValidFont(PictNo) ? PictNo : TerGetEffectiveFont();
+            tc.StrFont f = TerFont[font];
+            if (f.ObjectType == 0) f.style = (int)f.style | 16384;
+            int link = TerGetFieldFont(f.ObjectType == 0 ? FindOrAddFont(f) : font, 14, code);
+            TerAppendTextEx2(PictNo > 0 ? new string(HTML_PICT_CHAR, 1) : (text1 ?? ""), link, -1, ValidLine(CurLine) ? text[CurLine].cid : 0, 0, 0, null, repaint);
+            return link;
+        }
+
+        /// <summary>Finds the hyperlink whose code holds spec, from (row, col) on.</summary>
+        internal bool TerFindHlinkField(string spec, string a1, ref int row, ref int col)
+        {
+            HtmlInit();
+            for (int l = Math.Max(0, row); l < TotalLines; l++)
+                for (int c = l == row ? Math.Max(0, col) : 0; c < text[l].len; c++)
+                {
+                    int f = text[l].fmt[c];
+                    if (TerFont[f].FieldId == 14 && (TerFont[f].FieldCode ?? "").IndexOf(spec ?? "", StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        row = l; col = c;
+                        return true;
+                    }
+                }
+            return false;
+        }
+
+        internal bool TerUpdateHyperlinkCode(string code)
+        {
+            int font = TerGetEffectiveFont();
+            if (!ValidFont(font) || TerFont[font].FieldId != 14) return false;
+            TerFont[font].FieldCode = code;
+            SetModified();
+            return true;
+        }
+
+        //================================ page, sections =========================
+        internal void TerSetSectPageSize(int sect, System.Drawing.Printing.PaperKind kind, int width, int height, bool repaint)
+        {
+            HtmlPaperKind = kind;
+            if (width > 0) HtmlPageW = width;
+            if (height > 0) HtmlPageH = height;
+        }
+
+        internal void TerSetSectOrient(bool portrait, bool repaint)
+        {
+            if (portrait != HtmlPageW <= HtmlPageH)
+            {
+                int t = HtmlPageW; HtmlPageW = HtmlPageH; HtmlPageH = t;
+            }
+        }
+
+        internal void TerSetMargin(int left, int right, int top, int bottom, bool repaint)
+        {
+            HtmlMargL = left; HtmlMargR = right; HtmlMargT = top; HtmlMargB = bottom;
+        }
+
+        internal void TerSetMarginEx(int sect, int left, int right, int top, int bottom, int HdrY, int FtrY, bool repaint)
+        {
+            TerSetMargin(left, right, top, bottom, repaint);
+            HtmlHdrY = HdrY; HtmlFtrY = FtrY;
+        }
+
+        internal void TerGetMarginEx(int sect, out int left, out int right, out int top, out int bottom, out int HdrY, out int FtrY)
+        {
+            left = HtmlMargL; right = HtmlMargR; top = HtmlMargT; bottom = HtmlMargB; HdrY = HtmlHdrY; FtrY = HtmlFtrY;
+        }
+
+        /// <summary>The page width and height (twips) of page.</summary>
+        internal void TerGetPageOrientEx(int page, out int width, out int height)
+        {
+            width = HtmlPageW;
+            height = HtmlPageH;
+        }
+
+        /// <summary>Section parameters: 1 page width, 2 page height, 15 left margin, 16 right, 17 top, 18 bottom.</summary>
+        internal int TerGetSectParam(int sect, int type)
+        {
+            switch (type)
+            {
+                case 1: return HtmlPageW;
+                case 2: return HtmlPageH;
+                case 15: return HtmlMargL;
+                case 16: return HtmlMargR;
+                case 17: return HtmlMargT;
+                case 18: return HtmlMargB;
+                default: return -1;
+            }
+        }
+
+        /// <summary>Page parameters: 1 first line, 2 number of lines of the page.</summary>
+        internal int TerGetPageParam(int page, int type)
+        {
+            if (page < 0 || page >= TotalPages) return -1;
+            int first = HtmlPageFirstLine[page], next = page + 1 < TotalPages ? HtmlPageFirstLine[page + 1] : TotalLines;
+            return type == 1 ? first : next - first;
+        }
+
+        /// <summary>Control parameters: 1 total lines, 2 current line, 3 current column, 4 total fonts, 5 total pages, 60 the locale's character set.</summary>
+        internal int TerGetParam(int type)
+        {
+            HtmlInit();
+            switch (type)
+            {
+                case 1: return TotalLines;
+                case 2: return CurLine;
+                case 3: return CurCol;
+                case 4: return TotalFonts;
+                case 5: return TotalPages;
+                case 60: return System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? 177 : 0;
+                default: return -1;
+            }
+        }
+
+        /// <summary>Selects a header or footer (by its character) for the text inserted next; char 0 goes back to the body.</summary>
+        internal void TerPosHdrFtrEx(int sect, char HdrFtrChar, int a2, bool repaint)
+        {
+            HtmlCurHdrFtr = HdrFtrChar;
+        }
+
+        internal void TerPosBodyText(int sect, int a1, bool repaint)
+        {
+            HtmlCurHdrFtr = '\0';
+        }
+
+        /// <summary>Splits the lines into pages: each line is as high as its largest font (1.2 line pitch) plus its paragraph spacing.</summary>
+        internal void TerRepaginate(bool repaint)
+        {
+            HtmlInit();
+            int body = Math.Max(720, HtmlPageH - HtmlMargT - HtmlMargB);
+            List<int> first = new List<int> { 0 };
+            int y = 0;
+            for (int l = 0; l < TotalLines; l++)
+            {
+                int h = LineHeight(l);
+                bool hard = l > 0 && text[l - 1].len > 0 && text[l - 1].txt[text[l - 1].len - 1] == HTML_PAGE_CHAR;
+                if (l > 0 && (hard || y + h > body))
+                {
+                    first.Add(l);
+                    y = 0;
+                }
+                y += h;
+            }
+            HtmlPageFirstLine = first.ToArray();
+            TotalPages = first.Count;
+        }
+
+        private int LineHeight(int l)
+        {
+            tc.ClsLinePtr ln = text[l];
+            int h = TerFont[0].TwipsSize;
+            for (int i = 0; i < ln.len; i++)
+            {
+                tc.StrFont f = TerFont[ln.fmt[i]];
+                h = Math.Max(h, f.ObjectType != 0 ? f.PictHeight * 15 : f.TwipsSize);
+            }
+            h = h * 6 / 5;
+            if (ValidPara(ln.pfmt)) h += Math.Max(0, PfmtId[ln.pfmt].SpaceBefore) + Math.Max(0, PfmtId[ln.pfmt].SpaceAfter);
+            return h;
+        }
+
+        private int PageOfLine(int line)
+        {
+            int p = 0;
+            while (p + 1 < HtmlPageFirstLine.Length && HtmlPageFirstLine[p + 1] <= line) p++;
+            return p;
+        }
+
+        /// <summary>True when the page has no visible text or object.</summary>
+        internal bool TerIsBlankPage(int page)
+        {
+            if (page < 0 || page >= TotalPages) return true;
+            int first = TerGetPageParam(page, 1), count = TerGetPageParam(page, 2);
+            for (int l = first; l < first + count; l++)
+                for (int i = 0; i < text[l].len; i++)
+                    if (text[l].txt[i] > ' ' || TerFont[text[l].fmt[i]].ObjectType != 0)
+                        return false;
+            return true;
+        }
+
+        internal void TerSetPrintPreview(bool on)
+        {
+            HtmlPrintPreview = on;
+            if (on) TerRepaginate(false);
+        }
+
+        /// <summary>
+        /// Draws page k into a metafile: each line at its place on the page (margins, indents,
+        /// alignment, paragraph spacing), its text in its fonts and colours, its pictures, the
+        /// header and footer text. The metafile's unit is the pixel at 96 per inch.
+        /// </summary>
+        internal Metafile TerPageMetafilePdf(int k)
+        {
+            HtmlInit();
+            if (k >= TotalPages) TerRepaginate(false);
+            Metafile mf;
+            using (Bitmap bm = new Bitmap(1, 1))
+            using (Graphics rg = Graphics.FromImage(bm))
+            {
+                IntPtr hdc = rg.GetHdc();
+                mf = new Metafile(hdc, new RectangleF(0, 0, HtmlPageW / 15f, HtmlPageH / 15f), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+                rg.ReleaseHdc(hdc);
+            }
+            using (Graphics g = Graphics.FromImage(mf))
+            {
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.FillRectangle(new SolidBrush(PageBkColor.A == 0 ? Color.White : PageBkColor), 0, 0, HtmlPageW / 15f, HtmlPageH / 15f);
+                float x0 = HtmlMargL / 15f, width = (HtmlPageW - HtmlMargL - HtmlMargR) / 15f, y = HtmlMargT / 15f;
+                string hf;
+                if (k == 0 && HtmlHdrFtr.TryGetValue(HDR_FIRST_CHAR, out hf) || HtmlHdrFtr.TryGetValue(HDR_CHAR, out hf))
+                    DrawPlain(g, hf, x0, HtmlHdrY / 15f);
+                int first = TerGetPageParam(k, 1), count = TerGetPageParam(k, 2);
+                for (int l = first; l < first + count && l < TotalLines; l++)
+                {
+                    tc.StrPfmt p = PfmtId[text[l].pfmt];
+                    y += Math.Max(0, p.SpaceBefore) / 15f;
+                    y = DrawLine(g, text[l], p, x0, width, y);
+                    y += Math.Max(0, p.SpaceAfter) / 15f;
+                }
+                if (k == 0 && HtmlHdrFtr.TryGetValue(FTR_FIRST_CHAR, out hf) || HtmlHdrFtr.TryGetValue(FTR_CHAR, out hf))
+                    DrawPlain(g, hf, x0, (HtmlPageH - HtmlFtrY) / 15f - 16);
+            }
+            return mf;
+        }
+
+        private void DrawPlain(Graphics g, string s, float x, float y)
+        {
+            using (Font f = new Font(TerFont[0].TypeFace, TerFont[0].TwipsSize / 20f))
+                g.DrawString(s, f, Brushes.Black, x, y);
+        }
+
+        private float DrawLine(Graphics g, tc.ClsLinePtr ln, tc.StrPfmt p, float x0, float width, float y)
+        {
+            float x = x0 + (p.LeftIndent + p.FirstIndent) / 15f, h = LineHeight(Array.IndexOf(text, ln)) / 15f;
+            List<KeyValuePair<string, int>> runs = new List<KeyValuePair<string, int>>();
+            for (int i = 0; i < ln.len; i++)
+            {
+                char ch = ln.txt[i];
+                int f = ln.fmt[i];
+                if (IsHtmlLineEnd(ch)) continue;
+                string s = ch == (char)14 ? " " : (ch < ' ' && ch != HTML_PICT_CHAR ? "" : ch.ToString());
+                if (runs.Count > 0 && runs[runs.Count - 1].Value == f && ch != HTML_PICT_CHAR)
+                    runs[runs.Count - 1] = new KeyValuePair<string, int>(runs[runs.Count - 1].Key + s, f);
+                else
+                    runs.Add(new KeyValuePair<string, int>(s, f));
+            }
+            float total = 0;
+            foreach (KeyValuePair<string, int> r in runs) total += RunWidth(g, r.Key, r.Value);
+            int align = p.flags & tc.TFPA_ALIGN_MASK;
+            if ((align & tc.TFPA_ALIGNCENTER) != 0) x += Math.Max(0, (width - total) / 2);
+            else if ((align & tc.TFPA_ALIGNRIGHT) != 0) x += Math.Max(0, width - total);
+            foreach (KeyValuePair<string, int> r in runs)
+            {
+                tc.StrFont tf = TerFont[r.Value];
+                Image img;
+                if (tf.ObjectType == OBJ_PICT && HtmlPict.TryGetValue(r.Value, out img))
+                    g.DrawImage(img, x, y, tf.PictWidth, tf.PictHeight);
+                else if (tf.ObjectType == 0 && r.Key.Length > 0)
+                    using (Font font = MakeFont(tf))
+                    using (Brush b = new SolidBrush(tf.TextColor))
+                        g.DrawString(r.Key, font, b, x, y);
+                x += RunWidth(g, r.Key, r.Value);
+            }
+            return y + h;
+        }
+
+        private float RunWidth(Graphics g, string s, int font)
+        {
+            tc.StrFont tf = TerFont[font];
+            if (tf.ObjectType != 0) return tf.PictWidth;
+            if (s.Length == 0) return 0;
+            using (Font f = MakeFont(tf))
+                return g.MeasureString(s, f, PointF.Empty, StringFormat.GenericTypographic).Width;
+        }
+
+        private static Font MakeFont(tc.StrFont tf)
+        {
+            int st = tf.style;
+            System.Drawing.FontStyle fs = System.Drawing.FontStyle.Regular;
+            if ((st & tc.TFCH_BOLD) != 0) fs |= System.Drawing.FontStyle.Bold;
+            if ((st & tc.TFCH_ITALIC) != 0) fs |= System.Drawing.FontStyle.Italic;
+            if ((st & (tc.TFCH_ULINE | tc.TFCH_LINK)) != 0) fs |= System.Drawing.FontStyle.Underline;
+            if ((st & tc.TFCH_STRIKE) != 0) fs |= System.Drawing.FontStyle.Strikeout;
+            float size = Math.Max(1, tf.TwipsSize / 20f);
+            if ((st & (tc.TFCH_SUPSCR | tc.TFCH_SUBSCR)) != 0) size = size * 2 / 3;
+            return new Font(string.IsNullOrEmpty(tf.TypeFace) ? "Arial" : tf.TypeFace, size, fs);
+        }
+
+        /// <summary>Prints the document (each page's metafile) on the default printer.</summary>
+        internal void TerPrint(bool dialog)
+        {
+            TerRepaginate(false);
+            using (System.Drawing.Printing.PrintDocument doc = new System.Drawing.Printing.PrintDocument())
+            {
+                int page = 0;
+                doc.PrintPage += delegate (object s, System.Drawing.Printing.PrintPageEventArgs ev)
+                {
+                    using (Metafile mf = TerPageMetafilePdf(page))
+                        ev.Graphics.DrawImage(mf, 0, 0);
+                    ev.HasMorePages = ++page < TotalPages;
+                };
+                doc.Print();
+            }
+        }
+
+        //================================ commands, flags, misc ==================
+        /// <summary>Command ids of the Command property: 606 deletes the selection, 625 selects all.</summary>
+        internal int Command
+        {
+            get { return CommandId; }
+            set
+            {
+                CommandId = value;
+                TerCommand(value);
+            }
+        }
+
+        /// <summary>Runs an editor command: undo/redo/cut/copy/paste/print (TE_*), 606 delete selection, 625 select all.</summary>
+        internal void TerCommand(int cmd)
+        {
+            HtmlInit();
+            switch (cmd)
+            {
+                case 625:
+                    HilightType = 1;
+                    HilightBegRow = 0; HilightBegCol = 0;
+                    HilightEndRow = TotalLines - 1; HilightEndCol = text[TotalLines - 1].len;
+                    break;
+                case 606:
+                    if (HilightType != 0) DeleteSelection();
+                    break;
+                case 3:         // cut
+                case 4:         // copy
+                    if (HilightType != 0)
+                    {
+                        try { System.Windows.Forms.Clipboard.SetText(SelectedText()); } catch (Exception) { }
+                        if (cmd == 3) DeleteSelection();
+                    }
+                    break;
+                case 5:         // paste
+                    string s = "";
+                    try { s = System.Windows.Forms.Clipboard.GetText(); } catch (Exception) { }
+                    InsertTerText(s, true);
+                    break;
+                case 6:
+                case 7:
+                    TerPrint(false);
+                    break;
+                default:
+                    CommandId = cmd;
+                    break;
+            }
+        }
+
+        private string SelectedText()
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int l = HilightBegRow; l <= HilightEndRow && l < TotalLines; l++)
+                for (int c = l == HilightBegRow ? HilightBegCol : 0; c < (l == HilightEndRow ? HilightEndCol : text[l].len) && c < text[l].len; c++)
+                    sb.Append(IsHtmlLineEnd(text[l].txt[c]) ? '\n' : text[l].txt[c]);
+            return sb.ToString();
+        }
+
+        private void DeleteSelection()
+        {
+            TerNormalizeBlock();
+            if (HilightBegRow == 0 && HilightBegCol == 0 && HilightEndRow >= TotalLines - 1 && HilightEndCol >= text[TotalLines - 1].len)
+            {
+                TotalLines = 1;
+                text[0] = NewHtmlLine(0, 0);
+            }
+            else
+            {
+                tc.ClsLinePtr b = text[HilightBegRow], e = text[Math.Min(HilightEndRow, TotalLines - 1)];
+                string keep = new string(b.txt, 0, Math.Min(HilightBegCol, b.len)) + new string(e.txt, Math.Min(HilightEndCol, e.len), e.len - Math.Min(HilightEndCol, e.len));
+                List<int> fonts = new List<int>();
+                for (int i = 0; i < Math.Min(HilightBegCol, b.len); i++) fonts.Add(b.fmt[i]);
+                for (int i = Math.Min(HilightEndCol, e.len); i < e.len; i++) fonts.Add(e.fmt[i]);
+                int remove = HilightEndRow - HilightBegRow;
+                for (int l = HilightBegRow + 1; l + remove < TotalLines; l++) text[l] = text[l + remove];
+                TotalLines -= remove;
+                TerSetLine(HilightBegRow, keep, fonts.ToArray());
+            }
+            CurLine = HilightBegRow;
+            CurCol = HilightBegCol;
+            DeselectTerText(false);
+            SetModified();
+        }
+
+        /// <summary>Menu state of a command: 1 available, 0 not.</summary>
+        internal int TerMenuEnable(int cmd)
+        {
+            switch (cmd)
+            {
+                case 3: case 4: return HilightType != 0 ? 1 : 0;
+                case 5: try { return System.Windows.Forms.Clipboard.ContainsText() ? 1 : 0; } catch (Exception) { return 0; }
+                default: return 1;
+            }
+        }
+
+        /// <summary>Checked state of a menu command: 1 when print preview is on for TE_PRINT_PREVIEW.</summary>
+        internal int TerMenuSelect(int cmd)
+        {
+            return cmd == 7 && HtmlPrintPreview ? 1 : 0;
+        }
+
+        private int SetFlagWord(int idx, bool set, int flags)
+        {
+            HtmlFlags[idx] = set ? (HtmlFlags[idx] | flags) : (HtmlFlags[idx] & ~flags);
+            return HtmlFlags[idx];
+        }
+
+        internal int TerSetFlags(bool set, int flags) { TerFlags = SetFlagWord(1, set, flags); return TerFlags; }
+        internal int TerSetFlags2(bool set, int flags) { TerFlags2 = SetFlagWord(2, set, flags); return TerFlags2; }
+        internal int TerSetFlags3(bool set, int flags) { TerFlags3 = SetFlagWord(3, set, flags); return TerFlags3; }
+        internal int TerSetFlags5(bool set, int flags) { TerFlags5 = SetFlagWord(5, set, flags); return TerFlags5; }
+        internal int TerSetFlags6(bool set, int flags) { TerFlags6 = SetFlagWord(6, set, flags); return TerFlags6; }
+        internal int TerSetFlags7(bool set, int flags) { TerFlags7 = SetFlagWord(7, set, flags); return TerFlags7; }
+        internal int TerSetFlags8(bool set, int flags) { TerFlags8 = SetFlagWord(8, set, flags); return TerFlags8; }
+
+        internal void TerSetHtmlAutoSpacing(bool on) { UseHtmlAutoSpacing = HtmlAutoSpacing = on; }
+
+        internal void TerSetHtnAssembly(System.Reflection.Assembly assembly) { HtnAssembly = assembly; }
+
+        internal void TerSetHtnObject(object htn) { HtnObject = htn; }
+
+        /// <summary>Document information (1 title, 2 subject, 3 author, 4 keywords, ...).</summary>
+        internal void TerSetRtfDocInfo(int type, string value) { HtmlDocInfo[type] = value; }
+
+        internal void TerDocName(bool set, ref string name)
+        {
+            if (set) DocName = name;
+            else name = DocName ?? "";
+        }
+
+        /// <summary>The folder part of a path.</summary>
+        internal void TerGetDir(string path, out string dir)
+        {
+            dir = "";
+            if (string.IsNullOrEmpty(path)) return;
+            int i = Math.Max(path.LastIndexOf('\\'), path.LastIndexOf('/'));
+            if (i >= 0) dir = path.Substring(0, i + 1);
+        }
+
+        /// <summary>The content of a file as characters (each byte one character); null when it cannot be read.</summary>
+        internal char[] TerFileToMem(string file, out int len)
+        {
+            len = 0;
+            byte[] b;
+            try { b = File.ReadAllBytes(file); } catch (Exception) { return null; }
+            len = b.Length;
+            char[] c = new char[b.Length];
+            for (int i = 0; i < b.Length; i++) c[i] = (char)b[i];
+            return c;
+        }
+
+        /// <summary>Reads a plain text file into the control in place of its document.</summary>
+        internal bool ReadTerFile(string file)
+        {
+            string s;
+            try { s = File.ReadAllText(file); } catch (Exception) { return false; }
+            HtmlDocReady = false;
+            HtmlInit();
+            TerAppendTextEx2(s.Replace("\r\n", "\n").Replace('\n', HTML_PARA_CHAR), 0, 0, 0, 0, 0, null, false);
+            HtmlModified = false;
+            DocName = file;
+            return true;
+        }
+
+        /// <summary>Downloads url to the file local.</summary>
+        internal bool TerInternetGet(string url, string local)
+        {
+            try
+            {
+                using (System.Net.WebClient wc = new System.Net.WebClient())
+                    wc.DownloadFile(url, local);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>The format the Data property gives: 0 text, 2 RTF.</summary>
+        internal void TerSetOutputFormat(int format) { HtmlOutputFormat = format; }
+
+        /// <summary>The document as text or (output format 2) as RTF.</summary>
+        internal string Data
+        {
+            get { return HtmlOutputFormat == 2 ? HtmlToRtf() : GetHtmlDocText(); }
+        }
+
+        private string HtmlToRtf()
+        {
+            HtmlInit();
+            StringBuilder sb = new StringBuilder("{\\rtf1\\ansi\\deff0{\\fonttbl");
+            List<string> faces = new List<string>();
+            List<int> colors = new List<int>();
+            for (int i = 0; i < TotalFonts; i++)
+            {
+                if (!TerFont[i].InUse || TerFont[i].ObjectType != 0) continue;
+                if (!faces.Contains(TerFont[i].TypeFace ?? "")) faces.Add(TerFont[i].TypeFace ?? "");
+                if (!colors.Contains(TerFont[i].TextColor.ToArgb())) colors.Add(TerFont[i].TextColor.ToArgb());
+            }
+            for (int i = 0; i < faces.Count; i++) sb.Append("{\\f" + i + " " + faces[i] + ";}");
+            sb.Append("}{\\colortbl;");
+            foreach (int c in colors)
+            {
+                Color cl = Color.FromArgb(c);
+                sb.Append("\\red" + cl.R + "\\green" + cl.G + "\\blue" + cl.B + ";");
+            }
+            sb.Append("}\n");
+            for (int l = 0; l < TotalLines; l++)
+            {
+                tc.ClsLinePtr ln = text[l];
+                tc.StrPfmt p = PfmtId[ln.pfmt];
+                int align = p.flags & tc.TFPA_ALIGN_MASK;
+                sb.Append("\\pard" + ((align & tc.TFPA_ALIGNCENTER) != 0 ? "\\qc" : (align & tc.TFPA_ALIGNRIGHT) != 0 ? "\\qr" : (align & tc.TFPA_ALIGNJUSTIFY) != 0 ? "\\qj" : "")
+                    + (p.LeftIndent != 0 ? "\\li" + p.LeftIndent : "") + (p.SpaceBefore > 0 ? "\\sb" + p.SpaceBefore : "") + (p.SpaceAfter > 0 ? "\\sa" + p.SpaceAfter : "") + " ");
+                for (int i = 0; i < ln.len; i++)
+                {
+                    tc.StrFont f = TerFont[ln.fmt[i]];
+                    char ch = ln.txt[i];
+                    if (i == 0 || ln.fmt[i] != ln.fmt[i - 1])
+                    {
+                        int st = f.style;
+                        sb.Append("{\\plain\\f" + Math.Max(0, faces.IndexOf(f.TypeFace ?? "")) + "\\fs" + (f.TwipsSize / 10) + "\\cf" + (colors.IndexOf(f.TextColor.ToArgb()) + 1)
+                            + ((st & tc.TFCH_BOLD) != 0 ? "\\b" : "") + ((st & tc.TFCH_ITALIC) != 0 ? "\\i" : "") + ((st & tc.TFCH_ULINE) != 0 ? "\\ul" : "") + " ");
+                    }
+                    if (ch == HTML_PARA_CHAR || ch == HTML_LINE_CHAR) sb.Append(ch == HTML_PARA_CHAR ? "\\par " : "\\line ");
+                    else if (ch == HTML_CELL_CHAR) sb.Append("\\cell ");
+                    else if (ch == HTML_ROW_CHAR) sb.Append("\\row ");
+                    else if (ch == HTML_PAGE_CHAR) sb.Append("\\page ");
+                    else if (ch == '\\' || ch == '{' || ch == '}') sb.Append("\\" + ch);
+                    else if (ch > 127) sb.Append("\\u" + (short)ch + "?");
+                    else if (ch >= ' ') sb.Append(ch);
+                    if (i == ln.len - 1 || ln.fmt[i + 1] != ln.fmt[i]) sb.Append('}');
+                }
+                sb.Append('\n');
+            }
+            sb.Append('}');
+            return sb.ToString();
+        }
     }
 }

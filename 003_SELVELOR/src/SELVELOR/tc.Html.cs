@@ -35,6 +35,26 @@ namespace SELVELOR
             internal Rectangle TerWinRect;
         }
 
+        // character styles (TerCreateFont3, SetTerCharStyle): the HTML reader's style bits
+        internal const int TFCH_ULINE = 1, TFCH_BOLD = 2, TFCH_ITALIC = 4, TFCH_STRIKE = 8, TFCH_SUPSCR = 16,
+            TFCH_SUBSCR = 32, TFCH_DULINE = 0x8000, TFCH_LINK = 16384, TFCH_ANCHOR = 0x10000;
+        // paragraph alignment flags (TerCreateParaId flags, SetTerParaFmt): the HTML reader's ParaFlags
+        internal const int TFPA_ALIGNCENTER = 1, TFPA_ALIGNRIGHT = 2, TFPA_ALIGNLEFT = 1024, TFPA_ALIGNJUSTIFY = 2048,
+            TFPA_ALIGN_MASK = 3075;
+        // paragraph aux flag of a form (read-only outside fields)
+        internal const int TPF_READONLY = 4096;
+        // form field types (ClsField.type)
+        internal const int TFLD_TYPE_TEXT = 1, TFLD_TYPE_TEXTAREA = 2, TFLD_TYPE_PASSWORD = 3, TFLD_TYPE_CHECKBOX = 4,
+            TFLD_TYPE_RADIO = 5, TFLD_TYPE_SELECT = 6, TFLD_TYPE_BUTTON = 7, TFLD_TYPE_RESET = 8;
+        internal const char FORM_CELL = (char)19;           // the cell character
+        internal const char FORM_LINEBREAK = (char)15;      // the line-break character (br)
+        internal const int FORM_SHADING = 2000;             // shading of form paragraphs
+        internal const int HTF_DD = 5;                      // list type of a definition list
+
+        internal enum InFieldType { FT_TEXT = 1, FT_OPTION = 2 }
+
+        internal enum SelCat { CAT_NONE = 0, CAT_TEXT = 1, CAT_PICT = 2, CAT_CELL = 3 }
+
         internal struct StrHyperlink
         {
             internal string text;
