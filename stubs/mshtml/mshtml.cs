@@ -42,6 +42,8 @@ namespace mshtml
 		int scrollTop { get; set; }
 		int scrollWidth { get; }
 		int scrollHeight { get; }
+		int clientWidth { get; }
+		int clientHeight { get; }
 	}
 
 	public interface IHTMLBodyElement

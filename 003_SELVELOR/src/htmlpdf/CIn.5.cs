@@ -204,7 +204,7 @@ namespace htmlpdf
             else
               ctl.Text = "";
 
-            if (fld.type == tern.TFLD_TYPE_TEXTAREA)
+            if (fld.type == tc.TFLD_TYPE_TEXTAREA)
             {
               Font fnt = new Font("Courier New", fontsize);
               ctl.Font = fnt;

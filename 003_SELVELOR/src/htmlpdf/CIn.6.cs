@@ -2011,7 +2011,7 @@ namespace htmlpdf
 							// When rules are simulated, the paragraph before gets 120 twips of
 							// space after. StyPropUsed is restored afterwards so the extra spacing
 							// applies to this one line only.
-							int OldFlags = pGroup.StyPropUsed;
+							uint OldFlags = pGroup.StyPropUsed;
 							if (!bGenerateRule)
 							{
 								pGroup.StyPropUsed |= 2097152;

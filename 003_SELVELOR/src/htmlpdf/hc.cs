@@ -259,8 +259,8 @@ namespace htmlpdf
 			internal Color StyBkColor;
 			internal Color StyColor;
 			internal int StyId;
-			internal int StyProp2Used;
-			internal int StyPropUsed;
+			internal uint StyProp2Used;
+			internal uint StyPropUsed;
 			internal bool TextAftObject;
 			internal Color TextBkColor;
 			internal Color TextColor;
