@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using htmlpdf;
+using iTextSharp.text.pdf;
+using SELVELOR;
+using Xunit;
+
+// HTML to PDF: the HTML reader (htmlpdf) filling the text control, and PDFBuilder.HTMLtoPDF running
+// the wkhtmltopdf host program. The PDF step of HtmlPDFMain needs GDI metafile playback, which Mono
+// lacks, so it is not run here.
+public class HtmlPdfTests
+{
+    // The control's document API is internal; the test reads it back through reflection.
+    static object Call(object target, string name, params object[] args)
+    {
+        MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .First(x => x.Name == name && x.GetParameters().Length == args.Length);
+        object r = m.Invoke(target, args);
+        return r;
+    }
+
+    static object[] CallOut(object target, string name, int outs, params object[] first)
+    {
+        object[] args = first.Concat(new object[outs]).ToArray();
+        MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+            .First(x => x.Name == name && x.GetParameters().Length == args.Length);
+        object r = m.Invoke(target, args);
+        return new[] { r }.Concat(args.Skip(first.Length)).ToArray();
+    }
+
+    class Line
+    {
+        public string Text;
+        public int[] Fonts;
+        public int Cell, Row, Pfmt;
+    }
+
+    static List<Line> ReadLines(PDFTextControl tern)
+    {
+        int total = (int)Call(tern, "TerGetParam", 1);
+        var lines = new List<Line>();
+        for (int i = 0; i < total; i++)
+        {
+            object[] l = CallOut(tern, "TerGetLine", 2, i);
+            object[] info = CallOut(tern, "TerGetLineInfo", 8, i);
+            lines.Add(new Line { Text = (string)l[1], Fonts = (int[])l[2], Pfmt = (int)info[1], Cell = (int)info[2], Row = (int)info[8] });
+        }
+        return lines;
+    }
+
+    static PDFTextControl Read(string html, out PDFSubMain htn)
+    {
+        PDFTextControl tern = PDFSubMain.HtnTern();
+        htn = new PDFSubMain(tern);
+        Assert.True(htn.HtsRead(1, "", html, ""));
+        return tern;
+    }
+
+    static int FontOf(List<Line> lines, string word)
+    {
+        Line l = lines.First(x => x.Text.Contains(word));
+        return l.Fonts[l.Text.IndexOf(word)];
+    }
+
+    [Fact]
+    public void HtsRead_PutsHeadingsBoldListTableAndLinkIntoTheControl()
+    {
+        PDFSubMain htn;
+        PDFTextControl tern = Read("<html><head><title>T</title></head><body>\r\n<h1>Title</h1>\r\n<p>Plain <b>bold</b> text</p>\r\n" +
+            "<ul><li>One</li><li>Two</li></ul>\r\n<table border=1><tr><td>A1</td><td>B1</td></tr><tr><td>A2</td><td>B2</td></tr></table>\r\n" +
+            "<p>See <a href=\"http://example.com/x\">the link</a>.</p></body></html>", out htn);
+        List<Line> lines = ReadLines(tern);
+        string all = string.Concat(lines.Select(l => l.Text));
+        foreach (string w in new[] { "Title", "Plain ", "bold", " text", "One", "Two", "A1", "B1", "A2", "B2", "the link" })
+            Assert.Contains(w, all);
+        Assert.DoesNotContain("<", all);
+
+        // heading: bold, larger than the body text
+        object[] h1 = CallOut(tern, "GetFontInfo", 3, FontOf(lines, "Title"));
+        object[] plain = CallOut(tern, "GetFontInfo", 3, FontOf(lines, "Plain"));
+        object[] bold = CallOut(tern, "GetFontInfo", 3, FontOf(lines, "bold"));
+        Assert.NotEqual(0, (int)h1[3] & tc.TFCH_BOLD);
+        Assert.True((int)h1[2] > (int)plain[2]);
+        Assert.Equal(0, (int)plain[3] & tc.TFCH_BOLD);
+        Assert.NotEqual(0, (int)bold[3] & tc.TFCH_BOLD);
+        Assert.Equal(plain[2], bold[2]);
+
+        // list items: paragraphs with a bullet, each its own line
+        foreach (string item in new[] { "One", "Two" })
+        {
+            int line = lines.FindIndex(l => l.Text.StartsWith(item));
+            Assert.NotEqual(0, (int)CallOut(tern, "TerGetBulletInfo2", 6, 1, line)[0]);
+        }
+        Assert.Equal(0, (int)CallOut(tern, "TerGetBulletInfo2", 6, 1, lines.FindIndex(l => l.Text.StartsWith("Plain")))[0]);
+
+        // table: four cells, two rows of two
+        Line a1 = lines.First(l => l.Text.StartsWith("A1")), b1 = lines.First(l => l.Text.StartsWith("B1"));
+        Line a2 = lines.First(l => l.Text.StartsWith("A2")), b2 = lines.First(l => l.Text.StartsWith("B2"));
+        Assert.True(a1.Cell > 0 && b1.Cell > 0 && a2.Cell > 0 && b2.Cell > 0);
+        Assert.Equal(4, new[] { a1.Cell, b1.Cell, a2.Cell, b2.Cell }.Distinct().Count());
+        Assert.Equal(a1.Row, b1.Row);
+        Assert.Equal(a2.Row, b2.Row);
+        Assert.NotEqual(a1.Row, a2.Row);
+        Assert.Equal(0, lines.First(l => l.Text.StartsWith("Plain")).Cell);
+
+        // link: a hyperlink field carrying the href, on the link text only
+        int link = FontOf(lines, "the link");
+        Assert.Equal(14, (int)Call(tern, "TerGetFontFieldId", link));
+        Assert.Contains("http://example.com/x", (string)CallOut(tern, "TerGetFontFieldCode", 1, link)[1]);
+        Assert.NotEqual(14, (int)Call(tern, "TerGetFontFieldId", FontOf(lines, "See")));
+
+        // and the document goes back out as HTML through the owner
+        string back;
+        Assert.True(htn.HtsWrite(1, null, out back, false));
+        Assert.Contains("<h1>Title</h1>", back);
+        Assert.Contains("<b>bold</b>", back);
+        Assert.Contains("<li>One</li>", back);
+        Assert.Contains("<td>A1</td>", back);
+        Assert.Contains("http://example.com/x", back);
+    }
+
+    [Fact]
+    public void HtsRead_RepairsMalformedMarkupTheWayTheReaderDoes()
+    {
+        PDFSubMain htn;
+        // a cell with no row opened, a stray '<' in text, an entity, an unclosed bold tag
+        PDFTextControl tern = Read("<body><table><td>cell</td></table><p>3 &lt; 4 < 5 &amp; <b>open</p><p>after</p></body>", out htn);
+        List<Line> lines = ReadLines(tern);
+        Line cell = lines.First(l => l.Text.Contains("cell"));
+        Assert.True(cell.Cell > 0);
+        Assert.True(cell.Row > 0);            // the reader opened the missing row itself
+        string all = string.Concat(lines.Select(l => l.Text));
+        Assert.Contains("3 < 4 < 5 & open", all);
+        Assert.Contains("after", all);
+        Assert.NotEqual(0, (int)CallOut(tern, "GetFontInfo", 3, FontOf(lines, "open"))[3] & tc.TFCH_BOLD);
+    }
+
+    [Fact]
+    public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
+    {
+        string wk = "/usr/bin/wkhtmltopdf";
+        Assert.True(File.Exists(wk), "the host program wkhtmltopdf is not installed");
+        // HTMLtoPDF runs the converter found next to the program under its Windows build name.
+        string exe = Application.StartupPath + @"\wkhtmltopdfvista32.exe";
+        if (!File.Exists(exe))
+            File.WriteAllText(exe, "#!/bin/sh\nexec " + wk + " \"$@\"\n");
+        Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+
+        string dir = Path.Combine(Path.GetTempPath(), "htmlpdf" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string pdf = Path.Combine(dir, "out.pdf"), locked = Path.Combine(dir, "locked.pdf");
+        var conv = new PDFBuilder.HTMLtoPDF();
+        Assert.True(conv.CreatePDFFileInHTMLString(pdf, "<html><body><h1>Invoice</h1><p>Total <b>42</b></p></body></html>"));
+
+        byte[] bytes = File.ReadAllBytes(pdf);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
+        var reader = new PdfReader(bytes);
+        Assert.True(reader.NumberOfPages >= 1);
+        Assert.True(reader.IsEncrypted());          // the owner password was added
+        reader.Close();
+
+        Assert.True(conv.ProtectPDFDocument("secret", pdf, locked, ""));
+        Assert.ThrowsAny<Exception>(() => new PdfReader(File.ReadAllBytes(locked)));
+        var opened = new PdfReader(File.ReadAllBytes(locked), System.Text.Encoding.ASCII.GetBytes("secret"));
+        Assert.Equal(reader.NumberOfPages, opened.NumberOfPages);
+        opened.Close();
+
+        conv.ChangeMetadata(pdf);
+        var meta = new PdfReader(File.ReadAllBytes(pdf), System.Text.Encoding.ASCII.GetBytes("OWNER_PASSWORD_PLACEHOLDER"));
+        Assert.Equal("asa", meta.Info["Author"]);
+        Assert.Equal("fgf", meta.Info["Title"]);
+        meta.Close();
+        Directory.Delete(dir, true);
+    }
+}
