@@ -146,7 +146,7 @@ public class HtmlPdfTests
         string wk = "/usr/bin/wkhtmltopdf";
         Assert.True(File.Exists(wk), "the host program wkhtmltopdf is not installed");
         // HTMLtoPDF runs the converter found next to the program under its Windows build name.
-        string exe = Application.StartupPath + @"\wkhtmltopdfvista32.exe";
+        string exe = Path.Combine(Application.StartupPath, "wkhtmltopdfvista32.exe");
         if (!File.Exists(exe))
             File.WriteAllText(exe, "#!/bin/sh\nexec " + wk + " \"$@\"\n");
         Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();

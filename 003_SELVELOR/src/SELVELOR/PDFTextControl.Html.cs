@@ -489,8 +489,8 @@ namespace SELVELOR
         {
             TextColor = Color.Black; TextBkColor = Color.White;
             if (!ValidFont(font)) return false;
-            TextColor = TerFont[font].TextColor;
-            TextBkColor = TerFont[font].TextBkColor;
+            TextColor = FontColor(font);
+            TextBkColor = TerFont[font].TextBkColor.IsEmpty ? Color.White : TerFont[font].TextBkColor;
             return true;
         }
 
@@ -561,13 +561,15 @@ namespace SELVELOR
             TerFont[0].TextColor = TextColor;
         }
 
+        /// <summary>The colour of text whose font names none (an empty colour).</summary>
         internal void TerSetDefTextColor(Color color, bool repaint)
         {
-            HtmlInit();
             HtmlDefTextColor = color;
-            for (int i = 0; i < TotalFonts; i++)
-                if (TerFont[i].InUse && TerFont[i].ObjectType == 0 && TerFont[i].TextColor.ToArgb() == Color.Black.ToArgb())
-                    TerFont[i].TextColor = color;
+        }
+
+        private Color FontColor(int font)
+        {
+            return TerFont[font].TextColor.IsEmpty ? HtmlDefTextColor : TerFont[font].TextColor;
         }
 
         /// <summary>The font of the current position (or of the start of the selection).</summary>
@@ -1644,6 +1646,14 @@ namespace SELVELOR
             TotalPages = first.Count;
         }
 
+        /// <summary>Lays the document out again; a control shown in a window is then redrawn.</summary>
+        internal void TerRepaint(bool repaint)
+        {
+            TerRepaginate(false);
+            if (repaint && UseWindow && IsHandleCreated)
+                Invalidate();
+        }
+
         private int LineHeight(int l)
         {
             tc.ClsLinePtr ln = text[l];
@@ -1756,7 +1766,7 @@ namespace SELVELOR
                     g.DrawImage(img, x, y, tf.PictWidth, tf.PictHeight);
                 else if (tf.ObjectType == 0 && r.Key.Length > 0)
                     using (Font font = MakeFont(tf))
-                    using (Brush b = new SolidBrush(tf.TextColor))
+                    using (Brush b = new SolidBrush(FontColor(r.Value)))
                         g.DrawString(r.Key, font, b, x, y);
                 x += RunWidth(g, r.Key, r.Value);
             }

@@ -117,7 +117,8 @@ namespace htmlpdf
         /// Reads the next word: a tag (IsControlWord, CurWord the name, CtrlArgs the attributes,
         /// GroupBegin or GroupEnd) or a run of text up to the next tag, with white space folded to
         /// one blank and character entities translated. Inside preformatted text each line end
-        /// comes back as the tag "ssprebr". False at the end of the input.
+        /// comes back as the tag "ssprebr". Blanks that open a paragraph are dropped. False at the
+        /// end of the input.
         /// </summary>
         internal bool GetHtmlWord(hc.ClsHtml html)
         {
@@ -183,6 +184,13 @@ namespace htmlpdf
             } while (GetHtmlChar(html));
 
             string text = word.ToString();
+            if (!pre && !raw && html.ParaEnded && html.OutBufLen == 0)
+            {
+                // blanks at the start of a paragraph (between block tags) are not text
+                text = text.TrimStart(' ');
+                if (text.Length == 0)
+                    return GetHtmlWord(html);
+            }
             if (!raw)
             {
                 html.NewCharSet = html.CurCharSet;

@@ -139,6 +139,21 @@ namespace htmlpdf
 				int l, r, fi, tab, blt, aux, sh, pf, sbf, saf, sbt, flags;
 				tern.TerGetParaInfo(line, out l, out r, out fi, out tab, out blt, out aux, out sh, out pf, out sbf, out saf, out sbt, out flags);
 
+				int hdr = GetFlagHdr(aux);
+				bool bullet = LineIsBullet(line);
+				string ListTag = bullet ? (GetFlagListType(aux) == TS.HTF_OL ? "ol" : "ul") : null;
+				if (list != null && ListTag != list)
+				{
+					sb.Append("</" + list + ">\r\n");
+					list = null;
+				}
+				if (len == 1 && text[0] == (char)18)
+				{
+					// the row's end: the next cell starts a new row
+					if (InCell) sb.Append("</td>");
+					InCell = false;
+					continue;
+				}
 				if (cid > 0)
 				{
 					if (row == -1)
@@ -161,14 +176,6 @@ namespace htmlpdf
 					row = -1;
 				}
 
-				int hdr = GetFlagHdr(aux);
-				bool bullet = LineIsBullet(line);
-				string ListTag = bullet ? (GetFlagListType(aux) == TS.HTF_OL ? "ol" : "ul") : null;
-				if (list != null && ListTag != list)
-				{
-					sb.Append("</" + list + ">\r\n");
-					list = null;
-				}
 				if (ListTag != null && list == null)
 				{
 					sb.Append("<" + ListTag + ">\r\n");

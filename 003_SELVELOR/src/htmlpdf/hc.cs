@@ -316,16 +316,16 @@ namespace htmlpdf
 			internal int BltSize;
 			internal int BltStyle;
 			internal int BufLen;
-			internal string CtrlArgs;
+			internal string CtrlArgs = "";
 			internal char CurChar;
 			internal int CurCharSet;
 			internal int CurField;
 			internal int CurForm;
-			internal string CurWord;
+			internal string CurWord = "";
 			internal bool DelDblSpace;
 			internal bool DivEnding;
-			internal int[] EleLevel;
-			internal string FieldCode;
+			internal string FieldCode = "";
+			internal int[] EleLevel = new int[1];      // [0]: the open anchors
 			internal int FieldId;
 			internal int FilePos;
 			internal bool GroupBegin;
@@ -352,31 +352,40 @@ namespace htmlpdf
 			internal int MapId;
 			internal int NewCharSet;
 			internal bool NonSpaceTextWritten;
-			internal string OutBuf;
+			internal string OutBuf = "";
 			internal int OutBufLen;
 			internal int PageBeginY;
 			internal int PageHeight;
 			internal bool ParaEnded;
 			internal int ParaGroupLevel;
-			internal string PrevWord;
+			internal string PrevWord = "";
 			internal int ResetParaFlags;
 			internal int SetParaFlags;
 			internal StrStackFont[] StackFont;
 			internal int StackLen;
 			internal bool TableFound;
 			internal int TableLevel;
-			internal StrTableStack[] TableStack;
+			internal StrTableStack[] TableStack = new StrTableStack[MAXTABLELEVEL];
 			internal int TableStackCount;
 			internal int WinWidth;
 			internal int WordLen;
 			internal char[] buf;
-			internal string dest;
+			internal string dest = "";
 			internal int flags;
 			internal ClsHtmlGroup[] group;
 			internal System.IO.FileStream hFile;
 			internal byte[] pBase64;
 			internal char[] stack = new char[100];
-			internal hc.ClsHtmlTable[] table;
+			internal hc.ClsHtmlTable[] table = NewTables();
+			/// <summary>The open tables, one per nesting level.</summary>
+			private static hc.ClsHtmlTable[] NewTables()
+			{
+				hc.ClsHtmlTable[] t = new hc.ClsHtmlTable[MAXTABLELEVEL];
+				for (int i = 0; i < t.Length; i++)
+					t[i] = new hc.ClsHtmlTable();
+				return t;
+			}
+
 			internal struct StrTableStack
 			{
 				internal bool InTable;
@@ -451,10 +460,10 @@ namespace htmlpdf
 			internal Color TableBorderColor;
 			internal int TableBorderWidth;
 			internal int TableWidth;
-			internal int[] TblColSpan;
+			internal int[] TblColSpan = new int[300];
 			internal int TblPictId;
-			internal int[] TblRowSpan;
-			internal int[] TblRowSpanWidth;
+			internal int[] TblRowSpan = new int[300];
+			internal int[] TblRowSpanWidth = new int[300];
 			internal int TotalCols;
 			internal int TotalGrpCols;
 			internal StrHtmlCell cell;
