@@ -120,7 +120,7 @@ public class HtmlPdfTests
         Assert.Contains("<h1>Title</h1>", back);
         Assert.Contains("<b>bold</b>", back);
         Assert.Contains("<li>One</li>", back);
-        Assert.Contains("<td>A1</td>", back);
+        Assert.Matches(@"<td><p>A1</p>\s*</td><td><p>B1</p>", back);
         Assert.Contains("http://example.com/x", back);
     }
 
@@ -147,8 +147,7 @@ public class HtmlPdfTests
         Assert.True(File.Exists(wk), "the host program wkhtmltopdf is not installed");
         // HTMLtoPDF runs the converter found next to the program under its Windows build name.
         string exe = Path.Combine(Application.StartupPath, "wkhtmltopdfvista32.exe");
-        if (!File.Exists(exe))
-            File.WriteAllText(exe, "#!/bin/sh\nexec " + wk + " \"$@\"\n");
+        File.WriteAllText(exe, "#!/bin/sh\nexec " + wk + " \"$@\"\n");
         Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
 
         string dir = Path.Combine(Path.GetTempPath(), "htmlpdf" + Guid.NewGuid().ToString("N"));
@@ -170,8 +169,17 @@ public class HtmlPdfTests
         Assert.Equal(reader.NumberOfPages, opened.NumberOfPages);
         opened.Close();
 
+        // the metadata of a plain PDF is replaced; an owner-locked one is left as it was
+        byte[] before = File.ReadAllBytes(pdf);
         conv.ChangeMetadata(pdf);
-        var meta = new PdfReader(File.ReadAllBytes(pdf), System.Text.Encoding.ASCII.GetBytes("OWNER_PASSWORD_PLACEHOLDER"));
+        Assert.Equal(before, File.ReadAllBytes(pdf));
+        string plain = Path.Combine(dir, "plain.pdf"), src = Path.Combine(dir, "in.html");
+        File.WriteAllText(src, "<html><body><p>plain</p></body></html>");
+        Process p = Process.Start(new ProcessStartInfo(wk, "\"" + src + "\" \"" + plain + "\"") { UseShellExecute = false, RedirectStandardError = true });
+        p.StandardError.ReadToEnd();
+        p.WaitForExit();
+        conv.ChangeMetadata(plain);
+        var meta = new PdfReader(plain);
         Assert.Equal("asa", meta.Info["Author"]);
         Assert.Equal("fgf", meta.Info["Title"]);
         meta.Close();

@@ -132,11 +132,11 @@ namespace PDFBuilder
                 if (!Directory.Exists(Application.StartupPath + @"\PDFConvertTemp"))
                 {
                     Directory.CreateDirectory(Application.StartupPath + @"\PDFConvertTemp");
-                    Tempfolder = Application.StartupPath + @"\PDFConvertTemp\";
+                    Tempfolder = Path.Combine(Application.StartupPath, "PDFConvertTemp") + Path.DirectorySeparatorChar;
                 }
                 else
                 {
-                    Tempfolder = Application.StartupPath + @"\PDFConvertTemp\";
+                    Tempfolder = Path.Combine(Application.StartupPath, "PDFConvertTemp") + Path.DirectorySeparatorChar;
 
                 }
 
@@ -293,11 +293,11 @@ namespace PDFBuilder
                 if (!Directory.Exists(urlRootPath + @"PDFConvertTemp"))
                 {
                     Directory.CreateDirectory(urlRootPath + @"PDFConvertTemp");
-                    Tempfolder = urlRootPath + @"PDFConvertTemp\";
+                    Tempfolder = Path.Combine(urlRootPath, "PDFConvertTemp") + Path.DirectorySeparatorChar;
                 }
                 else
                 {
-                    Tempfolder = urlRootPath + @"PDFConvertTemp\";
+                    Tempfolder = Path.Combine(urlRootPath, "PDFConvertTemp") + Path.DirectorySeparatorChar;
 
                 }
 

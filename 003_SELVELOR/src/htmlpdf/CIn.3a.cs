@@ -157,10 +157,11 @@ namespace htmlpdf
             }
 
             System.Text.StringBuilder word = new System.Text.StringBuilder();
+            bool first = true;              // a '<' that opens no tag is text
             do
             {
                 char ch = html.CurChar;
-                if (ch == '<')
+                if (ch == '<' && !first)
                 {
                     PushHtmlChar(html);
                     break;
@@ -172,12 +173,14 @@ namespace htmlpdf
                 }
                 if (!pre && !raw && (ch == ' ' || ch == '\t' || ch == '\r' || ch == '\n'))
                 {
+                    first = false;
                     if (word.Length == 0 || word[word.Length - 1] != ' ')
                         word.Append(' ');
                     continue;
                 }
                 if (ch == '\t')
                     ch = ' ';
+                first = false;
                 if (ch == 0)
                     continue;
                 word.Append(ch);

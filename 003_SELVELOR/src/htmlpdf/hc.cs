@@ -69,8 +69,8 @@ namespace htmlpdf
 		internal const int MAXTABLELEVEL = 20;          // the owner's open cell/row tables hold 20 levels
 		internal const int HTF_Invisible = 64;          // group style bit: hidden text
 		internal const int HTF_DIV_OPENED = 1;
-		internal const int HTF_LIST_BIT = 4096;
-		internal const int HTF_LIST_BIT_1_ONLY = 8192;
+		internal const int HTF_LIST_BIT = 8192;        // aux flag of a list item's first paragraph (it gets the bullet)
+		internal const int HTF_LIST_BIT_1_ONLY = 4096; // aux flag of a form paragraph (it gets the form shading)
 		internal const int HFLAG_SET_CELL_SPACE = 0x40;
 		internal const int FORM_SHADING = 2000;
 		internal const int PICT_NONE = 0;
