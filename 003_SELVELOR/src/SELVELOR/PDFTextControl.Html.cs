@@ -56,6 +56,13 @@ namespace SELVELOR
             if (HtmlDocReady)
                 return;
             HtmlDocReady = true;
+            if (text != null && TerFont != null && PfmtId != null && cell != null && TableRow != null && list != null && TerBlt != null)
+            {
+                // the constructor set the document up (one line holding the paragraph mark)
+                if (ListOr == null) ListOr = new tc.StrListOr[10];
+                PfmtId[0].BkColor = Color.White;
+                return;
+            }
             ParaChar = HTML_PARA_CHAR;
             CellChar = HTML_CELL_CHAR;
             if (DefTabWidth == 0) DefTabWidth = 720;
@@ -217,19 +224,6 @@ namespace SELVELOR
             ln.txt[ln.len] = ch;
             ln.fmt[ln.len] = (ushort)font;
             ln.len++;
-        }
-
-        /// <summary>The text of a line and the font id of each character; the result is its length.</summary>
-        internal int TerGetLine(int line, out string str, out int[] font)
-        {
-            str = "";
-            font = new int[0];
-            if (!ValidLine(line)) return 0;
-            tc.ClsLinePtr ln = text[line];
-            str = new string(ln.txt, 0, ln.len);
-            font = new int[ln.len];
-            for (int i = 0; i < ln.len; i++) font[i] = ln.fmt[i];
-            return ln.len;
         }
 
         /// <summary>Replaces the text of a line; with no font ids the line keeps its fonts (the last one for new characters).</summary>
@@ -472,17 +466,6 @@ namespace SELVELOR
                 return FontId;
             }
             return shared ? FindOrAddFont(f) : AddFont(f);
-        }
-
-        /// <summary>Font name, size in points and style of a font.</summary>
-        internal bool GetFontInfo(int font, out string typeface, out int PointSize, out int style)
-        {
-            typeface = ""; PointSize = 0; style = 0;
-            if (!ValidFont(font)) return false;
-            typeface = TerFont[font].TypeFace;
-            PointSize = TerFont[font].TwipsSize / 20;
-            style = TerFont[font].style;
-            return true;
         }
 
         internal bool TerGetTextColor(int font, out Color TextColor, out Color TextBkColor)
@@ -1949,31 +1932,6 @@ namespace SELVELOR
             if (string.IsNullOrEmpty(path)) return;
             int i = Math.Max(path.LastIndexOf('\\'), path.LastIndexOf('/'));
             if (i >= 0) dir = path.Substring(0, i + 1);
-        }
-
-        /// <summary>The content of a file as characters (each byte one character); null when it cannot be read.</summary>
-        internal char[] TerFileToMem(string file, out int len)
-        {
-            len = 0;
-            byte[] b;
-            try { b = File.ReadAllBytes(file); } catch (Exception) { return null; }
-            len = b.Length;
-            char[] c = new char[b.Length];
-            for (int i = 0; i < b.Length; i++) c[i] = (char)b[i];
-            return c;
-        }
-
-        /// <summary>Reads a plain text file into the control in place of its document.</summary>
-        internal bool ReadTerFile(string file)
-        {
-            string s;
-            try { s = File.ReadAllText(file); } catch (Exception) { return false; }
-            HtmlDocReady = false;
-            HtmlInit();
-            TerAppendTextEx2(s.Replace("\r\n", "\n").Replace('\n', HTML_PARA_CHAR), 0, 0, 0, 0, 0, null, false);
-            HtmlModified = false;
-            DocName = file;
-            return true;
         }
 
         /// <summary>Downloads url to the file local.</summary>

@@ -470,10 +470,11 @@ namespace htmlpdf
                         // OmitLastEmptyPage is set.
                         if (!PropOmitLastEmptyPage || k + 1 != PageCount || !tern.TerIsBlankPage(k))
                         {
-                            int orient;
-                            int pagewidth;
-                            tern.TerGetPageOrientEx(k, out orient, out pagewidth);
-                            localpdn.PdcStartPage(orient, pagewidth);
+                            // The page's width and height in twips, as PdcStartPage takes them.
+                            int MetaPageWidth;
+                            int MetaPageHeight;
+                            tern.TerGetPageOrientEx(k, out MetaPageWidth, out MetaPageHeight);
+                            localpdn.PdcStartPage(MetaPageWidth, MetaPageHeight);
                             Metafile page = tern.TerPageMetafilePdf(k);
                             localpdn.PdcDrawMetafile(page, 300, 300);
                             page.Dispose();
