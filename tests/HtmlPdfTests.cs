@@ -15,7 +15,7 @@ using Xunit;
 // lacks, so it is not run here.
 public class HtmlPdfTests
 {
-    // The control's document API is internal; the test reads it back through reflection.
+    // Most of the control's document API is internal; the test reads it back through reflection.
     static object Call(object target, string name, params object[] args)
     {
         MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
@@ -27,7 +27,7 @@ public class HtmlPdfTests
     static object[] CallOut(object target, string name, int outs, params object[] first)
     {
         object[] args = first.Concat(new object[outs]).ToArray();
-        MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+        MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
             .First(x => x.Name == name && x.GetParameters().Length == args.Length);
         object r = m.Invoke(target, args);
         return new[] { r }.Concat(args.Skip(first.Length)).ToArray();
