@@ -192,7 +192,7 @@ namespace SELVELOR
             }
             if (CellId > 0 && ValidCell(CellId))
             {
-                if (cell[CellId].FirstLine <= 0 && TotalLines - 1 > 0 || cell[CellId].FirstLine == 0 && cell[CellId].LastLine == 0)
+                if (cell[CellId].LastLine == 0)
                     cell[CellId].FirstLine = FirstLineOfCell(CellId);
                 cell[CellId].LastLine = TotalLines - 1;
             }
@@ -950,25 +950,32 @@ namespace SELVELOR
             else
                 row = cell[PrevCell].row;
 
-            if (TotalCells >= cell.Length) Array.Resize(ref cell, cell.Length * 2);
-            tc.StrCell c = new tc.StrCell();
-            c.InUse = true;
-            c.row = row;
-            c.width = width;
-            c.FixWidth = width;
-            c.BorderWidth = new int[] { LeftBorder, RightBorder, TopBorder, BotBorder };
-            c.BorderColor = new Color[] { Color.Black, Color.Black, Color.Black, Color.Black };
-            c.RowSpan = RowSpan;
-            c.ColSpan = ColSpan;
-            c.flags = flags;
-            c.BackColor = Color.White;
-            c.PrevCell = PrevCell;
-            int id = TotalCells++;
-            cell[id] = c;
+            int id = NewCell(row, width, flags);
+            cell[id].BorderWidth = new int[] { LeftBorder, RightBorder, TopBorder, BotBorder };
+            cell[id].RowSpan = RowSpan;
+            cell[id].ColSpan = ColSpan;
+            cell[id].PrevCell = PrevCell;
             if (PrevCell > 0) cell[PrevCell].NextCell = id;
             else TableRow[row].FirstCell = id;
             TableRow[row].LastCell = id;
             return id;
+        }
+
+        /// <summary>A cell record of row (not yet linked to its neighbours).</summary>
+        private int NewCell(int row, int width, int flags)
+        {
+            if (TotalCells >= cell.Length) Array.Resize(ref cell, cell.Length * 2);
+            tc.StrCell c = new tc.StrCell();
+            c.InUse = true;
+            c.row = row;
+            c.width = c.FixWidth = width;
+            c.BorderWidth = new int[4];
+            c.BorderColor = new Color[] { Color.Black, Color.Black, Color.Black, Color.Black };
+            c.RowSpan = c.ColSpan = 1;
+            c.flags = flags;
+            c.BackColor = Color.White;
+            cell[TotalCells] = c;
+            return TotalCells++;
         }
 
         private void ChangeCell(int c, Action<int> change)
@@ -1141,9 +1148,8 @@ namespace SELVELOR
             {
                 int prev = 0, cc = TableRow[r].FirstCell;
                 for (int k = 0; k < col && cc > 0; k++) { prev = cc; cc = cell[cc].NextCell; }
-                int id = TerCreateCellId(false, prev > 0 ? prev : TableRow[r].FirstCell, 0, 0, 0, cell[c].width, 0, 0, 0, 0, 0, 1, 1, 0);
+                int id = NewCell(r, cell[c].width, 0);
                 // link the new cell between prev and cc
-                TableRow[r].LastCell = cell[TableRow[r].LastCell].NextCell == id ? TableRow[r].LastCell : TableRow[r].LastCell;
                 if (prev > 0) cell[prev].NextCell = id; else { cell[id].NextCell = TableRow[r].FirstCell; TableRow[r].FirstCell = id; }
                 cell[id].PrevCell = prev;
                 cell[id].NextCell = cc;
@@ -1919,10 +1925,22 @@ namespace SELVELOR
         /// <summary>Document information (1 title, 2 subject, 3 author, 4 keywords, ...).</summary>
         internal void TerSetRtfDocInfo(int type, string value) { HtmlDocInfo[type] = value; }
 
-        internal void TerDocName(bool set, ref string name)
+        /// <summary>
+        /// The document's name: with get it is handed back; otherwise name (a local path made
+        /// absolute from the current folder) becomes the document's name.
+        /// </summary>
+        internal void TerDocName(bool get, ref string name)
         {
-            if (set) DocName = name;
-            else name = DocName ?? "";
+            if (get)
+            {
+                name = DocName ?? "";
+                return;
+            }
+            if (!string.IsNullOrEmpty(name) && name.IndexOf("://") < 0)
+            {
+                try { name = Path.GetFullPath(name); } catch (Exception) { }
+            }
+            DocName = name;
         }
 
         /// <summary>The folder part of a path.</summary>
