@@ -32,7 +32,8 @@ namespace SELVELOR
         private System.Reflection.Assembly HtnAssembly;
         private bool HtmlModified, HtmlReadOnly, HtmlPrintPreview, HtmlAutoSpacing;
         private int HtmlOutputFormat;
-        private int HtmlNextParaAux1Id, HtmlNextFontAux1Id, HtmlDivCount;
+        private int HtmlNextParaAux1Id, HtmlNextFontAux1Id;
+        private readonly List<object[]> HtmlDivs = new List<object[]>();      // div boxes: parent, indents, border, colour, flags
         private int[] HtmlFlags = new int[9];
         private int HtmlPageW = 12240, HtmlPageH = 15840;          // letter, in twips
         private int HtmlMargL = 1440, HtmlMargR = 1440, HtmlMargT = 1440, HtmlMargB = 1440, HtmlHdrY = 720, HtmlFtrY = 720;
@@ -51,45 +52,15 @@ namespace SELVELOR
         internal bool VertScrollBar;
 
         //================================ document tables ===========================
+        /// <summary>The constructor (InitTer) sets the document up; the HTML calls add what they keep beside it.</summary>
         private void HtmlInit()
         {
             if (HtmlDocReady)
                 return;
             HtmlDocReady = true;
-            if (text != null && TerFont != null && PfmtId != null && cell != null && TableRow != null && list != null && TerBlt != null)
-            {
-                // the constructor set the document up (one line holding the paragraph mark)
-                if (ListOr == null) ListOr = new tc.StrListOr[10];
-                PfmtId[0].BkColor = Color.White;
-                return;
-            }
-            ParaChar = HTML_PARA_CHAR;
-            CellChar = HTML_CELL_CHAR;
-            if (DefTabWidth == 0) DefTabWidth = 720;
-            TerFont = new tc.StrFont[20];
-            TotalFonts = 1;
-            TerFont[0].InUse = true;
-            TerFont[0].TypeFace = "Arial";
-            TerFont[0].TwipsSize = 240;
-            TerFont[0].TextColor = Color.Black;
-            TerFont[0].TextBkColor = Color.White;
-            PfmtId = new tc.StrPfmt[20];
-            TotalPfmts = 1;
+            if (ListOr == null) { ListOr = new tc.StrListOr[10]; TotalListOr = 1; }
+            if (TerBlt == null) { TerBlt = new tc.StrBlt[20]; TotalBlts = 1; }
             PfmtId[0].BkColor = Color.White;
-            cell = new tc.StrCell[20];
-            TotalCells = 1;
-            TableRow = new tc.StrTableRow[20];
-            TotalTableRows = 1;
-            list = new tc.StrList[5];
-            TotalLists = 1;
-            ListOr = new tc.StrListOr[5];
-            TotalListOr = 1;
-            TerBlt = new tc.StrBlt[5];
-            TotalBlts = 1;
-            text = new tc.ClsLinePtr[50];
-            TotalLines = 1;
-            text[0] = NewHtmlLine(0, 0);
-            TotalPages = 1;
         }
 
         private static tc.ClsLinePtr NewHtmlLine(int pfmt, int cid)
@@ -696,7 +667,8 @@ namespace SELVELOR
         /// <summary>A new div (block) id; its box (indents, border, colour) is kept on the paragraphs that name it.</summary>
         internal int TerNewDivId2(int ParentDiv, int LeftIndent, int RightIndent, int border, Color BkColor, int flags)
         {
-            return ++HtmlDivCount;
+            HtmlDivs.Add(new object[] { ParentDiv, LeftIndent, RightIndent, border, BkColor, flags });
+            return HtmlDivs.Count;
         }
 
         internal void TerSetNextParaAux1Id(int id) { HtmlNextParaAux1Id = id; }
