@@ -122,6 +122,7 @@ public class HtmlPdfTests
         Assert.Contains("<li>One</li>", back);
         Assert.Matches(@"<td><p>A1</p>\s*</td><td><p>B1</p>", back);
         Assert.Contains("http://example.com/x", back);
+        tern.Dispose();
     }
 
     [Fact]
@@ -138,6 +139,7 @@ public class HtmlPdfTests
         Assert.Contains("3 < 4 < 5 & open", all);
         Assert.Contains("after", all);
         Assert.NotEqual(0, (int)CallOut(tern, "GetFontInfo", 3, FontOf(lines, "open"))[3] & tc.TFCH_BOLD);
+        tern.Dispose();
     }
 
     [Fact]
