@@ -18,8 +18,6 @@ namespace SELVELOR
         // line-ending characters
         internal const char HTML_PARA_CHAR = (char)21, HTML_CELL_CHAR = (char)19, HTML_ROW_CHAR = (char)18,
             HTML_PAGE_CHAR = (char)12, HTML_LINE_CHAR = (char)15, HTML_PICT_CHAR = (char)24;
-        // header and footer characters (HtmlPDFMain.HdrFtr)
-        private const char HDR_FIRST_CHAR = (char)0x19, FTR_FIRST_CHAR = (char)0x1A, HDR_CHAR = (char)0x11, FTR_CHAR = (char)0x10;
         // TerFont.ObjectType of the fonts that stand for an object
         private const int OBJ_PICT = 1, OBJ_CONTROL = 2;
 
@@ -30,7 +28,7 @@ namespace SELVELOR
         private readonly List<List<string[]>> HtmlImageMapRect = new List<List<string[]>>();
         private object HtnObject;
         private System.Reflection.Assembly HtnAssembly;
-        private bool HtmlModified, HtmlReadOnly, HtmlPrintPreview, HtmlAutoSpacing;
+        private bool HtmlModified, HtmlPrintPreview, HtmlAutoSpacing;
         private int HtmlOutputFormat;
         private int HtmlNextParaAux1Id, HtmlNextFontAux1Id;
         private readonly List<object[]> HtmlDivs = new List<object[]>();      // div boxes: parent, indents, border, colour, flags
@@ -38,9 +36,6 @@ namespace SELVELOR
         private int HtmlPageW = 12240, HtmlPageH = 15840;          // letter, in twips
         private int HtmlMargL = 1440, HtmlMargR = 1440, HtmlMargT = 1440, HtmlMargB = 1440, HtmlHdrY = 720, HtmlFtrY = 720;
         private System.Drawing.Printing.PaperKind HtmlPaperKind = System.Drawing.Printing.PaperKind.Letter;
-        private int[] HtmlPageFirstLine = { 0 };
-        private readonly Dictionary<char, string> HtmlHdrFtr = new Dictionary<char, string>();
-        private char HtmlCurHdrFtr;
         private readonly Dictionary<int, string> HtmlDocInfo = new Dictionary<int, string>();
         private Color HtmlDefTextColor = Color.Black;
 
@@ -234,33 +229,6 @@ namespace SELVELOR
             return sb.ToString();
         }
 
-        internal bool InsertTerText(string str, bool repaint)
-        {
-            HtmlInit();
-            int font = TotalLines > 0 && text[TotalLines - 1].len > 0 ? text[TotalLines - 1].fmt[text[TotalLines - 1].len - 1] : 0;
-            TerInsertText(str, font, -1, repaint);
-            return true;
-        }
-
-        /// <summary>
-        /// Inserts text at the current line: at the end of the document, or into the header or
-        /// footer that TerPosHdrFtrEx selected.
-        /// </summary>
-        internal bool TerInsertText(string str, int font, int ParaId, bool repaint)
-        {
-            HtmlInit();
-            if (HtmlCurHdrFtr != '\0')
-            {
-                string old;
-                HtmlHdrFtr.TryGetValue(HtmlCurHdrFtr, out old);
-                HtmlHdrFtr[HtmlCurHdrFtr] = (old ?? "") + (str ?? "");
-                SetModified();
-                return true;
-            }
-            TerAppendTextEx2((str ?? "").Replace("\r\n", "\n").Replace('\n', HTML_PARA_CHAR), font, ParaId, 0, 0, 0, null, repaint);
-            return true;
-        }
-
         internal void TerInsertObjectId(int obj, bool repaint)
         {
             if (ValidFont(obj))
@@ -359,21 +327,6 @@ namespace SELVELOR
             return line >= b && line <= e;
         }
 
-        internal bool DeselectTerText(bool repaint)
-        {
-            HilightType = 0;
-            HilightBegRow = HilightEndRow = HilightBegCol = HilightEndCol = 0;
-            return true;
-        }
-
-        internal bool SetTerCursorPos(int line, int col, bool repaint)
-        {
-            if (!ValidLine(line)) return false;
-            CurLine = line;
-            CurCol = Math.Max(0, Math.Min(col, text[line].len));
-            return true;
-        }
-
         internal void TerPosLineAtTop(int line, bool repaint)
         {
             if (ValidLine(line)) BeginLine = CurLine = line;
@@ -397,12 +350,10 @@ namespace SELVELOR
             return true;
         }
 
-        internal bool TerGetReadOnly() { return HtmlReadOnly; }
-
         internal bool TerSetReadOnly(bool ReadOnly)
         {
-            bool old = HtmlReadOnly;
-            HtmlReadOnly = ReadOnly;
+            bool old = TerArg.ReadOnly;
+            TerArg.ReadOnly = ReadOnly;
             return old;
         }
 
@@ -506,15 +457,6 @@ namespace SELVELOR
             return false;
         }
 
-        internal void SetTerDefaultFont(string typeface, int PointSize, int style, Color TextColor, bool repaint)
-        {
-            HtmlInit();
-            TerFont[0].TypeFace = typeface;
-            TerFont[0].TwipsSize = PointSize * 20;
-            TerFont[0].style = style;
-            TerFont[0].TextColor = TextColor;
-        }
-
         /// <summary>The colour of text whose font names none (an empty colour).</summary>
         internal void TerSetDefTextColor(Color color, bool repaint)
         {
@@ -526,22 +468,6 @@ namespace SELVELOR
             return TerFont[font].TextColor.IsEmpty ? HtmlDefTextColor : TerFont[font].TextColor;
         }
 
-        /// <summary>The font of the current position (or of the start of the selection).</summary>
-        internal int TerGetEffectiveFont()
-        {
-            HtmlInit();
-            int line = HilightType != 0 ? HilightBegRow : CurLine, col = HilightType != 0 ? HilightBegCol : CurCol;
-            return TerGetCurFont(line, col);
-        }
-
-        internal int TerGetCurFont(int line, int col)
-        {
-            if (!ValidLine(line)) return 0;
-            tc.ClsLinePtr ln = text[line];
-            if (ln.len == 0) return 0;
-            return ln.fmt[Math.Max(0, Math.Min(col, ln.len - 1))];
-        }
-
         internal void TerSetEffectiveFont(int font) { TerSetFontId(font); }
 
         /// <summary>Sets the font of the selected text (or of the current character).</summary>
@@ -550,18 +476,6 @@ namespace SELVELOR
             if (!ValidFont(font)) return false;
             ApplyToSelection(delegate (int old) { return font; });
             return true;
-        }
-
-        /// <summary>Turns the style bits on (set) or off in the selected text.</summary>
-        internal void SetTerCharStyle(int style, bool set, bool repaint)
-        {
-            ApplyToSelection(delegate (int old)
-            {
-                tc.StrFont f = TerFont[old];
-                int s = f.style;
-                f.style = set ? (s | style) : (s & ~style);
-                return f.ObjectType != 0 ? old : FindOrAddFont(f);
-            });
         }
 
         internal void TerSetFontStyle(int style, int mask, bool repaint)
@@ -1051,19 +965,6 @@ namespace SELVELOR
             SetModified();
         }
 
-        /// <summary>Gives cells that span rows or columns the widths of what they cover and closes rows left short.</summary>
-        internal void TerAdjustHtmlTable()
-        {
-            HtmlInit();
-            for (int r = 1; r < TotalTableRows; r++)
-            {
-                if (!TableRow[r].InUse) continue;
-                int w = 0;
-                for (int c = TableRow[r].FirstCell; c > 0; c = cell[c].NextCell) w += cell[c].width;
-                if (TableRow[r].PrefWidth <= 0) TableRow[r].PrefWidth = w;
-            }
-        }
-
         /// <summary>Makes the table of cell c2 as wide as that of cell c1.</summary>
         internal void TerEquateHtmlTable(int c1, int c2)
         {
@@ -1258,26 +1159,6 @@ namespace SELVELOR
             return id;
         }
 
-        /// <summary>Reads a picture file into a picture object; 0 when the file cannot be read. insert puts it at the end of the text.</summary>
-        internal int TerInsertPictureFile(string file, bool embed, int align, bool insert)
-        {
-            HtmlInit();
-            Image img;
-            try
-            {
-                using (FileStream fs = File.OpenRead(file))
-                    img = Image.FromStream(new MemoryStream(ReadAll(fs)));
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
-            int id = AddPicture(img, align);
-            TerFont[id].LinkFile = embed ? "" : file;
-            if (insert) TerInsertObjectId(id, false);
-            return id;
-        }
-
         private static byte[] ReadAll(Stream s)
         {
             MemoryStream ms = new MemoryStream();
@@ -1315,16 +1196,6 @@ namespace SELVELOR
             return pict;
         }
 
-        internal void TerSetPictSize(int pict, int width, int height)
-        {
-            if (!ValidFont(pict)) return;
-            if (width >= 0) TerFont[pict].PictWidth = width;
-            if (height >= 0) TerFont[pict].PictHeight = height;
-            System.Windows.Forms.Control ctl;
-            if (HtmlCtl.TryGetValue(pict, out ctl))
-                ctl.Size = new Size(TerFont[pict].PictWidth, TerFont[pict].PictHeight);
-        }
-
         internal void TerSetPictPctSize(int pict, int WidthPct, int HeightPct, bool a3, bool repaint)
         {
             if (!ValidFont(pict)) return;
@@ -1359,21 +1230,6 @@ namespace SELVELOR
             if (ValidFont(pict)) TerFont[pict].FrameType = frame;
         }
 
-        internal bool TerPictLinkName(int pict, bool get, ref string name)
-        {
-            if (!ValidFont(pict) || TerFont[pict].ObjectType != OBJ_PICT) return false;
-            if (get) name = TerFont[pict].LinkFile ?? "";
-            else TerFont[pict].LinkFile = name;
-            return true;
-        }
-
-        internal void TerPictAltInfo(int pict, bool get, ref string alt)
-        {
-            if (!ValidFont(pict)) return;
-            if (get) alt = TerFont[pict].PictAlt ?? "";
-            else TerFont[pict].PictAlt = alt;
-        }
-
         internal void TerSavePict(int pict, string file, ImageFormat format)
         {
             TerSavePict2(pict, file, format, false);
@@ -1385,13 +1241,6 @@ namespace SELVELOR
             if (!HtmlPict.TryGetValue(pict, out img)) return false;
             try { img.Save(file, format); } catch (Exception) { return false; }
             return true;
-        }
-
-        /// <summary>A background picture (picture id) for the page, with its placement flags.</summary>
-        internal void TerSetBkPictId(int pict, int flags, bool repaint)
-        {
-            BkPictId = pict;
-            BkPictFlag = flags;
         }
 
         internal void TerSetPageBkColor(Color color) { PageBkColor = color; }
@@ -1550,69 +1399,74 @@ namespace SELVELOR
             }
         }
 
-        /// <summary>Page parameters: 1 first line, 2 number of lines of the page.</summary>
+        /// <summary>Page parameters (after pagination): 1 the first body line of the page, 2 the number of its lines.</summary>
         internal int TerGetPageParam(int page, int type)
         {
             if (page < 0 || page >= TotalPages) return -1;
-            int first = HtmlPageFirstLine[page], next = page + 1 < TotalPages ? HtmlPageFirstLine[page + 1] : TotalLines;
-            return type == 1 ? first : next - first;
+            int first = -1, count = 0;
+            for (int l = 0; l < TotalLines; l++)
+                if (text[l].page == page && !IsHdrFtrLine(l))
+                {
+                    if (first < 0) first = l;
+                    count = l - first + 1;
+                }
+            return type == 1 ? Math.Max(first, 0) : count;
         }
 
-        /// <summary>Control parameters: 1 total lines, 2 current line, 3 current column, 4 total fonts, 5 total pages, 60 the locale's character set.</summary>
-        internal int TerGetParam(int type)
+        // the header and footer characters of HtmlPDFMain (first-page header 0x19 and footer 0x1A,
+        // header 0x11, footer 0x10) as the layout engine marks its header and footer lines
+        private static char EngineHdrFtrChar(char c)
         {
-            HtmlInit();
-            switch (type)
+            switch ((int)c)
             {
-                case 1: return TotalLines;
-                case 2: return CurLine;
-                case 3: return CurCol;
-                case 4: return TotalFonts;
-                case 5: return TotalPages;
-                case 60: return System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? 177 : 0;
-                default: return -1;
+                case 0x11: return tc.PHA_HEADER;
+                case 0x10: return tc.PHA_FOOTER;
+                case 0x19: return tc.PHA_FP_FIRST;
+                case 0x1A: return tc.PHA_FP_FDR_FIRST;
+                default: return c;
             }
         }
 
-        /// <summary>Selects a header or footer (by its character) for the text inserted next; char 0 goes back to the body.</summary>
+        private bool IsHdrFtrLine(int l)
+        {
+            return (text[l].flags & COp.LFLAG_HDR_FTR) != 0 || (PfmtId[text[l].pfmt].flags & COp.PAGE_HDR_FTR) != 0;
+        }
+
+        /// <summary>
+        /// Puts the caret in the header or footer that HdrFtrChar names (made, at the start of the
+        /// document, when there is none yet), so the text inserted next goes there.
+        /// </summary>
         internal void TerPosHdrFtrEx(int sect, char HdrFtrChar, int a2, bool repaint)
         {
-            HtmlCurHdrFtr = HdrFtrChar;
+            HtmlInit();
+            char c = EngineHdrFtrChar(HdrFtrChar);
+            int line = -1;
+            for (int l = 0; l < TotalLines && line < 0; l++)
+                if (text[l].len > 0 && text[l].txt[text[l].len - 1] == c) line = l;
+            if (line < 0)
+            {
+                tc.StrPfmt p = PfmtId[0];
+                p.flags = (int)p.flags | COp.PAGE_HDR_FTR;
+                tc.ClsLinePtr ln = NewHtmlLine(FindOrAddPara(p), 0);
+                AppendChar(ln, c, 0);
+                ln.flags |= COp.LFLAG_HDR_FTR;
+                InsertLines(0, new List<tc.ClsLinePtr> { ln });
+                line = 0;
+            }
+            HilightType = 0;
+            CurLine = line;
+            CurCol = text[line].len - 1;
         }
 
+        /// <summary>Puts the caret at the start of the body text.</summary>
         internal void TerPosBodyText(int sect, int a1, bool repaint)
         {
-            HtmlCurHdrFtr = '\0';
-        }
-
-        /// <summary>Splits the lines into pages: each line is as high as its largest font (1.2 line pitch) plus its paragraph spacing.</summary>
-        internal void TerRepaginate(bool repaint)
-        {
             HtmlInit();
-            int body = Math.Max(720, HtmlPageH - HtmlMargT - HtmlMargB);
-            List<int> first = new List<int> { 0 };
-            int y = 0;
-            for (int l = 0; l < TotalLines; l++)
-            {
-                int h = LineHeight(l);
-                bool hard = l > 0 && text[l - 1].len > 0 && text[l - 1].txt[text[l - 1].len - 1] == HTML_PAGE_CHAR;
-                if (l > 0 && (hard || y + h > body))
-                {
-                    first.Add(l);
-                    y = 0;
-                }
-                y += h;
-            }
-            HtmlPageFirstLine = first.ToArray();
-            TotalPages = first.Count;
-        }
-
-        /// <summary>Lays the document out again; a control shown in a window is then redrawn.</summary>
-        internal void TerRepaint(bool repaint)
-        {
-            TerRepaginate(false);
-            if (repaint && UseWindow && IsHandleCreated)
-                Invalidate();
+            int line = 0;
+            while (line < TotalLines - 1 && IsHdrFtrLine(line)) line++;
+            HilightType = 0;
+            CurLine = line;
+            CurCol = 0;
         }
 
         private int LineHeight(int l)
@@ -1631,9 +1485,7 @@ namespace SELVELOR
 
         private int PageOfLine(int line)
         {
-            int p = 0;
-            while (p + 1 < HtmlPageFirstLine.Length && HtmlPageFirstLine[p + 1] <= line) p++;
-            return p;
+            return text[line].page;
         }
 
         /// <summary>True when the page has no visible text or object.</summary>
@@ -1676,9 +1528,7 @@ namespace SELVELOR
                 g.PageUnit = GraphicsUnit.Pixel;
                 g.FillRectangle(new SolidBrush(PageBkColor.A == 0 ? Color.White : PageBkColor), 0, 0, HtmlPageW / 15f, HtmlPageH / 15f);
                 float x0 = HtmlMargL / 15f, width = (HtmlPageW - HtmlMargL - HtmlMargR) / 15f, y = HtmlMargT / 15f;
-                string hf;
-                if (k == 0 && HtmlHdrFtr.TryGetValue(HDR_FIRST_CHAR, out hf) || HtmlHdrFtr.TryGetValue(HDR_CHAR, out hf))
-                    DrawPlain(g, hf, x0, HtmlHdrY / 15f);
+                DrawHdrFtr(g, k == 0 && HasHdrFtr(tc.PHA_FP_FIRST) ? tc.PHA_FP_FIRST : tc.PHA_HEADER, x0, width, HtmlHdrY / 15f);
                 int first = TerGetPageParam(k, 1), count = TerGetPageParam(k, 2);
                 for (int l = first; l < first + count && l < TotalLines; l++)
                 {
@@ -1687,16 +1537,30 @@ namespace SELVELOR
                     y = DrawLine(g, text[l], p, x0, width, y);
                     y += Math.Max(0, p.SpaceAfter) / 15f;
                 }
-                if (k == 0 && HtmlHdrFtr.TryGetValue(FTR_FIRST_CHAR, out hf) || HtmlHdrFtr.TryGetValue(FTR_CHAR, out hf))
-                    DrawPlain(g, hf, x0, (HtmlPageH - HtmlFtrY) / 15f - 16);
+                DrawHdrFtr(g, k == 0 && HasHdrFtr(tc.PHA_FP_FDR_FIRST) ? tc.PHA_FP_FDR_FIRST : tc.PHA_FOOTER, x0, width, (HtmlPageH - HtmlFtrY) / 15f - 16);
             }
             return mf;
         }
 
-        private void DrawPlain(Graphics g, string s, float x, float y)
+        private bool HasHdrFtr(char c)
         {
-            using (Font f = new Font(TerFont[0].TypeFace, TerFont[0].TwipsSize / 20f))
-                g.DrawString(s, f, Brushes.Black, x, y);
+            for (int l = 0; l < TotalLines; l++)
+                if (IsHdrFtrLine(l) && text[l].len > 0 && text[l].txt[text[l].len - 1] == c) return true;
+            return false;
+        }
+
+        // the lines of the header or footer that ends with the character c
+        private void DrawHdrFtr(Graphics g, char c, float x0, float width, float y)
+        {
+            int first = 0;
+            for (int l = 0; l < TotalLines; l++)
+            {
+                if (!IsHdrFtrLine(l)) { first = l + 1; continue; }
+                if (text[l].len == 0 || text[l].txt[text[l].len - 1] != c) continue;
+                for (int i = first; i <= l; i++)
+                    y = DrawLine(g, text[i], PfmtId[text[i].pfmt], x0, width, y);
+                return;
+            }
         }
 
         private float DrawLine(Graphics g, tc.ClsLinePtr ln, tc.StrPfmt p, float x0, float width, float y)
@@ -1707,7 +1571,7 @@ namespace SELVELOR
             {
                 char ch = ln.txt[i];
                 int f = ln.fmt[i];
-                if (IsHtmlLineEnd(ch)) continue;
+                if (IsHtmlLineEnd(ch) || Draw.IsHdrFtrChar(ch)) continue;
                 string s = ch == (char)14 ? " " : (ch < ' ' && ch != HTML_PICT_CHAR ? "" : ch.ToString());
                 if (runs.Count > 0 && runs[runs.Count - 1].Value == f && ch != HTML_PICT_CHAR)
                     runs[runs.Count - 1] = new KeyValuePair<string, int>(runs[runs.Count - 1].Key + s, f);
@@ -1774,87 +1638,15 @@ namespace SELVELOR
         }
 
         //================================ commands, flags, misc ==================
-        /// <summary>Command ids of the Command property: 606 deletes the selection, 625 selects all.</summary>
+        /// <summary>Menu command ids of the Command property: 625 selects all, 606 deletes the selection; others are TerCommand ids.</summary>
         internal int Command
         {
             get { return CommandId; }
             set
             {
                 CommandId = value;
-                TerCommand(value);
+                TerCommand(value == 625 ? TE_SELECT_ALL : value == 606 ? TE_DEL : value);
             }
-        }
-
-        /// <summary>Runs an editor command: undo/redo/cut/copy/paste/print (TE_*), 606 delete selection, 625 select all.</summary>
-        internal void TerCommand(int cmd)
-        {
-            HtmlInit();
-            switch (cmd)
-            {
-                case 625:
-                    HilightType = 1;
-                    HilightBegRow = 0; HilightBegCol = 0;
-                    HilightEndRow = TotalLines - 1; HilightEndCol = text[TotalLines - 1].len;
-                    break;
-                case 606:
-                    if (HilightType != 0) DeleteSelection();
-                    break;
-                case 3:         // cut
-                case 4:         // copy
-                    if (HilightType != 0)
-                    {
-                        try { System.Windows.Forms.Clipboard.SetText(SelectedText()); } catch (Exception) { }
-                        if (cmd == 3) DeleteSelection();
-                    }
-                    break;
-                case 5:         // paste
-                    string s = "";
-                    try { s = System.Windows.Forms.Clipboard.GetText(); } catch (Exception) { }
-                    InsertTerText(s, true);
-                    break;
-                case 6:
-                case 7:
-                    TerPrint(false);
-                    break;
-                default:
-                    CommandId = cmd;
-                    break;
-            }
-        }
-
-        private string SelectedText()
-        {
-            StringBuilder sb = new StringBuilder();
-            for (int l = HilightBegRow; l <= HilightEndRow && l < TotalLines; l++)
-                for (int c = l == HilightBegRow ? HilightBegCol : 0; c < (l == HilightEndRow ? HilightEndCol : text[l].len) && c < text[l].len; c++)
-                    sb.Append(IsHtmlLineEnd(text[l].txt[c]) ? '\n' : text[l].txt[c]);
-            return sb.ToString();
-        }
-
-        private void DeleteSelection()
-        {
-            TerNormalizeBlock();
-            if (HilightBegRow == 0 && HilightBegCol == 0 && HilightEndRow >= TotalLines - 1 && HilightEndCol >= text[TotalLines - 1].len)
-            {
-                TotalLines = 1;
-                text[0] = NewHtmlLine(0, 0);
-            }
-            else
-            {
-                tc.ClsLinePtr b = text[HilightBegRow], e = text[Math.Min(HilightEndRow, TotalLines - 1)];
-                string keep = new string(b.txt, 0, Math.Min(HilightBegCol, b.len)) + new string(e.txt, Math.Min(HilightEndCol, e.len), e.len - Math.Min(HilightEndCol, e.len));
-                List<int> fonts = new List<int>();
-                for (int i = 0; i < Math.Min(HilightBegCol, b.len); i++) fonts.Add(b.fmt[i]);
-                for (int i = Math.Min(HilightEndCol, e.len); i < e.len; i++) fonts.Add(e.fmt[i]);
-                int remove = HilightEndRow - HilightBegRow;
-                for (int l = HilightBegRow + 1; l + remove < TotalLines; l++) text[l] = text[l + remove];
-                TotalLines -= remove;
-                TerSetLine(HilightBegRow, keep, fonts.ToArray());
-            }
-            CurLine = HilightBegRow;
-            CurCol = HilightBegCol;
-            DeselectTerText(false);
-            SetModified();
         }
 
         /// <summary>Menu state of a command: 1 available, 0 not.</summary>
@@ -1862,8 +1654,8 @@ namespace SELVELOR
         {
             switch (cmd)
             {
-                case 3: case 4: return HilightType != 0 ? 1 : 0;
-                case 5: try { return System.Windows.Forms.Clipboard.ContainsText() ? 1 : 0; } catch (Exception) { return 0; }
+                case TE_CUT: case TE_COPY: return HilightType != 0 ? 1 : 0;
+                case TE_PASTE: try { return System.Windows.Forms.Clipboard.ContainsText() ? 1 : 0; } catch (Exception) { return 0; }
                 default: return 1;
             }
         }
@@ -1871,7 +1663,7 @@ namespace SELVELOR
         /// <summary>Checked state of a menu command: 1 when print preview is on for TE_PRINT_PREVIEW.</summary>
         internal int TerMenuSelect(int cmd)
         {
-            return cmd == 7 && HtmlPrintPreview ? 1 : 0;
+            return cmd == TE_PRINT_PREVIEW && HtmlPrintPreview ? 1 : 0;
         }
 
         private int SetFlagWord(int idx, bool set, int flags)
@@ -1879,8 +1671,6 @@ namespace SELVELOR
             HtmlFlags[idx] = set ? (HtmlFlags[idx] | flags) : (HtmlFlags[idx] & ~flags);
             return HtmlFlags[idx];
         }
-
-        internal int TerSetFlags(bool set, int flags) { TerFlags = SetFlagWord(1, set, flags); return TerFlags; }
         internal int TerSetFlags2(bool set, int flags) { TerFlags2 = SetFlagWord(2, set, flags); return TerFlags2; }
         internal int TerSetFlags3(bool set, int flags) { TerFlags3 = SetFlagWord(3, set, flags); return TerFlags3; }
         internal int TerSetFlags5(bool set, int flags) { TerFlags5 = SetFlagWord(5, set, flags); return TerFlags5; }

@@ -96,8 +96,8 @@ namespace htmlpdf
 		/// <summary>Empties the window: text, forms, fields, styles, tags and frames.</summary>
 		internal bool HtsClearWindow()
 		{
-			tern.TerCommand(625);                     // select all
-			tern.TerCommand(606);                     // delete the selection
+			tern.Command = 625;                       // select all
+			tern.Command = 606;                       // delete the selection
 			ResetForms();
 			e.TotalStyles = 0;
 			e.TotalTags = 0;

@@ -4,9 +4,11 @@ namespace htmlpdf
 {
 	internal static class TS
 	{
-		// tern.TerCommand ids
-		internal const int TE_UNDO = 1, TE_REDO = 2, TE_CUT = 3, TE_COPY = 4, TE_PASTE = 5,
-			TE_PRINT = 6, TE_PRINT_PREVIEW = 7, TE_PRINT_OPTIONS = 8;
+		// tern.TerCommand ids (the control's)
+		internal const int TE_UNDO = SELVELOR.PDFTextControl.TE_UNDO, TE_REDO = SELVELOR.PDFTextControl.TE_REDO,
+			TE_CUT = SELVELOR.PDFTextControl.TE_CUT, TE_COPY = SELVELOR.PDFTextControl.TE_COPY,
+			TE_PASTE = SELVELOR.PDFTextControl.TE_PASTE, TE_PRINT_PREVIEW = SELVELOR.PDFTextControl.TE_PRINT_PREVIEW,
+			TE_PRINT_OPTIONS = SELVELOR.PDFTextControl.TE_PRINT_OPTIONS;
 		// tern.TerDeleteCells
 		internal const int TCTL_DEL_ROW = 1, TCTL_DEL_COL = 2;
 		// tern.TerMenuSelect answer of a checked item
