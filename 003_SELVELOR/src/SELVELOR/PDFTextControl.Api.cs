@@ -551,7 +551,13 @@ namespace SELVELOR
             if (p0) Draw.PaintTer();
         }
 
-        public void TerRepaint(bool p0) { Draw.TerRepaint(p0); }
+        public void TerRepaint(bool p0)
+        {
+            // a control without a window (UseWindow off, as HtmlPDFMain sets it, or no handle yet)
+            // has nothing to paint: its pages are laid out again only
+            if (!UseWindow || !IsHandleCreated) { TerRepaginate(false); return; }
+            Draw.TerRepaint(p0);
+        }
 
         /// <summary>The absolute position of line/col.</summary>
         public int TerRowColToAbs(int p0, int p1) { return Draw.RowColToAbs(p0, p1); }

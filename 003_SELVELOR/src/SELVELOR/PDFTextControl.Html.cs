@@ -56,6 +56,7 @@ namespace SELVELOR
             if (ListOr == null) { ListOr = new tc.StrListOr[10]; TotalListOr = 1; }
             if (TerBlt == null) { TerBlt = new tc.StrBlt[20]; TotalBlts = 1; }
             PfmtId[0].BkColor = Color.White;
+            if (frame == null) { frame = new tc.StrFrame[10]; TotalFrames = 1; }      // frame 0: the whole window (TerRepaint)
         }
 
         private static tc.ClsLinePtr NewHtmlLine(int pfmt, int cid)
