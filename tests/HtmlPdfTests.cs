@@ -13,6 +13,7 @@ using Xunit;
 // HTML to PDF: the HTML reader (htmlpdf) filling the text control, and PDFBuilder.HTMLtoPDF running
 // the wkhtmltopdf host program. The PDF step of HtmlPDFMain needs GDI metafile playback, which Mono
 // lacks, so it is not run here.
+[Collection("StartupPath")]
 public class HtmlPdfTests
 {
     // Most of the control's document API is internal; the test reads it back through reflection.
