@@ -151,7 +151,8 @@ public class HtmlPdfTests
         // HTMLtoPDF runs the converter found next to the program under its Windows build name.
         string exe = Path.Combine(Application.StartupPath, "wkhtmltopdfvista32.exe");
         File.WriteAllText(exe, "#!/bin/sh\nexec " + wk + " \"$@\"\n");
-        Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+        using (Process chmod = Process.Start(new ProcessStartInfo("chmod", "+x \"" + exe + "\"") { UseShellExecute = false }))
+            chmod.WaitForExit();
 
         string dir = Path.Combine(Path.GetTempPath(), "htmlpdf" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -176,6 +177,20 @@ public class HtmlPdfTests
         byte[] before = File.ReadAllBytes(pdf);
         conv.ChangeMetadata(pdf);
         Assert.Equal(before, File.ReadAllBytes(pdf));
+        string plain = Path.Combine(dir, "plain.pdf");
+        using (var fs = new FileStream(plain, FileMode.Create))
+        {
+            var doc = new iTextSharp.text.Document();
+            PdfWriter.GetInstance(doc, fs);
+            doc.Open();
+            doc.Add(new iTextSharp.text.Paragraph("plain"));
+            doc.Close();
+        }
+        conv.ChangeMetadata(plain);             // a PDF without passwords gets the new entries
+        var meta = new PdfReader(plain);
+        Assert.Equal("asa", meta.Info["Author"]);
+        Assert.Equal("fgf", meta.Info["Title"]);
+        meta.Close();
         Directory.Delete(dir, true);
     }
 }
