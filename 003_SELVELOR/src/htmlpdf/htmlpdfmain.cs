@@ -12,6 +12,16 @@ namespace htmlpdf
 	using System.Threading;
 	using Microsoft.Win32;
 	using System.Windows.Forms;
+	using RECT = DORRINIX.COp.RECT;
+	using StrPdfHlink = DORRINIX.COp.StrPdfHlink;
+	using StrPdfBkm = DORRINIX.COp.StrPdfBkm;
+	using StrBitBlt = DORRINIX.COp.StrBitBlt;
+	using StrStretchBlt = DORRINIX.COp.StrStretchBlt;
+	using StrAlphaBlend = DORRINIX.COp.StrAlphaBlend;
+	using StrStretchDIBits = DORRINIX.COp.StrStretchDiBits;
+	using StrMaskBlt = DORRINIX.COp.StrMaskBlt;
+	using StrExtTextOut = DORRINIX.COp.StrExtTextOut;
+	using StrPolygon16 = DORRINIX.COp.StrPolygon16;
 
 	public class HtmlPDFMain
 	{
@@ -460,10 +470,11 @@ namespace htmlpdf
                         // OmitLastEmptyPage is set.
                         if (!PropOmitLastEmptyPage || k + 1 != PageCount || !tern.TerIsBlankPage(k))
                         {
-                            int orient;
-                            int pagewidth;
-                            tern.TerGetPageOrientEx(k, out orient, out pagewidth);
-                            localpdn.PdcStartPage(orient, pagewidth);
+                            // The page's width and height in twips, as PdcStartPage takes them.
+                            int MetaPageWidth;
+                            int MetaPageHeight;
+                            tern.TerGetPageOrientEx(k, out MetaPageWidth, out MetaPageHeight);
+                            localpdn.PdcStartPage(MetaPageWidth, MetaPageHeight);
                             Metafile page = tern.TerPageMetafilePdf(k);
                             localpdn.PdcDrawMetafile(page, 300, 300);
                             page.Dispose();
