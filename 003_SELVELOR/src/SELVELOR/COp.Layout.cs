@@ -311,14 +311,22 @@ namespace SELVELOR
             return w;
         }
 
+        // the font id of each character of a line, read without changing how the line keeps them
+        private ushort[] LineFonts(int line)
+        {
+            tc.ClsLinePtr l = e.text[line];
+            ushort[] fmt = new ushort[l.len + 1];
+            for (int i = 0; i < fmt.Length; i++) fmt[i] = l.fmt != null && i < l.fmt.Length ? l.fmt[i] : l.UniFmt;
+            return fmt;
+        }
+
         // the screen widths of the characters of a line
         internal ushort[] GetLineCharWidth(int p0)
         {
             tc.ClsLinePtr l = e.text[p0];
-            ushort[] fmt = OpenCfmt(p0);
+            ushort[] fmt = LineFonts(p0);
             ushort[] w = new ushort[l.len + 1];
             for (int i = 0; i < l.len; i++) w[i] = (ushort)ScrCharWidth(fmt[i], l.txt[i]);
-            CloseCfmt(p0);
             return w;
         }
 
@@ -351,9 +359,8 @@ namespace SELVELOR
         internal int GetLineHeight(int p0, out int p1, out int p2)
         {
             tc.ClsLinePtr l = e.text[p0];
-            ushort[] fmt = OpenCfmt(p0);
+            ushort[] fmt = LineFonts(p0);
             int h = GetTextHeight(l.txt, fmt, l.len, true, out p1, out p2);
-            CloseCfmt(p0);
             return h;
         }
 
@@ -643,8 +650,12 @@ namespace SELVELOR
             l.len = col;
             l.txt = CopyArray(l.txt, 0, col);
             l.fmt = CopyArray(fmt, 0, col + 1);
-            CompressCfmt(line);
-            CompressCfmt(NewLine);
+            if (l.tag != null)
+            {
+                int[] tag = ReAlloc(l.tag, Math.Max(l.tag.Length, col + rest));
+                n.tag = CopyArray(tag, col, rest);
+                l.tag = CopyArray(tag, 0, col);
+            }
         }
 
         // splits the current line at the current column (the caret's line ends there and the text
@@ -976,11 +987,10 @@ namespace SELVELOR
         {
             tc.ClsLinePtr l = e.text[p0];
             if (l.len == 0) return false;
-            ushort[] fmt = OpenCfmt(p0);
+            ushort[] fmt = LineFonts(p0);
             bool hidden = true;
             for (int i = 0; i < l.len && hidden; i++)
                 if (!lstrchr(e.BreakChars, l.txt[i]) && False(e.TerFont[fmt[i]].style & tc.CFM_HIDDEN)) hidden = false;
-            CloseCfmt(p0);
             return hidden && True(e.TerFont[GetCurCfmt(p0, 0)].style & tc.CFM_HIDDEN);
         }
 
@@ -1006,7 +1016,7 @@ namespace SELVELOR
         internal tc.StrLineSeg[] GetLineSeg(int p0, object p1, out int p2, object p3)
         {
             tc.ClsLinePtr l = e.text[p0];
-            return GetLineSeg2(p0, (ushort[])p1, out p2, l.len, Convert.ToInt32(p3), l.txt, OpenCfmt(p0), 0);
+            return GetLineSeg2(p0, (ushort[])p1, out p2, l.len, Convert.ToInt32(p3), l.txt, LineFonts(p0), 0);
         }
 
         internal tc.StrLineSeg[] GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7)
