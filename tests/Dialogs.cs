@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -48,9 +50,39 @@ public static class Dialogs
 }
 
 /// <summary>
-/// Tests that put files into the program folder (Application.StartupPath) run one at a time.
+/// Tests that put files into the program folder (Application.StartupPath) run one at a time. Under the test host that
+/// folder is the host's own (TestHostNetFramework), shared by every test run on the machine, so the collection also
+/// holds a machine-wide lock while it runs: a fixed loopback port only one process can listen on.
 /// </summary>
 [CollectionDefinition("StartupPath", DisableParallelization = true)]
-public class StartupPathCollection
+public class StartupPathCollection : ICollectionFixture<StartupPathLock>
 {
+}
+
+public sealed class StartupPathLock : IDisposable
+{
+    private readonly TcpListener held;
+
+    public StartupPathLock()
+    {
+        for (int wait = 0; ; wait++)
+        {
+            held = new TcpListener(IPAddress.Loopback, 19999);
+            try
+            {
+                held.Start();
+                return;
+            }
+            catch (SocketException) when (wait < 3000)
+            {
+                held.Stop();
+                System.Threading.Thread.Sleep(200);
+            }
+        }
+    }
+
+    public void Dispose()
+    {
+        held.Stop();
+    }
 }
