@@ -7,7 +7,7 @@ namespace SELVELOR
     internal partial class COp
     {
         // debug trace of the function being entered
-        internal void dm(string name) { }
+        internal void dm(string name) { System.Diagnostics.Debug.WriteLine(name); }
 
         internal bool PrintError(int code, string msg)
         {
@@ -88,7 +88,7 @@ namespace SELVELOR
         }
 
         internal int GetKeyState(int key) { return 0; }
-        internal void MessageBeep(int type) { }
+        internal void MessageBeep(int type) { System.Media.SystemSounds.Beep.Play(); }
 
         // ---- lines: each line holds its characters, and their font ids or one font id (UniFmt) for all
 
@@ -409,8 +409,8 @@ namespace SELVELOR
             }
         }
 
-        // the control shows no toolbar while it reads and writes documents
-        internal void UpdateToolBar(bool force) { }
+        // the toolbar shows the current font and paragraph: it is drawn again when the control has one
+        internal void UpdateToolBar(bool force) { if (e.TerArg.ToolBar) { e.Invalidate(); if (force) e.Update(); } }
 
         // the lines are put on pages by the layout engine
         internal void RequestPagination(bool force) { PaginateLines(); }
@@ -495,8 +495,13 @@ namespace SELVELOR
             e.TerFont[pict].CharWidth = new int[] { width };
         }
 
-        // printer sizes follow the screen sizes: the control has no printer device of its own
-        internal void XlateSizeForPrt(int pict) { }
+        // printing works in twips: the picture's twips size follows the screen size it was given
+        internal void XlateSizeForPrt(int pict)
+        {
+            e.TerFont[pict].PictHeight = ScrToTwipsY(e.TerFont[pict].height);
+            if (e.TerFont[pict].CharWidth != null && e.TerFont[pict].CharWidth.Length > 0)
+                e.TerFont[pict].PictWidth = ScrToTwipsX(e.TerFont[pict].CharWidth[0]);
+        }
 
         // a style with the default font and no paragraph settings
         internal tc.StrStyleId NewStyleId()
