@@ -14,87 +14,70 @@ namespace Tests
             @"\trowd\cellx2000\cellx4000\intbl A1\cell B1\cell\row" +
             @"\trowd\cellx2000\cellx4000\intbl A2\cell B2\cell\row\pard After.\par}";
 
-        static string[] Texts(PDFTextControl t)
-        {
-            var lines = new List<string>();
-            string text;
-            int[] fonts;
-            for (int i = 0; t.TerGetLine(i, out text, out fonts) >= 0; i++)
-                lines.Add(text);
-            return lines.ToArray();
-        }
 
-        static PDFTextControl Read(string rtf)
-        {
-            string f = Path.Combine(Path.GetTempPath(), "selvelor_edit_" + Guid.NewGuid().ToString("N") + ".rtf");
-            File.WriteAllText(f, rtf);
-            var t = new PDFTextControl();
-            Assert.True(t.ReadTerFile(f));
-            return t;
-        }
 
         [Fact]
         public void InsertsTextAndParagraphsThenUndoesAndRedoes()
         {
             var t = new PDFTextControl();
             Assert.True(t.TerInsertText("Hello world", -1, -1, false));
-            Assert.Equal(new[] { "Hello world" + Para }, Texts(t));
+            Assert.Equal(new[] { "Hello world" + Para }, SelvelorDocs.Texts(t));
             Assert.True(t.TerInsertText("\r\nSecond", -1, -1, false));     // at the caret, after "world"
-            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, Texts(t));
+            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, SelvelorDocs.Texts(t));
             Assert.True(t.SetTerCursorPos(0, 5, false));
             Assert.True(t.TerInsertText(",", -1, -1, false));
-            Assert.Equal("Hello, world" + Para, Texts(t)[0]);
+            Assert.Equal("Hello, world" + Para, SelvelorDocs.Texts(t)[0]);
 
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, Texts(t));
+            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, SelvelorDocs.Texts(t));
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(new[] { "Hello world" + Para }, Texts(t));
+            Assert.Equal(new[] { "Hello world" + Para }, SelvelorDocs.Texts(t));
             t.TerCommand(PDFTextControl.TE_REDO);
-            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, Texts(t));
+            Assert.Equal(new[] { "Hello world" + Para, "Second" + Para }, SelvelorDocs.Texts(t));
             t.TerCommand(PDFTextControl.TE_UNDO);
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(new[] { "" + Para }, Texts(t));
+            Assert.Equal(new[] { "" + Para }, SelvelorDocs.Texts(t));
             t.TerCommand(PDFTextControl.TE_UNDO);                           // nothing left to undo
-            Assert.Equal(new[] { "" + Para }, Texts(t));
+            Assert.Equal(new[] { "" + Para }, SelvelorDocs.Texts(t));
         }
 
         [Fact]
         public void DeletesABlockAcrossParagraphsAndUndoesIt()
         {
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Alpha one.\par Beta two.\par Gamma.\par}");
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Alpha one.\par Beta two.\par Gamma.\par}");
             Assert.False(t.TerDeleteBlock(false));                         // nothing selected
             Assert.True(t.SelectTerText(0, 5, 1, 4, false));
             Assert.True(t.TerDeleteBlock(false));
-            Assert.Equal(new[] { "Alpha two." + Para, "Gamma." + Para }, Texts(t));
+            Assert.Equal(new[] { "Alpha two." + Para, "Gamma." + Para }, SelvelorDocs.Texts(t));
             Assert.Equal(2, t.TerGetParam(1));                               // lines
             Assert.Equal(5, t.TerGetParam(3));                              // the caret is where the block began
 
             // typing over a selection replaces it, and one undo takes back both
             Assert.True(t.SelectTerText(1, 0, 1, 5, false));
             Assert.True(t.InsertTerText("Delta", false));
-            Assert.Equal("Delta." + Para, Texts(t)[1]);
+            Assert.Equal("Delta." + Para, SelvelorDocs.Texts(t)[1]);
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal("Gamma." + Para, Texts(t)[1]);
+            Assert.Equal("Gamma." + Para, SelvelorDocs.Texts(t)[1]);
 
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(new[] { "Alpha one." + Para, "Beta two." + Para, "Gamma." + Para }, Texts(t));
+            Assert.Equal(new[] { "Alpha one." + Para, "Beta two." + Para, "Gamma." + Para }, SelvelorDocs.Texts(t));
         }
 
         [Fact]
         public void EditsTableCellsKeepingTheTable()
         {
-            var t = Read(TableRtf);
-            string[] orig = Texts(t);
+            var t = SelvelorDocs.Read(TableRtf);
+            string[] orig = SelvelorDocs.Texts(t);
             Assert.Equal(new[] { "Before." + Para, "A1" + Cell, "B1" + Cell, "" + Row, "A2" + Cell, "B2" + Cell, "" + Row, "After." + Para }, orig);
 
             Assert.True(t.SetTerCursorPos(1, 2, false));
             Assert.True(t.TerInsertText("x", -1, -1, false));
-            Assert.Equal("A1x" + Cell, Texts(t)[1]);
+            Assert.Equal("A1x" + Cell, SelvelorDocs.Texts(t)[1]);
 
             // a block across two cells empties them; the cells stay
             Assert.True(t.SelectTerText(1, 0, 2, 2, false));
             Assert.True(t.TerDeleteBlock(false));
-            string[] now = Texts(t);
+            string[] now = SelvelorDocs.Texts(t);
             Assert.Equal(new[] { "" + Cell, "" + Cell, "" + Row }, new[] { now[1], now[2], now[3] });
             Assert.Equal(orig.Length, now.Length);
             Assert.NotEqual(t.TerGetLineParam(1, 3), t.TerGetLineParam(2, 3));   // two cells still
@@ -102,27 +85,27 @@ namespace Tests
             // a block of whole rows takes the rows out
             Assert.True(t.SelectTerText(4, 0, 6, 1, false));
             Assert.True(t.TerDeleteBlock(false));
-            Assert.Equal(new[] { "Before." + Para, "" + Cell, "" + Cell, "" + Row, "After." + Para }, Texts(t));
+            Assert.Equal(new[] { "Before." + Para, "" + Cell, "" + Cell, "" + Row, "After." + Para }, SelvelorDocs.Texts(t));
             Assert.Equal(0, t.TerGetLineParam(4, 3));                       // "After." is outside the table
 
             t.TerCommand(PDFTextControl.TE_UNDO);
             t.TerCommand(PDFTextControl.TE_UNDO);
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(orig, Texts(t));
+            Assert.Equal(orig, SelvelorDocs.Texts(t));
             Assert.Equal(t.TerGetLineParam(2, 3), t.TerGetLineParam(3, 3));  // the row end keeps its cell
 
             // a block from the text before the table into a cell keeps the paragraph end before it
             Assert.True(t.SelectTerText(0, 3, 1, 1, false));
             Assert.True(t.TerDeleteBlock(false));
-            Assert.Equal(new[] { "Bef" + Para, "1" + Cell }, new[] { Texts(t)[0], Texts(t)[1] });
+            Assert.Equal(new[] { "Bef" + Para, "1" + Cell }, new[] { SelvelorDocs.Texts(t)[0], SelvelorDocs.Texts(t)[1] });
             t.TerCommand(PDFTextControl.TE_UNDO);
-            Assert.Equal(orig, Texts(t));
+            Assert.Equal(orig, SelvelorDocs.Texts(t));
         }
 
         [Fact]
         public void SearchesAndReplaces()
         {
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 one two one.\par}");
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 one two one.\par}");
             string search = "TWO";
             int end = -1, len;
             Assert.True(t.TerSearchReplace(ref search, null, PDFTextControl.SRCH_RETURN_TEXT, 0, ref end, out len));
@@ -135,16 +118,16 @@ namespace Tests
             search = "one";
             end = -1;
             Assert.True(t.TerSearchReplace(ref search, "three", PDFTextControl.SRCH_REPLACE | PDFTextControl.SRCH_ALL, 0, ref end, out len));
-            Assert.Equal(new[] { "three two three." + Para }, Texts(t));
+            Assert.Equal(new[] { "three two three." + Para }, SelvelorDocs.Texts(t));
             t.TerCommand(PDFTextControl.TE_UNDO);                           // one step undoes every replacement
-            Assert.Equal(new[] { "one two one." + Para }, Texts(t));
+            Assert.Equal(new[] { "one two one." + Para }, SelvelorDocs.Texts(t));
         }
 
         [Fact]
         public void SetsCharacterStyleOnTheSelection()
         {
             const int Bold = 2;
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 plain text\par}");
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 plain text\par}");
             Assert.True(t.SelectTerText(0, 6, 0, 10, false));
             t.SetTerCharStyle(Bold, true, false);
             string face;

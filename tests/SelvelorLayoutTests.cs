@@ -31,14 +31,6 @@ namespace Tests
             return sb.Append("}").ToString();
         }
 
-        static PDFTextControl Read(string rtf)
-        {
-            string f = Path.Combine(Path.GetTempPath(), "selvelor_layout_" + Guid.NewGuid().ToString("N") + ".rtf");
-            File.WriteAllText(f, rtf);
-            var t = new PDFTextControl();
-            Assert.True(t.ReadTerFile(f));
-            return t;
-        }
 
         static List<string> Lines(PDFTextControl t)
         {
@@ -65,8 +57,8 @@ namespace Tests
         [Fact]
         public void WrapsIntoMoreLinesAndPagesWhenThePageIsNarrower()
         {
-            var wide = Read(Rtf(12240, 15840, 12));     // 8.5 x 11 in: 6.5 in of text
-            var narrow = Read(Rtf(7200, 15840, 12));    // 5 in wide: 3 in of text
+            var wide = SelvelorDocs.Read(Rtf(12240, 15840, 12));     // 8.5 x 11 in: 6.5 in of text
+            var narrow = SelvelorDocs.Read(Rtf(7200, 15840, 12));    // 5 in wide: 3 in of text
             List<string> wl = Lines(wide), nl = Lines(narrow);
 
             // each paragraph takes several lines, broken between words, and no text is lost
@@ -97,19 +89,19 @@ namespace Tests
         [Fact]
         public void ShorterPageTakesMorePagesAndPageBreakStartsAPage()
         {
-            var tall = Read(Rtf(7200, 15840, 12));
-            var shorter = Read(Rtf(7200, 8640, 12));     // 5 x 6 in: 4 in of text height
+            var tall = SelvelorDocs.Read(Rtf(7200, 15840, 12));
+            var shorter = SelvelorDocs.Read(Rtf(7200, 8640, 12));     // 5 x 6 in: 4 in of text height
             Assert.Equal(Lines(tall).Count, Lines(shorter).Count);
             Assert.True(shorter.TerGetParam(Pages) > tall.TerGetParam(Pages), "pages 6 in high: " + shorter.TerGetParam(Pages) + ", 11 in high: " + tall.TerGetParam(Pages));
             AssertPages(shorter);
 
             // double line spacing: the same lines take more pages
-            var dbl = Read(Rtf(7200, 15840, 12, "", @"\sl480\slmult1"));
+            var dbl = SelvelorDocs.Read(Rtf(7200, 15840, 12, "", @"\sl480\slmult1"));
             Assert.Equal(Lines(tall).Count, Lines(dbl).Count);
             Assert.True(dbl.TerGetParam(Pages) > tall.TerGetParam(Pages), "pages double spaced: " + dbl.TerGetParam(Pages) + ", single: " + tall.TerGetParam(Pages));
 
             // a page break after the second paragraph: the third starts a page
-            var broken = Read(Rtf(12240, 15840, 3, @"\page "));
+            var broken = SelvelorDocs.Read(Rtf(12240, 15840, 3, @"\page "));
             int third = Lines(broken).FindIndex(l => l.StartsWith(Paragraph(2).Substring(0, 20)));
             Assert.True(third > 0);
             Assert.Equal(2, broken.TerGetParam(Pages));
@@ -121,7 +113,7 @@ namespace Tests
         {
             string word = new string('m', 60);
             string text = Paragraph(0);
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs24 " + text + @"\par\trowd\cellx1440\intbl " + text + @"\cell\row\pard " + word + @"\par}");
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs24 " + text + @"\par\trowd\cellx1440\intbl " + text + @"\cell\row\pard " + word + @"\par}");
             List<string> lines = Lines(t);
             int cellFirst = lines.FindIndex(l => l.EndsWith("\u0015")) + 1;
             int cellLast = lines.FindIndex(l => l.EndsWith("\u0013"));

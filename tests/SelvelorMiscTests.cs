@@ -15,24 +15,7 @@ namespace Tests
         const char Para = '\u0015';
         const int Picture = 128;   // the style bit of a picture object
 
-        static PDFTextControl Read(string rtf)
-        {
-            string f = Path.Combine(Path.GetTempPath(), "selvelor_misc_" + Guid.NewGuid().ToString("N") + ".rtf");
-            File.WriteAllText(f, rtf);
-            var t = new PDFTextControl();
-            Assert.True(t.ReadTerFile(f));
-            return t;
-        }
 
-        static string[] Texts(PDFTextControl t)
-        {
-            var lines = new List<string>();
-            string text;
-            int[] fonts;
-            for (int i = 0; t.TerGetLine(i, out text, out fonts) >= 0; i++)
-                lines.Add(text);
-            return lines.ToArray();
-        }
 
         // a part of the DOCX file the control writes (a zip entry, stored or deflated)
         static string DocxPart(PDFTextControl t, string part)
@@ -59,19 +42,19 @@ namespace Tests
         public void NumbersFootnotesInTheDocumentsFormat()
         {
             // each note's number stands at its reference and again before its text, which the reader keeps inline
-            Assert.Equal("One11 A., two22 B.." + Para, Texts(Read(@"{\rtf1\ansi" + Notes))[0]);
-            Assert.Equal("OneII A., twoIIII B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnruc" + Notes))[0]);
-            Assert.Equal("Oneii A., twoiiii B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnrlc" + Notes))[0]);
-            Assert.Equal("OneAA A., twoBB B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnauc" + Notes))[0]);
-            Assert.Equal("Oneaa A., twobb B.." + Para, Texts(Read(@"{\rtf1\ansi\ftnnalc" + Notes))[0]);
+            Assert.Equal("One11 A., two22 B.." + Para, SelvelorDocs.Texts(SelvelorDocs.Read(@"{\rtf1\ansi" + Notes))[0]);
+            Assert.Equal("OneII A., twoIIII B.." + Para, SelvelorDocs.Texts(SelvelorDocs.Read(@"{\rtf1\ansi\ftnnruc" + Notes))[0]);
+            Assert.Equal("Oneii A., twoiiii B.." + Para, SelvelorDocs.Texts(SelvelorDocs.Read(@"{\rtf1\ansi\ftnnrlc" + Notes))[0]);
+            Assert.Equal("OneAA A., twoBB B.." + Para, SelvelorDocs.Texts(SelvelorDocs.Read(@"{\rtf1\ansi\ftnnauc" + Notes))[0]);
+            Assert.Equal("Oneaa A., twobb B.." + Para, SelvelorDocs.Texts(SelvelorDocs.Read(@"{\rtf1\ansi\ftnnalc" + Notes))[0]);
         }
 
         [Fact]
         public void WritesCommentAroundTheCommentedTextOnly()
         {
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Plain {\*\atrfstart 7}commented{\*\atrfend 7}{\*\atnid AB}{\*\atnauthor Ann}\chatn" +
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Plain {\*\atrfstart 7}commented{\*\atrfend 7}{\*\atnid AB}{\*\atnauthor Ann}\chatn" +
                 @"{\*\annotation{\*\atnref 7}Check.} plain {\*\atrfstart 8}again{\*\atrfend 8}{\*\atnid CD}{\*\atnauthor Bob}\chatn{\*\annotation{\*\atnref 8}More.}.\par}");
-            Assert.Equal("Plain commented plain again." + Para, Texts(t)[0].Replace("  ", " "));
+            Assert.Equal("Plain commented plain again." + Para, SelvelorDocs.Texts(t)[0].Replace("  ", " "));
             string doc = DocxPart(t, "word/document.xml");
             int start1 = doc.IndexOf("<w:commentRangeStart w:id=\"1\""), end1 = doc.IndexOf("<w:commentRangeEnd w:id=\"1\"");
             int start2 = doc.IndexOf("<w:commentRangeStart w:id=\"2\""), end2 = doc.IndexOf("<w:commentRangeEnd w:id=\"2\"");
@@ -87,7 +70,7 @@ namespace Tests
         [Fact]
         public void ReadsDeviceIndependentBitmapPicture()
         {
-            var t = Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Pic:{\pict\dibitmap0\picw2\pich2\picwgoal300\pichgoal300 " +
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Pic:{\pict\dibitmap0\picw2\pich2\picwgoal300\pichgoal300 " +
                 "280000000200000002000000010018000000000010000000000000000000000000000000000000000000ff00ff000000ff0000ffffff0000" + @"}\par}");
             string text;
             int[] fonts;
