@@ -148,6 +148,20 @@ namespace SelvelorTests
         }
 
         [Fact]
+        public void MSExcel_OneColumnReport_IsWrittenWhole()
+        {
+            var xl = new MSExcel();
+            xl.AddFirstSheet("Stock");
+            xl.AddHeader("Acme Ltd", SysFontName.Arial, 1);
+            xl.AddColumn("Item", 20, SysFontName.Arial);
+            xl.AddCellData("Bolt", SysFontName.Arial);
+            xl.AddRow();
+            Assert.True(xl.FillSheetData());
+            var sheet = (ISheet)typeof(MSExcel).GetField("sheet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(xl);
+            Assert.Equal("Bolt", sheet.GetRow(2).GetCell(0).StringCellValue);
+        }
+
+        [Fact]
         public void MSExcelAutomation_WithoutExcel_HandsTheReportToMSExcel()
         {
             string path = Path.Combine(dir, "auto.xls");
@@ -231,6 +245,23 @@ namespace SelvelorTests
             Assert.Equal("Test Signer", PdfPkcs7.GetSubjectFields(pkcs7.SigningCertificate).GetField("CN"));
             reader.Close();
             signer.Close();
+        }
+
+        [Fact]
+        public void Sign_SignsPdfFileWithPfx()
+        {
+            string src = Path.Combine(dir, "invoice.pdf"), pfx = Path.Combine(dir, "signer.pfx");
+            MakePdfAndPfx(src, pfx, "pfxpass");
+            var sign = new Sign();
+            Assert.True(sign.AssignPFXCertificate(pfx, "pfxpass"));
+
+            Assert.True(sign.SignPdfFile(src, Path.Combine(dir, "copy.pdf"), "", "Approved", "Pune"));
+
+            var reader = new PdfReader(src);
+            PdfPkcs7 pkcs7 = reader.AcroFields.VerifySignature(reader.AcroFields.GetSignatureNames().Single());
+            Assert.True(pkcs7.Verify());
+            Assert.Equal("Test Signer", PdfPkcs7.GetSubjectFields(pkcs7.SigningCertificate).GetField("CN"));
+            reader.Close();
         }
 
         [Fact]
@@ -484,6 +515,34 @@ namespace SelvelorTests
                 Assert.Contains(Enumerable.Range(0, 30), x => bmp.GetPixel(x, 10).A > 0);
             }
             strip.Dispose();
+        }
+    }
+
+    /// <summary>MSExcelAutomation (Excel mode) and MSWordAutomation on the Office stand-in.</summary>
+    [Collection("StartupPath")]
+    public class OfficeAutomationTests
+    {
+        [Fact]
+        public void ExcelDisposeAndWordCloseEndWithoutError()
+        {
+            string log = Path.Combine(Application.StartupPath, "HRReportLog.txt"), doc = Path.GetTempFileName();
+            File.Delete(log);
+            var report = new MSExcelAutomation(0);
+            report.CreateDoc(false);
+            report.AddColumnText("Item", 20);
+            report.AddHeader("Orders");
+            report.AddCellValue("Bolt");
+            report.AddData();
+            report.Dispose();
+
+            File.WriteAllText(doc, "Dear NAME");
+            var word = new MSWordAutomation();
+            word.Initialize();
+            Assert.True(word.Load(doc));
+            word.UnloadDocument();
+            word.Close();
+            File.Delete(doc);
+            Assert.False(File.Exists(log));
         }
     }
 }

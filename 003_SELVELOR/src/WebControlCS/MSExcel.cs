@@ -584,12 +584,14 @@ namespace WebControlCS
                         cell.CellStyle = CreateStyles(ObjData, "Title");
                         // Merges the title across every column. NPOI rows are zero-based but A1
                         // references are one-based, hence RowIndex + 1. With RowIndex 0 and 5
-                        // columns this is "$A$1:$E$1".
-                        sheet.AddMergedRegion(CellRangeAddress.ValueOf((("$" 
-                                        + (GetAlpha(ColumnIndex) 
-                                        + ("$" 
-                                        + ((RowIndex + 1) 
-                                        + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
+                        // columns this is "$A$1:$E$1". Over one column there is nothing to merge
+                        // (NPOI refuses a one-cell region).
+                        if (colCnt > 1)
+                            sheet.AddMergedRegion(CellRangeAddress.ValueOf((("$" 
+                                            + (GetAlpha(ColumnIndex) 
+                                            + ("$" 
+                                            + ((RowIndex + 1) 
+                                            + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
                         RowIndex++;
                     }
                 }
@@ -603,11 +605,12 @@ namespace WebControlCS
                         cell = rowHF.CreateCell(0);
                         cell.SetCellValue(ObjData.CellValue);
                         cell.CellStyle = CreateStyles(ObjData, "Title");
-                        sheet.AddMergedRegion(CellRangeAddress.ValueOf((("$" 
-                                        + (GetAlpha(ColumnIndex) 
-                                        + ("$" 
-                                        + ((RowIndex + 1) 
-                                        + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
+                        if (colCnt > 1)
+                            sheet.AddMergedRegion(CellRangeAddress.ValueOf((("$" 
+                                            + (GetAlpha(ColumnIndex) 
+                                            + ("$" 
+                                            + ((RowIndex + 1) 
+                                            + (":$" + (GetAlpha((colCnt - 1)) + ("$" + (RowIndex + 1)))))))))));
                         RowIndex++;
                     }
                 }

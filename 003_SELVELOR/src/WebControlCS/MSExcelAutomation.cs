@@ -2088,9 +2088,13 @@ namespace WebControlCS
             {
                 HeaderItem = null;
                 aaData = null;
-                Marshal.ReleaseComObject(workSheet_range);                
-                Marshal.ReleaseComObject(workbook);
-                Marshal.ReleaseComObject(app);
+                // Only COM wrappers hold a reference count to release.
+                if (Marshal.IsComObject(app))
+                {
+                    Marshal.ReleaseComObject(workSheet_range);                
+                    Marshal.ReleaseComObject(workbook);
+                    Marshal.ReleaseComObject(app);
+                }
                 GC.Collect();
                 GC.SuppressFinalize(this);
             }

@@ -46,7 +46,8 @@ namespace WebControlCS
                     WebWordAutodoc.Close(ref WebWordAutomissing, ref WebWordAutomissing, ref WebWordAutomissing);
                     WebWordAutol_Status = DocumentStatus.Unloaded;                  
 
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(WebWordAutodoc);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(WebWordAutodoc))
+                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(WebWordAutodoc);
 
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
@@ -74,7 +75,8 @@ namespace WebControlCS
                 {
                     WebWordAutoword.Application.Quit(ref WebWordAutomissing, ref WebWordAutomissing, ref WebWordAutomissing);
 
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(WebWordAutoword);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(WebWordAutoword))
+                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(WebWordAutoword);
                                       
 
                     GC.Collect();

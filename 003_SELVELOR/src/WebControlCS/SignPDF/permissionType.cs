@@ -62,6 +62,8 @@ public enum permissionType
         public bool AssignPFXCertificate(string WebPFXPath, string WebPassword)
         {
             card = new X509Certificate2(WebPFXPath, WebPassword, X509KeyStorageFlags.PersistKeySet);
+            X509CertificateParser cp = new X509CertificateParser();
+            chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(this.card.RawData) };
             return true;
         }
 
