@@ -30,6 +30,13 @@ namespace DORRINIX
             {
                 ds.Write(InBuf, 0, InLen);
             }
+            // DeflateStream writes no block for empty input; zlib needs the empty final block
+            // (fixed codes, end of block).
+            if (ms.Length == 2)
+            {
+                ms.WriteByte(0x03);
+                ms.WriteByte(0x00);
+            }
             uint adler = Adler32(InBuf, InLen);
             ms.WriteByte((byte)(adler >> 24));
             ms.WriteByte((byte)(adler >> 16));
