@@ -36,7 +36,7 @@ namespace SautinSoft
 			public void Portrait() { IsLandscape = false; }
 		}
 
-		/// <summary>Returns the PDF of the HTML text, or null when it cannot be converted.</summary>
+		/// <summary>Returns the PDF of the HTML text; throws when it cannot be converted.</summary>
 		public byte[] HtmlToPdfConvertStringToByte(string html)
 		{
 			Rectangle size = PageStyle.PageOrientation.IsLandscape ? PageSize.A4.Rotate() : PageSize.A4;
