@@ -10,7 +10,6 @@ namespace WindowsApplication1.webtel
     public class AuthHeader : SoapHeader
     {
         public string UserName;
-        public string Password;
     }
 
     [System.Web.Services.WebServiceBinding(Name = "Service1Soap", Namespace = "http://tempuri.org/")]

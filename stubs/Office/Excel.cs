@@ -71,9 +71,8 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Format settings in the order they were made: a later one covering a cell wins.</summary>
         internal readonly List<KeyValuePair<Range, KeyValuePair<string, object>>> Formats = new List<KeyValuePair<Range, KeyValuePair<string, object>>>();
         public string Name { get; set; }
-        public bool Active { get; private set; }
         public Range Cells { get { return new Range(this, 1, 1, 1048576, 16384); } }
-        public void Activate() { Active = true; }
+        public void Activate() { }
 
         /// <summary>A range given by A1 references ("A1", "B3") or by two cells.</summary>
         public Range get_Range(object Cell1, object Cell2)

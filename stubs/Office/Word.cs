@@ -8,11 +8,11 @@ using System.IO;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public enum WdAlertLevel { wdAlertsNone = 0, wdAlertsAll = -1 }
+    public enum WdAlertLevel { wdAlertsNone = 0 }
     public enum WdBreakType { wdPageBreak = 7 }
-    public enum WdFindWrap { wdFindStop = 0, wdFindContinue = 1 }
+    public enum WdFindWrap { wdFindContinue = 1 }
     public enum WdReplace { wdReplaceNone = 0, wdReplaceOne = 1, wdReplaceAll = 2 }
-    public enum WdSaveFormat { wdFormatDocument = 0, wdFormatText = 2 }
+    public enum WdSaveFormat { }
 
     /// <summary>Word's application object also answers to .Application (it points at itself).</summary>
     public abstract class _Application

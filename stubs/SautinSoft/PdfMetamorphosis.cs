@@ -32,8 +32,6 @@ namespace SautinSoft
 			internal bool IsLandscape;
 
 			public void Landscape() { IsLandscape = true; }
-
-			public void Portrait() { IsLandscape = false; }
 		}
 
 		/// <summary>Returns the PDF of the HTML text, or null when it cannot be converted.</summary>

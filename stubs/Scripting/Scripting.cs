@@ -10,7 +10,6 @@ namespace Scripting
 
     public class Folder
     {
-        public string Path;
     }
 
     public class TextStream
@@ -18,10 +17,6 @@ namespace Scripting
         private readonly StreamReader reader;
 
         internal TextStream(StreamReader reader) { this.reader = reader; }
-
-        public string ReadAll() { return reader.ReadToEnd(); }
-
-        public void Close() { reader.Dispose(); }
     }
 
     public interface FileSystemObject
@@ -36,7 +31,7 @@ namespace Scripting
     {
         public bool FolderExists(string folderSpec) { return Directory.Exists(folderSpec); }
 
-        public Folder CreateFolder(string path) { return new Folder { Path = Directory.CreateDirectory(path).FullName }; }
+        public Folder CreateFolder(string path) { Directory.CreateDirectory(path); return new Folder(); }
 
         public bool FileExists(string fileSpec) { return File.Exists(fileSpec); }
 

@@ -25,8 +25,6 @@ namespace WebtelDownload.Core
 
     public class RemoteFileInfo
     {
-        public long FileSize;
-        public string MimeType;
     }
 
     public class Downloader
@@ -47,7 +45,7 @@ namespace WebtelDownload.Core
                 request.Proxy = WebRequest.DefaultWebProxy;
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    remoteFileInfo = new RemoteFileInfo { FileSize = response.ContentLength, MimeType = response.ContentType };
+                    remoteFileInfo = new RemoteFileInfo();
                     state = DownloaderState.Working;
                     using (Stream body = response.GetResponseStream())
                     using (FileStream file = File.Create(part))
@@ -89,7 +87,6 @@ namespace WebtelDownload.Core.Extensions
 {
     public interface IExtension
     {
-        string Name { get; }
     }
 }
 
@@ -98,7 +95,6 @@ namespace WebtelDownload.Extension.Protocols
 {
     public class HttpFtpProtocolExtension : WebtelDownload.Core.Extensions.IExtension
     {
-        public string Name { get { return "HTTP/FTP"; } }
     }
 }
 

@@ -54,6 +54,5 @@ namespace mshtml
 	public interface IHTMLDocument2
 	{
 		IHTMLElement body { get; }
-		string title { get; set; }
 	}
 }

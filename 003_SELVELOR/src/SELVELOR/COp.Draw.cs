@@ -327,7 +327,7 @@ namespace SELVELOR
             if (now) System.Windows.Forms.Cursor.Current = cur;
         }
 
-        internal void OurPrintf(object[] msg) { CMisc.StcPrintf(msg); }
+        internal void OurPrintf(object[] msg) { htmlpdf.CMisc.StcPrintf(msg); }
 
         // a message box for the user; a server or batch run has none, the message goes to the debug output
         internal void ShowMessage(string text, object caption, System.Windows.Forms.MessageBoxButtons buttons)

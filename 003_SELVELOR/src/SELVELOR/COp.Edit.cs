@@ -149,9 +149,6 @@ namespace SELVELOR
 
         internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { return CurTextColor; }
 
-        // the part number idx of a string split at sep, as a number (0 when missing)
-        internal int GetstringField(string p0, int p1, char p2) { return ToInt(GetStringField(p0, p1, p2).Trim()); }
-
         // ---- undo: each record keeps its undo reference (records of one reference are undone together)
 
         internal static tc.ClsLinePtr CopyLine(tc.ClsLinePtr l)

@@ -265,8 +265,6 @@ namespace SELVELOR
             return (int)((val >> (end - width + 1)) & ((1u << width) - 1));
         }
 
-        internal void GetDatestring(string format, out string result, int date) { GetDateString(format, out result, date); }
-
         // ---- list and note numbers
 
         // 1 A .. 26 Z, 27 AA, 28 BB ...

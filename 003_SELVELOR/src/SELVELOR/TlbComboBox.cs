@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using CMisc = htmlpdf.CMisc;
 
 namespace SELVELOR
 {

@@ -1,4 +1,4 @@
-// Written for issue 8: the picture module the owner builds with the others (PDFSubMain.CommonInit).
+// The picture module the owner builds with the others (PDFSubMain.CommonInit).
 // Its pictures are the text control's (TerInsertPictureFile, TerPictFromImage): the reader and the
 // editor reach them through the control, so the module adds nothing to the shared base.
 namespace htmlpdf

@@ -1,4 +1,4 @@
-// Written for issue 8: the start-up and tear-down module the owner and CFct's forwarders reach
+// The start-up and tear-down module the owner and CFct's forwarders reach
 // (HtsInitialize from the PDFSubMain constructors). It sets the owner's defaults (the HTML element
 // fonts, the control's special characters, frames, forms, paths) and clears or closes a window.
 using System;

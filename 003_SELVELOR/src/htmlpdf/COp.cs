@@ -1,4 +1,4 @@
-// Written for issue 8: the base of the editing/reading modules (CIn, CEdit, CMisc, CMnu, CScr, CInit,
+// The base of the editing/reading modules (CIn, CEdit, CMisc, CMnu, CScr, CInit,
 // COut, CImg). Everything shared lives in hc; the CFct forwarders sit between.
 namespace htmlpdf
 {

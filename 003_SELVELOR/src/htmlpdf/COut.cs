@@ -1,4 +1,4 @@
-// Written for issue 8: the output module the owner and CFct's forwarders reach. It writes the
+// The output module the owner and CFct's forwarders reach. It writes the
 // control's document as HTML (paragraphs, headers, lists, character styles, colours, links,
 // tables) to a file or a string, and answers the questions about lines the editor asks.
 using System;

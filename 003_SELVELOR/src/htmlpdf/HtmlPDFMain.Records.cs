@@ -1,4 +1,4 @@
-// Written for issue 8: the records HtmlPDFMain keeps for the web-browser route (bands of the rendered
+// The records HtmlPDFMain keeps for the web-browser route (bands of the rendered
 // page, pages, sections, bookmarks) and the COM interfaces it draws through. The metafile record
 // structs and the PDF link/bookmark records are DORRINIX's (DORRINIX.COp.Str*), aliased in
 // htmlpdfmain.cs: one definition serves both.

@@ -1,5 +1,5 @@
-// Written for issue 8 from CMnu's calls: the command ids, flags and font ids the menu module hands to
-// the text control and to the owner under the name TS.
+// The command ids, flags and font ids the menu module (CMnu) hands to the text control and to the
+// owner under the name TS.
 namespace htmlpdf
 {
 	internal static class TS

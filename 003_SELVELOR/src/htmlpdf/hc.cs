@@ -1,7 +1,6 @@
-// Written for issue 8 from the callers in this folder (shared/gaps/htmlpdf): the public base of every
-// module (CFct : hc, COp : CFct). It holds the owner (one PDFSubMain under the names the modules use:
-// e, inst, GV, html), the text control tern, the eight module references, the HTM_* menu ids, the shared
-// helpers and the nested data types of the HTML reader.
+// The public base of every module (CFct : hc, COp : CFct). It holds the owner (one PDFSubMain under
+// the names the modules use: e, inst, GV, html), the text control tern, the eight module references,
+// the HTM_* menu ids, the shared helpers and the nested data types of the HTML reader.
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;

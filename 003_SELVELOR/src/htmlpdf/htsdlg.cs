@@ -1,4 +1,4 @@
-// Written for issue 8: the editor's dialogs (CEdit, CMisc) in their plainest working form. Each
+// The editor's dialogs (CEdit, CMisc) in their plainest working form. Each
 // dialog edits the owner's DlgString*/DlgInt*/DlgColor1 fields, which the caller fills before and
 // reads after; OK keeps the edits (DialogResult.OK), Cancel drops them. The list dialogs answer in
 // DlgResult (-1 when cancelled).
