@@ -142,6 +142,34 @@ public class AppTests
     }
 
     [Fact]
+    public void RegisterScreenRefusesWrongKeysAndWritesNothing()
+    {
+        frm_register form = new frm_register();
+        foreach (string tan in new[] { "1234567890", "12345678901234" })
+        {
+            foreach (var field in new[] { "txt_PAN=" + tan, "txt_conval2=ACME", "txt_conval3=2024", "txt_con1=ABCDEFG", "txt_con2=HIJKLMN", "txt_con3=OPQRSTU" })
+                ((TextBox)Member(form, field.Split('=')[0])).Text = field.Split('=')[1];
+            Assert.Equal(32, ((TextBox)Member(form, "txt_conval1")).Text.Length);
+            Assert.Contains(Dialogs.Run(() => Call(form, "btn_ok_Click", form, EventArgs.Empty)), s => s.EndsWith("INVALID KEY"));
+        }
+        Assert.False(Directory.Exists(Startup + "/regkey") || File.Exists(Startup + "/AR") || File.Exists(Startup + "/ARA1"));
+        Assert.False(cls_static.IsRegisteredIn2014 || cls_static.IsRegisteredIn2015 || cls_static.IsRegisteredIn2016 || cls_static.IsRegisteredIn2017);
+    }
+
+    [Fact]
+    public void ValidatePanAsksTheInstalledPluginAndTakesItsRetryAnswer()
+    {
+        string folder = AppDomain.CurrentDomain.BaseDirectory + "<ACCESS_KEY_PLACEHOLDER>";
+        Directory.CreateDirectory(folder);
+        CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = folder + "/WebtelADPDAO.dll" },
+            "namespace Web_ADPDAO { public class ADP_DAO { public bool ValdatePAN(string pan, ref string retry) { retry = \"True\"; return false; } } }");
+        Assert.Empty(built.Errors);
+        bool retry;
+        Assert.False(cls_static.ValidatePAN("AAAPL1234C", out retry));
+        Assert.True(retry);
+    }
+
+    [Fact]
     public void DuplicateStartScreenShowsItsTextOnlyForItsValue()
     {
         frmDuplicacy duplicate = new frmDuplicacy(1.0 / 3);

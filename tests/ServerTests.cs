@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -108,10 +109,14 @@ public class ServerTests : IDisposable
         Assert.False(retry);
         Assert.Contains("<ACK_IND>Y</ACK_IND><PAN>AAAPL1234C</PAN><NAME>RAVI KUMAR SHARMA</NAME>", File.ReadAllText(Startup + "/Logs/AAAPL1234C_pan_verViewstatevalidation_rtv.html"));
 
-        // A company: its registered name is read and sent back in the company's form of the verification post.
+        // A company: its registered name is read and sent back in the company's form of the verification post,
+        // which carries a random number; a government PAN's verification post is the government form.
         Assert.Empty(Dialogs.Run(() => valid = cls_static.ValidatePAN_2020("AABCT5678K", out retry)));
         Assert.True(valid);
         Assert.Contains("<NAME>TULSI TRADERS PRIVATE LIMITED</NAME>", File.ReadAllText(Startup + "/Logs/AABCT5678K_pan_verViewstatevalidation_rtv.html"));
+        Assert.Matches("ddlTitle=C&.*hdnLoadingRecordsMessage=[0-9]{8,9}&", server.Bodies.Last());
+        Dialogs.Run(() => valid = cls_static.ValidatePAN_2020("AAAGM4321D", out retry));
+        Assert.Contains("rbJuridictionOfAssess=M", server.Bodies.Last());
 
         // Not held: the name stays blank through the two re-posts, so the caller may ask again.
         Assert.Empty(Dialogs.Run(() => valid = cls_static.ValidatePAN_2020("ZZZPZ9999Z", out retry)));
@@ -225,6 +230,20 @@ public class ServerTests : IDisposable
         server.Dispose();
         Assert.Equal("", cls_static.GetResponseForTraces("http://efiling.example/", "GET", true, "", new CookieContainer(), "", "", "", ""));
         Assert.Equal(far, cls_static.LastUrl);
+    }
+
+    [Fact]
+    public void VersionDownloadIsTriedAgainWhileItCannotBeRead()
+    {
+        Put(Startup + "/Data/AdpMain.xml", ProxySetting("Main", "127.0.0.1", server.Port.ToString()));
+        Put(updates + "/DematAccounts/Version.xml", "not encrypted");
+        Track(Startup + "/Version_Temp.xml");
+        Track(Startup + "/userdata.txt");
+        Track(Startup + "/Reg.xml");
+        Form1 form = new Form1();
+        Assert.Equal(7.0, typeof(Form1).GetMethod("DownloadWithRetry", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null));
+        Assert.Equal(7, server.Requests.Count(r => r == "GET http://download.incometaxindia.gov.in/DematAccounts/Version.xml"));
+        form.Dispose();
     }
 
     [Fact]

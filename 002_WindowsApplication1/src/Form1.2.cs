@@ -388,8 +388,6 @@ namespace WindowsApplication1
 							client.Proxy = ProxyServer;
 						}
 						client.DownloadFile("http://download.incometaxindia.gov.in/DematAccounts/Version.xml", Application.StartupPath + @"\Version_Temp.xml");
-
-						client = null;
 					}
 					catch (System.Exception ex)
 					{

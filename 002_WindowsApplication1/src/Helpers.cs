@@ -34,59 +34,18 @@ namespace WindowsApplication1
     public static class HttpPoster
     {
         /// <summary>
-        /// The named view-state and event-validation fields are added to the body when it lacks them.
-        /// With readResponse false the answer is not read. Any failure gives "", which the callers
-        /// retry on.
+        /// The named view-state and event-validation fields are added to the body when it lacks them; headers
+        /// are name/value pairs. With readResponse false the answer is not returned. Any failure gives "",
+        /// which the callers retry on.
         /// </summary>
         public static string PostAndGetResponsePage(string url, string referer, bool readResponse, string host, CookieContainer cookies, string viewstateField, string viewstateEncryptedField, string eventValidationField, string viewstateValue, string postData, params string[] headers)
         {
-            try
-            {
-                StringBuilder body = new StringBuilder(postData);
-                AddField(body, viewstateField, viewstateValue);
-                AddField(body, viewstateEncryptedField, "");
-                AddField(body, eventValidationField, "");
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
-                request.Referer = referer;
-                request.CookieContainer = cookies;
-                request.AllowAutoRedirect = false;
-                request.Timeout = 600000;
-                foreach (string header in headers ?? new string[0])
-                    request.Headers.Add(header);
-                string proxyIP = "";
-                int proxyPort = 80;
-                string proxyUser = "";
-                string proxyPassword = "";
-                string proxyDomain = "";
-                cls_static.getproxySetting(Application.StartupPath, ref proxyIP, ref proxyPort, ref proxyUser, ref proxyPassword, ref proxyDomain);
-                if (proxyIP.Trim().Length > 0)
-                {
-                    WebProxy proxy = new WebProxy("http://" + proxyIP + (proxyPort > 0 ? ":" + proxyPort : ""), false);
-                    if (proxyUser != "" && proxyPassword != "")
-                        proxy.Credentials = new NetworkCredential(proxyUser, proxyPassword, proxyDomain);
-                    else
-                        proxy.Credentials = CredentialCache.DefaultCredentials;
-                    request.Proxy = proxy;
-                }
-                byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
-                request.ContentLength = bytes.Length;
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(bytes, 0, bytes.Length);
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                {
-                    if (!readResponse)
-                        return "";
-                    using (StreamReader reader = new StreamReader(response.GetResponseStream()))
-                        return reader.ReadToEnd();
-                }
-            }
-            catch (Exception ex)
-            {
-                cls_static.WriteLog("post to " + host + " failed: " + ex.Message);
-                return "";
-            }
+            StringBuilder body = new StringBuilder(postData);
+            AddField(body, viewstateField, viewstateValue);
+            AddField(body, viewstateEncryptedField, "");
+            AddField(body, eventValidationField, "");
+            string page = cls_static.GetResponse(url, "POST", true, referer, cookies, "", "", "application/x-www-form-urlencoded", body.ToString(), headers ?? new string[0]);
+            return readResponse ? page : "";
         }
 
         private static void AddField(StringBuilder body, string field, string value)
@@ -94,6 +53,26 @@ namespace WindowsApplication1
             if (string.IsNullOrEmpty(field) || ("&" + body).Contains("&" + field + "="))
                 return;
             body.Append(body.Length > 0 ? "&" : "").Append(field).Append('=').Append(cls_static.URLEncode(value));
+        }
+    }
+
+    /// <summary>
+    /// The machine hash the register screen's key check cuts into slices of 10, 10 and 7 characters: the
+    /// hash as shown, padded with zeros to those 27 characters when shorter.
+    /// </summary>
+    public static class Holder015
+    {
+        public static string avl(frm_register form, string hash)
+        {
+            return hash.PadRight(27, '0');
+        }
+    }
+
+    public static class Holder165
+    {
+        public static string bhv(frm_register form, string hash)
+        {
+            return Holder015.avl(form, hash);
         }
     }
 

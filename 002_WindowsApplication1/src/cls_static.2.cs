@@ -8,6 +8,7 @@ using MySql.Data.MySqlClient;
 using System.Xml.Serialization;
 using System.IO;
 using HtmlAgilityPack;
+using Microsoft.VisualBasic;
 using App.Data;
 
 namespace WindowsApplication1
@@ -636,7 +637,7 @@ public static partial class cls_static
                 // It is "AJP" category of PAN card...
                 viewstate_value = doc.GetElementbyId("ctl00_ContentComp_txtFirstName").Attributes["value"].Value;
             }
-            else if (Convert.ToInt32(pan_category) >= 69 && Convert.ToInt32(pan_category) <= 85)
+            else if (Conversion.Val(pan_category) >= 69 && Conversion.Val(pan_category) <= 85)
             {
                 // It is "Body Individual" category of PAN card...
                 viewstate_value = doc.GetElementbyId("ctl00_ContentComp_txtBodyName").Attributes["value"].Value;
@@ -667,7 +668,7 @@ public static partial class cls_static
                     doc.LoadHtml(responseData);
                     viewstate_value = doc.GetElementbyId("ctl00_ContentComp_txtFirstName").Attributes["value"].Value;
                 }
-                else if (Convert.ToInt32(pan_category) >= 69 && Convert.ToInt32(pan_category) <= 85)
+                else if (Conversion.Val(pan_category) >= 69 && Conversion.Val(pan_category) <= 85)
                 {
                     // It is "Body Individual" category of PAN card...
                     responseData = HttpPoster.PostAndGetResponsePage(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"], Convert.ToString(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"]), onlinePAN_CSO_send_receive == "TRUE" ? true : false, "incometaxindiaefiling.gov.in", cookies, field_viewstate, field_viewstateEncrypted, field_eventValidation, viewstate_value, post_backData, null);
@@ -702,7 +703,7 @@ public static partial class cls_static
                     doc.LoadHtml(responseData);
                     viewstate_value = doc.GetElementbyId("ctl00_ContentComp_txtFirstName").Attributes["value"].Value;
                 }
-                else if (Convert.ToInt32(pan_category) >= 69 && Convert.ToInt32(pan_category) <= 85)
+                else if (Conversion.Val(pan_category) >= 69 && Conversion.Val(pan_category) <= 85)
                 {
                     // It is "Body Individual" category of PAN card...
                     responseData = HttpPoster.PostAndGetResponsePage(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"], Convert.ToString(UrlStore.ReadConfigEntry(System.Windows.Forms.Application.StartupPath)["PanVerification"]), onlinePAN_CSO_send_receive == "TRUE" ? true : false, "incometaxindiaefiling.gov.in", cookies, field_viewstate, field_viewstateEncrypted, field_eventValidation, viewstate_value, post_backData, null);

@@ -64,9 +64,9 @@ namespace WindowsApplication1
 
         /// <summary>
         /// The portal's category for the PAN's fourth character: "I" for an individual, "J" for an
-        /// artificial juridical person and for government (sent with the title J), the portal's numeric
-        /// code for the other bodies (HUF, AOP, BOI, local authority, trust), and "0" for a company or firm:
-        /// ValidatePAN_2020 reads every category but I and J as a number, and a company's outside 69-85.
+        /// artificial juridical person, the portal's numeric code for the other bodies (HUF, AOP, BOI, local
+        /// authority, trust), and the letter itself for the rest (company C, firm F, government G), as
+        /// ValidatePAN_2020 tests for them.
         /// </summary>
         public static string GetStatusName(string fourthChar)
         {
@@ -74,9 +74,6 @@ namespace WindowsApplication1
             {
                 case "P": return "I";
                 case "J": return "J";
-                case "C":
-                case "F": return "0";
-                case "G": return "J";
                 case "H": return "69";
                 case "A": return "70";
                 case "B": return "71";

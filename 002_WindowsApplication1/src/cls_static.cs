@@ -158,7 +158,7 @@ namespace WindowsApplication1
                 string proxyUName = "";
                 string proxyPwd = "";
                 string proxyDomain = "";
-                // Holder389.avx fills the five proxy values from files under the startup folder.
+                // getproxySetting fills the five proxy values from files under the startup folder.
                 // An empty or blank proxyName leaves the request on the default system proxy.
                 cls_static.getproxySetting(System.Windows.Forms.Application.StartupPath, ref proxyName, ref proxyPort, ref proxyUName, ref proxyPwd, ref proxyDomain);
                 if (proxyName.Trim().Length > 0)
@@ -467,7 +467,7 @@ namespace WindowsApplication1
                 // guarded for concurrent first calls.
                 if (panPostActivity == null)
                 {
-                    panPostActivity = new DalvaZa.PostActivity("WebtelADPDAO.dll", "Web_ADPDAO.ADP_DAO", "<ACCESS_KEY_PLACEHOLDER>");
+                    panPostActivity = new DalvaZa.PostActivity("WebtelADPDAO", "Web_ADPDAO.ADP_DAO", "<ACCESS_KEY_PLACEHOLDER>");
                 }
                 object[] args = new object[] { pan, retry.ToString() };
                 var obj = panPostActivity.CallMethod("ValdatePAN", args);

@@ -193,7 +193,7 @@ namespace WindowsApplication1
         public void getHScramble2018(string scdKey1, string scdKey2, string scdKey3)
         {
             string strEncData = "";
-            strEncData = makeString22Charlong(txt_conval1.Text);
+            strEncData = Holder015.avl(this, txt_conval1.Text);
             String strHashKey1 = Strings.Mid(strEncData, 1, 10);
             String strHashKey2 = Strings.Mid(strEncData, 11, 10);
             String strHashKey3 = Strings.Mid(strEncData, 21, 7);
@@ -600,7 +600,7 @@ namespace WindowsApplication1
         /// </summary>
         public string fnTextToNumber(string strText)
         {
-            strText = makeString22Charlong(strText);
+            strText = Holder165.bhv(this, strText);
             int i = 0;
 
             for (i = 1; i <= Strings.Len(strText); i++)
@@ -718,7 +718,7 @@ namespace WindowsApplication1
             string skey2 = null;
             string skey3 = null;
 
-            string strEncData = makeString22Charlong(txt_conval1.Text);
+            string strEncData = Holder165.bhv(this, txt_conval1.Text);
             String strHashKey1 = Strings.Mid(strEncData, 1, 10);
             String strHashKey2 = Strings.Mid(strEncData, 11, 10);
             String strHashKey3 = Strings.Mid(strEncData, 21, 7);
@@ -896,8 +896,7 @@ namespace WindowsApplication1
                 File.Delete(Application.StartupPath + "\\register");
             }
             this.Hide();
-            // Demo mode stays set only while the demo screen is open, and this form shows again
-            // afterwards.
+            // Demo mode is set while the trial prompt is open; the prompt ends the program.
             cls_static.IsDemo = true;
             DialogResult DR = new Form2().ShowDialog();
 

@@ -67,6 +67,9 @@ namespace StandInServer
         /// <summary>The request lines served, in order ("GET http://host/path").</summary>
         public readonly List<string> Requests = new List<string>();
 
+        /// <summary>The bodies of the requests served, in the same order.</summary>
+        public readonly List<string> Bodies = new List<string>();
+
         public int Port { get; private set; }
 
         /// <summary>
@@ -123,7 +126,10 @@ namespace StandInServer
                     if (request == null)
                         return;
                     lock (Requests)
+                    {
                         Requests.Add(request.Method + " " + request.Target);
+                        Bodies.Add(Encoding.UTF8.GetString(request.Body));
+                    }
                     Response response;
                     try
                     {
