@@ -9,6 +9,18 @@ namespace Tests
     // SELVELOR drawing helpers that run without GDI, through the paths that call them.
     public class SelvelorDrawTests
     {
+        // the screen fonts the layout measures with carry the underline and strike of the text
+        [Fact]
+        public void ScreenFontsTakeUnderlineAndStrikeFromTheStyle()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 {\ul u}{\strike s}{\super p}\par}");
+            System.Drawing.Font[] fonts = new System.Drawing.Font[3];
+            for (int i = 0; i < 3; i++) fonts[i] = t.TerFont[t.TerGetCurFont(0, i)].font;
+            Assert.True(fonts[0].Underline && !fonts[0].Strikeout);
+            Assert.True(fonts[1].Strikeout && !fonts[1].Underline);
+            Assert.False(fonts[2].Underline || fonts[2].Strikeout);
+        }
+
         // RTF cell shading with a pattern colour other than black is blended into the cell colour
         // (shading percent of the pattern over the background), which the DOCX writer then writes
         [Fact]

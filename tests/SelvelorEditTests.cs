@@ -64,6 +64,44 @@ namespace Tests
         }
 
         [Fact]
+        public void SelectAllTakesTheLastCharacterOfAParagraphWithoutMark()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 One.\par Two}");
+            t.TerCommand(PDFTextControl.TE_SELECT_ALL);
+            t.TerCommand(PDFTextControl.TE_DEL);
+            Assert.Equal(new[] { "" }, SelvelorDocs.Texts(t));
+        }
+
+        static int ParaAux(PDFTextControl t, int line)
+        {
+            int aux;
+            Assert.True(t.TerGetParaInfo(line, out _, out _, out _, out _, out _, out aux, out _, out _, out _, out _, out _, out _));
+            return aux;
+        }
+
+        // htmlpdf's paragraph commands find the paragraph by the line flags and change the selected one
+        [Fact]
+        public void ParagraphCommandsOfHtmlPdfChangeTheSelectedParagraph()
+        {
+            var t = new PDFTextControl();
+            var htn = new htmlpdf.PDFSubMain(t);
+            Assert.True(htn.HtsRead(1, "", "<html><body><p>First.</p><p>Second para.</p></body></html>", ""));
+            Assert.True(t.SelectTerText(1, 0, 1, 3, false));
+            Assert.True(htn.HtsSetHeader(2, false));
+            Assert.Equal(2 << 6, ParaAux(t, 1));        // heading level 2
+            Assert.True(htn.HtsSetMiscParaType(2, false));
+            Assert.Equal(2 << 9, ParaAux(t, 1));        // preformatted
+            Assert.True(htn.HtsParaNormal(false));
+            Assert.Equal(0, ParaAux(t, 1));
+            Assert.Equal(0, ParaAux(t, 0));
+            Assert.True(htn.HtsSetList(1, 1, 0, false) && htn.HtsSetListEx(2, 1, 0, 0, false) && htn.HtsSetForm(true, false));
+            Assert.True(t.SetTerCursorPos(1, 3, false));
+            Assert.True(htn.HtsInsertLink("here", null, "http://example.com/", null, false, false));
+            Assert.True(t.SetTerCursorPos(1, 0, false));
+            Assert.True(htn.HtsInsertRule(false));      // at the start of a paragraph
+        }
+
+        [Fact]
         public void EditsTableCellsKeepingTheTable()
         {
             var t = SelvelorDocs.Read(TableRtf);

@@ -108,6 +108,39 @@ namespace Tests
             Assert.Equal(third, broken.PageInfo[1].FirstLine);
         }
     
+        // paragraphs htmlpdf reads into its control after its page set-up (HtmlPDFMain.SetPaper)
+        static PDFTextControl HtmlPdfPage(Action<htmlpdf.HtmlPDFMain> setup)
+        {
+            var hm = new htmlpdf.HtmlPDFMain();
+            setup(hm);
+            PDFTextControl t;
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out t, out htn));
+            var html = new StringBuilder();
+            for (int i = 0; i < 8; i++) html.Append("<p>" + Paragraph(i) + "</p>");
+            Assert.True(htn.HtsRead(1, "", html.ToString(), ""));
+            t.TerRepaginate(false);
+            return t;
+        }
+
+        [Fact]
+        public void PageSetUpReachesTheLayout()
+        {
+            // a page wider than high is laid out landscape only when the document says so
+            int portrait = Lines(SelvelorDocs.Read(Rtf(12240, 15840, 3))).Count;
+            Assert.Equal(portrait, Lines(SelvelorDocs.Read(Rtf(12240, 8000, 3))).Count);
+            Assert.True(Lines(SelvelorDocs.Read(Rtf(15840, 12240, 3, "", @"\landscape"))).Count < portrait);
+
+            // htmlpdf's orientation, margins and paper
+            var plain = HtmlPdfPage(h => { });
+            Assert.True(Lines(HtmlPdfPage(h => h.SetPaperOrient(false))).Count < Lines(plain).Count);
+            var narrow = HtmlPdfPage(h => h.SetPageMargin(4320, 4320, 4320, 4320));
+            Assert.True(Lines(narrow).Count > Lines(plain).Count && narrow.TotalPages > plain.TotalPages);
+            int width, height;
+            HtmlPdfPage(h => h.SetPaperSize(System.Drawing.Printing.PaperKind.A4, 0, 0)).TerGetPageOrientEx(0, out width, out height);
+            Assert.Equal(new[] { 11909, 16834 }, new[] { width, height });
+        }
+
         [Fact]
         public void TextInACellWrapsAtTheCellWidthAndALongWordIsBrokenWhereItOverflows()
         {

@@ -12,7 +12,7 @@ namespace Tests
     // note numbers, comment anchors, DIB pictures.
     public class SelvelorMiscTests
     {
-        const char Para = '\u0015';
+        const char Para = '\u0015', Row = '\u0012';
         const int Picture = 128;   // the style bit of a picture object
 
 
@@ -65,6 +65,50 @@ namespace Tests
             string comments = DocxPart(t, "word/comments.xml");
             Assert.Contains("w:id=\"1\" w:author=\"Ann\" w:initials=\"AB\"", comments);
             Assert.Contains("w:id=\"2\" w:author=\"Bob\" w:initials=\"CD\"", comments);
+        }
+
+        // tables the htmlpdf editor builds hold their rows as the RTF reader's do: each row ends in
+        // its row-end line and is linked into the table's rows, and the DOCX writer writes them
+        [Fact]
+        public void BuildsTableRowsThatAreWrittenAndReadBack()
+        {
+            var t = new PDFTextControl();
+            t.TerCreateTable(20, 3, false);
+            Assert.True(t.SetTerCursorPos(1, 0, false));
+            t.TerInsertTableRow(true, false);
+            string[] lines = SelvelorDocs.Texts(t);
+            Assert.Equal(2 + 21 * 4, lines.Length);
+            Assert.Equal("" + Row, lines[8]);                 // the new row follows the first
+            int row = t.cell[t.text[1].cid].row;
+            for (int l = 1; l < lines.Length - 1; l += 4, row = t.TableRow[row].NextRow)
+                Assert.Equal(row, t.cell[t.text[l].cid].row);
+            Assert.True(row <= 0);
+
+            string f = Path.Combine(Path.GetTempPath(), "selvelor_misc_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(f));
+            var back = new PDFTextControl();
+            Assert.True(back.ReadTerFile(f));
+            Assert.Equal(lines, SelvelorDocs.Texts(back));
+        }
+
+        // htmlpdf reads its HTML headers and footers back as RTF (Data, output format 2), emptying
+        // the control between them; text in the auto colour has the default text colour
+        [Fact]
+        public void GivesTextBackAsRtfAndAutoColourAsTheDefault()
+        {
+            var hm = new htmlpdf.HtmlPDFMain();
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page head</p>");
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page foot</p>");
+            PDFTextControl tern;
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out tern, out htn));
+
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red255\green0\blue0;}\f0 Auto\par\cf1 Red\par}");
+            t.TerSetOutputFormat(2);
+            Assert.Contains("Auto\\par", t.Data);
+            System.Drawing.Color color, back;
+            Assert.True(t.TerGetTextColor(t.TerGetCurFont(0, 0), out color, out back));
+            Assert.Equal(System.Drawing.Color.Black.ToArgb(), color.ToArgb());
         }
 
         [Fact]

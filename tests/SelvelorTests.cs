@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using ICSharpCode.SharpZipLib.Zip;
 using SELVELOR;
 using Xunit;
 
@@ -75,6 +76,10 @@ namespace Tests
             var t = new PDFTextControl();
             Assert.True(t.ReadTerFile(f));
             AssertDocument(Lines(t), ".");
+
+            // a font number with no font table takes the default face
+            Assert.True(t.ReadTerFile(TempFile(".rtf", @"{\rtf1\ansi\f0 No table.\par}")));
+            Assert.StartsWith("No table.|0Arial", Lines(t)[0]);
         }
 
         [Fact]
@@ -98,6 +103,23 @@ namespace Tests
             Assert.Equal(Lines(t), Lines(back));
         }
 
+        // sample.docx without its document part, or with the part cut short
+        static string BrokenDocx(bool truncated)
+        {
+            string f = TempFile(".docx"), part = TempFile(".xml");
+            File.Copy(DataFile("sample.docx"), f, true);
+            using (var zip = new ZipFile(f))
+            {
+                using (var r = new StreamReader(zip.GetInputStream(zip.GetEntry("word/document.xml"))))
+                    File.WriteAllText(part, r.ReadToEnd().Substring(0, 1200));
+                zip.BeginUpdate();
+                zip.Delete("word/document.xml");
+                if (truncated) zip.Add(part, "word/document.xml");
+                zip.CommitUpdate();
+            }
+            return f;
+        }
+
         [Fact]
         public void RefusesMalformedRtfAndFilesThatAreNotDocx()
         {
@@ -106,6 +128,8 @@ namespace Tests
             Assert.False(t.ReadTerFile(TempFile(".docx", "PK but not a zip package")));
             Assert.False(t.ReadTerFile(TempFile(".docx", Rtf)));
             Assert.False(t.ReadTerFile(Path.Combine(Path.GetTempPath(), "selvelor_missing.docx")));
+            Assert.False(t.ReadTerFile(BrokenDocx(false)));
+            Assert.False(t.ReadTerFile(BrokenDocx(true)));
             Assert.Equal(new[] { "" }, Lines(t).ToArray());   // the empty document is kept
         }
     }

@@ -1,6 +1,7 @@
 // Written for issue 6: the engine helpers on the paths that read RTF and DOCX and write DOCX.
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 
 namespace SELVELOR
 {
@@ -87,7 +88,12 @@ namespace SELVELOR
             return sect < e.TotalSects ? sect : e.TotalSects - 1;
         }
 
-        internal int GetKeyState(int key) { return 0; }
+        // the state of Shift, Ctrl or Alt (virtual keys 16, 17, 18) as user32's GetKeyState gives it: 0x8000 while down
+        internal int GetKeyState(int key)
+        {
+            Keys mod = key == VK_SHIFT ? Keys.Shift : key == 17 ? Keys.Control : key == 18 ? Keys.Alt : Keys.None;
+            return mod != Keys.None && (Control.ModifierKeys & mod) == mod ? 0x8000 : 0;
+        }
         internal void MessageBeep(int type) { System.Media.SystemSounds.Beep.Play(); }
 
         // ---- lines: each line holds its characters, and their font ids or one font id (UniFmt) for all
@@ -403,7 +409,7 @@ namespace SELVELOR
             {
                 if (e.TerSect[i].PprWidth <= 0 || e.TerSect[i].PprHeight <= 0) continue;
                 float w = e.TerSect[i].PprWidth, h = e.TerSect[i].PprHeight;
-                if (e.TerSect[i].IsPortrait != (w <= h)) { float t = w; w = h; h = t; }
+                if (!e.TerSect[i].IsPortrait) { float t = w; w = h; h = t; }
                 e.TerSect1[i].PgWidth = w;
                 e.TerSect1[i].PgHeight = h;
             }

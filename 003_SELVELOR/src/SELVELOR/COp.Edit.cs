@@ -246,8 +246,8 @@ namespace SELVELOR
         internal void DeleteTextBlock(int BegPos, int EndPos, bool all)
         {
             int r1, c1, r2, c2;
-            int total = RowColToAbs(e.TotalLines - 1, e.text[e.TotalLines - 1].len);
-            if (EndPos > total - 1) EndPos = total - 1;     // the last paragraph mark stays
+            int total = RowColToAbs(e.TotalLines - 1, e.text[e.TotalLines - 1].len - (LineEndsInBreak(e.TotalLines - 1) ? 1 : 0));
+            if (EndPos > total) EndPos = total;     // the last paragraph mark stays
             if (EndPos <= BegPos) return;
             AbsToRowCol(BegPos, out r1, out c1);
             AbsToRowCol(EndPos, out r2, out c2);

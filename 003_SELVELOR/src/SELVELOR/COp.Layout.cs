@@ -37,8 +37,8 @@ namespace SELVELOR
             FontStyle fs = FontStyle.Regular;
             if ((style & 2) != 0) fs |= FontStyle.Bold;
             if ((style & 4) != 0) fs |= FontStyle.Italic;
-            if ((style & 8) != 0) fs |= FontStyle.Underline;
-            if ((style & 16) != 0) fs |= FontStyle.Strikeout;
+            if ((style & 1) != 0) fs |= FontStyle.Underline;
+            if ((style & 8) != 0) fs |= FontStyle.Strikeout;
             return fs;
         }
 
@@ -483,7 +483,7 @@ namespace SELVELOR
                 line++;
             }
             p1 = line;
-            p2 = Math.Min(p0, Math.Max(0, e.text[line].len - 1));
+            p2 = Math.Min(p0, Math.Max(0, e.text[line].len - (LineEndsInBreak(line) ? 1 : 0)));
         }
 
         // the next character position: the next column, or the first column of the next line

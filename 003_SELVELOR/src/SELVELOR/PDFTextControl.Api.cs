@@ -399,7 +399,7 @@ namespace SELVELOR
                     }
                     break;
                 case TE_SELECT_ALL:
-                    SelectTerText(0, 0, TotalLines - 1, text[TotalLines - 1].len - 1, false);
+                    SelectTerText(0, 0, TotalLines - 1, text[TotalLines - 1].len - (Draw.LineEndsInBreak(TotalLines - 1) ? 1 : 0), false);
                     break;
                 case TE_PRINT_PREVIEW:
                     InPrintPreview = true;

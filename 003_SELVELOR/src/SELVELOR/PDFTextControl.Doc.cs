@@ -74,6 +74,7 @@ namespace SELVELOR
             TerSect[0].columns = 1;
             TerSect[0].LeftMargin = TerSect[0].RightMargin = 1;
             TerSect[0].TopMargin = TerSect[0].BotMargin = 1;
+            TerSect[0].HdrMargin = TerSect[0].FtrMargin = 0.5f;
             TerSect[0].PprWidth = 8.5f;
             TerSect[0].PprHeight = 11f;
             TerSect1[0].PgWidth = 8.5f;
@@ -104,6 +105,7 @@ namespace SELVELOR
             text[0].txt = new char[] { ParaChar };
             text[0].fmt = new ushort[] { 0 };
             text[0].len = 1;
+            text[0].flags = 1;     // a paragraph end, as the readers mark it
             CurLine = CurCol = 0;
         }
 
@@ -116,7 +118,16 @@ namespace SELVELOR
             if (file == null)
                 return false;
             if (file.ToLower().IndexOf(".docx") >= 0)
+            {
+                // the document part must be there and well-formed before the document is replaced
+                bool zip;
+                byte[] doc = Xml.GetXmlFileData(0, file, null, 0, "word/document.xml", out zip);
+                if (doc == null)
+                    return false;
+                try { new System.Xml.XmlDocument { XmlResolver = null }.Load(new MemoryStream(doc)); }
+                catch (System.Xml.XmlException) { return false; }
                 return Xml.XmlRead(0, file, null) && TotalLines > 0;
+            }
             int size;
             char[] mem = TerFileToMem(file, out size);
             if (mem == null)

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.IO;
 using System.Text;
 
@@ -33,9 +34,15 @@ namespace SELVELOR
         private int HtmlNextParaAux1Id, HtmlNextFontAux1Id;
         private readonly List<object[]> HtmlDivs = new List<object[]>();      // div boxes: parent, indents, border, colour, flags
         private int[] HtmlFlags = new int[9];
-        private int HtmlPageW = 12240, HtmlPageH = 15840;          // letter, in twips
-        private int HtmlMargL = 1440, HtmlMargR = 1440, HtmlMargT = 1440, HtmlMargB = 1440, HtmlHdrY = 720, HtmlFtrY = 720;
-        private System.Drawing.Printing.PaperKind HtmlPaperKind = System.Drawing.Printing.PaperKind.Letter;
+        // the page set-up of the first section (twips), which the layout reads
+        private int HtmlPageW { get { return Draw.InchesToTwips(TerSect1[0].PgWidth); } }
+        private int HtmlPageH { get { return Draw.InchesToTwips(TerSect1[0].PgHeight); } }
+        private int HtmlMargL { get { return Draw.InchesToTwips(TerSect[0].LeftMargin); } }
+        private int HtmlMargR { get { return Draw.InchesToTwips(TerSect[0].RightMargin); } }
+        private int HtmlMargT { get { return Draw.InchesToTwips(TerSect[0].TopMargin); } }
+        private int HtmlMargB { get { return Draw.InchesToTwips(TerSect[0].BotMargin); } }
+        private int HtmlHdrY { get { return Draw.InchesToTwips(TerSect[0].HdrMargin); } }
+        private int HtmlFtrY { get { return Draw.InchesToTwips(TerSect[0].FtrMargin); } }
         private readonly Dictionary<int, string> HtmlDocInfo = new Dictionary<int, string>();
         private Color HtmlDefTextColor = Color.Black;
 
@@ -144,6 +151,7 @@ namespace SELVELOR
             HtmlInit();
             if (str == null) return;
             if (!ValidFont(FontId)) FontId = 0;
+            Draw.ExpandCfmt(TotalLines - 1);
             tc.ClsLinePtr ln = text[TotalLines - 1];
             if (ln.len > 0 && IsHtmlLineEnd(ln.txt[ln.len - 1]))
                 ln = StartLine(ln.pfmt, ln.cid);
@@ -183,7 +191,7 @@ namespace SELVELOR
 
         private static void AppendChar(tc.ClsLinePtr ln, char ch, int font)
         {
-            if (ln.len >= ln.txt.Length)
+            if (ln.len >= ln.txt.Length || ln.len >= ln.fmt.Length)
             {
                 Array.Resize(ref ln.txt, Math.Max(16, ln.txt.Length * 2));
                 Array.Resize(ref ln.fmt, ln.txt.Length);
@@ -191,6 +199,13 @@ namespace SELVELOR
             ln.txt[ln.len] = ch;
             ln.fmt[ln.len] = (ushort)font;
             ln.len++;
+            // the line-end marks the RTF reader gives, in the flags and, for cell and row ends, in the line's info
+            ln.flags |= LineEndFlags(ln);
+            if (ch == HTML_CELL_CHAR || ch == HTML_ROW_CHAR)
+            {
+                if (ln.tabw == null) ln.tabw = new tc.StrTabw();
+                ln.tabw.type |= ch == HTML_CELL_CHAR ? COp.TabWidthType.TABW_HARD_EOC : COp.TabWidthType.TABW_HARD_EOP;
+            }
         }
 
         /// <summary>Replaces the text of a line; with no font ids the line keeps its fonts (the last one for new characters).</summary>
@@ -199,11 +214,10 @@ namespace SELVELOR
             if (!ValidLine(line)) return;
             tc.ClsLinePtr ln = text[line];
             str = str ?? "";
-            ushort last = ln.len > 0 ? ln.fmt[ln.len - 1] : (ushort)0;
             char[] txt = str.ToCharArray();
             ushort[] fmt = new ushort[txt.Length];
             for (int i = 0; i < txt.Length; i++)
-                fmt[i] = font != null && i < font.Length ? (ushort)font[i] : (i < ln.len ? ln.fmt[i] : last);
+                fmt[i] = (ushort)(font != null && i < font.Length ? font[i] : Draw.GetCurCfmt(line, i));
             ln.txt = txt;
             ln.fmt = fmt;
             ln.len = txt.Length;
@@ -277,8 +291,7 @@ namespace SELVELOR
                 f.pfmt = ln.pfmt;
                 f.ParaCellId = ln.cid;
                 f.font = new int[ln.len + 1];
-                for (int i = 0; i < ln.len; i++) f.font[i] = ln.fmt[i];
-                if (ln.len > 0) f.font[ln.len] = ln.fmt[ln.len - 1];
+                for (int i = 0; i <= ln.len; i++) f.font[i] = Draw.GetCurCfmt(line, i);
                 if (ValidPara(ln.pfmt))
                 {
                     f.ParaSpaceBefore = PfmtId[ln.pfmt].SpaceBefore;
@@ -310,15 +323,21 @@ namespace SELVELOR
             tc.ClsLinePtr ln = text[line];
             pfmt = ln.pfmt;
             cid = ln.cid;
-            font = ln.len > 0 ? ln.fmt[0] : 0;
+            font = Draw.GetCurCfmt(line, 0);
             len = ln.len;
             page = PageOfLine(line);
             col = 0;
             row = cid > 0 && ValidCell(cid) ? cell[cid].row : 0;
-            flags = ValidPara(pfmt) ? PfmtId[pfmt].AuxId : 0;
-            if (ln.len > 0 && (ln.txt[ln.len - 1] == HTML_PARA_CHAR || ln.txt[ln.len - 1] == HTML_CELL_CHAR))
-                flags |= 256;
+            flags = LineEndFlags(ln) | (line == 0 || LineEndFlags(text[line - 1]) != 0 ? 4 : 0);   // 4: a paragraph's first line
             return true;
+        }
+
+        // the line flags the RTF reader gives a line by the character that ends it: 1 a paragraph
+        // or cell end, 2 a row or page end
+        private static int LineEndFlags(tc.ClsLinePtr ln)
+        {
+            char end = ln.len > 0 ? ln.txt[ln.len - 1] : (char)0;
+            return end == HTML_PARA_CHAR || end == HTML_CELL_CHAR ? 1 : end == HTML_ROW_CHAR || end == HTML_PAGE_CHAR ? 2 : 0;
         }
 
         internal bool TerLineSelected(int line)
@@ -458,7 +477,7 @@ namespace SELVELOR
             return false;
         }
 
-        /// <summary>The colour of text whose font names none (an empty colour).</summary>
+        /// <summary>The colour of text whose font names none (an empty or the auto colour).</summary>
         internal void TerSetDefTextColor(Color color, bool repaint)
         {
             HtmlDefTextColor = color;
@@ -466,7 +485,7 @@ namespace SELVELOR
 
         private Color FontColor(int font)
         {
-            return TerFont[font].TextColor.IsEmpty ? HtmlDefTextColor : TerFont[font].TextColor;
+            return TerFont[font].TextColor.A == 0 ? HtmlDefTextColor : TerFont[font].TextColor;
         }
 
         internal void TerSetEffectiveFont(int font) { TerSetFontId(font); }
@@ -506,6 +525,7 @@ namespace SELVELOR
             {
                 tc.ClsLinePtr ln = text[l];
                 int from = l == br ? bc : 0, to = l == er ? ec : ln.len;
+                Draw.ExpandCfmt(l);
                 for (int c = Math.Max(0, from); c < to && c < ln.len; c++)
                     ln.fmt[c] = (ushort)change(ln.fmt[c]);
             }
@@ -605,7 +625,7 @@ namespace SELVELOR
         }
 
         /// <summary>Sets the paragraph id of the lines from FirstLine to LastLine (-1: the current line).</summary>
-        internal void TerSetParaId(int ParaId, int FirstLine, int LastLine)
+        internal void TerSetParaId(int FirstLine, int LastLine, int ParaId)
         {
             if (!ValidPara(ParaId)) return;
             if (FirstLine < 0) FirstLine = LastLine = CurLine;
@@ -614,7 +634,7 @@ namespace SELVELOR
             SetModified();
         }
 
-        internal void TerSetParaAuxId(int AuxId, int FirstLine, int LastLine)
+        internal void TerSetParaAuxId(int FirstLine, int LastLine, int AuxId)
         {
             if (FirstLine < 0) FirstLine = LastLine = CurLine;
             for (int l = FirstLine; l <= LastLine && ValidLine(l); l++)
@@ -818,20 +838,19 @@ namespace SELVELOR
             int row;
             if (NewRow || !ValidCell(PrevCell))
             {
-                if (TotalTableRows >= TableRow.Length) Array.Resize(ref TableRow, TableRow.Length * 2);
-                tc.StrTableRow r = new tc.StrTableRow().init();
-                r.InUse = true;
-                r.id = TotalTableRows;
+                row = Draw.GetTableRowSlot();
+                tc.StrTableRow r = TableRow[row];
+                r.id = row;
                 r.flags = RowAlign;
                 r.indent = Convert.ToInt32(RowIndent);
                 r.MinHeight = RowHeight;
+                r.PrevRow = r.NextRow = -1;
                 if (ValidCell(PrevCell))
                 {
                     r.PrevRow = cell[PrevCell].row;
-                    TableRow[r.PrevRow].NextRow = TotalTableRows;
+                    TableRow[r.PrevRow].NextRow = row;
                 }
-                TableRow[TotalTableRows] = r;
-                row = TotalTableRows++;
+                TableRow[row] = r;
                 PrevCell = 0;
             }
             else
@@ -851,9 +870,8 @@ namespace SELVELOR
         /// <summary>A cell record of row (not yet linked to its neighbours).</summary>
         private int NewCell(int row, int width, int flags)
         {
-            if (TotalCells >= cell.Length) Array.Resize(ref cell, cell.Length * 2);
-            tc.StrCell c = new tc.StrCell();
-            c.InUse = true;
+            int id = Draw.GetCellSlot(false);
+            tc.StrCell c = cell[id];
             c.row = row;
             c.width = c.FixWidth = width;
             c.BorderWidth = new int[4];
@@ -861,8 +879,8 @@ namespace SELVELOR
             c.RowSpan = c.ColSpan = 1;
             c.flags = flags;
             c.BackColor = Color.White;
-            cell[TotalCells] = c;
-            return TotalCells++;
+            cell[id] = c;
+            return id;
         }
 
         private void ChangeCell(int c, Action<int> change)
@@ -973,18 +991,21 @@ namespace SELVELOR
                 TableRow[cell[c2].row].PrefWidth = TableRow[cell[c1].row].PrefWidth;
         }
 
-        /// <summary>Appends a table of rows x cols empty cells.</summary>
+        /// <summary>Appends a table of rows x cols empty cells, each row ended by its row-end line, and a paragraph after it.</summary>
         internal void TerCreateTable(int rows, int cols, bool repaint)
         {
             int width = (HtmlPageW - HtmlMargL - HtmlMargR) / Math.Max(1, cols);
             int prev = 0;
             for (int r = 0; r < rows; r++)
+            {
                 for (int c = 0; c < cols; c++)
                 {
                     prev = TerCreateCellId(c == 0, prev, 0, 0, 0, width, 0, 0, 0, 0, 0, 1, 1, 0);
                     TerAppendTextEx2(new string(HTML_CELL_CHAR, 1), 0, 0, prev, 0, 0, null, false);
                 }
-            TerAppendTextEx2(new string(HTML_ROW_CHAR, 1), 0, 0, 0, 0, 0, null, repaint);
+                TerAppendTextEx2(new string(HTML_ROW_CHAR, 1), 0, 0, prev, 0, 0, null, false);
+            }
+            TerAppendTextEx2(new string(HTML_PARA_CHAR, 1), 0, 0, 0, 0, 0, null, repaint);
         }
 
         private int CurCellId() { HtmlInit(); return ValidLine(CurLine) ? text[CurLine].cid : 0; }
@@ -1003,6 +1024,15 @@ namespace SELVELOR
                 AppendChar(ln, HTML_CELL_CHAR, 0);
                 lines.Add(ln);
             }
+            tc.ClsLinePtr end = NewHtmlLine(0, prev);
+            AppendChar(end, HTML_ROW_CHAR, 0);
+            lines.Add(end);
+            // the new row goes into the chain of rows after (or before) the current one
+            int NewRow = cell[prev].row, PrevRow = after ? row : TableRow[row].PrevRow, NextRow = after ? TableRow[row].NextRow : row;
+            TableRow[NewRow].PrevRow = PrevRow;
+            TableRow[NewRow].NextRow = NextRow;
+            if (PrevRow > 0) TableRow[PrevRow].NextRow = NewRow;
+            if (NextRow > 0) TableRow[NextRow].PrevRow = NewRow;
             for (int l = 0; l < TotalLines; l++)
                 if (text[l].cid > 0 && ValidCell(text[l].cid) && cell[text[l].cid].row == row) { if (!after && last < 0) { last = l - 1; break; } last = l; }
             InsertLines(last + 1, lines);
@@ -1302,8 +1332,8 @@ namespace SELVELOR
             code = TerFont[font].FieldCode ?? "";
             tc.ClsLinePtr ln = text[CurLine];
             int b = Math.Min(CurCol, Math.Max(0, ln.len - 1)), e = b;
-            while (b > 0 && ln.fmt[b - 1] == font) b--;
-            while (e < ln.len && ln.fmt[e] == font) e++;
+            while (b > 0 && Draw.GetCurCfmt(CurLine, b - 1) == font) b--;
+            while (e < ln.len && Draw.GetCurCfmt(CurLine, e) == font) e++;
             text1 = new string(ln.txt, b, e - b);
             return true;
         }
@@ -1327,7 +1357,7 @@ namespace SELVELOR
             for (int l = Math.Max(0, row); l < TotalLines; l++)
                 for (int c = l == row ? Math.Max(0, col) : 0; c < text[l].len; c++)
                 {
-                    int f = text[l].fmt[c];
+                    int f = Draw.GetCurCfmt(l, c);
                     if (TerFont[f].FieldId == 14 && (TerFont[f].FieldCode ?? "").IndexOf(spec ?? "", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         row = l; col = c;
@@ -1347,30 +1377,38 @@ namespace SELVELOR
         }
 
         //================================ page, sections =========================
-        internal void TerSetSectPageSize(int sect, System.Drawing.Printing.PaperKind kind, int width, int height, bool repaint)
+        /// <summary>The paper of a section (-1: the caret's): its kind, its portrait width and height in twips (0: the kind's).</summary>
+        internal void TerSetSectPageSize(int sect, PaperKind kind, int width, int height, bool repaint)
         {
-            HtmlPaperKind = kind;
-            if (width > 0) HtmlPageW = width;
-            if (height > 0) HtmlPageH = height;
+            // the paper kinds the RTF reader knows by their size
+            int k = Array.IndexOf(new[] { PaperKind.Letter, PaperKind.Legal, PaperKind.A4, PaperKind.Tabloid, PaperKind.Number10Envelope }, kind);
+            if (width <= 0 && k >= 0) width = new[] { 12240, 12240, 11909, 15840, 5940 }[k];
+            if (height <= 0 && k >= 0) height = new[] { 15840, 20160, 16834, 24480, 13680 }[k];
+            int s = sect < 0 ? Draw.GetSection(CurLine) : sect;
+            TerSect[s].PprKind = kind;
+            if (width > 0) TerSect[s].PprWidth = Draw.TwipsToInches(width);
+            if (height > 0) TerSect[s].PprHeight = Draw.TwipsToInches(height);
+            Draw.SetSectPageSize();
         }
 
         internal void TerSetSectOrient(bool portrait, bool repaint)
         {
-            if (portrait != HtmlPageW <= HtmlPageH)
-            {
-                int t = HtmlPageW; HtmlPageW = HtmlPageH; HtmlPageH = t;
-            }
+            TerSect[Draw.GetSection(CurLine)].IsPortrait = portrait;
+            Draw.SetSectPageSize();
         }
 
         internal void TerSetMargin(int left, int right, int top, int bottom, bool repaint)
         {
-            HtmlMargL = left; HtmlMargR = right; HtmlMargT = top; HtmlMargB = bottom;
+            int s = Draw.GetSection(CurLine);
+            TerSetMarginEx(s, left, right, top, bottom, Draw.InchesToTwips(TerSect[s].HdrMargin), Draw.InchesToTwips(TerSect[s].FtrMargin), repaint);
         }
 
         internal void TerSetMarginEx(int sect, int left, int right, int top, int bottom, int HdrY, int FtrY, bool repaint)
         {
-            TerSetMargin(left, right, top, bottom, repaint);
-            HtmlHdrY = HdrY; HtmlFtrY = FtrY;
+            int s = sect < 0 ? Draw.GetSection(CurLine) : sect;
+            TerSect[s].LeftMargin = Draw.TwipsToInches(left); TerSect[s].RightMargin = Draw.TwipsToInches(right);
+            TerSect[s].TopMargin = Draw.TwipsToInches(top); TerSect[s].BotMargin = Draw.TwipsToInches(bottom);
+            TerSect[s].HdrMargin = Draw.TwipsToInches(HdrY); TerSect[s].FtrMargin = Draw.TwipsToInches(FtrY);
         }
 
         internal void TerGetMarginEx(int sect, out int left, out int right, out int top, out int bottom, out int HdrY, out int FtrY)
@@ -1476,7 +1514,7 @@ namespace SELVELOR
             int h = TerFont[0].TwipsSize;
             for (int i = 0; i < ln.len; i++)
             {
-                tc.StrFont f = TerFont[ln.fmt[i]];
+                tc.StrFont f = TerFont[Draw.GetCurCfmt(l, i)];
                 h = Math.Max(h, f.ObjectType != 0 ? f.PictHeight * 15 : f.TwipsSize);
             }
             h = h * 6 / 5;
@@ -1496,7 +1534,7 @@ namespace SELVELOR
             int first = TerGetPageParam(page, 1), count = TerGetPageParam(page, 2);
             for (int l = first; l < first + count; l++)
                 for (int i = 0; i < text[l].len; i++)
-                    if (text[l].txt[i] > ' ' || TerFont[text[l].fmt[i]].ObjectType != 0)
+                    if (text[l].txt[i] > ' ' || TerFont[Draw.GetCurCfmt(l, i)].ObjectType != 0)
                         return false;
             return true;
         }
@@ -1571,7 +1609,7 @@ namespace SELVELOR
             for (int i = 0; i < ln.len; i++)
             {
                 char ch = ln.txt[i];
-                int f = ln.fmt[i];
+                int f = ln.fmt != null ? ln.fmt[i] : ln.UniFmt;
                 if (IsHtmlLineEnd(ch) || Draw.IsHdrFtrChar(ch)) continue;
                 string s = ch == (char)14 ? " " : (ch < ' ' && ch != HTML_PICT_CHAR ? "" : ch.ToString());
                 if (runs.Count > 0 && runs[runs.Count - 1].Value == f && ch != HTML_PICT_CHAR)
@@ -1762,15 +1800,18 @@ namespace SELVELOR
             for (int l = 0; l < TotalLines; l++)
             {
                 tc.ClsLinePtr ln = text[l];
+                string chars;
+                int[] fonts;
+                TerGetLine(l, out chars, out fonts);
                 tc.StrPfmt p = PfmtId[ln.pfmt];
                 int align = p.flags & tc.TFPA_ALIGN_MASK;
                 sb.Append("\\pard" + ((align & tc.TFPA_ALIGNCENTER) != 0 ? "\\qc" : (align & tc.TFPA_ALIGNRIGHT) != 0 ? "\\qr" : (align & tc.TFPA_ALIGNJUSTIFY) != 0 ? "\\qj" : "")
                     + (p.LeftIndent != 0 ? "\\li" + p.LeftIndent : "") + (p.SpaceBefore > 0 ? "\\sb" + p.SpaceBefore : "") + (p.SpaceAfter > 0 ? "\\sa" + p.SpaceAfter : "") + " ");
                 for (int i = 0; i < ln.len; i++)
                 {
-                    tc.StrFont f = TerFont[ln.fmt[i]];
+                    tc.StrFont f = TerFont[fonts[i]];
                     char ch = ln.txt[i];
-                    if (i == 0 || ln.fmt[i] != ln.fmt[i - 1])
+                    if (i == 0 || fonts[i] != fonts[i - 1])
                     {
                         int st = f.style;
                         sb.Append("{\\plain\\f" + Math.Max(0, faces.IndexOf(f.TypeFace ?? "")) + "\\fs" + (f.TwipsSize / 10) + "\\cf" + (colors.IndexOf(f.TextColor.ToArgb()) + 1)
@@ -1783,7 +1824,7 @@ namespace SELVELOR
                     else if (ch == '\\' || ch == '{' || ch == '}') sb.Append("\\" + ch);
                     else if (ch > 127) sb.Append("\\u" + (short)ch + "?");
                     else if (ch >= ' ') sb.Append(ch);
-                    if (i == ln.len - 1 || ln.fmt[i + 1] != ln.fmt[i]) sb.Append('}');
+                    if (i == ln.len - 1 || fonts[i + 1] != fonts[i]) sb.Append('}');
                 }
                 sb.Append('\n');
             }

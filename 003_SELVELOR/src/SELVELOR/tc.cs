@@ -1150,7 +1150,7 @@ internal StrPfmt Copy() { StrPfmt c = this;  return c; }
             internal string name2;
             internal bool InUse;
             internal int FontId;
-internal StrRtfFont init() { this = new StrRtfFont();  return this; }
+internal StrRtfFont init() { this = new StrRtfFont(); name = "";  return this; }
         }
 
         internal struct StrRtfGroup
