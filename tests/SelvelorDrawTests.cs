@@ -1,14 +1,87 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using SELVELOR;
 using Xunit;
 
 namespace Tests
 {
-    // SELVELOR drawing helpers that run without GDI, through the paths that call them.
+    // SELVELOR drawing: the painter, and the drawing helpers that run without GDI, through the paths that call them.
     public class SelvelorDrawTests
     {
+        // a heading, two bulleted paragraphs, a 2x2 table (3000 twips a cell) with borders above, below and on
+        // the left, and a link
+        const string Doc = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}{\f1 Symbol;}}\f0\fs24 Heading\par " +
+            @"{\pntext\f1\'b7\tab}{\*\pn\pnlvlblt\pnf1\pnindent360{\pntxtb\'b7}}One\par{\pntext\f1\'b7\tab}Two\par\pard " +
+            @"\trowd\trbrdrt\brdrs\brdrw15\trbrdrl\brdrs\brdrw15\trbrdrb\brdrs\brdrw15\cellx3000\cellx6000\intbl A1\cell B1\cell\row " +
+            @"\trowd\trbrdrt\brdrs\brdrw15\trbrdrl\brdrs\brdrw15\trbrdrb\brdrs\brdrw15\cellx3000\cellx6000\intbl A2\cell B2\cell\row\pard " +
+            @"See {\field{\*\fldinst HYPERLINK ""http://example.com/x""}{\fldrslt the link}}.\par}";
+
+        static bool Dark(Bitmap bm, int x, int y) { return bm.GetPixel(x, y).GetBrightness() < 0.5f; }
+
+        static bool DarkIn(Bitmap bm, int x, int y, int width, int height)
+        {
+            return Enumerable.Range(x, width).Any(i => Enumerable.Range(y, height).Any(j => Dark(bm, i, j)));
+        }
+
+        // A paint message goes to the painter once the control has its window. Under Mono it stops
+        // at gdi32's SelectObject in ResetBufBM, which libgdiplus does not have.
+        [Fact]
+        public void PaintGoesToThePainterOnceTheControlHasItsWindow()
+        {
+            var t = SelvelorDocs.Read(Doc);
+            t.Size = new Size(400, 300);
+            t.CreateControl();
+            Assert.True(t.UseWin);
+            using (var bm = new Bitmap(400, 300))
+            using (var g = Graphics.FromImage(bm))
+            {
+                MethodInfo paint = typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic);
+                var ex = Assert.Throws<TargetInvocationException>(() => paint.Invoke(t, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 400, 300)) }));
+                Assert.IsType<EntryPointNotFoundException>(ex.InnerException);
+                Assert.Contains("SelectObject", ex.InnerException.Message);
+                Assert.Contains("ResetBufBM", ex.InnerException.StackTrace);
+            }
+            t.Dispose();
+        }
+
+        // A page metafile holds plain EMF records, drawn by the painter. libgdiplus records nothing
+        // into a metafile, so the page is looked at as the same painter draws it onto a bitmap.
+        [Fact]
+        public void APageIsDrawnByThePainterWithItsTableBordersBulletsAndText()
+        {
+            var t = SelvelorDocs.Read(Doc);
+            using (Metafile mf = t.TerPageMetafilePdf(0))
+            {
+                Assert.Equal(MetafileType.Emf, mf.GetMetafileHeader().Type);
+                Assert.Equal(new Size(816, 1056), mf.Size);          // letter at 96 pixels an inch
+            }
+            using (var bm = new Bitmap(816, 1056))
+            {
+                using (var g = Graphics.FromImage(bm))
+                {
+                    g.Clear(Color.White);
+                    t.Draw.PaintPage(g, 0);
+                }
+                // the table's top border runs across both cells from the left margin; its cells stand
+                // side by side, each with its text
+                int top = Enumerable.Range(0, 1056).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));
+                Assert.True(Enumerable.Range(top, 30).All(y => Dark(bm, 96, y)));         // the left border
+                Assert.True(DarkIn(bm, 100, top + 2, 90, 16) && DarkIn(bm, 300, top + 2, 90, 16));
+                Assert.False(DarkIn(bm, 190, top + 2, 100, 16));
+                // above it, the two bulleted lines have their bullet (a glyph, not the number 183) at the
+                // margin before the indented text; the link's line follows the table
+                int[] bullet = Enumerable.Range(90, 50).Where(x => DarkIn(bm, x, top - 40, 1, 40)).ToArray();
+                Assert.NotEmpty(bullet);
+                Assert.True(bullet.Last() - bullet.First() < 10, "bullet from x " + bullet.First() + " to " + bullet.Last());
+                Assert.True(DarkIn(bm, 96, top + 82, 100, 20));
+            }
+        }
         // RTF cell shading with a pattern colour other than black is blended into the cell colour
         // (shading percent of the pattern over the background), which the DOCX writer then writes
         [Fact]

@@ -239,8 +239,22 @@ namespace SELVELOR
 
         internal void InitTerObject(int font) { e.TerFont[font] = new tc.StrFont(); }
 
-        // the screen font is made when the control paints; reading and writing need none
-        internal bool CreateOneFont(object gr, int font, bool screen) { return true; }
+        // makes the screen font of a font id and, for output in units (screen false, or while
+        // printing), its font there: the same font, its heights in units; false when none is made
+        internal bool CreateOneFont(object gr, int font, bool screen)
+        {
+            MakeScrFont(font);
+            if (!screen || e.InPrinting)
+            {
+                if (e.PrtFont == null || e.PrtFont.Length <= font) e.PrtFont = ReAlloc(e.PrtFont, e.MaxFonts);
+                e.PrtFont[font].font = e.TerFont[font].font;
+                e.PrtFont[font].hFont = e.TerFont[font].hFont;
+                e.PrtFont[font].height = ScrToUnitY(e.TerFont[font].height);
+                e.PrtFont[font].BaseHeight = ScrToUnitY(e.TerFont[font].BaseHeight);
+                e.PrtFont[font].gr = gr as System.Drawing.Graphics;
+            }
+            return e.TerFont[font].font != null || IsPictFont(font);
+        }
 
         internal bool IsSameStoryIds(object a, object b) { return string.Equals((string)a ?? "", (string)b ?? ""); }
         internal bool IsSameFieldCode(object a, object b) { return string.Equals((string)a ?? "", (string)b ?? ""); }

@@ -508,13 +508,7 @@ namespace SELVELOR
             using (System.Drawing.Brush back = new System.Drawing.SolidBrush(e.TextBorderColor))
                 gr.FillRectangle(back, ToRectangle(area));
 
-            int sect = e.PageInfo[page].TopSect;
-            float PprWidth = e.TerSect[sect].PprWidth, PprHeight = e.TerSect[sect].PprHeight;
-            if (!e.TerSect[sect].IsPortrait && PprWidth < PprHeight)
-            {
-                float t = PprWidth; PprWidth = PprHeight; PprHeight = t;
-            }
-            int PageWidth = TwipsToScrX(InchesToTwips(PprWidth)), PageHeight = GetScrPageHt(page);
+            int PageWidth = GetScrPageWd(page), PageHeight = GetScrPageHt(page);
             int margin = TwipsToScrX(360);
             int AvailWidth = area.right - area.left - 2 * margin, AvailHeight = area.bottom - area.top - 2 * margin;
             if (PageWidth <= 0 || PageHeight <= 0 || AvailWidth <= 0 || AvailHeight <= 0)
@@ -531,31 +525,7 @@ namespace SELVELOR
                 using (System.Drawing.Graphics pg = System.Drawing.Graphics.FromImage(bm))
                 {
                     pg.Clear(PageColor());
-                    int SaveOrgX = e.TerWinOrgX, SaveOrgY = e.TerWinOrgY, SaveWidth = e.TerWinWidth, SaveHeight = e.TerWinHeight;
-                    int SavePaintFlag = e.PaintFlag;
-                    System.Drawing.Graphics SaveBufGr = e.BufGr;
-                    e.TerWinOrgX = 0;
-                    e.TerWinOrgY = SumPageScrHeight(0, page);
-                    e.TerWinWidth = PageWidth;
-                    e.TerWinHeight = PageHeight;
-                    pg.TranslateTransform(0, -e.TerWinOrgY);
-                    e.BufGr = pg;
-                    e.InPrintPreview = false;
-                    e.PaintFlag = 4;
-                    try
-                    {
-                        e.Draw.PaintFrames(pg, -1);
-                    }
-                    finally
-                    {
-                        e.InPrintPreview = true;
-                        e.BufGr = SaveBufGr;
-                        e.PaintFlag = SavePaintFlag;
-                        e.TerWinOrgX = SaveOrgX;
-                        e.TerWinOrgY = SaveOrgY;
-                        e.TerWinWidth = SaveWidth;
-                        e.TerWinHeight = SaveHeight;
-                    }
+                    PaintPage(pg, page);
                 }
                 gr.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 gr.DrawImage(bm, new System.Drawing.Rectangle(x, y, width, height));
@@ -563,6 +533,52 @@ namespace SELVELOR
             using (System.Drawing.Pen ShadowPen = new System.Drawing.Pen(ToColor(64, 64, 64), 2))
                 e.Draw.DrawShadowBox(gr, x - 1, y - 1, x + width, y + height, System.Drawing.Pens.Black, ShadowPen);
             gr.Restore(state);
+        }
+
+        // Draws a page onto gr as it is printed: the painter in page mode and printing (with the
+        // fonts for output) on frames of its own, gr standing for the window, which shows the page
+        // from its top left; the window's state is kept.
+        internal void PaintPage(System.Drawing.Graphics gr, int page)
+        {
+            int SaveOrgX = e.TerWinOrgX, SaveOrgY = e.TerWinOrgY, SaveWidth = e.TerWinWidth, SaveHeight = e.TerWinHeight, SavePaintFlag = e.PaintFlag;
+            int SaveTotalFrames = e.TotalFrames, SaveBeginLine = e.BeginLine;
+            tc.StrFrame[] SaveFrame = e.frame;
+            bool SavePrinting = e.InPrinting, SavePreview = e.InPrintPreview, SavePageMode = e.TerArg.PageMode;
+            COp.RECT SaveWinRect = e.TerWinRect;
+            System.Drawing.Graphics SaveTerGr = e.TerGr, SaveBufGr = e.BufGr;
+            e.TerWinOrgX = 0;
+            e.TerWinOrgY = SumPageScrHeight(0, page);
+            e.TerWinWidth = GetScrPageWd(page);
+            e.TerWinHeight = GetScrPageHt(page);
+            SetRect(out e.TerWinRect, 0, 0, e.TerWinWidth, e.TerWinHeight);
+            gr.TranslateTransform(0, -e.TerWinOrgY);
+            e.TerGr = e.BufGr = gr;
+            e.InPrintPreview = false;
+            e.InPrinting = e.TerArg.PageMode = true;
+            e.PaintFlag = 4;
+            try
+            {
+                for (int i = 0; i < e.TotalFonts; i++)
+                    if (e.TerFont[i].InUse) CreateOneFont(gr, i, false);
+                e.Draw.PaintFrames(gr, -1);
+            }
+            finally
+            {
+                e.InPrinting = SavePrinting;
+                e.InPrintPreview = SavePreview;
+                e.TerArg.PageMode = SavePageMode;
+                e.TerGr = SaveTerGr;
+                e.BufGr = SaveBufGr;
+                e.PaintFlag = SavePaintFlag;
+                e.TerWinRect = SaveWinRect;
+                e.TerWinOrgX = SaveOrgX;
+                e.TerWinOrgY = SaveOrgY;
+                e.TerWinWidth = SaveWidth;
+                e.TerWinHeight = SaveHeight;
+                e.frame = SaveFrame;
+                e.TotalFrames = SaveTotalFrames;
+                e.BeginLine = SaveBeginLine;
+            }
         }
 
         // ---- spell checking while painting

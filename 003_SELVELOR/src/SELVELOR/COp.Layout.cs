@@ -621,6 +621,7 @@ namespace SELVELOR
                     added++;
                 }
                 tc.ClsLinePtr l = e.text[i];
+                l.flags = first ? l.flags | 4 : l.flags & ~4;      // 4: a paragraph's first line, which the painter indents and bullets
                 if (l.len > 0 && l.txt[l.len - 1] == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
             }
             return added;
@@ -692,7 +693,7 @@ namespace SELVELOR
             for (int i = 0; i < e.TotalLines; i++)
             {
                 tc.ClsLinePtr l = e.text[i];
-                if (True(e.PfmtId[l.pfmt].flags & PAGE_HDR_FTR) || True(l.flags & LFLAG_HDR_FTR))
+                if (IsHdrFtrLine(i))
                 {
                     l.page = page;
                     continue;
@@ -745,6 +746,13 @@ namespace SELVELOR
             int sect = e.PageInfo != null && p0 < e.TotalPages ? e.PageInfo[p0].TopSect : 0;
             float pg = e.TerSect1[sect].PgHeight > 0 ? e.TerSect1[sect].PgHeight : e.TerSect[sect].PprHeight;
             return TwipsToScrY(InchesToTwips(pg));
+        }
+
+        // the screen width of a page
+        internal int GetScrPageWd(int page)
+        {
+            int sect = e.PageInfo != null && page < e.TotalPages ? e.PageInfo[page].TopSect : 0;
+            return TwipsToScrX(InchesToTwips(e.TerSect1[sect].PgWidth > 0 ? e.TerSect1[sect].PgWidth : e.TerSect[sect].PprWidth));
         }
 
         // the screen height of count pages from a first page
@@ -815,31 +823,124 @@ namespace SELVELOR
             return 0;
         }
 
-        // makes the screen frames again: one frame for the text of each page, stacked as the
-        // pages are drawn; false keeps the frames of the pages already made
+        // makes the screen frames again, stacked as the pages are drawn: on each page one frame for
+        // its header, its footer and each run of lines outside tables, and one for each cell of a
+        // table row; false keeps the frames of the pages already made
         internal void RefreshFrames(bool p0)
         {
             if (!p0 && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
             if (e.TotalPages < 1) PaginateLines();
-            e.frame = new tc.StrFrame[e.TotalPages];
-            int y = 0;
+            ReposPageHdrFtr(false);
+            System.Collections.Generic.List<tc.StrFrame> frames = new System.Collections.Generic.List<tc.StrFrame>();
+            int PageY = 0;
             for (int p = 0; p < e.TotalPages; p++)
             {
-                int sect = e.PageInfo[p].TopSect;
-                e.frame[p].x = TwipsToScrX(InchesToTwips(e.TerSect[sect].LeftMargin));
-                e.frame[p].y = y + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin));
-                e.frame[p].width = SectTextWidth(sect);
-                e.frame[p].height = SectTextHeight(sect);
-                e.frame[p].ScrFirstLine = e.frame[p].PageFirstLine = e.PageInfo[p].FirstLine;
-                e.frame[p].ScrLastLine = e.frame[p].PageLastLine = e.PageInfo[p].LastLine;
-                e.frame[p].LimitY = e.frame[p].y + e.frame[p].height;
-                e.frame[p].PageNo = p;
-                e.frame[p].sect = sect;
-                y += GetScrPageHt(p);
+                if (p == 1) e.FirstPage2Frame = frames.Count;
+                int sect = e.PageInfo[p].TopSect, x = TwipsToScrX(InchesToTwips(e.TerSect[sect].LeftMargin)), width = SectTextWidth(sect);
+                int y = PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin));
+                tc.StrHdrFtr hdr, ftr = p == 0 && e.TerSect1[sect].fftr.FirstLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
+                if (PageHdrSect(p, out hdr) >= 0)
+                    AddFrame(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine, hdr.LastLine, 0);
+                if (ftr.LastLine >= ftr.FirstLine && ftr.LastLine > 0)
+                    AddFrame(frames, p, x, PageY + GetScrPageHt(p) - TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) - LinesHeight(ftr.FirstLine, ftr.LastLine, -1), width, ftr.FirstLine, ftr.LastLine, 0);
+                for (int l = e.PageInfo[p].FirstLine; l <= e.PageInfo[p].LastLine; l++)
+                {
+                    int row = RowOfLine(l), last = l;
+                    if (IsHdrFtrLine(l)) continue;
+                    while (last < e.PageInfo[p].LastLine && !IsHdrFtrLine(last + 1) && RowOfLine(last + 1) == row) last++;
+                    y += row == 0 ? AddFrame(frames, p, x, y, width, l, last, 0).height : AddRowFrames(frames, p, x, y, width, row, l, last);
+                    l = last;
+                }
+                PageY += GetScrPageHt(p);
             }
-            e.TotalFrames = e.TotalPages;
+            e.frame = frames.ToArray();
+            e.TotalFrames = frames.Count;
             e.FirstFramePage = 0;
             e.LastFramePage = e.TotalPages - 1;
+        }
+
+        private bool IsHdrFtrLine(int line) { return True(e.PfmtId[e.text[line].pfmt].flags & PAGE_HDR_FTR) || True(e.text[line].flags & LFLAG_HDR_FTR); }
+
+        // the table row of the outermost cell that holds a line; 0 outside tables
+        private int RowOfLine(int line) { int cl = LevelCell(0, line); return cl > 0 ? e.cell[cl].row : 0; }
+
+        // the height of the lines from first to last at a table level (-1: outside tables)
+        private int LinesHeight(int first, int last, int level)
+        {
+            int height = 0;
+            for (int i = first; i <= last; i++)
+                if (TableLevel(i) == level) height += ScrLineHeight(i, true);
+            return height;
+        }
+
+        // a frame for the lines from first to last (of cell cl, when not 0) at x,y; it is as high as
+        // the lines, or as height when that is more
+        private tc.StrFrame AddFrame(System.Collections.Generic.List<tc.StrFrame> frames, int page, int x, int y, int width, int first, int last, int cl, int height = 0)
+        {
+            tc.StrFrame f = new tc.StrFrame();
+            f.x = x;
+            f.y = y;
+            f.width = width;
+            f.level = cl > 0 ? e.cell[cl].level : TableLevel(first);
+            f.height = Math.Max(height, LinesHeight(first, last, f.level));
+            f.ScrFirstLine = f.PageFirstLine = first;
+            f.ScrLastLine = f.PageLastLine = last;
+            f.LimitY = f.y + f.height;
+            f.PageNo = page;
+            f.sect = e.PageInfo[page].TopSect;
+            f.DispFrame = frames.Count;
+            f.BorderWidth = new int[4];
+            frames.Add(f);
+            return f;
+        }
+
+        // The frames of the cells of a table row, side by side from the row's indent: a cell as wide
+        // as it is set (cells without a width share what the others leave), all as high as the
+        // tallest, bordered as the cell is and on the outer edges as the row is; the row's height.
+        private int AddRowFrames(System.Collections.Generic.List<tc.StrFrame> frames, int page, int x, int y, int width, int row, int first, int last)
+        {
+            int FixedWidth = 0, FreeCells = 0, height = TwipsToScrY(e.TableRow[row].MinHeight);
+            for (int c = e.TableRow[row].FirstCell; c > 0; c = e.cell[c].NextCell)
+            {
+                if (e.cell[c].width > 0) FixedWidth += TwipsToScrX(e.cell[c].width);
+                else FreeCells++;
+                for (int i = first; i <= last; i++)
+                    if (LevelCell(0, i) == c) height = Math.Max(height, LinesHeight(i, LastCellLine(c, i, last), e.cell[c].level));
+            }
+            x += TwipsToScrX(e.TableRow[row].indent);
+            for (int c = e.TableRow[row].FirstCell; c > 0; c = e.cell[c].NextCell)
+            {
+                int cw = e.cell[c].width > 0 ? TwipsToScrX(e.cell[c].width) : Math.Max(0, width - FixedWidth) / FreeCells, line = first;
+                while (line < last && LevelCell(0, line) != c) line++;
+                tc.StrFrame f = AddFrame(frames, page, x, y, cw, line, LastCellLine(c, line, last), c, height);
+                f.CellId = c;
+                f.RowId = row;
+                f.SpaceLeft = TwipsToScrX(e.cell[c].margin);
+                f.empty = LevelCell(0, line) != c;
+                f.border = (int)e.cell[c].border;
+                if (True(e.TableRow[row].border & tc.RBRDR_TOP)) f.border |= 1;
+                if (True(e.TableRow[row].border & tc.RBRDR_BOTTOM)) f.border |= 2;
+                if (True(e.TableRow[row].border & tc.RBRDR_LEFT) && c == e.TableRow[row].FirstCell) f.border |= 4;
+                if (True(e.TableRow[row].border & tc.RBRDR_RIGHT) && e.cell[c].NextCell <= 0) f.border |= 8;
+                f.BorderColor = new Color[4];
+                for (int side = 0; side < 4; side++)
+                {
+                    bool own = True(e.cell[c].border & (1 << side));
+                    f.BorderWidth[side] = own ? e.cell[c].BorderWidth[side] : True(f.border & (1 << side)) ? e.TableRow[row].BorderWidth[side] : 0;
+                    Color color = own ? e.cell[c].BorderColor[side] : e.TableRow[row].BorderColor[side];
+                    f.BorderColor[side] = color.A == 0 ? Color.Black : color;     // no colour or auto: black
+                }
+                frames[frames.Count - 1] = f;
+                x += cw;
+            }
+            return height;
+        }
+
+        // the last line of cell c in the run of its lines that starts at line, up to last
+        private int LastCellLine(int c, int line, int last)
+        {
+            while (line < last && LevelCell(0, line + 1) == c) line++;
+            return line;
         }
 
         // the room a paragraph frame takes beside the text of the current line (units): its x and

@@ -33,6 +33,21 @@ namespace SELVELOR
             hTerWnd = Handle;
         }
 
+        // the painter draws into the window once there is one (unless the control works without it)
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            hTerWnd = Handle;
+            UseWin = UseWindow;
+        }
+
+        // WM_PAINT
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+        {
+            Draw.RepaintTer(e);
+            base.OnPaint(e);
+        }
+
         public bool DeselectTerText(bool p0) { return Draw.DeselectTerText(p0); }
 
         public bool SelectTerText(int p0, int p1, int p2, int p3, bool p4) { return Draw.SelectTerText(p0, p1, p2, p3, p4); }

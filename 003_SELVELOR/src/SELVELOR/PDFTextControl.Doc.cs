@@ -87,6 +87,12 @@ namespace SELVELOR
             TotalCells = 1;
             ParaFrame = new tc.StrParaFrame[10];
             TotalParaFrames = 1;
+            frame = new tc.StrFrame[10];
+            TotalFrames = 1;
+            MaxLinesPerWin = 100;
+            RowX = new int[MaxLinesPerWin];
+            RowY = new int[MaxLinesPerWin];
+            RowHeight = new int[MaxLinesPerWin];
             list = new tc.StrList[10];
             ListOr = new tc.StrListOr[10];
             TotalLists = TotalListOr = 1;

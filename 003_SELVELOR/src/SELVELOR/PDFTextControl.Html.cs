@@ -56,7 +56,6 @@ namespace SELVELOR
             if (ListOr == null) { ListOr = new tc.StrListOr[10]; TotalListOr = 1; }
             if (TerBlt == null) { TerBlt = new tc.StrBlt[20]; TotalBlts = 1; }
             PfmtId[0].BkColor = Color.White;
-            if (frame == null) { frame = new tc.StrFrame[10]; TotalFrames = 1; }      // frame 0: the whole window (TerRepaint)
         }
 
         private static tc.ClsLinePtr NewHtmlLine(int pfmt, int cid)
@@ -767,7 +766,7 @@ namespace SELVELOR
         {
             tc.StrBlt b = new tc.StrBlt().init();
             b.IsBullet = true;
-            b.BulletChar = BulletChar;
+            b.BulletChar = (char)BulletChar;
             b.level = b.lvl = level;
             return AddBullet(b);
         }
@@ -1470,20 +1469,6 @@ namespace SELVELOR
             CurCol = 0;
         }
 
-        private int LineHeight(int l)
-        {
-            tc.ClsLinePtr ln = text[l];
-            int h = TerFont[0].TwipsSize;
-            for (int i = 0; i < ln.len; i++)
-            {
-                tc.StrFont f = TerFont[ln.fmt[i]];
-                h = Math.Max(h, f.ObjectType != 0 ? f.PictHeight * 15 : f.TwipsSize);
-            }
-            h = h * 6 / 5;
-            if (ValidPara(ln.pfmt)) h += Math.Max(0, PfmtId[ln.pfmt].SpaceBefore) + Math.Max(0, PfmtId[ln.pfmt].SpaceAfter);
-            return h;
-        }
-
         private int PageOfLine(int line)
         {
             return text[line].page;
@@ -1508,9 +1493,8 @@ namespace SELVELOR
         }
 
         /// <summary>
-        /// Draws page k into a metafile: each line at its place on the page (margins, indents,
-        /// alignment, paragraph spacing), its text in its fonts and colours, its pictures, the
-        /// header and footer text. The metafile's unit is the pixel at 96 per inch.
+        /// Draws page k into a metafile of plain EMF records, the way the page is printed. The
+        /// metafile's unit is the screen pixel.
         /// </summary>
         internal Metafile TerPageMetafilePdf(int k)
         {
@@ -1521,104 +1505,12 @@ namespace SELVELOR
             using (Graphics rg = Graphics.FromImage(bm))
             {
                 IntPtr hdc = rg.GetHdc();
-                mf = new Metafile(hdc, new RectangleF(0, 0, HtmlPageW / 15f, HtmlPageH / 15f), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+                mf = new Metafile(hdc, new Rectangle(0, 0, Draw.GetScrPageWd(k), Draw.GetScrPageHt(k)), MetafileFrameUnit.Pixel, EmfType.EmfOnly);
                 rg.ReleaseHdc(hdc);
             }
             using (Graphics g = Graphics.FromImage(mf))
-            {
-                g.PageUnit = GraphicsUnit.Pixel;
-                g.FillRectangle(new SolidBrush(PageBkColor.A == 0 ? Color.White : PageBkColor), 0, 0, HtmlPageW / 15f, HtmlPageH / 15f);
-                float x0 = HtmlMargL / 15f, width = (HtmlPageW - HtmlMargL - HtmlMargR) / 15f, y = HtmlMargT / 15f;
-                DrawHdrFtr(g, k == 0 && HasHdrFtr(tc.PHA_FP_FIRST) ? tc.PHA_FP_FIRST : tc.PHA_HEADER, x0, width, HtmlHdrY / 15f);
-                int first = TerGetPageParam(k, 1), count = TerGetPageParam(k, 2);
-                for (int l = first; l < first + count && l < TotalLines; l++)
-                {
-                    tc.StrPfmt p = PfmtId[text[l].pfmt];
-                    y += Math.Max(0, p.SpaceBefore) / 15f;
-                    y = DrawLine(g, text[l], p, x0, width, y);
-                    y += Math.Max(0, p.SpaceAfter) / 15f;
-                }
-                DrawHdrFtr(g, k == 0 && HasHdrFtr(tc.PHA_FP_FDR_FIRST) ? tc.PHA_FP_FDR_FIRST : tc.PHA_FOOTER, x0, width, (HtmlPageH - HtmlFtrY) / 15f - 16);
-            }
+                Draw.PaintPage(g, k);
             return mf;
-        }
-
-        private bool HasHdrFtr(char c)
-        {
-            for (int l = 0; l < TotalLines; l++)
-                if (IsHdrFtrLine(l) && text[l].len > 0 && text[l].txt[text[l].len - 1] == c) return true;
-            return false;
-        }
-
-        // the lines of the header or footer that ends with the character c
-        private void DrawHdrFtr(Graphics g, char c, float x0, float width, float y)
-        {
-            int first = 0;
-            for (int l = 0; l < TotalLines; l++)
-            {
-                if (!IsHdrFtrLine(l)) { first = l + 1; continue; }
-                if (text[l].len == 0 || text[l].txt[text[l].len - 1] != c) continue;
-                for (int i = first; i <= l; i++)
-                    y = DrawLine(g, text[i], PfmtId[text[i].pfmt], x0, width, y);
-                return;
-            }
-        }
-
-        private float DrawLine(Graphics g, tc.ClsLinePtr ln, tc.StrPfmt p, float x0, float width, float y)
-        {
-            float x = x0 + (p.LeftIndent + p.FirstIndent) / 15f, h = LineHeight(Array.IndexOf(text, ln)) / 15f;
-            List<KeyValuePair<string, int>> runs = new List<KeyValuePair<string, int>>();
-            for (int i = 0; i < ln.len; i++)
-            {
-                char ch = ln.txt[i];
-                int f = ln.fmt[i];
-                if (IsHtmlLineEnd(ch) || Draw.IsHdrFtrChar(ch)) continue;
-                string s = ch == (char)14 ? " " : (ch < ' ' && ch != HTML_PICT_CHAR ? "" : ch.ToString());
-                if (runs.Count > 0 && runs[runs.Count - 1].Value == f && ch != HTML_PICT_CHAR)
-                    runs[runs.Count - 1] = new KeyValuePair<string, int>(runs[runs.Count - 1].Key + s, f);
-                else
-                    runs.Add(new KeyValuePair<string, int>(s, f));
-            }
-            float total = 0;
-            foreach (KeyValuePair<string, int> r in runs) total += RunWidth(g, r.Key, r.Value);
-            int align = p.flags & tc.TFPA_ALIGN_MASK;
-            if ((align & tc.TFPA_ALIGNCENTER) != 0) x += Math.Max(0, (width - total) / 2);
-            else if ((align & tc.TFPA_ALIGNRIGHT) != 0) x += Math.Max(0, width - total);
-            foreach (KeyValuePair<string, int> r in runs)
-            {
-                tc.StrFont tf = TerFont[r.Value];
-                Image img;
-                if (tf.ObjectType == OBJ_PICT && HtmlPict.TryGetValue(r.Value, out img))
-                    g.DrawImage(img, x, y, tf.PictWidth, tf.PictHeight);
-                else if (tf.ObjectType == 0 && r.Key.Length > 0)
-                    using (Font font = MakeFont(tf))
-                    using (Brush b = new SolidBrush(FontColor(r.Value)))
-                        g.DrawString(r.Key, font, b, x, y);
-                x += RunWidth(g, r.Key, r.Value);
-            }
-            return y + h;
-        }
-
-        private float RunWidth(Graphics g, string s, int font)
-        {
-            tc.StrFont tf = TerFont[font];
-            if (tf.ObjectType != 0) return tf.PictWidth;
-            if (s.Length == 0) return 0;
-            using (Font f = MakeFont(tf))
-                return g.MeasureString(s, f, PointF.Empty, StringFormat.GenericTypographic).Width;
-        }
-
-        private static Font MakeFont(tc.StrFont tf)
-        {
-            int st = tf.style;
-            System.Drawing.FontStyle fs = System.Drawing.FontStyle.Regular;
-            if ((st & tc.TFCH_BOLD) != 0) fs |= System.Drawing.FontStyle.Bold;
-            if ((st & tc.TFCH_ITALIC) != 0) fs |= System.Drawing.FontStyle.Italic;
-            if ((st & (tc.TFCH_ULINE | tc.TFCH_LINK)) != 0) fs |= System.Drawing.FontStyle.Underline;
-            if ((st & tc.TFCH_STRIKE) != 0) fs |= System.Drawing.FontStyle.Strikeout;
-            float size = Math.Max(1, tf.TwipsSize / 20f);
-            if ((st & (tc.TFCH_SUPSCR | tc.TFCH_SUBSCR)) != 0) size = size * 2 / 3;
-            return new Font(string.IsNullOrEmpty(tf.TypeFace) ? "Arial" : tf.TypeFace, size, fs);
         }
 
         /// <summary>Prints the document (each page's metafile) on the default printer.</summary>

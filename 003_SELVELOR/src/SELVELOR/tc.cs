@@ -750,7 +750,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal bool IsBullet;
             internal int start;
             internal int lvl;
-            internal int BulletChar;
+            internal char BulletChar;
             internal int flags;
             internal int font;
 internal StrBlt init() { this = new StrBlt();  return this; }
