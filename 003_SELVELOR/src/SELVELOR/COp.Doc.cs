@@ -1,4 +1,4 @@
-// Written for issue 6: the engine helpers on the paths that read RTF and DOCX and write DOCX.
+// The engine helpers on the paths that read RTF and DOCX and write DOCX.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Written for issue 7 from the callers in this folder: GDI drawing on an open operation DC, colours,
+// GDI drawing on an open operation DC, colours,
 // caret, drag objects of pictures and controls, highlight segments, print preview, spell-check marks.
 using System;
 using System.Runtime.InteropServices;

@@ -1,4 +1,4 @@
-// Written for issue 7 (editing): undo, inserting and deleting text, table cells and rows, fields,
+// Editing: undo, inserting and deleting text, table cells and rows, fields,
 // lists, tracked changes, and the small text-output calls the drawing code makes.
 using System;
 using System.Runtime.InteropServices;
@@ -66,88 +66,88 @@ namespace SELVELOR
         }
 
         // draws len characters at x,y in the current text colour and font; dx gives each character's advance
-        internal void ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, char[] p4, int p5, int[] p6)
+        internal void ExtTextOut(System.Drawing.Graphics gr, int StartX, int y, int options, char[] txt, int len, int[] dx)
         {
-            if (p0 == null || p4 == null || p5 <= 0) return;
+            if (gr == null || txt == null || len <= 0) return;
             System.Drawing.Font font = e.TerCurFont ?? System.Windows.Forms.Control.DefaultFont;
             using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(CurTextColor))
             {
-                if (p6 == null)
+                if (dx == null)
                 {
-                    p0.DrawString(new string(p4, 0, Math.Min(p5, p4.Length)), font, brush, p1, p2, System.Drawing.StringFormat.GenericTypographic);
+                    gr.DrawString(new string(txt, 0, Math.Min(len, txt.Length)), font, brush, StartX, y, System.Drawing.StringFormat.GenericTypographic);
                     return;
                 }
-                int x = p1;
-                for (int i = 0; i < p5 && i < p4.Length; i++)
+                int x = StartX;
+                for (int i = 0; i < len && i < txt.Length; i++)
                 {
-                    p0.DrawString(p4[i].ToString(), font, brush, x, p2, System.Drawing.StringFormat.GenericTypographic);
-                    x += i < p6.Length ? p6[i] : 0;
+                    gr.DrawString(txt[i].ToString(), font, brush, x, y, System.Drawing.StringFormat.GenericTypographic);
+                    x += i < dx.Length ? dx[i] : 0;
                 }
             }
         }
 
         // as above, first filling the rectangle (ETO_OPAQUE) with the background colour; non-zero when done
-        internal int ExtTextOut(System.Drawing.Graphics p0, int p1, int p2, int p3, object p4, char[] p5, int p6, int[] p7)
+        internal int ExtTextOut(System.Drawing.Graphics gr, int x, int y, int options, object rect, char[] txt, int len, int[] dx)
         {
-            if (p0 == null) return 0;
-            if (True(p3 & tc.ETO_OPAQUE) && p4 is RECT)
+            if (gr == null) return 0;
+            if (True(options & tc.ETO_OPAQUE) && rect is RECT)
             {
-                RECT r = (RECT)p4;
+                RECT r = (RECT)rect;
                 System.Drawing.Color bk = e.CurBackColor.IsEmpty ? e.TextDefBkColor : e.CurBackColor;
                 if (bk.IsEmpty) bk = System.Drawing.Color.White;
                 using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(bk))
-                    p0.FillRectangle(brush, r.left, r.top, r.right - r.left, r.bottom - r.top);
+                    gr.FillRectangle(brush, r.left, r.top, r.right - r.left, r.bottom - r.top);
             }
-            ExtTextOut(p0, p1, p2, p3, p5, p6, p7);
+            ExtTextOut(gr, x, y, options, txt, len, dx);
             return 1;
         }
 
         // sets the text colour and returns the one before
-        internal System.Drawing.Color SetTextColor(System.Drawing.Graphics p0, System.Drawing.Color p1)
+        internal System.Drawing.Color SetTextColor(System.Drawing.Graphics gr, System.Drawing.Color color)
         {
             System.Drawing.Color old = CurTextColor;
-            CurTextColor = p1;
+            CurTextColor = color;
             return old;
         }
 
-        internal void TextOut(System.Drawing.Graphics p0, int p1, int p2, string p3, int p4)
+        internal void TextOut(System.Drawing.Graphics gr, int x, int y, string str, int len)
         {
-            if (p3 == null) return;
-            ExtTextOut(p0, p1, p2, 0, p3.ToCharArray(), Math.Min(p4, p3.Length), null);
+            if (str == null) return;
+            ExtTextOut(gr, x, y, 0, str.ToCharArray(), Math.Min(len, str.Length), null);
         }
 
         // frees the drag objects whose type lies from FirstType to LastType
-        internal void DeleteDragObjects(int p0, int p1)
+        internal void DeleteDragObjects(int FirstType, int LastType)
         {
             if (e.DragObj == null) return;
             for (int i = 0; i < e.DragObj.Length; i++)
-                if (e.DragObj[i].InUse && e.DragObj[i].type >= p0 && e.DragObj[i].type <= p1)
+                if (e.DragObj[i].InUse && e.DragObj[i].type >= FirstType && e.DragObj[i].type <= LastType)
                     e.DragObj[i].InUse = false;
         }
 
         // whether a font id's text is hidden (style bit 64) and hidden text is not shown
-        internal bool HiddenText(int p0)
+        internal bool HiddenText(int FontId)
         {
-            if (p0 < 0 || p0 >= e.TotalFonts) return false;
-            return True(e.TerFont[p0].style & 64) && !e.ShowParaMark;
+            if (FontId < 0 || FontId >= e.TotalFonts) return false;
+            return True(e.TerFont[FontId].style & 64) && !e.ShowParaMark;
         }
 
-        internal void DeleteObject(IntPtr p0)
+        internal void DeleteObject(IntPtr obj)
         {
-            if (p0 != IntPtr.Zero) Win32.DeleteObject(p0);
+            if (obj != IntPtr.Zero) Win32.DeleteObject(obj);
         }
 
         // the screen row arrays hold at least count rows
-        internal void ExpandRowArrays(int p0)
+        internal void ExpandRowArrays(int count)
         {
-            int n = Math.Max(p0 + 1, e.MaxLinesPerWin);
+            int n = Math.Max(count + 1, e.MaxLinesPerWin);
             if (e.RowX == null || e.RowX.Length < n) e.RowX = ReAlloc(e.RowX, n + n / 2);
             if (e.RowY == null || e.RowY.Length < n) e.RowY = ReAlloc(e.RowY, n + n / 2);
             if (e.RowHeight == null || e.RowHeight.Length < n) e.RowHeight = ReAlloc(e.RowHeight, n + n / 2);
             if (e.MaxLinesPerWin < n) e.MaxLinesPerWin = n;
         }
 
-        internal System.Drawing.Color GetTextColor(System.Drawing.Graphics p0) { return CurTextColor; }
+        internal System.Drawing.Color GetTextColor(System.Drawing.Graphics gr) { return CurTextColor; }
 
         // ---- undo: each record keeps its undo reference (records of one reference are undone together)
 
@@ -166,21 +166,21 @@ namespace SELVELOR
         // 'I' and 'S' are saved after the text was inserted: undo removes the block. Other types
         // ('D' before a deletion, 'T' before table rows are pasted over, 'F' before formatting)
         // keep the paragraphs holding the block as they are now: undo puts them back.
-        internal void SaveUndo(int p0, int p1, int p2, int p3, char p4)
+        internal void SaveUndo(int BegRow, int BegCol, int EndRow, int EndCol, char type)
         {
-            if (e.InUndo || p0 < 0 || p0 >= e.TotalLines) return;
-            if (p2 >= e.TotalLines) p2 = e.TotalLines - 1;
-            if (p2 < p0) p2 = p0;
+            if (e.InUndo || BegRow < 0 || BegRow >= e.TotalLines) return;
+            if (EndRow >= e.TotalLines) EndRow = e.TotalLines - 1;
+            if (EndRow < BegRow) EndRow = BegRow;
             if (e.undo == null) e.undo = new tc.StrUndo[20];
             if (e.UndoCount >= e.undo.Length) e.undo = ReAlloc(e.undo, e.undo.Length * 2);
             tc.StrUndo u = new tc.StrUndo();
-            u.type = p4;
+            u.type = type;
             u.UndoRef = e.UndoRef;
-            u.BegPos = RowColToAbs(p0, p1);
-            u.EndPos = RowColToAbs(p2, p3);
-            if (p4 != 'I' && p4 != 'S')
+            u.BegPos = RowColToAbs(BegRow, BegCol);
+            u.EndPos = RowColToAbs(EndRow, EndCol);
+            if (type != 'I' && type != 'S')
             {
-                int first = p0, last = p2;
+                int first = BegRow, last = EndRow;
                 while (first > 0 && !LineEndsInBreak(first - 1)) first--;
                 while (last < e.TotalLines - 1 && !LineEndsInBreak(last)) last++;
                 u.FirstLine = first;
@@ -189,7 +189,7 @@ namespace SELVELOR
                 for (int i = first; i <= last; i++) u.lines[i - first] = CopyLine(e.text[i]);
             }
             e.undo[e.UndoCount++] = u;
-            if (p4 != 'R') e.RedoText.Clear();      // a new change ends what can be redone
+            if (type != 'R') e.RedoText.Clear();      // a new change ends what can be redone
             e.TerArg.modified++;
         }
 
@@ -354,43 +354,43 @@ namespace SELVELOR
 
         // Widens a block that starts or ends inside a table so that it holds whole cells: a
         // selection across cells takes in the cells it touches. True when the block was changed.
-        internal bool AdjustBlockForTable(bool p0)
+        internal bool AdjustBlockForTable(bool WholeCells)
         {
             int r1 = e.HilightBegRow, c1 = e.HilightBegCol, r2 = e.HilightEndRow, c2 = e.HilightEndCol;
-            AdjustBlockForTable(ref r1, ref c1, ref r2, ref c2, p0);
+            AdjustBlockForTable(ref r1, ref c1, ref r2, ref c2, WholeCells);
             bool changed = r1 != e.HilightBegRow || c1 != e.HilightBegCol || r2 != e.HilightEndRow || c2 != e.HilightEndCol;
             e.HilightBegRow = r1; e.HilightBegCol = c1; e.HilightEndRow = r2; e.HilightEndCol = c2;
             return changed;
         }
 
-        internal void AdjustBlockForTable(ref int p0, ref int p1, ref int p2, ref int p3, bool p4)
+        internal void AdjustBlockForTable(ref int BegRow, ref int BegCol, ref int EndRow, ref int EndCol, bool WholeCells)
         {
-            if (p0 < 0 || p2 < 0 || p0 >= e.TotalLines || p2 >= e.TotalLines) return;
-            if (RowColToAbs(p0, p1) > RowColToAbs(p2, p3)) { SwapInts(ref p0, ref p2); SwapInts(ref p1, ref p3); }
-            int cb = e.text[p0].cid, ce = e.text[p2].cid;
-            if (cb == ce && !p4) return;       // both ends in one cell or outside tables
+            if (BegRow < 0 || EndRow < 0 || BegRow >= e.TotalLines || EndRow >= e.TotalLines) return;
+            if (RowColToAbs(BegRow, BegCol) > RowColToAbs(EndRow, EndCol)) { SwapInts(ref BegRow, ref EndRow); SwapInts(ref BegCol, ref EndCol); }
+            int cb = e.text[BegRow].cid, ce = e.text[EndRow].cid;
+            if (cb == ce && !WholeCells) return;       // both ends in one cell or outside tables
             if (cb > 0)
             {
-                while (p0 > 0 && e.text[p0 - 1].cid == cb) p0--;
-                p1 = 0;
+                while (BegRow > 0 && e.text[BegRow - 1].cid == cb) BegRow--;
+                BegCol = 0;
             }
             if (ce > 0)
             {
-                while (p2 < e.TotalLines - 1 && e.text[p2 + 1].cid == ce) p2++;
-                p3 = e.text[p2].len;
+                while (EndRow < e.TotalLines - 1 && e.text[EndRow + 1].cid == ce) EndRow++;
+                EndCol = e.text[EndRow].len;
             }
         }
 
         // a column (type 11, id a row) or cell (type 10, id a cell) drag handle: a vertical strip at x
-        internal void CreateCellDragObj(int p0, object p1, int p2, int p3, int p4)
+        internal void CreateCellDragObj(int type, object id, int x, int TopY, int BottomY)
         {
-            int slot = NewDragObj(p0, COp.ArgInt(p1));
+            int slot = NewDragObj(type, COp.ArgInt(id));
             if (slot < 0) return;
             int w = Math.Max(1, TwipsToScrX(40));
-            e.DragObj[slot].HotRect[0] = new RECT { left = p2 - w, top = p3, right = p2 + w, bottom = p4 };
+            e.DragObj[slot].HotRect[0] = new RECT { left = x - w, top = TopY, right = x + w, bottom = BottomY };
             e.DragObj[slot].ObjPointCount = 2;
-            e.DragObj[slot].ObjPoint[0] = new System.Drawing.Point(p2, p3);
-            e.DragObj[slot].ObjPoint[1] = new System.Drawing.Point(p2, p4);
+            e.DragObj[slot].ObjPoint[0] = new System.Drawing.Point(x, TopY);
+            e.DragObj[slot].ObjPoint[1] = new System.Drawing.Point(x, BottomY);
         }
 
         private int NewDragObj(int type, int id)
@@ -407,67 +407,67 @@ namespace SELVELOR
         }
 
         // frees a picture or control object (a font slot with the picture bit)
-        internal void DeleteTerObject(int p0)
+        internal void DeleteTerObject(int pict)
         {
-            if (p0 <= 0 || p0 >= e.TotalFonts) return;
-            if (e.TerFont[p0].ctl != null)
+            if (pict <= 0 || pict >= e.TotalFonts) return;
+            if (e.TerFont[pict].ctl != null)
             {
-                if (e.TerFont[p0].ctl.Parent != null) e.TerFont[p0].ctl.Parent.Controls.Remove(e.TerFont[p0].ctl);
-                e.TerFont[p0].ctl.Dispose();
+                if (e.TerFont[pict].ctl.Parent != null) e.TerFont[pict].ctl.Parent.Controls.Remove(e.TerFont[pict].ctl);
+                e.TerFont[pict].ctl.Dispose();
             }
-            if (e.TerFont[p0].image != null) e.TerFont[p0].image.Dispose();
-            if (e.TerFont[p0].hMeta != IntPtr.Zero) DeleteObject(e.TerFont[p0].hMeta);
-            e.TerFont[p0] = new tc.StrFont();
-            if (p0 == e.TotalFonts - 1) e.TotalFonts--;
+            if (e.TerFont[pict].image != null) e.TerFont[pict].image.Dispose();
+            if (e.TerFont[pict].hMeta != IntPtr.Zero) DeleteObject(e.TerFont[pict].hMeta);
+            e.TerFont[pict] = new tc.StrFont();
+            if (pict == e.TotalFonts - 1) e.TotalFonts--;
         }
 
-        internal void FreeListOr(int p0)
+        internal void FreeListOr(int ls)
         {
-            if (p0 <= 0 || p0 >= e.TotalListOr) return;
-            e.ListOr[p0] = new tc.StrListOr();
-            if (p0 == e.TotalListOr - 1) e.TotalListOr--;
+            if (ls <= 0 || ls >= e.TotalListOr) return;
+            e.ListOr[ls] = new tc.StrListOr();
+            if (ls == e.TotalListOr - 1) e.TotalListOr--;
         }
 
         // the space between the cells of the row a cell belongs to (twips; HTML tables have it)
-        internal int GetCellSpacing(int p0)
+        internal int GetCellSpacing(int CellId)
         {
-            if (p0 <= 0 || p0 >= e.TotalCells) return 0;
-            int row = e.cell[p0].row;
+            if (CellId <= 0 || CellId >= e.TotalCells) return 0;
+            int row = e.cell[CellId].row;
             return row > 0 && row < e.TotalTableRows ? e.TableRow[row].CellSpacing : 0;
         }
 
         // the level of a list override (ls > 0: override; else a list by -ls); false when there is none
-        internal bool GetListLevelPtr(object p0, object p1, out tc.StrListLevel p2)
+        internal bool GetListLevelPtr(object ListOrId, object LevelNo, out tc.StrListLevel slevel)
         {
-            p2 = new tc.StrListLevel();
-            int ls = COp.ArgInt(p0), lvl = COp.ArgInt(p1);
+            slevel = new tc.StrListLevel();
+            int ls = COp.ArgInt(ListOrId), lvl = COp.ArgInt(LevelNo);
             if (lvl < 0) return false;
             if (ls > 0 && ls < e.TotalListOr && e.ListOr[ls].InUse)
             {
                 if (e.ListOr[ls].level != null && lvl < e.ListOr[ls].LevelCount && lvl < e.ListOr[ls].level.Length)
                 {
-                    p2 = e.ListOr[ls].level[lvl];
+                    slevel = e.ListOr[ls].level[lvl];
                     return true;
                 }
                 int list = e.ListOr[ls].ListIdx;
                 if (list > 0 && list < e.TotalLists && e.list[list].level != null && lvl < e.list[list].LevelCount)
                 {
-                    p2 = e.list[list].level[lvl];
+                    slevel = e.list[list].level[lvl];
                     return true;
                 }
             }
             else if (ls < 0 && -ls < e.TotalLists && e.list[-ls].level != null && lvl < e.list[-ls].LevelCount)
             {
-                p2 = e.list[-ls].level[lvl];
+                slevel = e.list[-ls].level[lvl];
                 return true;
             }
             return false;
         }
 
         // whether two cells lie in one table (their outermost cells are in rows of one chain of rows)
-        internal bool InSameTable(object p0, object p1)
+        internal bool InSameTable(object cid1, object cid2)
         {
-            int c1 = LevelCell(0, -COp.ArgInt(p0)), c2 = LevelCell(0, -COp.ArgInt(p1));
+            int c1 = LevelCell(0, -COp.ArgInt(cid1)), c2 = LevelCell(0, -COp.ArgInt(cid2));
             if (c1 <= 0 || c2 <= 0) return false;
             int r1 = FirstTableRow(e.cell[c1].row), r2 = FirstTableRow(e.cell[c2].row);
             return r1 == r2;
@@ -480,33 +480,33 @@ namespace SELVELOR
         }
 
         // a character that ends a line: a paragraph, cell, row, section, page, column or line break
-        internal bool IsBreakChar(char p0) { return lstrchr(e.BreakChars, p0); }
+        internal bool IsBreakChar(char ch) { return lstrchr(e.BreakChars, ch); }
 
-        internal bool IsFirstTableRow(int p0)
+        internal bool IsFirstTableRow(int row)
         {
-            if (p0 <= 0 || p0 >= e.TotalTableRows) return true;
-            int prev = e.TableRow[p0].PrevRow;
-            return prev <= 0 || !e.TableRow[prev].InUse || e.TableRow[prev].NextRow != p0;
+            if (row <= 0 || row >= e.TotalTableRows) return true;
+            int prev = e.TableRow[row].PrevRow;
+            return prev <= 0 || !e.TableRow[prev].InUse || e.TableRow[prev].NextRow != row;
         }
 
-        internal bool IsLastTableRow(int p0)
+        internal bool IsLastTableRow(int row)
         {
-            if (p0 <= 0 || p0 >= e.TotalTableRows) return true;
-            int next = e.TableRow[p0].NextRow;
-            return next <= 0 || !e.TableRow[next].InUse || e.TableRow[next].PrevRow != p0;
+            if (row <= 0 || row >= e.TotalTableRows) return true;
+            int next = e.TableRow[row].NextRow;
+            return next <= 0 || !e.TableRow[next].InUse || e.TableRow[next].PrevRow != row;
         }
 
         // whether a row is split across pages: begun on an earlier page (top) or going on to a later one
-        internal bool IsPartRow(bool p0, object p1, object p2)
+        internal bool IsPartRow(bool top, object RowId, object PageNo)
         {
-            int row = COp.ArgInt(p1), page = COp.ArgInt(p2);
+            int row = COp.ArgInt(RowId), page = COp.ArgInt(PageNo);
             if (row <= 0 || row >= e.TotalTableRows || e.TableAux == null || row >= e.TableAux.Length) return false;
-            return p0 ? e.TableAux[row].FirstPage < page : e.TableAux[row].LastPage > page;
+            return top ? e.TableAux[row].FirstPage < page : e.TableAux[row].LastPage > page;
         }
 
-        internal bool IsSameListOr(object p0, object p1)
+        internal bool IsSameListOr(object ListOr1, object ListOr2)
         {
-            tc.StrListOr a = (tc.StrListOr)p0, b = (tc.StrListOr)p1;
+            tc.StrListOr a = (tc.StrListOr)ListOr1, b = (tc.StrListOr)ListOr2;
             if (a.ListIdx != b.ListIdx || a.LevelCount != b.LevelCount) return false;
             for (int i = 0; i < a.LevelCount; i++)
             {
@@ -521,61 +521,61 @@ namespace SELVELOR
 
         // Refreshes the text of the page fields (FieldId 1: PAGE, 5: NUMPAGES, 17: SECTIONPAGES, as
         // the RTF reader sets them) on a line; page 0 takes the page the line is on.
-        internal void UpdateDynField(int p0, int p1)
+        internal void UpdateDynField(int line, int PageNo)
         {
-            if (p0 < 0 || p0 >= e.TotalLines) return;
-            int page = p1 > 0 ? p1 : e.text[p0].page;
-            ushort[] fmt = OpenCfmt(p0);
-            for (int i = 0; i < e.text[p0].len; )
+            if (line < 0 || line >= e.TotalLines) return;
+            int page = PageNo > 0 ? PageNo : e.text[line].page;
+            ushort[] fmt = OpenCfmt(line);
+            for (int i = 0; i < e.text[line].len; )
             {
                 int font = fmt[i], FieldId = e.TerFont[font].FieldId;
                 int j = i;
-                while (j < e.text[p0].len && fmt[j] == font) j++;
+                while (j < e.text[line].len && fmt[j] == font) j++;
                 if (FieldId == 1 || FieldId == 5 || FieldId == 17)
                 {
-                    string val = (FieldId == 1 ? page + 1 : FieldId == 5 ? Math.Max(e.TotalPages, 1) : SectionPages(GetSection(p0))).ToString();
+                    string val = (FieldId == 1 ? page + 1 : FieldId == 5 ? Math.Max(e.TotalPages, 1) : SectionPages(GetSection(line))).ToString();
                     if (val.Length != j - i)
                     {
-                        MoveLineData(p0, i, j - i, 'D');
-                        MoveLineData(p0, i, val.Length, 'B');
-                        fmt = OpenCfmt(p0);
+                        MoveLineData(line, i, j - i, 'D');
+                        MoveLineData(line, i, val.Length, 'B');
+                        fmt = OpenCfmt(line);
                         for (int k = i; k < i + val.Length; k++) fmt[k] = (ushort)font;
                     }
-                    val.CopyTo(0, e.text[p0].txt, i, val.Length);
+                    val.CopyTo(0, e.text[line].txt, i, val.Length);
                     j = i + val.Length;
                 }
                 i = j;
             }
-            CompressCfmt(p0);
+            CompressCfmt(line);
         }
 
         // the row drag handle (type 12) of a cell: a horizontal strip at the row's bottom from x1 to x2
-        internal void CreateRowDragObj(int p0, object p1, int p2, int p3, int p4)
+        internal void CreateRowDragObj(int type, object id, int x1, int x2, int y)
         {
-            int slot = NewDragObj(p0, COp.ArgInt(p1));
+            int slot = NewDragObj(type, COp.ArgInt(id));
             if (slot < 0) return;
             int h = Math.Max(1, TwipsToScrY(40));
-            e.DragObj[slot].HotRect[0] = new RECT { left = Math.Min(p2, p3), top = p4 - h, right = Math.Max(p2, p3), bottom = p4 + h };
+            e.DragObj[slot].HotRect[0] = new RECT { left = Math.Min(x1, x2), top = y - h, right = Math.Max(x1, x2), bottom = y + h };
             e.DragObj[slot].ObjPointCount = 2;
-            e.DragObj[slot].ObjPoint[0] = new System.Drawing.Point(p2, p4);
-            e.DragObj[slot].ObjPoint[1] = new System.Drawing.Point(p3, p4);
+            e.DragObj[slot].ObjPoint[0] = new System.Drawing.Point(x1, y);
+            e.DragObj[slot].ObjPoint[1] = new System.Drawing.Point(x2, y);
         }
 
         // frees a cell: it leaves its row's chain of cells; a row left without cells is freed too
-        internal void DelCell(int p0)
+        internal void DelCell(int CellId)
         {
-            if (p0 <= 0 || p0 >= e.TotalCells || !e.cell[p0].InUse) return;
-            int row = e.cell[p0].row, prev = e.cell[p0].PrevCell, next = e.cell[p0].NextCell;
-            if (prev > 0 && e.cell[prev].NextCell == p0) e.cell[prev].NextCell = next;
-            if (next > 0 && e.cell[next].PrevCell == p0) e.cell[next].PrevCell = prev;
+            if (CellId <= 0 || CellId >= e.TotalCells || !e.cell[CellId].InUse) return;
+            int row = e.cell[CellId].row, prev = e.cell[CellId].PrevCell, next = e.cell[CellId].NextCell;
+            if (prev > 0 && e.cell[prev].NextCell == CellId) e.cell[prev].NextCell = next;
+            if (next > 0 && e.cell[next].PrevCell == CellId) e.cell[next].PrevCell = prev;
             if (row > 0 && row < e.TotalTableRows)
             {
-                if (e.TableRow[row].FirstCell == p0) e.TableRow[row].FirstCell = next;
-                if (e.TableRow[row].LastCell == p0) e.TableRow[row].LastCell = prev;
+                if (e.TableRow[row].FirstCell == CellId) e.TableRow[row].FirstCell = next;
+                if (e.TableRow[row].LastCell == CellId) e.TableRow[row].LastCell = prev;
                 if (e.TableRow[row].FirstCell <= 0) DelTableRow(row);
             }
-            e.cell[p0].InUse = false;
-            if (p0 == e.TotalCells - 1) e.TotalCells--;
+            e.cell[CellId].InUse = false;
+            if (CellId == e.TotalCells - 1) e.TotalCells--;
         }
 
         private void DelTableRow(int row)
@@ -588,34 +588,34 @@ namespace SELVELOR
         }
 
         // draws text in a rectangle (flags 16: word wrap) and returns the height it takes
-        internal int DrawText(System.Drawing.Graphics p0, string p1, System.Drawing.Font p2, System.Drawing.Color p3, object p4, int p5)
+        internal int DrawText(System.Drawing.Graphics gr, string str, System.Drawing.Font font, System.Drawing.Color color, object rect, int format)
         {
-            if (p0 == null || p1 == null) return 0;
-            System.Drawing.Rectangle r = p4 is System.Drawing.Rectangle ? (System.Drawing.Rectangle)p4 : System.Drawing.Rectangle.Empty;
-            if (p4 is RECT) { RECT rc = (RECT)p4; r = System.Drawing.Rectangle.FromLTRB(rc.left, rc.top, rc.right, rc.bottom); }
-            System.Windows.Forms.TextFormatFlags flags = True(p5 & 16) ? System.Windows.Forms.TextFormatFlags.WordBreak : System.Windows.Forms.TextFormatFlags.SingleLine;
-            System.Windows.Forms.TextRenderer.DrawText(p0, p1, p2 ?? System.Windows.Forms.Control.DefaultFont, r, p3, flags);
-            return System.Windows.Forms.TextRenderer.MeasureText(p0, p1, p2 ?? System.Windows.Forms.Control.DefaultFont, r.Size, flags).Height;
+            if (gr == null || str == null) return 0;
+            System.Drawing.Rectangle r = rect is System.Drawing.Rectangle ? (System.Drawing.Rectangle)rect : System.Drawing.Rectangle.Empty;
+            if (rect is RECT) { RECT rc = (RECT)rect; r = System.Drawing.Rectangle.FromLTRB(rc.left, rc.top, rc.right, rc.bottom); }
+            System.Windows.Forms.TextFormatFlags flags = True(format & 16) ? System.Windows.Forms.TextFormatFlags.WordBreak : System.Windows.Forms.TextFormatFlags.SingleLine;
+            System.Windows.Forms.TextRenderer.DrawText(gr, str, font ?? System.Windows.Forms.Control.DefaultFont, r, color, flags);
+            return System.Windows.Forms.TextRenderer.MeasureText(gr, str, font ?? System.Windows.Forms.Control.DefaultFont, r.Size, flags).Height;
         }
 
-        internal void FreeList(int p0)
+        internal void FreeList(int ListSlot)
         {
-            if (p0 <= 0 || p0 >= e.TotalLists) return;
-            e.list[p0] = new tc.StrList();
-            if (p0 == e.TotalLists - 1) e.TotalLists--;
+            if (ListSlot <= 0 || ListSlot >= e.TotalLists) return;
+            e.list[ListSlot] = new tc.StrList();
+            if (ListSlot == e.TotalLists - 1) e.TotalLists--;
         }
 
         // the cell of the row below (below true) or above that shares the cell's left edge, whose
         // border meets the cell's; 0 when there is none (LastCell: the last cell drawn in the frame)
-        internal int GetBorderCell(int p0, int p1, bool p2)
+        internal int GetBorderCell(int CellId, int LastCell, bool below)
         {
-            if (p0 <= 0 || p0 >= e.TotalCells) return 0;
-            int row = e.cell[p0].row;
-            int other = p2 ? e.TableRow[row].NextRow : e.TableRow[row].PrevRow;
-            if (other <= 0 || (p2 ? IsLastTableRow(row) : IsFirstTableRow(row))) return 0;
-            int x = CellX(p0);
+            if (CellId <= 0 || CellId >= e.TotalCells) return 0;
+            int row = e.cell[CellId].row;
+            int other = below ? e.TableRow[row].NextRow : e.TableRow[row].PrevRow;
+            if (other <= 0 || (below ? IsLastTableRow(row) : IsFirstTableRow(row))) return 0;
+            int x = CellX(CellId);
             for (int c = e.TableRow[other].FirstCell; c > 0; c = e.cell[c].NextCell)
-                if (CellX(c) == x && c != p1) return c;
+                if (CellX(c) == x && c != LastCell) return c;
             return 0;
         }
 
@@ -628,14 +628,14 @@ namespace SELVELOR
 
         // Opens the hyperlink under line/col (a FieldId 14 font's code, "HYPERLINK url"); with
         // invoke false only reports whether there is one.
-        internal bool InvokeTextLink(bool p0, object p1, object p2)
+        internal bool InvokeTextLink(bool invoke, object LineNo, object ColNo)
         {
-            int line = COp.ArgInt(p1), col = COp.ArgInt(p2);
+            int line = COp.ArgInt(LineNo), col = COp.ArgInt(ColNo);
             if (line < 0 || line >= e.TotalLines || col < 0 || col >= e.text[line].len) return false;
             int font = GetCurCfmt(line, col);
             string code = e.TerFont[font].FieldCode ?? "";
             if (e.TerFont[font].FieldId != 14 && code.IndexOf("HYPERLINK", StringComparison.OrdinalIgnoreCase) < 0) return false;
-            if (!p0) return true;
+            if (!invoke) return true;
             string url = ExtractQuotedText(code.Replace("HYPERLINK", "").Trim());
             if (url.Length == 0) url = e.TerFont[font].LinkFile;
             if (string.IsNullOrEmpty(url)) return false;
@@ -645,9 +645,9 @@ namespace SELVELOR
 
         // fields whose text the control computes when it shows them: PAGE, NUMPAGES, SECTIONPAGES,
         // DATE/TIME and PRINTDATE
-        internal bool IsDynField(object p0)
+        internal bool IsDynField(object FieldId)
         {
-            int id = COp.ArgInt(p0);
+            int id = COp.ArgInt(FieldId);
             return id == 1 || id == 5 || id == 17 || id == 8 || id == 10;
         }
 
@@ -664,41 +664,41 @@ namespace SELVELOR
         }
 
         // the code page of a double byte character set; 0 for single byte sets
-        internal void IsMbcsCharSet(int p0, out int p1)
+        internal void IsMbcsCharSet(int CharSet, out int CodePage)
         {
-            switch (p0)
+            switch (CharSet)
             {
-                case 128: p1 = 932; break;   // Shift JIS
-                case 129: p1 = 949; break;   // Hangul
-                case 130: p1 = 1361; break;  // Johab
-                case 134: p1 = 936; break;   // GB2312
-                case 136: p1 = 950; break;   // Big5
-                default: p1 = 0; break;
+                case 128: CodePage = 932; break;   // Shift JIS
+                case 129: CodePage = 949; break;   // Hangul
+                case 130: CodePage = 1361; break;  // Johab
+                case 134: CodePage = 936; break;   // GB2312
+                case 136: CodePage = 950; break;   // Big5
+                default: CodePage = 0; break;
             }
         }
 
         // a row whose cells are merged with the row above (a cell with a vertical merge, flag 0x10)
-        internal bool IsSpannedRow(int p0)
+        internal bool IsSpannedRow(int row)
         {
-            if (p0 <= 0 || p0 >= e.TotalTableRows) return false;
-            for (int c = e.TableRow[p0].FirstCell; c > 0; c = e.cell[c].NextCell)
+            if (row <= 0 || row >= e.TotalTableRows) return false;
+            for (int c = e.TableRow[row].FirstCell; c > 0; c = e.cell[c].NextCell)
                 if (True(e.cell[c].flags & 0x10)) return true;
             return false;
         }
 
         // a paragraph whose format change is tracked
-        internal bool IsTrackChangePara(object p0)
+        internal bool IsTrackChangePara(object ParaId)
         {
-            int pfmt = COp.ArgInt(p0);
+            int pfmt = COp.ArgInt(ParaId);
             return pfmt >= 0 && pfmt < e.TotalPfmts && e.PfmtId[pfmt].FmtRev > 0;
         }
 
         // the lowest table level of the lines FirstLine..LastLine; -1 when one is outside tables
-        internal int MinTableLevel(int p0, int p1)
+        internal int MinTableLevel(int FirstLine, int LastLine)
         {
-            if (p0 > p1) SwapInts(ref p0, ref p1);
+            if (FirstLine > LastLine) SwapInts(ref FirstLine, ref LastLine);
             int min = int.MaxValue;
-            for (int i = Math.Max(p0, 0); i <= p1 && i < e.TotalLines; i++)
+            for (int i = Math.Max(FirstLine, 0); i <= LastLine && i < e.TotalLines; i++)
             {
                 int level = TableLevel(i);
                 if (level < 0) return -1;
@@ -708,39 +708,39 @@ namespace SELVELOR
         }
 
         // copies count characters, with their fonts and tags, from one line to another
-        internal void MoveCharInfo(int p0, int p1, int p2, int p3, int p4)
+        internal void MoveCharInfo(int FromLine, int FromCol, int ToLine, int ToCol, int count)
         {
-            tc.ClsLinePtr src = e.text[p0], dst = e.text[p2];
-            ushort[] sf = OpenCfmt(p0), df = OpenCfmt(p2);
-            int n = Math.Min(p4, Math.Min(src.len - p1, dst.len - p3));
+            tc.ClsLinePtr src = e.text[FromLine], dst = e.text[ToLine];
+            ushort[] sf = OpenCfmt(FromLine), df = OpenCfmt(ToLine);
+            int n = Math.Min(count, Math.Min(src.len - FromCol, dst.len - ToCol));
             if (n <= 0) return;
-            Array.Copy(src.txt, p1, dst.txt, p3, n);
-            Array.Copy(sf, p1, df, p3, n);
+            Array.Copy(src.txt, FromCol, dst.txt, ToCol, n);
+            Array.Copy(sf, FromCol, df, ToCol, n);
             if (src.tag != null)
             {
                 if (dst.tag == null || dst.tag.Length < dst.len) dst.tag = ReAlloc(dst.tag, dst.len);
-                Array.Copy(src.tag, p1, dst.tag, p3, Math.Min(n, src.tag.Length - p1));
+                Array.Copy(src.tag, FromCol, dst.tag, ToCol, Math.Min(n, src.tag.Length - FromCol));
             }
-            CompressCfmt(p2);
+            CompressCfmt(ToLine);
         }
 
-        internal int MultiByteToWideChar(int p0, byte[] p1, out string p2)
+        internal int MultiByteToWideChar(int CodePage, byte[] MbcsText, out string UniText)
         {
             try
             {
-                p2 = System.Text.Encoding.GetEncoding(p0 > 0 ? p0 : 1252).GetString(p1);
+                UniText = System.Text.Encoding.GetEncoding(CodePage > 0 ? CodePage : 1252).GetString(MbcsText);
             }
             catch (Exception)
             {
-                p2 = System.Text.Encoding.Default.GetString(p1);
+                UniText = System.Text.Encoding.Default.GetString(MbcsText);
             }
-            return p2.Length;
+            return UniText.Length;
         }
 
         // Rebuilds the table links from the lines: a cell is in use when lines refer to it, the
         // cells of a row are chained in the order their lines come, and rows that follow each
         // other without text between them are chained as one table.
-        internal void RepairTable(bool p0)
+        internal void RepairTable(bool reformat)
         {
             if (e.TotalCells <= 1) return;
             bool[] used = new bool[e.TotalCells];
@@ -783,18 +783,18 @@ namespace SELVELOR
                 int c = e.TableRow[r].FirstCell;
                 if (c <= 0 || c >= e.TotalCells || !e.cell[c].InUse || e.cell[c].row != r) e.TableRow[r].InUse = false;
             }
-            if (p0) e.ReformatTable = true;
+            if (reformat) e.ReformatTable = true;
         }
 
         // the paragraph box of a line: the box edges (BoxLeft/BoxRight) and the colour, space and
         // whether the box continues from the line above or goes on below
-        internal void SetParaBorder(int p0)
+        internal void SetParaBorder(int line)
         {
-            int pfmt = e.text[p0].pfmt;
+            int pfmt = e.text[line].pfmt;
             e.ParaBoxColor = e.PfmtId[pfmt].BorderColor;
             e.ParaBoxSpace = TwipsToScrX(e.PfmtId[pfmt].BorderSpace);
-            bool first = p0 == 0 || e.text[p0 - 1].pfmt != pfmt || e.text[p0 - 1].cid != e.text[p0].cid;
-            bool last = p0 == e.TotalLines - 1 || e.text[p0 + 1].pfmt != pfmt || e.text[p0 + 1].cid != e.text[p0].cid;
+            bool first = line == 0 || e.text[line - 1].pfmt != pfmt || e.text[line - 1].cid != e.text[line].cid;
+            bool last = line == e.TotalLines - 1 || e.text[line + 1].pfmt != pfmt || e.text[line + 1].cid != e.text[line].cid;
             e.ParaBoxSpaceTop = first ? e.ParaBoxSpace : 0;
             e.ParaBoxSpaceBot = last ? e.ParaBoxSpace : 0;
             e.BoxRight = e.TerWinWidth - TwipsToScrX(e.PfmtId[pfmt].RightIndentTwips) + TwipsToScrX(50);
@@ -803,11 +803,11 @@ namespace SELVELOR
         // the paragraph id like pfmt with one value changed (1 left, 2 right, 3 first indent, 4 space
         // before, 5 after, 6 between, 7 tab id, 8 bullet id, 9 formatting flags, 10 style, 11 flags,
         // 12 shading, 13 flow), made or found by NewParaId2
-        internal int SetParaParam(int p0, int p1, object p2)
+        internal int SetParaParam(int pfmt, int ParamId, object val)
         {
-            tc.StrPfmt p = e.PfmtId[p0].Copy();
-            int v = p2 is System.Drawing.Color ? ToColorRef((System.Drawing.Color)p2) : COp.ArgInt(p2);
-            switch (p1)
+            tc.StrPfmt p = e.PfmtId[pfmt].Copy();
+            int v = val is System.Drawing.Color ? ToColorRef((System.Drawing.Color)val) : COp.ArgInt(val);
+            switch (ParamId)
             {
                 case 1: p.LeftIndentTwips = v; p.LeftIndent = TwipsToScrX(v); break;
                 case 2: p.RightIndentTwips = v; p.RightIndent = TwipsToScrX(v); break;
@@ -822,24 +822,24 @@ namespace SELVELOR
                 case 11: p.flags = (tc.FlagWord)v; break;
                 case 12: p.shading = v; break;
                 case 13: p.flow = v; break;
-                default: return p0;
+                default: return pfmt;
             }
-            return NewParaId2(p0, p);
+            return NewParaId2(pfmt, p);
         }
 
         // fills and/or outlines the path begun on the device context
-        internal void StrokeAndFillPath(IntPtr p0, bool p1, System.Drawing.Color p2, System.Drawing.Pen p3)
+        internal void StrokeAndFillPath(IntPtr hdc, bool fill, System.Drawing.Color BackColor, System.Drawing.Pen OutlinePen)
         {
-            IntPtr brush = p1 ? PathGdi.CreateSolidBrush(ToColorRef(p2)) : PathGdi.GetStockObject(PathGdi.NULL_BRUSH);
-            IntPtr pen = p3 != null ? PathGdi.CreatePen(0, (int)Math.Max(1, p3.Width), ToColorRef(p3.Color)) : PathGdi.GetStockObject(PathGdi.NULL_PEN);
-            IntPtr OldBrush = Win32.SelectObject(p0, brush), OldPen = Win32.SelectObject(p0, pen);
-            if (p1 && p3 != null) PathGdi.StrokeAndFillPath(p0);
-            else if (p1) PathGdi.FillPath(p0);
-            else PathGdi.StrokePath(p0);
-            Win32.SelectObject(p0, OldBrush);
-            Win32.SelectObject(p0, OldPen);
-            if (p1) Win32.DeleteObject(brush);
-            if (p3 != null) Win32.DeleteObject(pen);
+            IntPtr brush = fill ? PathGdi.CreateSolidBrush(ToColorRef(BackColor)) : PathGdi.GetStockObject(PathGdi.NULL_BRUSH);
+            IntPtr pen = OutlinePen != null ? PathGdi.CreatePen(0, (int)Math.Max(1, OutlinePen.Width), ToColorRef(OutlinePen.Color)) : PathGdi.GetStockObject(PathGdi.NULL_PEN);
+            IntPtr OldBrush = Win32.SelectObject(hdc, brush), OldPen = Win32.SelectObject(hdc, pen);
+            if (fill && OutlinePen != null) PathGdi.StrokeAndFillPath(hdc);
+            else if (fill) PathGdi.FillPath(hdc);
+            else PathGdi.StrokePath(hdc);
+            Win32.SelectObject(hdc, OldBrush);
+            Win32.SelectObject(hdc, OldPen);
+            if (fill) Win32.DeleteObject(brush);
+            if (OutlinePen != null) Win32.DeleteObject(pen);
         }
 
         // whether the selection holds table cells (its ends lie in different cells)
@@ -851,18 +851,18 @@ namespace SELVELOR
         }
 
         // the tracked change at line/col: "Inserted/Deleted by reviewer" with its time; false when none
-        internal bool TrackingComment(object p0, object p1, out string p2)
+        internal bool TrackingComment(object LineNo, object ColNo, out string msg)
         {
-            p2 = "";
-            int line = COp.ArgInt(p0), col = COp.ArgInt(p1);
+            msg = "";
+            int line = COp.ArgInt(LineNo), col = COp.ArgInt(ColNo);
             if (line < 0 || line >= e.TotalLines || col < 0 || col >= e.text[line].len) return false;
             int font = GetCurCfmt(line, col);
             int rev = e.TerFont[font].InsRev > 0 ? e.TerFont[font].InsRev : e.TerFont[font].DelRev;
             if (rev <= 0) return false;
             string who = rev < e.TotalReviewers ? e.reviewer[rev].name : "";
-            p2 = (e.TerFont[font].InsRev > 0 ? "Inserted" : "Deleted") + (string.IsNullOrEmpty(who) ? "" : " by " + who);
+            msg = (e.TerFont[font].InsRev > 0 ? "Inserted" : "Deleted") + (string.IsNullOrEmpty(who) ? "" : " by " + who);
             tc.ClsDateTime t = e.TerFont[font].InsRev > 0 ? e.TerFont[font].InsTime : e.TerFont[font].DelTime;
-            if (t != null) p2 += " " + t.dt.ToString("g");
+            if (t != null) msg += " " + t.dt.ToString("g");
             return true;
         }
 
@@ -876,10 +876,10 @@ namespace SELVELOR
         }
 
         // turns the \'hh escapes of RTF text into their characters, in TempString
-        internal void XlateRtfHex(string p0)
+        internal void XlateRtfHex(string str)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            string s = p0 ?? "";
+            string s = str ?? "";
             for (int i = 0; i < s.Length; i++)
             {
                 if (s[i] == '\\' && i + 3 < s.Length && s[i + 1] == '\'' && IsHexChar(s[i + 2]) && IsHexChar(s[i + 3]))

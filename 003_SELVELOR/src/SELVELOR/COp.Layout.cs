@@ -1,4 +1,4 @@
-// Written for issue 7: layout. Fonts are measured through System.Drawing, lines are wrapped at the
+// Layout. Fonts are measured through System.Drawing, lines are wrapped at the
 // width of their page text area (or their cell) and put on pages of the section's text height.
 // Screen units are pixels at ScrResX/ScrResY; "units" are the device units of the current output
 // (UnitResX/UnitResY while printing, the screen otherwise).
@@ -103,7 +103,7 @@ namespace SELVELOR
         }
 
         // remakes the screen fonts of all font ids in use
-        internal void RecreateFonts(object p0)
+        internal void RecreateFonts(object gr)
         {
             for (int i = 0; i < e.TotalFonts; i++)
             {
@@ -117,33 +117,33 @@ namespace SELVELOR
 
         // selects a font into the output: the text that follows is drawn with it; returns the font
         // selected before
-        internal IntPtr OurSetFont(System.Drawing.Graphics p0, System.IntPtr p1)
+        internal IntPtr OurSetFont(System.Drawing.Graphics gr, System.IntPtr hFont)
         {
             IntPtr old = e.hTerCurFont;
             for (int i = 0; i < e.TotalFonts; i++)
-                if (e.TerFont[i].InUse && e.TerFont[i].hFont == p1) { e.TerCurFont = e.TerFont[i].font; break; }
-            if (p1 == e.hRulerFont && e.RulerFont != null) e.TerCurFont = e.RulerFont;
-            e.hTerCurFont = p1;
+                if (e.TerFont[i].InUse && e.TerFont[i].hFont == hFont) { e.TerCurFont = e.TerFont[i].font; break; }
+            if (hFont == e.hRulerFont && e.RulerFont != null) e.TerCurFont = e.RulerFont;
+            e.hTerCurFont = hFont;
             return old;
         }
 
         // a font id with the given properties: an equal font in use is shared, else a new one is made
-        internal int GetNewFont(System.Drawing.Graphics p0, int p1, string p2, int p3, int p4, object p5, object p6, object p7, int p8, int p9, int p10, int p11, int p12, int p13, int p14, int p15, object p16, int p17, int p18, int p19, object p20)
+        internal int GetNewFont(System.Drawing.Graphics gr, int cfmt, string TypeFace, int TwipsSize, int style, object TextColor, object TextBkColor, object UlineColor, int offset, int unused1, int expand, int CharStyId, int ParaStyId, int unused2, int FieldId, int unused3, object FieldCode, int unused4, int unused5, int unused6, object TextAngle)
         {
-            tc.StrFont nf = e.TerFont[p1];
-            nf.TypeFace = p2;
-            nf.TwipsSize = p3;
-            nf.style = (uint)p4;
-            if (p5 is Color) nf.TextColor = (Color)p5;
-            if (p6 is Color) nf.TextBkColor = (Color)p6;
-            if (p7 is Color) nf.UlineColor = (Color)p7;
-            nf.offset = p8;
-            nf.expand = p10;
-            nf.CharStyId = p11;
-            nf.ParaStyId = p12;
-            nf.FieldId = p14;
-            nf.FieldCode = p16 as string;
-            nf.TextAngle = Convert.ToInt32(p20);
+            tc.StrFont nf = e.TerFont[cfmt];
+            nf.TypeFace = TypeFace;
+            nf.TwipsSize = TwipsSize;
+            nf.style = (uint)style;
+            if (TextColor is Color) nf.TextColor = (Color)TextColor;
+            if (TextBkColor is Color) nf.TextBkColor = (Color)TextBkColor;
+            if (UlineColor is Color) nf.UlineColor = (Color)UlineColor;
+            nf.offset = offset;
+            nf.expand = expand;
+            nf.CharStyId = CharStyId;
+            nf.ParaStyId = ParaStyId;
+            nf.FieldId = FieldId;
+            nf.FieldCode = FieldCode as string;
+            nf.TextAngle = Convert.ToInt32(TextAngle);
             for (int i = 0; i < e.TotalFonts; i++)
             {
                 tc.StrFont f = e.TerFont[i];
@@ -170,21 +170,21 @@ namespace SELVELOR
         }
 
         // a copy of a font with other field id and field code
-        internal int SetFontFieldId(int p0, object p1, object p2)
+        internal int SetFontFieldId(int FontId, object FieldId, object FieldCode)
         {
-            tc.StrFont f = e.TerFont[p0];
-            return GetNewFont(e.TerGr, p0, f.TypeFace, f.TwipsSize, (int)(uint)f.style, f.TextColor, f.TextBkColor, f.UlineColor, f.offset, 0, f.expand,
-                f.CharStyId, f.ParaStyId, 0, Convert.ToInt32(p1), 0, p2, 0, 0, 0, f.TextAngle);
+            tc.StrFont f = e.TerFont[FontId];
+            return GetNewFont(e.TerGr, FontId, f.TypeFace, f.TwipsSize, (int)(uint)f.style, f.TextColor, f.TextBkColor, f.UlineColor, f.offset, 0, f.expand,
+                f.CharStyId, f.ParaStyId, 0, Convert.ToInt32(FieldId), 0, FieldCode, 0, 0, 0, f.TextAngle);
         }
 
         // a copy of a font that belongs to the given comment stories
-        internal int GetStoryFont(int p0, object p1)
+        internal int GetStoryFont(int FontId, object StoryIds)
         {
-            string ids = p1 as string ?? "";
+            string ids = StoryIds as string ?? "";
             for (int i = 0; i < e.TotalFonts; i++)
-                if (e.TerFont[i].InUse && IsSameStoryIds(e.TerFont[i].StoryIds, ids) && SameFontBut(i, p0)) return i;
+                if (e.TerFont[i].InUse && IsSameStoryIds(e.TerFont[i].StoryIds, ids) && SameFontBut(i, FontId)) return i;
             int id = NewFontSlot();
-            e.TerFont[id] = e.TerFont[p0];
+            e.TerFont[id] = e.TerFont[FontId];
             e.TerFont[id].StoryIds = ids;
             e.TerFont[id].InUse = true;
             return id;
@@ -199,20 +199,20 @@ namespace SELVELOR
         }
 
         // a font whose story ids get one more story added
-        internal int GetNewStoryFont(ushort p0, object p1, int p2, object p3, int p4, int p5)
+        internal int GetNewStoryFont(ushort FontId, object StoryId, int unused1, object unused2, int unused3, int unused4)
         {
-            string ids = e.TerFont[p0].StoryIds ?? "";
-            string add = Convert.ToString(p1);
+            string ids = e.TerFont[FontId].StoryIds ?? "";
+            string add = Convert.ToString(StoryId);
             if (!string.IsNullOrEmpty(add) && ("," + ids + ",").IndexOf("," + add + ",") < 0)
                 ids = ids.Length > 0 ? ids + "," + add : add;
-            return GetStoryFont(p0, ids);
+            return GetStoryFont(FontId, ids);
         }
 
         // the font of a comment: the default face at 8 points, bold for the author line
-        internal int CreateCommentFont(System.Drawing.Graphics p0, int p1, bool p2)
+        internal int CreateCommentFont(System.Drawing.Graphics gr, int StoryId, bool bold)
         {
             tc.StrFont f = e.TerFont[0];
-            int id = GetNewFont(p0, 0, f.TypeFace, 160, p2 ? 2 : 0, Color.Black, e.CommentBkColor, tc.CLR_AUTO, 0, 0, 0, 1, 0, 0, 0, 0, null, 0, 0, 0, 0);
+            int id = GetNewFont(gr, 0, f.TypeFace, 160, bold ? 2 : 0, Color.Black, e.CommentBkColor, tc.CLR_AUTO, 0, 0, 0, 1, 0, 0, 0, 0, null, 0, 0, 0, 0);
             if (e.PrtFont != null && id < e.PrtFont.Length)
             {
                 e.PrtFont[id].font = e.TerFont[id].font;
@@ -223,14 +223,14 @@ namespace SELVELOR
         }
 
         // the font for text typed in another input language: the current font with that language
-        internal int SetCurLangFont2(int p0, object p1)
+        internal int SetCurLangFont2(int FontId, object InpLang)
         {
-            int lang = Convert.ToInt32(p1);
-            if (e.TerFont[p0].lang == lang || lang == 0) return p0;
+            int lang = Convert.ToInt32(InpLang);
+            if (e.TerFont[FontId].lang == lang || lang == 0) return FontId;
             for (int i = 0; i < e.TotalFonts; i++)
-                if (e.TerFont[i].InUse && e.TerFont[i].lang == lang && SameFontBut(i, p0) && e.TerFont[i].StoryIds == e.TerFont[p0].StoryIds) return i;
+                if (e.TerFont[i].InUse && e.TerFont[i].lang == lang && SameFontBut(i, FontId) && e.TerFont[i].StoryIds == e.TerFont[FontId].StoryIds) return i;
             int id = NewFontSlot();
-            e.TerFont[id] = e.TerFont[p0];
+            e.TerFont[id] = e.TerFont[FontId];
             e.TerFont[id].lang = lang;
             e.TerFont[id].rtl = IsRtlLang(lang);
             e.TerFont[id].InUse = true;
@@ -252,11 +252,11 @@ namespace SELVELOR
         }
 
         // a paragraph given another style: its characters take the style's font
-        internal void ChangeLineTextStyle(int p0, object p1)
+        internal void ChangeLineTextStyle(int line, object StyId)
         {
-            int sty = Convert.ToInt32(p1);
-            ushort[] fmt = OpenCfmt(p0);
-            for (int i = 0; i < e.text[p0].len; i++)
+            int sty = Convert.ToInt32(StyId);
+            ushort[] fmt = OpenCfmt(line);
+            for (int i = 0; i < e.text[line].len; i++)
             {
                 int f = fmt[i];
                 if (e.TerFont[f].ParaStyId == sty || IsPictFont(f)) continue;
@@ -264,7 +264,7 @@ namespace SELVELOR
                 fmt[i] = (ushort)GetNewFont(e.TerGr, f, ft.TypeFace, ft.TwipsSize, (int)(uint)ft.style, ft.TextColor, ft.TextBkColor, ft.UlineColor, ft.offset, 0, ft.expand,
                     ft.CharStyId, sty, 0, ft.FieldId, 0, ft.FieldCode, 0, 0, 0, ft.TextAngle);
             }
-            CloseCfmt(p0);
+            CloseCfmt(line);
         }
 
         // ---- measuring
@@ -279,35 +279,35 @@ namespace SELVELOR
             size.cy = (int)Math.Ceiling(font.GetHeight(gr));
         }
 
-        internal void GetTextExtentPoint(System.Drawing.Graphics p0, System.IntPtr p1, string p2, int p3, out COp.SIZE p4)
+        internal void GetTextExtentPoint(System.Drawing.Graphics gr, System.IntPtr hFont, string str, int len, out COp.SIZE size)
         {
-            Font font = p1 == e.hRulerFont ? e.RulerFont : null;
+            Font font = hFont == e.hRulerFont ? e.RulerFont : null;
             for (int i = 0; font == null && i < e.TotalFonts; i++)
-                if (e.TerFont[i].InUse && e.TerFont[i].hFont == p1) font = e.TerFont[i].font;
-            if (font == null && p1 != IntPtr.Zero) font = Font.FromHfont(p1);
-            GetTextExtentPoint(p0, font ?? e.TerCurFont, p2, p3, out p4);
+                if (e.TerFont[i].InUse && e.TerFont[i].hFont == hFont) font = e.TerFont[i].font;
+            if (font == null && hFont != IntPtr.Zero) font = Font.FromHfont(hFont);
+            GetTextExtentPoint(gr, font ?? e.TerCurFont, str, len, out size);
         }
 
-        internal int TerTextExtentX(object p0, string p1, int p2)
+        internal int TerTextExtentX(object gr, string str, int len)
         {
             SIZE size;
-            GetTextExtentPoint(p0 as Graphics, e.TerCurFont ?? e.StatusFont, p1, p2, out size);
+            GetTextExtentPoint(gr as Graphics, e.TerCurFont ?? e.StatusFont, str, len, out size);
             return size.cx;
         }
 
         // the width of a character in the current output
-        internal int LwrCharWidth(int p0, bool p1, char p2)
+        internal int LwrCharWidth(int FontId, bool screen, char ch)
         {
-            int w = ScrCharWidth(p0, p2);
-            return e.InPrinting && !p1 ? ScrToUnitX(w) : w;
+            int w = ScrCharWidth(FontId, ch);
+            return e.InPrinting && !screen ? ScrToUnitX(w) : w;
         }
 
         // the widths of the characters of a text in one font; given widths are taken as they are
-        internal int[] GetTextCharWidth(object p0, char[] p1, int p2, ushort[] p3)
+        internal int[] GetTextCharWidth(object FontId, char[] txt, int count, ushort[] pWidth)
         {
-            int f = Convert.ToInt32(p0);
-            int[] w = new int[p2];
-            for (int i = 0; i < p2; i++) w[i] = p3 != null && i < p3.Length ? p3[i] : ScrCharWidth(f, p1[i]);
+            int f = Convert.ToInt32(FontId);
+            int[] w = new int[count];
+            for (int i = 0; i < count; i++) w[i] = pWidth != null && i < pWidth.Length ? pWidth[i] : ScrCharWidth(f, txt[i]);
             return w;
         }
 
@@ -321,53 +321,53 @@ namespace SELVELOR
         }
 
         // the screen widths of the characters of a line
-        internal ushort[] GetLineCharWidth(int p0)
+        internal ushort[] GetLineCharWidth(int line)
         {
-            tc.ClsLinePtr l = e.text[p0];
-            ushort[] fmt = LineFonts(p0);
+            tc.ClsLinePtr l = e.text[line];
+            ushort[] fmt = LineFonts(line);
             ushort[] w = new ushort[l.len + 1];
             for (int i = 0; i < l.len; i++) w[i] = (ushort)ScrCharWidth(fmt[i], l.txt[i]);
             return w;
         }
 
         // the height of a run of text, its ascent (base height) and its descent
-        internal int GetTextHeight(object p0, object p1, int p2, bool p3, out int p4, out int p5)
+        internal int GetTextHeight(object txt, object cfmt, int count, bool screen, out int above, out int below)
         {
-            ushort[] fmt = (ushort[])p1;
+            ushort[] fmt = (ushort[])cfmt;
             int height = 0, bas = 0;
-            for (int i = 0; i < p2 && fmt != null && i < fmt.Length; i++)
+            for (int i = 0; i < count && fmt != null && i < fmt.Length; i++)
             {
                 int f = fmt[i];
                 MakeScrFont(f);
                 int h = e.TerFont[f].height, b = e.TerFont[f].BaseHeight;
-                if (e.InPrinting && !p3) { h = ScrToUnitY(h); b = ScrToUnitY(b); }
+                if (e.InPrinting && !screen) { h = ScrToUnitY(h); b = ScrToUnitY(b); }
                 height = Math.Max(height, h);
                 bas = Math.Max(bas, b);
             }
             if (height == 0)
             {
                 MakeScrFont(0);
-                height = e.InPrinting && !p3 ? ScrToUnitY(e.TerFont[0].height) : e.TerFont[0].height;
-                bas = e.InPrinting && !p3 ? ScrToUnitY(e.TerFont[0].BaseHeight) : e.TerFont[0].BaseHeight;
+                height = e.InPrinting && !screen ? ScrToUnitY(e.TerFont[0].height) : e.TerFont[0].height;
+                bas = e.InPrinting && !screen ? ScrToUnitY(e.TerFont[0].BaseHeight) : e.TerFont[0].BaseHeight;
             }
-            p4 = bas;
-            p5 = height - bas;
+            above = bas;
+            below = height - bas;
             return height;
         }
 
         // the height of a line's text (the tallest font) with its ascent and descent
-        internal int GetLineHeight(int p0, out int p1, out int p2)
+        internal int GetLineHeight(int line, out int above, out int below)
         {
-            tc.ClsLinePtr l = e.text[p0];
-            ushort[] fmt = LineFonts(p0);
-            int h = GetTextHeight(l.txt, fmt, l.len, true, out p1, out p2);
+            tc.ClsLinePtr l = e.text[line];
+            ushort[] fmt = LineFonts(line);
+            int h = GetTextHeight(l.txt, fmt, l.len, true, out above, out below);
             return h;
         }
 
         // the height the row of a line was given when it was laid out
-        internal int GetRowHeight(object p0)
+        internal int GetRowHeight(object LineNo)
         {
-            int line = Convert.ToInt32(p0);
+            int line = Convert.ToInt32(LineNo);
             if (e.text[line].height > 0) return e.text[line].height;
             int a, b;
             return GetLineHeight(line, out a, out b);
@@ -375,74 +375,74 @@ namespace SELVELOR
 
         // the space before and after a line in screen pixels: the paragraph's space before goes to
         // its first line, the space after to its last; line spacing adds to each line
-        internal void GetLineSpacing(object p0, int p1, out int p2, out int p3, bool p4)
+        internal void GetLineSpacing(object line, int height, out int above, out int below, bool screen)
         {
             int fs, hc, hs, ht;
-            GetLineSpacing2(Convert.ToInt32(p0), p1, out fs, out hc, out hs, out ht, p4);
-            p2 = fs;
-            p3 = hc;
+            GetLineSpacing2(Convert.ToInt32(line), height, out fs, out hc, out hs, out ht, screen);
+            above = fs;
+            below = hc;
         }
 
-        internal void GetLineSpacing2(int p0, object p1, out int p2, out int p3, out int p4, out int p5, bool p6)
+        internal void GetLineSpacing2(int line, object RowHeight, out int fs, out int hc, out int hs, out int ht, bool screen)
         {
-            int height = Convert.ToInt32(p1);
-            tc.StrPfmt pf = e.PfmtId[e.text[p0].pfmt];
-            bool first = p0 == 0 || LineEndsInBreak(p0 - 1), last = LineEndsInBreak(p0);
+            int height = Convert.ToInt32(RowHeight);
+            tc.StrPfmt pf = e.PfmtId[e.text[line].pfmt];
+            bool first = line == 0 || LineEndsInBreak(line - 1), last = LineEndsInBreak(line);
             int bef = first ? pf.SpaceBefore : 0, aft = last ? pf.SpaceAfter : 0;
             int between = 0;
             if (pf.SpaceBetween > 0) between = Math.Max(0, TwipsToScrY(pf.SpaceBetween) - height);
             else if (pf.SpaceBetween < 0) between = TwipsToScrY(-pf.SpaceBetween) - height;
             else if (pf.LineSpacing != 0) between = MulDiv(height, pf.LineSpacing, 100);   // percent added to single spacing
-            p4 = p6 ? TwipsToScrY(bef) : TwipsToUnitY(bef);
-            p5 = p6 ? TwipsToScrY(aft) : TwipsToUnitY(aft);
-            p2 = p4 + (between > 0 ? between : 0);
-            p3 = p5 + (between < 0 ? between : 0);
+            hs = screen ? TwipsToScrY(bef) : TwipsToUnitY(bef);
+            ht = screen ? TwipsToScrY(aft) : TwipsToUnitY(aft);
+            fs = hs + (between > 0 ? between : 0);
+            hc = ht + (between < 0 ? between : 0);
         }
 
-        // the full screen height of a line: its text with (p1) or without the spacing around it
-        internal int ScrLineHeight(int p0, bool p1)
+        // the full screen height of a line: its text with (WithSpacing) or without the spacing around it
+        internal int ScrLineHeight(int line, bool WithSpacing)
         {
-            int height = GetRowHeight(p0);
-            if (!p1) return height;
+            int height = GetRowHeight(line);
+            if (!WithSpacing) return height;
             int above, below;
-            GetLineSpacing(p0, height, out above, out below, true);
+            GetLineSpacing(line, height, out above, out below, true);
             return height + above + below;
         }
 
         // the width of a line's text: the sum of its character widths, without the break character
-        internal int GetLineWidth2(int p0, bool p1, bool p2, bool p3)
+        internal int GetLineWidth2(int line, bool screen, bool RtlLine, bool SkipBreak)
         {
-            ushort[] w = GetLineCharWidth(p0);
-            tc.ClsLinePtr l = e.text[p0];
+            ushort[] w = GetLineCharWidth(line);
+            tc.ClsLinePtr l = e.text[line];
             int len = l.len;
-            if (p3 && len > 0 && LineEndsInBreak(p0)) len--;
-            if (p2) while (len > 0 && l.txt[len - 1] == ' ') len--;
+            if (SkipBreak && len > 0 && LineEndsInBreak(line)) len--;
+            if (RtlLine) while (len > 0 && l.txt[len - 1] == ' ') len--;
             int width = 0;
             for (int i = 0; i < len; i++) width += w[i];
-            return p1 ? width : ScrToUnitX(width);
+            return screen ? width : ScrToUnitX(width);
         }
 
         // the next tab stop after x (screen pixels) from the paragraph's tab table or the default
         // tab width: its position, the width up to it and its flags (leader)
-        internal void GetTabPos(object p0, object p1, int p2, out int p3, out int p4, out byte p5, bool p6)
+        internal void GetTabPos(object pfmt, object TabStops, int CurX, out int TabPos, out int gap, out byte flags, bool screen)
         {
-            tc.StrTab tab = (tc.StrTab)p1;
-            int x = ScrToTwipsX(p2);
+            tc.StrTab tab = (tc.StrTab)TabStops;
+            int x = ScrToTwipsX(CurX);
             for (int i = 0; tab.pos != null && i < tab.count; i++)
             {
                 if (tab.pos[i] > x)
                 {
-                    p3 = p6 ? TwipsToScrX(tab.pos[i]) : TwipsToUnitX(tab.pos[i]);
-                    p4 = p3 - (p6 ? p2 : ScrToUnitX(p2));
-                    p5 = (byte)(tab.flags != null ? tab.flags[i] : 0);
+                    TabPos = screen ? TwipsToScrX(tab.pos[i]) : TwipsToUnitX(tab.pos[i]);
+                    gap = TabPos - (screen ? CurX : ScrToUnitX(CurX));
+                    flags = (byte)(tab.flags != null ? tab.flags[i] : 0);
                     return;
                 }
             }
             int def = e.DefTabWidth > 0 ? e.DefTabWidth : 720;
             int pos = (x / def + 1) * def;
-            p3 = p6 ? TwipsToScrX(pos) : TwipsToUnitX(pos);
-            p4 = p3 - (p6 ? p2 : ScrToUnitX(p2));
-            p5 = 0;
+            TabPos = screen ? TwipsToScrX(pos) : TwipsToUnitX(pos);
+            gap = TabPos - (screen ? CurX : ScrToUnitX(CurX));
+            flags = 0;
         }
 
         // ---- unit conversions
@@ -450,78 +450,78 @@ namespace SELVELOR
         private int UnitResX { get { return e.InPrinting && e.UnitResX > 0 ? e.UnitResX : e.ScrResX; } }
         private int UnitResY { get { return e.InPrinting && e.UnitResY > 0 ? e.UnitResY : e.ScrResY; } }
 
-        internal int TwipsToUnitX(int p0) { return MulDiv(p0, UnitResX, 1440); }
-        internal int TwipsToUnitY(int p0) { return MulDiv(p0, UnitResY, 1440); }
-        internal int UnitToScrX(int p0) { return MulDiv(p0, e.ScrResX, UnitResX); }
-        internal int UnitToScrY(int p0) { return MulDiv(p0, e.ScrResY, UnitResY); }
-        internal int ScrToUnitX(int p0) { return MulDiv(p0, UnitResX, e.ScrResX); }
-        internal int ScrToUnitY(int p0) { return MulDiv(p0, UnitResY, e.ScrResY); }
-        internal int PointsToScrX(int p0) { return MulDiv(p0, e.ScrResX, 72); }
-        internal int PointsToUnitX(int p0) { return MulDiv(p0, UnitResX, 72); }
+        internal int TwipsToUnitX(int twips) { return MulDiv(twips, UnitResX, 1440); }
+        internal int TwipsToUnitY(int twips) { return MulDiv(twips, UnitResY, 1440); }
+        internal int UnitToScrX(int x) { return MulDiv(x, e.ScrResX, UnitResX); }
+        internal int UnitToScrY(int y) { return MulDiv(y, e.ScrResY, UnitResY); }
+        internal int ScrToUnitX(int x) { return MulDiv(x, UnitResX, e.ScrResX); }
+        internal int ScrToUnitY(int y) { return MulDiv(y, UnitResY, e.ScrResY); }
+        internal int PointsToScrX(int points) { return MulDiv(points, e.ScrResX, 72); }
+        internal int PointsToUnitX(int points) { return MulDiv(points, UnitResX, 72); }
         // at the screen resolution the control started with, before any zoom
-        internal int TwipsToOrigScrX(int p0) { return MulDiv(p0, e.OrigScrResX, 1440); }
-        internal int TwipsToOrigScrY(int p0) { return MulDiv(p0, e.OrigScrResY, 1440); }
+        internal int TwipsToOrigScrX(int twips) { return MulDiv(twips, e.OrigScrResX, 1440); }
+        internal int TwipsToOrigScrY(int twips) { return MulDiv(twips, e.OrigScrResY, 1440); }
 
-        internal int UnitToTwipsX(object p0) { return MulDiv(Convert.ToInt32(p0), 1440, UnitResX); }
+        internal int UnitToTwipsX(object x) { return MulDiv(Convert.ToInt32(x), 1440, UnitResX); }
 
         // ---- positions in the text
 
         // the position of a line and column counted in characters from the start of the document
-        internal int RowColToAbs(int p0, int p1)
+        internal int RowColToAbs(int line, int col)
         {
             int abs = 0;
-            for (int i = 0; i < p0 && i < e.TotalLines; i++) abs += e.text[i].len;
-            return abs + p1;
+            for (int i = 0; i < line && i < e.TotalLines; i++) abs += e.text[i].len;
+            return abs + col;
         }
 
-        internal void AbsToRowCol(int p0, out int p1, out int p2)
+        internal void AbsToRowCol(int pos, out int row, out int col)
         {
             int line = 0;
-            while (line < e.TotalLines - 1 && p0 >= e.text[line].len)
+            while (line < e.TotalLines - 1 && pos >= e.text[line].len)
             {
-                p0 -= e.text[line].len;
+                pos -= e.text[line].len;
                 line++;
             }
-            p1 = line;
-            p2 = Math.Min(p0, Math.Max(0, e.text[line].len - (LineEndsInBreak(line) ? 1 : 0)));
+            row = line;
+            col = Math.Min(pos, Math.Max(0, e.text[line].len - (LineEndsInBreak(line) ? 1 : 0)));
         }
 
         // the next character position: the next column, or the first column of the next line
-        internal void NextTextPos(ref int p0, ref int p1)
+        internal void NextTextPos(ref int line, ref int col)
         {
-            p1++;
-            if (p1 >= e.text[p0].len && p0 < e.TotalLines - 1)
+            col++;
+            if (col >= e.text[line].len && line < e.TotalLines - 1)
             {
-                p0++;
-                p1 = 0;
+                line++;
+                col = 0;
             }
         }
 
         // the x of a column of a line in units from the line's left edge; Margin.RIGHT gives the
         // right edge of the column's character
-        internal int ColToUnits(int p0, int p1, int p2)
+        internal int ColToUnits(int col, int line, int margin)
         {
-            ushort[] w = GetLineCharWidth(p1);
-            int x = LineIndent(p1, p1 == 0 || LineEndsInBreak(p1 - 1));
-            for (int i = 0; i < p0 && i < e.text[p1].len; i++) x += w[i];
-            if (p2 != 0 && p0 < e.text[p1].len) x += w[p0];
+            ushort[] w = GetLineCharWidth(line);
+            int x = LineIndent(line, line == 0 || LineEndsInBreak(line - 1));
+            for (int i = 0; i < col && i < e.text[line].len; i++) x += w[i];
+            if (margin != 0 && col < e.text[line].len) x += w[col];
             return ScrToUnitX(x);
         }
 
         // the y of a line in units from the top of its page
-        internal int LineToUnits(int p0)
+        internal int LineToUnits(int line)
         {
-            if (p0 < 0) return ScrToUnitY(e.TerWinOrgY + e.TerWinHeight);   // the status bar top
-            int first = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[Math.Min(e.text[p0].page, e.TotalPages - 1)].FirstLine : 0;
+            if (line < 0) return ScrToUnitY(e.TerWinOrgY + e.TerWinHeight);   // the status bar top
+            int first = e.TotalPages > 0 && e.PageInfo != null ? e.PageInfo[Math.Min(e.text[line].page, e.TotalPages - 1)].FirstLine : 0;
             int y = 0;
-            for (int i = first; i < p0; i++) y += ScrLineHeight(i, true);
+            for (int i = first; i < line; i++) y += ScrLineHeight(i, true);
             return ScrToUnitY(y);
         }
 
         // the line at a y (units) within a frame's page: the first line whose bottom is below y
-        internal int UnitsToLine(object p0, object p1)
+        internal int UnitsToLine(object x, object UnitY)
         {
-            int y = UnitToScrY(Convert.ToInt32(p1));
+            int y = UnitToScrY(Convert.ToInt32(UnitY));
             int page = 0, top = 0;
             while (e.PageInfo != null && page < e.TotalPages - 1 && top + GetScrPageHt(page) <= y) top += GetScrPageHt(page++);
             int first = e.PageInfo != null && e.TotalPages > 0 ? e.PageInfo[page].FirstLine : 0;
@@ -539,13 +539,13 @@ namespace SELVELOR
         // ---- word wrap and pages
 
         // the text width a line wraps at (screen pixels): the width of its cell, else of its
-        // section's page (or column) between the margins; p1 < 0 takes the line's own section
-        internal int TerWrapWidth(int p0, int p1)
+        // section's page (or column) between the margins; section < 0 takes the line's own section
+        internal int TerWrapWidth(int line, int section)
         {
-            int cl = p0 >= 0 && p0 < e.TotalLines ? e.text[p0].cid : 0;
+            int cl = line >= 0 && line < e.TotalLines ? e.text[line].cid : 0;
             if (cl > 0 && e.cell[cl].width > 0)
                 return Math.Max(1, TwipsToScrX(e.cell[cl].width - 2 * e.cell[cl].margin));
-            int sect = p1 >= 0 ? p1 : GetSection(Math.Max(p0, 0));
+            int sect = section >= 0 ? section : GetSection(Math.Max(line, 0));
             return SectTextWidth(sect);
         }
 
@@ -661,7 +661,7 @@ namespace SELVELOR
 
         // splits the current line at the current column (the caret's line ends there and the text
         // after it goes to a new line); the caret moves to the start of the new line
-        internal bool TerSplitLine(int p0, object p1, bool p2)
+        internal bool TerSplitLine(int unused, object TabAlign, bool repaginate)
         {
             int line = e.CurLine, col = Math.Min(e.CurCol, e.text[line].len);
             if (col <= 0) return true;
@@ -676,7 +676,7 @@ namespace SELVELOR
             else SplitLineAt(line, col);
             e.CurLine = line + 1;
             e.CurCol = 0;
-            if (p2 && e.TerArg.WordWrap) RequestPagination(true);
+            if (repaginate && e.TerArg.WordWrap) RequestPagination(true);
             return true;
         }
 
@@ -732,18 +732,18 @@ namespace SELVELOR
         }
 
         // the page that holds a line
-        internal int GetCurPage(object p0)
+        internal int GetCurPage(object LineNo)
         {
-            int line = Convert.ToInt32(p0);
+            int line = Convert.ToInt32(LineNo);
             for (int p = e.TotalPages - 1; p > 0; p--)
                 if (e.PageInfo[p].FirstLine <= line) return p;
             return 0;
         }
 
         // the screen height of a page with the gap drawn between pages
-        internal int GetScrPageHt(int p0)
+        internal int GetScrPageHt(int page)
         {
-            int sect = e.PageInfo != null && p0 < e.TotalPages ? e.PageInfo[p0].TopSect : 0;
+            int sect = e.PageInfo != null && page < e.TotalPages ? e.PageInfo[page].TopSect : 0;
             float pg = e.TerSect1[sect].PgHeight > 0 ? e.TerSect1[sect].PgHeight : e.TerSect[sect].PprHeight;
             return TwipsToScrY(InchesToTwips(pg));
         }
@@ -756,26 +756,26 @@ namespace SELVELOR
         }
 
         // the screen height of count pages from a first page
-        internal int SumPageScrHeight(int p0, object p1)
+        internal int SumPageScrHeight(int FirstPage, object PageCount)
         {
-            int count = Convert.ToInt32(p1), height = 0;
-            for (int p = p0; p < p0 + count && p < Math.Max(e.TotalPages, 1); p++) height += GetScrPageHt(p);
+            int count = Convert.ToInt32(PageCount), height = 0;
+            for (int p = FirstPage; p < FirstPage + count && p < Math.Max(e.TotalPages, 1); p++) height += GetScrPageHt(p);
             return height;
         }
 
         // the section whose header and footer the page shows, with the header's line range;
         // -1 when the section has no header
-        internal int PageHdrSect(object p0, out tc.StrHdrFtr p1)
+        internal int PageHdrSect(object PageNo, out tc.StrHdrFtr HdrFtr)
         {
-            int page = Convert.ToInt32(p0);
+            int page = Convert.ToInt32(PageNo);
             int sect = e.PageInfo != null && page < e.TotalPages ? e.PageInfo[page].TopSect : 0;
-            p1 = page == 0 && e.TerSect1[sect].fhdr.FirstLine > 0 ? e.TerSect1[sect].fhdr : e.TerSect1[sect].hdr;
-            if (p1.LastLine < p1.FirstLine || (p1.FirstLine == 0 && p1.LastLine == 0)) return -1;
+            HdrFtr = page == 0 && e.TerSect1[sect].fhdr.FirstLine > 0 ? e.TerSect1[sect].fhdr : e.TerSect1[sect].hdr;
+            if (HdrFtr.LastLine < HdrFtr.FirstLine || (HdrFtr.FirstLine == 0 && HdrFtr.LastLine == 0)) return -1;
             return sect;
         }
 
         // the header and footer line ranges of each section, from the header/footer lines
-        internal void ReposPageHdrFtr(bool p0)
+        internal void ReposPageHdrFtr(bool unused)
         {
             for (int s = 0; s < e.TotalSects; s++)
             {
@@ -816,19 +816,19 @@ namespace SELVELOR
         // ---- frames
 
         // the screen frame that shows a line; 0 (the page's text frame) when none does
-        internal int GetFrame(int p0)
+        internal int GetFrame(int line)
         {
             for (int f = e.TotalFrames - 1; f > 0; f--)
-                if (e.frame != null && !e.frame[f].empty && e.frame[f].ScrFirstLine <= p0 && p0 <= e.frame[f].ScrLastLine) return f;
+                if (e.frame != null && !e.frame[f].empty && e.frame[f].ScrFirstLine <= line && line <= e.frame[f].ScrLastLine) return f;
             return 0;
         }
 
         // makes the screen frames again, stacked as the pages are drawn: on each page one frame for
         // its header, its footer and each run of lines outside tables, and one for each cell of a
         // table row; false keeps the frames of the pages already made
-        internal void RefreshFrames(bool p0)
+        internal void RefreshFrames(bool FullRebuild)
         {
-            if (!p0 && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
+            if (!FullRebuild && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
             if (e.TotalPages < 1) PaginateLines();
             ReposPageHdrFtr(false);
             System.Collections.Generic.List<tc.StrFrame> frames = new System.Collections.Generic.List<tc.StrFrame>();
@@ -945,40 +945,40 @@ namespace SELVELOR
 
         // the room a paragraph frame takes beside the text of the current line (units): its x and
         // width from the line's left edge and the shading width around it
-        internal void GetFrameSpace(int p0, object p1, out int p2, out int p3, out int p4)
+        internal void GetFrameSpace(int LineNo, object rect, out int frameX, out int frameW, out int shadeWidth)
         {
-            int line = p0 < 0 ? e.CurLine : p0;
-            p2 = p3 = p4 = 0;
+            int line = LineNo < 0 ? e.CurLine : LineNo;
+            frameX = frameW = shadeWidth = 0;
             tc.StrTabw tabw = e.text[line].tabw;
             if (tabw == null || tabw.FrameWidth == 0) return;
-            p2 = tabw.FrameX;
-            p3 = tabw.FrameWidth;
+            frameX = tabw.FrameX;
+            frameW = tabw.FrameWidth;
             int fid = e.text[line].fid;
-            if (fid > 0 && e.ParaFrame[fid].LineWdth > 0) p4 = TwipsToUnitX(e.ParaFrame[fid].LineWdth);
+            if (fid > 0 && e.ParaFrame[fid].LineWdth > 0) shadeWidth = TwipsToUnitX(e.ParaFrame[fid].LineWdth);
         }
 
-        // the end points of a line object: from its frame's rectangle (p0 > 0, screen frame) or
-        // from the given rectangle (p0 = -paragraph frame id); a rising line goes bottom-left to
+        // the end points of a line object: from its frame's rectangle (FrameNo > 0, screen frame) or
+        // from the given rectangle (FrameNo = -paragraph frame id); a rising line goes bottom-left to
         // top-right
-        internal void GetLinePoints(int p0, ref int p1, ref int p2, ref int p3, ref int p4)
+        internal void GetLinePoints(int FrameNo, ref int x1, ref int y1, ref int x2, ref int y2)
         {
-            int pfid = p0 > 0 ? e.frame[p0].ParaFrameId : -p0;
-            if (p0 > 0)
+            int pfid = FrameNo > 0 ? e.frame[FrameNo].ParaFrameId : -FrameNo;
+            if (FrameNo > 0)
             {
-                p1 = e.frame[p0].x;
-                p2 = e.frame[p0].y;
-                p3 = p1 + e.frame[p0].width;
-                p4 = p2 + e.frame[p0].height;
+                x1 = e.frame[FrameNo].x;
+                y1 = e.frame[FrameNo].y;
+                x2 = x1 + e.frame[FrameNo].width;
+                y2 = y1 + e.frame[FrameNo].height;
             }
             if (pfid > 0 && True(e.ParaFrame[pfid].flags2 & PARA_FRAME_LINE_RISING))
-                SwapInts(ref p2, ref p4);
+                SwapInts(ref y1, ref y2);
         }
 
         // turns the end points of a line object into its frame's rectangle and direction
-        internal void LinePointsToRect(object p0, object p1, object p2, object p3, object p4)
+        internal void LinePointsToRect(object ParaFID, object BegX, object BegY, object EndX, object EndY)
         {
-            int pfid = Convert.ToInt32(p0);
-            int x1 = Convert.ToInt32(p1), y1 = Convert.ToInt32(p2), x2 = Convert.ToInt32(p3), y2 = Convert.ToInt32(p4);
+            int pfid = Convert.ToInt32(ParaFID);
+            int x1 = Convert.ToInt32(BegX), y1 = Convert.ToInt32(BegY), x2 = Convert.ToInt32(EndX), y2 = Convert.ToInt32(EndY);
             bool rising = (x2 - x1) * (long)(y2 - y1) < 0;
             e.ParaFrame[pfid].x = Math.Min(x1, x2);
             e.ParaFrame[pfid].ParaY = e.ParaFrame[pfid].y = Math.Min(y1, y2);
@@ -988,10 +988,10 @@ namespace SELVELOR
             else tc.ResetUintFlag(ref e.ParaFrame[pfid].flags2, PARA_FRAME_LINE_RISING);
         }
 
-        // the angle of the text of a line (or of screen frame -p0): its cell's text angle
-        internal int LineTextAngle(int p0)
+        // the angle of the text of a line (or of screen frame -line): its cell's text angle
+        internal int LineTextAngle(int line)
         {
-            int cl = p0 < 0 ? e.frame[-p0].CellId : (p0 < e.TotalLines ? e.text[p0].cid : 0);
+            int cl = line < 0 ? e.frame[-line].CellId : (line < e.TotalLines ? e.text[line].cid : 0);
             return cl > 0 ? e.cell[cl].TextAngle : 0;
         }
 
@@ -1004,59 +1004,59 @@ namespace SELVELOR
             oy = angle != 0 ? e.frame[f].y : 0;
         }
 
-        internal int FrameRotateX(int p0, int p1, object p2)
+        internal int FrameRotateX(int x, int y, object frame)
         {
             int angle, ox, oy;
-            FrameAngle(p2, out angle, out ox, out oy);
-            if (angle == 90) return ox + (p1 - oy);
-            if (angle == 270) return ox + e.frame[Convert.ToInt32(p2)].width - (p1 - oy);
-            return p0;
+            FrameAngle(frame, out angle, out ox, out oy);
+            if (angle == 90) return ox + (y - oy);
+            if (angle == 270) return ox + e.frame[Convert.ToInt32(frame)].width - (y - oy);
+            return x;
         }
 
-        internal int FrameRotateY(int p0, int p1, object p2)
+        internal int FrameRotateY(int x, int y, object frame)
         {
             int angle, ox, oy;
-            FrameAngle(p2, out angle, out ox, out oy);
-            if (angle == 90) return oy + e.frame[Convert.ToInt32(p2)].height - (p0 - ox);
-            if (angle == 270) return oy + (p0 - ox);
-            return p1;
+            FrameAngle(frame, out angle, out ox, out oy);
+            if (angle == 90) return oy + e.frame[Convert.ToInt32(frame)].height - (x - ox);
+            if (angle == 270) return oy + (x - ox);
+            return y;
         }
 
-        internal void FrameRotateRect(ref COp.RECT p0, object p1)
+        internal void FrameRotateRect(ref COp.RECT rect, object frame)
         {
-            int x1 = FrameRotateX(p0.left, p0.top, p1), y1 = FrameRotateY(p0.left, p0.top, p1);
-            int x2 = FrameRotateX(p0.right, p0.bottom, p1), y2 = FrameRotateY(p0.right, p0.bottom, p1);
-            p0.left = Math.Min(x1, x2);
-            p0.right = Math.Max(x1, x2);
-            p0.top = Math.Min(y1, y2);
-            p0.bottom = Math.Max(y1, y2);
+            int x1 = FrameRotateX(rect.left, rect.top, frame), y1 = FrameRotateY(rect.left, rect.top, frame);
+            int x2 = FrameRotateX(rect.right, rect.bottom, frame), y2 = FrameRotateY(rect.right, rect.bottom, frame);
+            rect.left = Math.Min(x1, x2);
+            rect.right = Math.Max(x1, x2);
+            rect.top = Math.Min(y1, y2);
+            rect.bottom = Math.Max(y1, y2);
         }
 
         // turns the output for a rotated frame: what is drawn next is drawn turned
-        internal void FrameRotateDC(System.Drawing.Graphics p0, object p1)
+        internal void FrameRotateDC(System.Drawing.Graphics gr, object frame)
         {
             int angle, ox, oy;
-            FrameAngle(p1, out angle, out ox, out oy);
+            FrameAngle(frame, out angle, out ox, out oy);
             e.ScrFrameAngle = angle;
-            if (p0 == null || angle == 0) return;
-            p0.ResetTransform();
-            p0.TranslateTransform(ox, oy);
-            p0.RotateTransform(-angle);
-            p0.TranslateTransform(-ox, -oy);
+            if (gr == null || angle == 0) return;
+            gr.ResetTransform();
+            gr.TranslateTransform(ox, oy);
+            gr.RotateTransform(-angle);
+            gr.TranslateTransform(-ox, -oy);
         }
 
-        internal void FrameNoRotateDC(System.Drawing.Graphics p0)
+        internal void FrameNoRotateDC(System.Drawing.Graphics gr)
         {
             e.ScrFrameAngle = 0;
-            if (p0 != null) p0.ResetTransform();
+            if (gr != null) gr.ResetTransform();
         }
 
-        // right-to-left: x mirrored within the frame (or the line segment), for an object of width p1
-        internal int RtlX(int p0, int p1, int p2, object p3)
+        // right-to-left: x mirrored within the frame (or the line segment), for an object of width width
+        internal int RtlX(int x, int width, int frame, object seg)
         {
             int left, right;
-            RtlSpan(p2, p3, out left, out right);
-            return left + right - p0 - p1;
+            RtlSpan(frame, seg, out left, out right);
+            return left + right - x - width;
         }
 
         private void RtlSpan(object frame, object seg, out int left, out int right)
@@ -1074,74 +1074,74 @@ namespace SELVELOR
             }
         }
 
-        internal void RtlRect(ref COp.RECT p0, object p1, object p2)
+        internal void RtlRect(ref COp.RECT rect, object frame, object seg)
         {
-            int left = RtlX(p0.right, 0, Convert.ToInt32(p1), p2), right = RtlX(p0.left, 0, Convert.ToInt32(p1), p2);
-            p0.left = left;
-            p0.right = right;
+            int left = RtlX(rect.right, 0, Convert.ToInt32(frame), seg), right = RtlX(rect.left, 0, Convert.ToInt32(frame), seg);
+            rect.left = left;
+            rect.right = right;
         }
 
         // ---- lines
 
         // the line-info bits of a line (LineInfo) hidden text: a line all of hidden characters
-        internal bool IsHiddenLine(int p0)
+        internal bool IsHiddenLine(int line)
         {
-            tc.ClsLinePtr l = e.text[p0];
+            tc.ClsLinePtr l = e.text[line];
             if (l.len == 0) return false;
-            ushort[] fmt = LineFonts(p0);
+            ushort[] fmt = LineFonts(line);
             bool hidden = true;
             for (int i = 0; i < l.len && hidden; i++)
                 if (!lstrchr(e.BreakChars, l.txt[i]) && False(e.TerFont[fmt[i]].style & tc.CFM_HIDDEN)) hidden = false;
-            return hidden && True(e.TerFont[GetCurCfmt(p0, 0)].style & tc.CFM_HIDDEN);
+            return hidden && True(e.TerFont[GetCurCfmt(line, 0)].style & tc.CFM_HIDDEN);
         }
 
         // whether a line (of a table row) is shown: not hidden and inside the window
-        internal bool IsLineVisible(int p0)
+        internal bool IsLineVisible(int line)
         {
-            if (p0 < 0 || p0 >= e.TotalLines || IsHiddenLine(p0)) return false;
+            if (line < 0 || line >= e.TotalLines || IsHiddenLine(line)) return false;
             if (e.TerWinHeight <= 0) return true;
-            int y = e.text[p0].y - e.TerWinOrgY;
-            return y + ScrLineHeight(p0, true) > 0 && y < e.TerWinHeight;
+            int y = e.text[line].y - e.TerWinOrgY;
+            return y + ScrLineHeight(line, true) > 0 && y < e.TerWinHeight;
         }
 
         // whether a line lies in the selection
-        internal bool LineSelected(int p0)
+        internal bool LineSelected(int line)
         {
             if (e.HilightType == 0) return false;
             int beg = e.HilightBegRow, end = e.HilightEndRow;
             if (beg > end) SwapInts(ref beg, ref end);
-            return p0 >= beg && p0 <= end && e.text[p0].len > 0;
+            return line >= beg && line <= end && e.text[line].len > 0;
         }
 
         // the segments of a line with right-to-left text: runs of one direction with their x
-        internal tc.StrLineSeg[] GetLineSeg(int p0, object p1, out int p2, object p3)
+        internal tc.StrLineSeg[] GetLineSeg(int line, object CharWidth, out int TotalSeg, object x)
         {
-            tc.ClsLinePtr l = e.text[p0];
-            return GetLineSeg2(p0, (ushort[])p1, out p2, l.len, Convert.ToInt32(p3), l.txt, LineFonts(p0), 0);
+            tc.ClsLinePtr l = e.text[line];
+            return GetLineSeg2(line, (ushort[])CharWidth, out TotalSeg, l.len, Convert.ToInt32(x), l.txt, LineFonts(line), 0);
         }
 
-        internal tc.StrLineSeg[] GetLineSeg2(int p0, ushort[] p1, out int p2, int p3, object p4, object p5, object p6, int p7)
+        internal tc.StrLineSeg[] GetLineSeg2(int line, ushort[] CharWidth, out int TotalSeg, int count, object StartX, object LineText, object LineFmt, int unused)
         {
-            char[] txt = (char[])p5;
-            ushort[] fmt = (ushort[])p6;
+            char[] txt = (char[])LineText;
+            ushort[] fmt = (ushort[])LineFmt;
             System.Collections.Generic.List<tc.StrLineSeg> segs = new System.Collections.Generic.List<tc.StrLineSeg>();
-            int x = Convert.ToInt32(p4);
-            for (int i = 0; i < p3; )
+            int x = Convert.ToInt32(StartX);
+            for (int i = 0; i < count; )
             {
                 bool rtl = IsRtlChar(txt[i], fmt != null && i < fmt.Length ? fmt[i] : 0);
                 tc.StrLineSeg seg = new tc.StrLineSeg();
                 seg.col = i;
                 seg.rtl = rtl;
                 seg.x = x;
-                while (i < p3 && IsRtlChar(txt[i], fmt != null && i < fmt.Length ? fmt[i] : 0) == rtl)
+                while (i < count && IsRtlChar(txt[i], fmt != null && i < fmt.Length ? fmt[i] : 0) == rtl)
                 {
-                    x += p1 != null && i < p1.Length ? p1[i] : 0;
+                    x += CharWidth != null && i < CharWidth.Length ? CharWidth[i] : 0;
                     i++;
                 }
                 seg.count = i - seg.col;
                 segs.Add(seg);
             }
-            p2 = segs.Count;
+            TotalSeg = segs.Count;
             return segs.ToArray();
         }
 
@@ -1150,19 +1150,19 @@ namespace SELVELOR
             return (c >= 0x0590 && c <= 0x08FF) || (c == ' ' && e.TerFont[font].rtl) || (c >= 0xFB1D && c <= 0xFEFC);
         }
 
-        // the column (0-based) of a cell in its row; p1 counts spanned columns
-        internal int GetCellColumn(object p0, bool p1)
+        // the column (0-based) of a cell in its row; CountSpans counts spanned columns
+        internal int GetCellColumn(object CellId, bool CountSpans)
         {
-            int cl = Convert.ToInt32(p0), col = 0;
+            int cl = Convert.ToInt32(CellId), col = 0;
             for (int c = e.TableRow[e.cell[cl].row].FirstCell; c > 0 && c != cl; c = e.cell[c].NextCell)
-                col += p1 && e.cell[c].ColSpan > 1 ? e.cell[c].ColSpan : 1;
+                col += CountSpans && e.cell[c].ColSpan > 1 ? e.cell[c].ColSpan : 1;
             return col;
         }
 
         // the RTF page border types (\pgbrdrt ...) as against paragraph borders
-        internal bool IsSectionBorder(int p0)
+        internal bool IsSectionBorder(int BorderType)
         {
-            return p0 == tc.BRDR_TYPE_PAGE_TOP || p0 == tc.BRDR_TYPE_PAGE_BOT || p0 == tc.BRDR_TYPE_PAGE_LEFT || p0 == tc.BRDR_TYPE_PAGE_RIGHT;
+            return BorderType == tc.BRDR_TYPE_PAGE_TOP || BorderType == tc.BRDR_TYPE_PAGE_BOT || BorderType == tc.BRDR_TYPE_PAGE_LEFT || BorderType == tc.BRDR_TYPE_PAGE_RIGHT;
         }
 
         // ---- screen, caret and scrolling
@@ -1172,12 +1172,12 @@ namespace SELVELOR
             return e.PageBkColor.IsEmpty || IsSameColor(e.PageBkColor, tc.CLR_AUTO) ? e.TextDefBkColor : e.PageBkColor;
         }
 
-        internal void SetPixel(System.Drawing.Graphics p0, int p1, int p2, System.Drawing.Color p3)
+        internal void SetPixel(System.Drawing.Graphics gr, int x, int y, System.Drawing.Color color)
         {
-            using (Brush b = new SolidBrush(p3)) p0.FillRectangle(b, p1, p2, 1, 1);
+            using (Brush b = new SolidBrush(color)) gr.FillRectangle(b, x, y, 1, 1);
         }
 
-        internal bool LineTo(IntPtr p0, int p1, int p2) { return Win32.LineTo(p0, p1, p2); }
+        internal bool LineTo(IntPtr hdc, int x, int y) { return Win32.LineTo(hdc, x, y); }
 
         // the caret to the x and y of the current line and column in the window
         internal void OurSetCaretPos()
@@ -1195,9 +1195,9 @@ namespace SELVELOR
         [DllImport("user32.dll")] private static extern bool SetCaretPos(int x, int y);
 
         // the line and column under the mouse position (lParam: x low word, y high word)
-        internal void TerMousePos(int p0, bool p1)
+        internal void TerMousePos(int lParam, bool MoveCaret)
         {
-            int x = (short)(p0 & 0xFFFF) - e.TerWinRect.left + e.TerWinOrgX, y = (short)HIWORD(p0) - e.TerWinRect.top + e.TerWinOrgY;
+            int x = (short)(lParam & 0xFFFF) - e.TerWinRect.left + e.TerWinOrgX, y = (short)HIWORD(lParam) - e.TerWinRect.top + e.TerWinOrgY;
             e.MouseX = x;
             e.MouseY = y;
             int page = 0, top = 0;
@@ -1215,7 +1215,7 @@ namespace SELVELOR
             e.MouseLine = line;
             e.MouseCol = col;
             e.MouseOnTextLine = y >= top;
-            if (p1)
+            if (MoveCaret)
             {
                 e.CurLine = line;
                 e.CurCol = col;
@@ -1241,7 +1241,7 @@ namespace SELVELOR
             else if (e.TerWinWidth > 0 && x >= e.TerWinOrgX + e.TerWinWidth) e.TerWinOrgX = x - e.TerWinWidth * 3 / 4;
         }
 
-        internal void EnableVScrollBar(bool p0) { e.VScrollEnabled = p0; }
+        internal void EnableVScrollBar(bool enable) { e.VScrollEnabled = enable; }
 
         // the scroll position and thumb size from the window origin and the text height
         internal void SetScrollBars()
@@ -1276,14 +1276,14 @@ namespace SELVELOR
         }
 
         // scrolls so that a line starts the window
-        internal void TerPosLine2(object p0, bool p1)
+        internal void TerPosLine2(object LineNo, bool MoveCaret)
         {
-            int line = Math.Max(0, Math.Min(Convert.ToInt32(p0) - 1, e.TotalLines - 1));
+            int line = Math.Max(0, Math.Min(Convert.ToInt32(LineNo) - 1, e.TotalLines - 1));
             e.BeginLine = line;
             e.CurPage = GetCurPage(line);
             int y = SumPageScrHeight(0, e.CurPage) + e.text[line].y;
             e.TerWinOrgY = y;
-            if (p1)
+            if (MoveCaret)
             {
                 e.CurLine = line;
                 e.CurCol = 0;
@@ -1292,9 +1292,9 @@ namespace SELVELOR
         }
 
         // page mode: the thumb position (0..1000) picks the page shown
-        internal void PgmPageVert(object p0)
+        internal void PgmPageVert(object ThumbPos)
         {
-            int pos = Convert.ToInt32(p0);
+            int pos = Convert.ToInt32(ThumbPos);
             int total = SumPageScrHeight(0, Math.Max(e.TotalPages, 1));
             e.TerWinOrgY = MulDiv(pos, Math.Max(0, total - e.TerWinHeight), 1000);
             e.CurPage = 0;
@@ -1305,14 +1305,14 @@ namespace SELVELOR
         }
 
         // print preview: the thumb position picks the page previewed
-        internal void PreviewPageVert(object p0)
+        internal void PreviewPageVert(object ThumbPos)
         {
-            int pos = Convert.ToInt32(p0);
+            int pos = Convert.ToInt32(ThumbPos);
             e.PrtCurPage = Math.Min(Math.Max(e.TotalPages, 1) - 1, MulDiv(pos, Math.Max(e.TotalPages, 1), 1001));
             PaintTer();
         }
 
-        internal System.Drawing.Point OurPointToClient(System.Drawing.Point p0) { return e.PointToClient(p0); }
+        internal System.Drawing.Point OurPointToClient(System.Drawing.Point pt) { return e.PointToClient(pt); }
 
         // the drag tabs of the current frame: small squares at its corners and side middles, drawn
         // when they are shown and the frame's area marked for repainting when they go
@@ -1337,9 +1337,9 @@ namespace SELVELOR
         }
 
         // a click on a cell frame selects the cell: true when the frame is a cell's
-        internal bool HilightCellFrame(int p0)
+        internal bool HilightCellFrame(int FrameNo)
         {
-            int cl = e.frame[p0].CellId;
+            int cl = e.frame[FrameNo].CellId;
             if (cl <= 0 || !e.cell[cl].InUse) return false;
             int first = -1, last = -1;
             for (int i = 0; i < e.TotalLines; i++)
@@ -1354,9 +1354,9 @@ namespace SELVELOR
         }
 
         // selects the table column of the cell that holds a line
-        internal bool HilightTableCol(object p0, bool p1, bool p2)
+        internal bool HilightTableCol(object LineNo, bool unused, bool WithColCursor)
         {
-            int line = Convert.ToInt32(p0), cl = e.text[line].cid;
+            int line = Convert.ToInt32(LineNo), cl = e.text[line].cid;
             if (cl <= 0) return false;
             int col = GetCellColumn(cl, false), first = -1, last = -1;
             for (int i = 0; i < e.TotalLines; i++)
@@ -1373,7 +1373,7 @@ namespace SELVELOR
             e.HilightBegCol = 0;
             e.HilightEndRow = last;
             e.HilightEndCol = e.text[last].len;
-            e.HilightWithColCursor = p2;
+            e.HilightWithColCursor = WithColCursor;
             return true;
         }
 
@@ -1402,33 +1402,33 @@ namespace SELVELOR
 
         // prints one line of text: the characters are drawn run by run in their fonts from x, the
         // baseline at y plus the line's ascent; lastChar gets the count of characters printed
-        internal void PrintOneLine(int p0, System.Drawing.Graphics p1, object p2, int p3, object p4, object p5, int p6, int p7, int p8, object p9, object p10, int p11, int p12, int p13, object p14, object p15, object p16, ushort[] p17, bool p18, int p19, int p20, int p21, ref int p22)
+        internal void PrintOneLine(int line, System.Drawing.Graphics gr, object NextX, int LineY, object LineText, object LineFmt, int count, int TextHeight, int above, object unused1, object pfmt, int unused2, int unused3, int below, object CurFrame, object PrtLeftMarg, object PageX, ushort[] CharWidth, bool unused4, int unused5, int unused6, int unused7, ref int lastChar)
         {
-            char[] txt = (char[])p4;
-            ushort[] fmt = (ushort[])p5;
-            int x = Convert.ToInt32(p2), y = p3;
-            for (int i = 0; i < p6; )
+            char[] txt = (char[])LineText;
+            ushort[] fmt = (ushort[])LineFmt;
+            int x = Convert.ToInt32(NextX), y = LineY;
+            for (int i = 0; i < count; )
             {
                 int f = fmt[i], j = i;
-                while (j < p6 && fmt[j] == f) j++;
+                while (j < count && fmt[j] == f) j++;
                 int len = j - i;
                 while (len > 0 && lstrchr(e.BreakChars, txt[i + len - 1])) len--;
                 MakeScrFont(f);
                 int width = 0;
-                for (int k = i; k < j; k++) width += p17 != null && k < p17.Length ? p17[k] : LwrCharWidth(f, false, txt[k]);
-                if (len > 0 && p1 != null && !IsPictFont(f))
+                for (int k = i; k < j; k++) width += CharWidth != null && k < CharWidth.Length ? CharWidth[k] : LwrCharWidth(f, false, txt[k]);
+                if (len > 0 && gr != null && !IsPictFont(f))
                 {
                     Color clr = IsSameColor(e.TerFont[f].TextColor, tc.CLR_AUTO) ? e.TextDefColor : e.TerFont[f].TextColor;
                     using (Brush b = new SolidBrush(clr))
-                        p1.DrawString(new string(txt, i, len), e.TerFont[f].font, b, x, y + p8 - ScrToUnitY(e.TerFont[f].BaseHeight), MeasureFormat);
+                        gr.DrawString(new string(txt, i, len), e.TerFont[f].font, b, x, y + above - ScrToUnitY(e.TerFont[f].BaseHeight), MeasureFormat);
                 }
-                else if (IsPictFont(f) && p1 != null && e.TerFont[f].image != null)
-                    p1.DrawImage(e.TerFont[f].image, x, y + p8 - TwipsToUnitY(e.TerFont[f].PictHeight), TwipsToUnitX(e.TerFont[f].PictWidth), TwipsToUnitY(e.TerFont[f].PictHeight));
+                else if (IsPictFont(f) && gr != null && e.TerFont[f].image != null)
+                    gr.DrawImage(e.TerFont[f].image, x, y + above - TwipsToUnitY(e.TerFont[f].PictHeight), TwipsToUnitX(e.TerFont[f].PictWidth), TwipsToUnitY(e.TerFont[f].PictHeight));
                 x += width;
                 i = j;
             }
             e.NextX = x;
-            p22 = p6;
+            lastChar = count;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Written for issue 7 from the callers in this folder: the operation DC of a graphics and the GDI calls
+// The operation DC of a graphics and the GDI calls
 // made on it, timers, comment stories, character tags, form controls, list numbers and pagination.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Written for issue 6 from the callers in this folder (see shared/gaps/selvelor).
+// The engine (COp) the control's modules call: its small helpers, the Win32 calls and the RTF reader's members.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,4 @@
-// Written for issue 7 (editing): the control's API for editing, positions, fonts, pictures and
+// The control's API for editing, positions, fonts, pictures and
 // searching. Positions are line/column pairs; a negative column means the line argument is an
 // absolute position (characters from the start of the document).
 using System;

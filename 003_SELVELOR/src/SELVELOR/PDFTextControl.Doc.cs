@@ -1,4 +1,4 @@
-// Written for issue 6: the control's document state and the calls that read RTF and DOCX and write DOCX.
+// The control's document state and the calls that read RTF and DOCX and write DOCX.
 using System;
 using System.IO;
 

@@ -1,5 +1,5 @@
-// Written for issue 8: the members of the text control that the HTML reader/editor (htmlpdf) and
-// HtmlPDFMain call, from their callers. The document lives in the control's own tables: lines
+// The members of the text control that the HTML reader/editor (htmlpdf) and
+// HtmlPDFMain call. The document lives in the control's own tables: lines
 // (text, with a font id per character, a paragraph id and a cell id), fonts (TerFont; pictures and
 // embedded controls are fonts too), paragraph ids (PfmtId), cells (cell) and rows (TableRow), lists
 // (list, ListOr) and bullets (TerBlt). Text is appended at the end, the way the HTML reader builds a

@@ -1,4 +1,4 @@
-// Written for issue 6 from the callers in this folder (see shared/gaps/selvelor).
+// The text control's fields that its modules (CRtfr, CDraw, CXml, CXmo, CDrg) read and set.
 using System;
 using System.Runtime.InteropServices;
 
@@ -362,7 +362,7 @@ namespace SELVELOR
         internal bool ScrSegNonText;
         internal bool ShowPageBreak;
         internal bool SpellPending;
-        internal Func<string, bool> SpellWordChecker;    // issue 7: the word checker behind the auto spell check (true: the word is right)
+        internal Func<string, bool> SpellWordChecker;    // the word checker behind the auto spell check (true: the word is right)
         internal System.Drawing.Font StatusFont;
         internal int TabFlags;
         internal bool TblSelCursShowing;

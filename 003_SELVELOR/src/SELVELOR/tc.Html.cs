@@ -1,4 +1,4 @@
-// Written for issue 8: the records and constants of the text control that the HTML reader/editor
+// The records and constants of the text control that the HTML reader/editor
 // (htmlpdf) reads and sets.
 using System.Drawing;
 

@@ -1,4 +1,4 @@
-// Written for issue 6 from the callers in this folder (see shared/gaps/selvelor).
+// The text control's records, flags and constants.
 using System;
 using System.Runtime.InteropServices;
 
@@ -6,7 +6,8 @@ namespace SELVELOR
 {
     internal static partial class tc
     {
-        internal static class Win32 {
+        internal static class Win32
+        {
         // SsmGetWmfText lives in a vendor DLL that is not part of this project; no text is got from a metafile without it
         internal static int SsmGetWmfText(object data, int len, object text, object tag, out int TextLen, out int MaxTextLen, out int InitNum) { TextLen = MaxTextLen = InitNum = 0; return 0; }
         }
@@ -1338,15 +1339,18 @@ internal StrRtfFont init() { this = new StrRtfFont(); name = "";  return this; }
             internal static class XmgActions { internal const int XmgRPr = 4; internal const int XmgPPr = 8; internal const int StyleSheet = 512; internal const int XmlStyleName = 1 << 10; internal const int XmgStyleApp = 1 << 20; internal const int InFld = 1 << 26; internal const int XmgShapeX = 1 << 27; internal const int XmgShapeY = 1 << 28; internal const int XmgPosOffset = 1 << 29; internal const int XmlShapeText = 1 << 30; internal const int XmgTable = 256; }
             // bits of XmgFlags2
             internal static class XmgState2 { internal const int InRow = 128; internal const int InRowProp = 512; internal const int InCellProp = 8192; internal const int TblStyle = 32768; internal const int InTblGrid = 1 << 12; internal const int SectionEnd = 1 << 16; internal const int SendNodeText = 1 << 25; internal const int AltRun = 1 << 30; internal const int FakeTbl = 1 << 29; internal const int NoteList = 1 << 2; internal const int PgNum = 1 << 3; internal const int TableContents = 1 << 4; }
-            internal static class Actions {
+            internal static class Actions
+            {
             internal const int CharStyle = 16777216;
             internal const int NewParagraph = 33554432;
             internal const int StyleSheet = 67108864;
             }
-            internal static class CellProps {
+            internal static class CellProps
+            {
             internal const int HMerge = 16777216;
             }
-            internal static class RtfPNames {
+            internal static class RtfPNames
+            {
             internal const int Style = 16777216;
             }
 internal StrRtfGroup init() { this = new StrRtfGroup(); BorderWidth = new int[32]; font = new tc.StrRtfFont[32]; color = new tc.StrRtfColor[32]; BorderColor = new System.Drawing.Color[21]; RtfSID = new int[32]; GridColWidth = new int[32]; DpGroupX = new int[32]; DpGroupY = new int[32]; BorderSpace = new int[32]; XmlShape = new tc.StrXmlShape().init(); blt = new tc.StrBlt().init(); tab = new tc.StrTab().init(); row = new tc.StrTableRow().init(); return this; }
@@ -1575,7 +1579,8 @@ internal StrSect Copy() { StrSect c = this; if (BorderSpace != null) c.BorderSpa
             internal int x;
             internal int y;
             internal int FontFamily;
-            internal static class StrStyleFlags {
+            internal static class StrStyleFlags
+            {
             internal const int StyleBased = 16777216;
             }
         }
@@ -1628,7 +1633,7 @@ internal StrTab Copy() { StrTab c = this; if (type != null) c.type = (int[])type
             internal int TblInd;
             internal int TblIndType;
             internal int id;
-            internal int CellSpacing;   // issue 7: the space between the cells (twips), as HTML tables have it
+            internal int CellSpacing;   // the space between the cells (twips), as HTML tables have it
 internal StrTableRow init() { this = new StrTableRow(); BorderWidth = new int[32]; BorderColor = new System.Drawing.Color[21]; return this; }
 internal StrTableRow Copy() { StrTableRow c = this; if (BorderWidth != null) c.BorderWidth = (int[])BorderWidth.Clone(); if (BorderColor != null) c.BorderColor = (System.Drawing.Color[])BorderColor.Clone(); return c; }
         }
@@ -1720,7 +1725,7 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
         internal struct StrUndo
         {
             internal int type;
-            // issue 7 (editing): where the change lies, and the lines as they were before it
+            // where the change lies, and the lines as they were before it
             internal int UndoRef;
             internal int BegPos;
             internal int EndPos;
@@ -1789,7 +1794,8 @@ internal StrTableStyle init() { this = new StrTableStyle(); item = new tc.StrTab
             internal int count;
             internal int AdjVal2;
             internal int canvas;
-            internal static class StrShapeFlags2 {
+            internal static class StrShapeFlags2
+            {
             internal const int NoFill = 16777216;
             }
 internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict().init(); return this; }
