@@ -111,7 +111,7 @@ namespace SELVELOR
         // the font like 'font' but with the text colour 'color' (a COLORREF): an existing entry is
         // reused, otherwise a copy is made in a free slot (the bullet caller's other arguments, 0, "",
         // its line and 0, choose nothing more)
-        internal int GetNewColor(ushort font, object color, int p2, string p3, int p4, int p5)
+        internal int GetNewColor(ushort font, object color, int unused1, string unused2, int LineNo, int unused3)
         {
             System.Drawing.Color NewColor = ToColor(Convert.ToInt32(color));
             if (IsSameColor(e.TerFont[font].TextColor, NewColor)) return font;

@@ -48,46 +48,46 @@ namespace SELVELOR
             base.OnPaint(e);
         }
 
-        public bool DeselectTerText(bool p0) { return Draw.DeselectTerText(p0); }
+        public bool DeselectTerText(bool repaint) { return Draw.DeselectTerText(repaint); }
 
-        public bool SelectTerText(int p0, int p1, int p2, int p3, bool p4) { return Draw.SelectTerText(p0, p1, p2, p3, p4); }
+        public bool SelectTerText(int FirstLine, int FirstCol, int LastLine, int LastCol, bool repaint) { return Draw.SelectTerText(FirstLine, FirstCol, LastLine, LastCol, repaint); }
 
         // sends (post false) or posts a message to the parent window
-        internal int SendMessageToParent(object p0, int p1, int p2, bool p3)
+        internal int SendMessageToParent(object message, int wParam, int lParam, bool post)
         {
             if (Parent == null || !Parent.IsHandleCreated) return 0;
-            int msg = COp.ArgInt(p0);
-            if (p3) return PostMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2) ? 1 : 0;
-            return (int)SendMessage(Parent.Handle, msg, (IntPtr)p1, (IntPtr)p2);
+            int msg = COp.ArgInt(message);
+            if (post) return PostMessage(Parent.Handle, msg, (IntPtr)wParam, (IntPtr)lParam) ? 1 : 0;
+            return (int)SendMessage(Parent.Handle, msg, (IntPtr)wParam, (IntPtr)lParam);
         }
 
         /// <summary>Moves the caret to line/col (col &lt; 0: line is an absolute position); false for a line that does not exist.</summary>
-        public bool SetTerCursorPos(int p0, int p1, bool p2)
+        public bool SetTerCursorPos(int line, int col, bool repaint)
         {
-            if (p1 < 0) Draw.AbsToRowCol(p0, out p0, out p1);
-            if (p0 < 0 || p0 >= TotalLines) return false;
-            CurLine = p0;
-            CurCol = Math.Max(0, Math.Min(p1, text[p0].len - (Draw.LineEndsInBreak(p0) ? 1 : 0)));
-            if (p2) Draw.PaintTer();
+            if (col < 0) Draw.AbsToRowCol(line, out line, out col);
+            if (line < 0 || line >= TotalLines) return false;
+            CurLine = line;
+            CurCol = Math.Max(0, Math.Min(col, text[line].len - (Draw.LineEndsInBreak(line) ? 1 : 0)));
+            if (repaint) Draw.PaintTer();
             return true;
         }
 
-        internal bool FireDoDNS(PDFTextControl p0, int p1, int p2, string p3)
+        internal bool FireDoDNS(PDFTextControl ctl, int type, int reserved, string str)
         {
             Func<PDFTextControl, int, int, string, bool> handler = DoDNS;
-            return handler == null || handler(p0, p1, p2, p3);
+            return handler == null || handler(ctl, type, reserved, str);
         }
 
         /// <summary>Types text at the caret: the selection, if any, is replaced.</summary>
-        public bool InsertTerText(string p0, bool p1)
+        public bool InsertTerText(string str, bool repaint)
         {
-            if (TerArg.ReadOnly || p0 == null) return false;
+            if (TerArg.ReadOnly || str == null) return false;
             int UndoRefNow = UndoRef;
             if (HilightType != 0) DeleteSelection();
             UndoRef = UndoRefNow;
-            bool ok = InsertText(p0, -1, -1);
+            bool ok = InsertText(str, -1, -1);
             UndoRef++;
-            if (p1) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
             return ok;
         }
 
@@ -112,12 +112,12 @@ namespace SELVELOR
         }
 
         /// <summary>Deletes the selected text; false when nothing is selected.</summary>
-        public bool TerDeleteBlock(bool p0)
+        public bool TerDeleteBlock(bool repaint)
         {
             if (TerArg.ReadOnly || HilightType == 0) return false;
             DeleteSelection();
             UndoRef++;
-            if (p0) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
             return true;
         }
 
@@ -157,20 +157,20 @@ namespace SELVELOR
         }
 
         /// <summary>Inserts a picture file at the caret; returns its picture id, 0 when the file is no image.</summary>
-        public int TerInsertPictureFile(string p0, bool p1, int p2, bool p3)
+        public int TerInsertPictureFile(string PictFile, bool link, int align, bool repaint)
         {
             System.Drawing.Image image;
             try
             {
-                image = System.Drawing.Image.FromFile(p0);
+                image = System.Drawing.Image.FromFile(PictFile);
             }
             catch (Exception)
             {
                 return 0;
             }
-            int pict = Draw.PictFromImage(image, p2, !p1, p0);
-            if (p1) TerFont[pict].LinkFile = p0;
-            InsertPicture(pict, p3);
+            int pict = Draw.PictFromImage(image, align, !link, PictFile);
+            if (link) TerFont[pict].LinkFile = PictFile;
+            InsertPicture(pict, repaint);
             return pict;
         }
 
@@ -183,10 +183,10 @@ namespace SELVELOR
 
         // Finds the next (forward) or previous character that has (present) or has not the field
         // FieldId (with the field code FieldCode unless null), from line/col; false when none.
-        internal bool TerLocateFieldChar(int p0, object p1, bool p2, ref int p3, ref int p4, bool p5)
+        internal bool TerLocateFieldChar(int FieldId, object FieldCode, bool present, ref int line, ref int col, bool forward)
         {
-            string code = p1 as string;
-            return LocateChar(ref p3, ref p4, p5, font => (TerFont[font].FieldId == p0 && (code == null || Draw.IsSameFieldCode(TerFont[font].FieldCode, code))) == p2);
+            string code = FieldCode as string;
+            return LocateChar(ref line, ref col, forward, font => (TerFont[font].FieldId == FieldId && (code == null || Draw.IsSameFieldCode(TerFont[font].FieldCode, code))) == present);
         }
 
         private bool LocateChar(ref int line, ref int col, bool forward, Func<int, bool> match)
@@ -209,55 +209,55 @@ namespace SELVELOR
         }
 
         // sets (set) or gets the alternate text of a picture
-        internal void TerPictAltInfo(object p0, bool p1, ref string p2)
+        internal void TerPictAltInfo(object PictId, bool set, ref string AltText)
         {
-            int pict = COp.ArgInt(p0);
+            int pict = COp.ArgInt(PictId);
             if (!IsPicture(pict)) return;
-            if (p1) TerFont[pict].PictAlt = p2;
-            else p2 = TerFont[pict].PictAlt ?? "";
+            if (set) TerFont[pict].PictAlt = AltText;
+            else AltText = TerFont[pict].PictAlt ?? "";
         }
 
         private bool IsPicture(int pict) { return pict > 0 && pict < TotalFonts && TerFont[pict].InUse && (TerFont[pict].style & 0x80) != 0; }
 
         // sets (set) or gets the file a picture is linked to; false when pict is no picture
-        internal bool TerPictLinkName(object p0, bool p1, ref string p2)
+        internal bool TerPictLinkName(object PictId, bool set, ref string PictFile)
         {
-            int pict = COp.ArgInt(p0);
+            int pict = COp.ArgInt(PictId);
             if (!IsPicture(pict)) return false;
-            if (p1) TerFont[pict].LinkFile = p2;
-            else p2 = TerFont[pict].LinkFile ?? TerFont[pict].PictFile ?? "";
+            if (set) TerFont[pict].LinkFile = PictFile;
+            else PictFile = TerFont[pict].LinkFile ?? TerFont[pict].PictFile ?? "";
             return true;
         }
 
         // The text position at a point (RelativeTo 0: the document, 2: the window, whose scroll
         // origin is added): the first line that reaches down to y and the column whose characters reach x.
-        internal void TerPixToTextPos(int p0, int p1, int p2, out int p3, ref int p4)
+        internal void TerPixToTextPos(int RelativeTo, int PixX, int PixY, out int line, ref int col)
         {
-            int x = p1, y = p2;
-            if (p0 != 0) { x += TerWinOrgX; y += TerWinOrgY; }
-            for (p3 = 0; p3 < TotalLines - 1; p3++)
-                if (text[p3].y + text[p3].height > y || text[p3].y >= y) break;
-            ushort[] widths = Draw.GetLineCharWidth(p3);
-            int cx = text[p3].x;
-            for (p4 = 0; p4 < text[p3].len - 1; p4++)
+            int x = PixX, y = PixY;
+            if (RelativeTo != 0) { x += TerWinOrgX; y += TerWinOrgY; }
+            for (line = 0; line < TotalLines - 1; line++)
+                if (text[line].y + text[line].height > y || text[line].y >= y) break;
+            ushort[] widths = Draw.GetLineCharWidth(line);
+            int cx = text[line].x;
+            for (col = 0; col < text[line].len - 1; col++)
             {
-                int w = widths != null && p4 < widths.Length ? widths[p4] : 0;
+                int w = widths != null && col < widths.Length ? widths[col] : 0;
                 if (cx + w / 2 > x) break;
                 cx += w;
             }
         }
 
         // the point of a text position (the inverse of TerPixToTextPos); false for a line that does not exist
-        internal bool TerTextPosToPix(int p0, int p1, int p2, out int p3, out int p4)
+        internal bool TerTextPosToPix(int RelativeTo, int line, int col, out int x, out int y)
         {
-            p3 = p4 = 0;
-            if (p2 < 0) Draw.AbsToRowCol(p1, out p1, out p2);
-            if (p1 < 0 || p1 >= TotalLines) return false;
-            ushort[] widths = Draw.GetLineCharWidth(p1);
-            p3 = text[p1].x;
-            for (int i = 0; i < p2 && i < text[p1].len; i++) p3 += widths != null && i < widths.Length ? widths[i] : 0;
-            p4 = text[p1].y;
-            if (p0 != 0) { p3 -= TerWinOrgX; p4 -= TerWinOrgY; }
+            x = y = 0;
+            if (col < 0) Draw.AbsToRowCol(line, out line, out col);
+            if (line < 0 || line >= TotalLines) return false;
+            ushort[] widths = Draw.GetLineCharWidth(line);
+            x = text[line].x;
+            for (int i = 0; i < col && i < text[line].len; i++) x += widths != null && i < widths.Length ? widths[i] : 0;
+            y = text[line].y;
+            if (RelativeTo != 0) { x -= TerWinOrgX; y -= TerWinOrgY; }
             return true;
         }
 
@@ -269,10 +269,10 @@ namespace SELVELOR
             COp.Win32.ValidateRect(Handle, ref rect);
         }
 
-        internal void FirePostPaint(PDFTextControl p0, object p1)
+        internal void FirePostPaint(PDFTextControl ctl, object gr)
         {
             Action<PDFTextControl, object> handler = PostPaint;
-            if (handler != null) handler(p0, p1);
+            if (handler != null) handler(ctl, gr);
         }
 
         /// <summary>The document's text, one character per text position, paragraph and cell ends as '\n'.</summary>
@@ -294,21 +294,21 @@ namespace SELVELOR
         }
 
         /// <summary>Inserts RTF text at line/col (line -1: the caret, -2: the end of the text).</summary>
-        public bool InsertRtfBuf(string p0, int p1, int p2, bool p3)
+        public bool InsertRtfBuf(string RtfText, int line, int col, bool repaint)
         {
-            if (p0 == null) return false;
-            bool ok = Rtfr.InsertRtfBuf(p0, p0.Length, p1, p2, p3);
+            if (RtfText == null) return false;
+            bool ok = Rtfr.InsertRtfBuf(RtfText, RtfText.Length, line, col, repaint);
             UndoRef++;
             return ok;
         }
 
         // Sets (set) or clears character style bits on the selected text, or on the font the next
         // typed text takes when nothing is selected.
-        public void SetTerCharStyle(int p0, bool p1, bool p2)
+        public void SetTerCharStyle(int style, bool set, bool repaint)
         {
             if (HilightType == 0)
             {
-                InputFontId = StyledFont(TerGetEffectiveFont(), p0, p1);
+                InputFontId = StyledFont(TerGetEffectiveFont(), style, set);
             }
             else
             {
@@ -325,12 +325,12 @@ namespace SELVELOR
                     Draw.AbsToRowCol(p, out l, out c);
                     ushort[] fmt = Draw.OpenCfmt(l);
                     if (BreakChars.IndexOf(text[l].txt[c]) < 0 && (TerFont[fmt[c]].style & 0x80) == 0)
-                        fmt[c] = (ushort)StyledFont(fmt[c], p0, p1);
+                        fmt[c] = (ushort)StyledFont(fmt[c], style, set);
                 }
                 for (int l = r1; l <= r2; l++) Draw.CompressCfmt(l);
                 UndoRef++;
             }
-            if (p2) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
         }
 
         // a font like font with the style bits set or cleared: an existing one, or a new slot
@@ -356,26 +356,26 @@ namespace SELVELOR
         }
 
         // the type face, point size, style bits and colour of the default font (font 0)
-        internal void SetTerDefaultFont(object p0, object p1, object p2, object p3, bool p4)
+        internal void SetTerDefaultFont(object TypeFace, object PointSize, object style, object color, bool repaint)
         {
-            string face = p0 as string;
+            string face = TypeFace as string;
             if (!string.IsNullOrEmpty(face)) TerArg.FontTypeFace = TerFont[0].TypeFace = face;
-            int size = COp.ArgInt(p1);
+            int size = COp.ArgInt(PointSize);
             if (size > 0) { TerArg.PointSize = size; TerFont[0].TwipsSize = size * 20; }
-            TerFont[0].style = COp.ArgInt(p2);
-            if (p3 is System.Drawing.Color) TerFont[0].TextColor = (System.Drawing.Color)p3;
+            TerFont[0].style = COp.ArgInt(style);
+            if (color is System.Drawing.Color) TerFont[0].TextColor = (System.Drawing.Color)color;
             StyleId[0].TypeFace = TerFont[0].TypeFace;
             StyleId[0].TwipsSize = TerFont[0].TwipsSize;
-            if (p4) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
         }
 
         /// <summary>The line and column of an absolute position.</summary>
-        public void TerAbsToRowCol(int p0, out int p1, out int p2) { Draw.AbsToRowCol(p0, out p1, out p2); }
+        public void TerAbsToRowCol(int abs, out int row, out int col) { Draw.AbsToRowCol(abs, out row, out col); }
 
         /// <summary>Runs an editing command (TE_UNDO, TE_REDO, TE_CUT, TE_COPY, TE_PASTE, TE_DEL, TE_SELECT_ALL ...).</summary>
-        public void TerCommand(int p0)
+        public void TerCommand(int CmdId)
         {
-            switch (p0)
+            switch (CmdId)
             {
                 case TE_UNDO:
                     int count = TotalLines;
@@ -399,7 +399,7 @@ namespace SELVELOR
                 case TE_CUT:
                     if (HilightType == 0) break;
                     System.Windows.Forms.Clipboard.SetText(SelectedText());
-                    if (p0 == TE_CUT) TerDeleteBlock(false);
+                    if (CmdId == TE_CUT) TerDeleteBlock(false);
                     break;
                 case TE_PASTE:
                     if (System.Windows.Forms.Clipboard.ContainsText()) InsertTerText(System.Windows.Forms.Clipboard.GetText(), false);
@@ -450,25 +450,25 @@ namespace SELVELOR
 
         // Turns change tracking on or off for a reviewer (empty name: the anonymous one), with the
         // style and colour of insertions and deletions; show false hides the tracked changes.
-        internal void TerEnableTracking(bool p0, string p1, bool p2, int p3, System.Drawing.Color p4, int p5, System.Drawing.Color p6)
+        internal void TerEnableTracking(bool enable, string ReviewerName, bool show, int InsStyle, System.Drawing.Color InsColor, int DelStyle, System.Drawing.Color DelColor)
         {
-            TrackChanges = p0;
-            HideChanges = !p2;
+            TrackChanges = enable;
+            HideChanges = !show;
             int rev = 0;
-            if (!string.IsNullOrEmpty(p1))
+            if (!string.IsNullOrEmpty(ReviewerName))
             {
                 for (rev = 1; rev < TotalReviewers; rev++)
-                    if (string.Equals(reviewer[rev].name, p1, StringComparison.OrdinalIgnoreCase)) break;
+                    if (string.Equals(reviewer[rev].name, ReviewerName, StringComparison.OrdinalIgnoreCase)) break;
                 if (rev == TotalReviewers)
                 {
                     rev = Draw.GetReviewerSlot();
-                    reviewer[rev].name = p1;
+                    reviewer[rev].name = ReviewerName;
                 }
             }
-            reviewer[rev].InsStyle = p3;
-            reviewer[rev].InsColor = p4;
-            reviewer[rev].DelStyle = p5;
-            reviewer[rev].DelColor = p6;
+            reviewer[rev].InsStyle = InsStyle;
+            reviewer[rev].InsColor = InsColor;
+            reviewer[rev].DelStyle = DelStyle;
+            reviewer[rev].DelColor = DelColor;
             TrackRev = rev;
             TrackTime = new tc.ClsDateTime { dt = DateTime.Now };
         }
@@ -477,10 +477,10 @@ namespace SELVELOR
         public int TerGetCaretPos() { return Draw.RowColToAbs(CurLine, CurCol); }
 
         /// <summary>The font id at line/col (line &lt; 0: the caret).</summary>
-        public int TerGetCurFont(int p0, int p1)
+        public int TerGetCurFont(int line, int col)
         {
-            if (p0 < 0) { p0 = CurLine; p1 = CurCol; }
-            return Draw.GetCurCfmt(p0, p1);
+            if (line < 0) { line = CurLine; col = CurCol; }
+            return Draw.GetCurCfmt(line, col);
         }
 
         /// <summary>The font typed text takes at the caret: the chosen input font, else the character before the caret.</summary>
@@ -492,26 +492,26 @@ namespace SELVELOR
         }
 
         /// <summary>A value of a line: 1 length, 2 paragraph id, 3 cell id, 4 frame id, 5 page, 6 flags, 7 table level.</summary>
-        public int TerGetLineParam(int p0, int p1)
+        public int TerGetLineParam(int LineNo, int ParamType)
         {
-            if (p0 < 0 || p0 >= TotalLines) return -1;
-            switch (p1)
+            if (LineNo < 0 || LineNo >= TotalLines) return -1;
+            switch (ParamType)
             {
-                case 1: return text[p0].len;
-                case 2: return text[p0].pfmt;
-                case 3: return text[p0].cid;
-                case 4: return text[p0].fid;
-                case 5: return text[p0].page;
-                case 6: return text[p0].flags;
-                case 7: return Draw.TableLevel(p0);
+                case 1: return text[LineNo].len;
+                case 2: return text[LineNo].pfmt;
+                case 3: return text[LineNo].cid;
+                case 4: return text[LineNo].fid;
+                case 5: return text[LineNo].page;
+                case 6: return text[LineNo].flags;
+                case 7: return Draw.TableLevel(LineNo);
                 default: return -1;
             }
         }
 
         /// <summary>A value of the control: 1 lines, 2 caret line, 3 caret column, 4 current page, 5 pages, 6 change count, 7 undo steps, 8 selection type, 60 the default character set.</summary>
-        public int TerGetParam(int p0)
+        public int TerGetParam(int ParamType)
         {
-            switch (p0)
+            switch (ParamType)
             {
                 case 1: return TotalLines;
                 case 2: return CurLine;
@@ -529,75 +529,75 @@ namespace SELVELOR
         public bool TerGetReadOnly() { return TerArg.ReadOnly; }
 
         /// <summary>Inserts text at the caret in font FontId (-1: the font at the caret) with paragraph id ParaId (-1: unchanged).</summary>
-        public bool TerInsertText(string p0, int p1, int p2, bool p3)
+        public bool TerInsertText(string str, int FontId, int ParaId, bool repaint)
         {
-            if (TerArg.ReadOnly || p0 == null) return false;
+            if (TerArg.ReadOnly || str == null) return false;
             HilightType = 0;
-            bool ok = InsertText(p0, p1, p2);
+            bool ok = InsertText(str, FontId, ParaId);
             UndoRef++;
-            if (p3) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
             return ok;
         }
 
         /// <summary>Finds the next (forward) or previous character that has (present) or has not all the style bits; false when none.</summary>
-        public bool TerLocateStyleChar(int p0, bool p1, ref int p2, ref int p3, bool p4)
+        public bool TerLocateStyleChar(int style, bool present, ref int line, ref int col, bool forward)
         {
-            return LocateChar(ref p2, ref p3, p4, font => ((TerFont[font].style & p0) == p0) == p1);
+            return LocateChar(ref line, ref col, forward, font => ((TerFont[font].style & style) == style) == present);
         }
 
-        // a picture from an image (p1) or an image file (p0); inserted at the caret when insert (p3) is not 0
-        internal int TerPastePicture(string p0, object p1, int p2, int p3, bool p4)
+        // a picture from an image (picture) or an image file (PictFile); inserted at the caret when insert is not 0
+        internal int TerPastePicture(string PictFile, object picture, int align, int insert, bool repaint)
         {
-            System.Drawing.Image image = p1 as System.Drawing.Image;
-            if (image == null && !string.IsNullOrEmpty(p0))
+            System.Drawing.Image image = picture as System.Drawing.Image;
+            if (image == null && !string.IsNullOrEmpty(PictFile))
             {
-                try { image = System.Drawing.Image.FromFile(p0); }
+                try { image = System.Drawing.Image.FromFile(PictFile); }
                 catch (Exception) { return 0; }
             }
             if (image == null) return 0;
-            int pict = Draw.PictFromImage((System.Drawing.Image)image.Clone(), p2, true, string.IsNullOrEmpty(p0) ? null : p0);
-            if (p3 != 0) InsertPicture(pict, p4);
+            int pict = Draw.PictFromImage((System.Drawing.Image)image.Clone(), align, true, string.IsNullOrEmpty(PictFile) ? null : PictFile);
+            if (insert != 0) InsertPicture(pict, repaint);
             return pict;
         }
 
-        public void TerRepaginate(bool p0)
+        public void TerRepaginate(bool repaint)
         {
             Draw.Repaginate(false, false, 0, true);
-            if (p0) Draw.PaintTer();
+            if (repaint) Draw.PaintTer();
         }
 
-        public void TerRepaint(bool p0)
+        public void TerRepaint(bool ClearBackground)
         {
             // a control without a window (UseWindow off, as HtmlPDFMain sets it, or no handle yet)
             // has nothing to paint: its pages are laid out again only
             if (!UseWindow || !IsHandleCreated) { TerRepaginate(false); return; }
-            Draw.TerRepaint(p0);
+            Draw.TerRepaint(ClearBackground);
         }
 
         /// <summary>The absolute position of line/col.</summary>
-        public int TerRowColToAbs(int p0, int p1) { return Draw.RowColToAbs(p0, p1); }
+        public int TerRowColToAbs(int row, int col) { return Draw.RowColToAbs(row, col); }
 
         /// <summary>
         /// Searches text from StartPos to EndPos (-1: the end; with SRCH_BACKWARD the search goes
         /// from EndPos back to StartPos). SRCH_REPLACE replaces the match (SRCH_ALL: every match),
         /// otherwise the match is selected. EndPos returns the position after the (last) match;
-        /// with SRCH_RETURN_TEXT search returns the text found and BufLen its length.
+        /// with SRCH_RETURN_TEXT SearchStr returns the text found and BufLen its length.
         /// </summary>
-        public bool TerSearchReplace(ref string p0, string p1, int p2, int p3, ref int p4, out int p5)
+        public bool TerSearchReplace(ref string SearchStr, string ReplaceStr, int flags, int StartPos, ref int EndPos, out int BufLen)
         {
-            p5 = 0;
-            if (string.IsNullOrEmpty(p0)) return false;
-            StringComparison cmp = (p2 & SRCH_CASE) != 0 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            bool replace = (p2 & SRCH_REPLACE) != 0 && !TerArg.ReadOnly, back = (p2 & SRCH_BACKWARD) != 0;
-            string search = p0, buf = GetTerBuffer();
-            int start = Math.Max(0, p3), end = p4 < 0 || p4 > buf.Length ? buf.Length : p4, after = -1;
+            BufLen = 0;
+            if (string.IsNullOrEmpty(SearchStr)) return false;
+            StringComparison cmp = (flags & SRCH_CASE) != 0 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            bool replace = (flags & SRCH_REPLACE) != 0 && !TerArg.ReadOnly, back = (flags & SRCH_BACKWARD) != 0;
+            string search = SearchStr, buf = GetTerBuffer();
+            int start = Math.Max(0, StartPos), end = EndPos < 0 || EndPos > buf.Length ? buf.Length : EndPos, after = -1;
             int UndoRefNow = UndoRef;
             while (start <= end)
             {
                 int at = back ? (end - start >= search.Length ? buf.LastIndexOf(search, end - 1, end - start, cmp) : -1)
                     : buf.IndexOf(search, start, end - start, cmp);
                 if (at < 0) break;
-                if ((p2 & SRCH_RETURN_TEXT) != 0) { p0 = buf.Substring(at, search.Length); p5 = p0.Length; }
+                if ((flags & SRCH_RETURN_TEXT) != 0) { SearchStr = buf.Substring(at, search.Length); BufLen = SearchStr.Length; }
                 int r1, c1, r2, c2;
                 Draw.AbsToRowCol(at, out r1, out c1);
                 Draw.AbsToRowCol(at + search.Length, out r2, out c2);
@@ -607,44 +607,44 @@ namespace SELVELOR
                 int font = Draw.GetCurCfmt(r1, c1);
                 DeleteSelection();
                 UndoRef = UndoRefNow;
-                if (!string.IsNullOrEmpty(p1)) InsertText(p1, font, -1);
-                int NewLen = p1 == null ? 0 : p1.Length;
+                if (!string.IsNullOrEmpty(ReplaceStr)) InsertText(ReplaceStr, font, -1);
+                int NewLen = ReplaceStr == null ? 0 : ReplaceStr.Length;
                 after = at + NewLen;
-                if ((p2 & SRCH_ALL) == 0 || back) break;
+                if ((flags & SRCH_ALL) == 0 || back) break;
                 buf = GetTerBuffer();
                 end += NewLen - search.Length;
                 start = after;
             }
             if (after < 0) return false;
             if (replace) UndoRef++;
-            p4 = after;
+            EndPos = after;
             return true;
         }
 
         // the picture drawn behind the text (0: none) and how (flag: 1 tiled, 2 stretched ...)
-        internal void TerSetBkPictId(int p0, int p1, bool p2)
+        internal void TerSetBkPictId(int PictId, int flag, bool repaint)
         {
-            BkPictId = IsPicture(p0) ? p0 : 0;
-            BkPictFlag = p1;
-            if (p2) Draw.PaintTer();
+            BkPictId = IsPicture(PictId) ? PictId : 0;
+            BkPictFlag = flag;
+            if (repaint) Draw.PaintTer();
         }
 
         // sets (set) or clears bits of TerFlags
-        internal void TerSetFlags(bool p0, object p1)
+        internal void TerSetFlags(bool set, object flags)
         {
-            int bits = COp.ArgInt(p1);
-            if (p0) TerFlags |= bits;
+            int bits = COp.ArgInt(flags);
+            if (set) TerFlags |= bits;
             else TerFlags &= ~bits;
         }
 
         // the screen size of a picture in pixels (0 keeps the size), and its size in twips with it
-        internal void TerSetPictSize(int p0, object p1, object p2)
+        internal void TerSetPictSize(int pict, object iWidth, object iHeight)
         {
-            if (!IsPicture(p0)) return;
-            int width = COp.ArgInt(p1), height = COp.ArgInt(p2);
-            if (width > 0) TerFont[p0].PictWidth = Draw.ScrToTwipsX(width);
-            if (height > 0) TerFont[p0].PictHeight = Draw.ScrToTwipsY(height);
-            Draw.SetPictSize(p0, height, width, true);
+            if (!IsPicture(pict)) return;
+            int width = COp.ArgInt(iWidth), height = COp.ArgInt(iHeight);
+            if (width > 0) TerFont[pict].PictWidth = Draw.ScrToTwipsX(width);
+            if (height > 0) TerFont[pict].PictHeight = Draw.ScrToTwipsY(height);
+            Draw.SetPictSize(pict, height, width, true);
         }
     }
 }
