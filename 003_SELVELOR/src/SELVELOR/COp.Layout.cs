@@ -1051,7 +1051,7 @@ namespace SELVELOR
             if (gr != null) gr.ResetTransform();
         }
 
-        // right-to-left: x mirrored within the frame (or the line segment), for an object of width width
+        // right-to-left: x mirrored within the frame (or the line segment), for an object of the given width
         internal int RtlX(int x, int width, int frame, object seg)
         {
             int left, right;
