@@ -143,6 +143,25 @@ public class HtmlPdfTests
         tern.Dispose();
     }
 
+    // a link goes in at the caret; with nothing selected, the form command makes the caret's paragraph a form
+    [Fact]
+    public void HtsInsertLinkAndHtsSetForm_WorkAtTheCaret()
+    {
+        PDFSubMain htn;
+        PDFTextControl tern = Read("<html><body><p>First.</p><p>Second para.</p></body></html>", out htn);
+        Assert.True(tern.SetTerCursorPos(1, 3, false));
+        Assert.True(htn.HtsInsertLink("here", null, "http://example.com/", null, false, false));
+        List<Line> lines = ReadLines(tern);
+        Assert.StartsWith("Sechereond para.", lines[1].Text);
+        Assert.Equal(14, (int)Call(tern, "TerGetFontFieldId", FontOf(lines, "here")));
+
+        Assert.True(tern.SetTerCursorPos(0, 2, false));
+        Assert.True(htn.HtsSetForm(true, false));
+        Func<int, int> form = line => (int)CallOut(tern, "TerGetParaInfo", 12, line)[6] & tc.TPF_READONLY;
+        Assert.Equal(new[] { tc.TPF_READONLY, 0 }, new[] { form(0), form(1) });
+        tern.Dispose();
+    }
+
     [Fact]
     public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
     {

@@ -95,6 +95,48 @@ namespace Tests
             }
         }
 
+        // An htmlpdf page with the RTF page's margins is drawn by the same painter: the paragraph an inch in, the
+        // list's bullet before its indented text, the bordered table where the RTF table is with its cells 200
+        // pixels wide, the picture under it and a table with an outline but no inner borders.
+        [Fact]
+        public void AnHtmlPageIsDrawnWithItsIndentBulletsTablesAndPicture()
+        {
+            string pic = Path.Combine(Path.GetTempPath(), "selvelor_draw_" + Guid.NewGuid().ToString("N") + ".png");
+            using (var b = new Bitmap(96, 48))
+            {
+                using (var g = Graphics.FromImage(b)) g.Clear(Color.Black);
+                b.Save(pic, ImageFormat.Png);
+            }
+            var hm = new htmlpdf.HtmlPDFMain();
+            hm.SetPageMargin(1440, 1440, 1440, 1440);
+            PDFTextControl t;
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out t, out htn));
+            Assert.True(htn.HtsRead(1, "", "<p style=\"margin-left:1in\">Indented</p><ul><li>One</li><li>Two</li></ul><table border=1 width=400>" +
+                "<tr><td>A1</td><td>B1</td></tr><tr><td>A2</td><td>B2</td></tr></table><p><img src=\"" + pic + "\"></p>" +
+                "<table style=\"border:2px solid black\" width=400><tr><td>C1</td><td>D1</td></tr></table>", ""));
+            t.TerRepaginate(false);
+            using (var bm = new Bitmap(816, 1056))
+            {
+                using (var g = Graphics.FromImage(bm))
+                {
+                    g.Clear(Color.White);
+                    t.Draw.PaintPage(g, 0);
+                }
+                int top = Enumerable.Range(0, 1056).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));
+                int first = Enumerable.Range(0, top).First(y => DarkIn(bm, 96, y, 400, 1));
+                Assert.True(DarkIn(bm, 192, first, 8, 12) && !DarkIn(bm, 96, first, 94, 12));      // "Indented"
+                int[] bullet = Enumerable.Range(96, 34).Where(x => DarkIn(bm, x, first + 14, 1, top - first - 14)).ToArray();
+                Assert.NotEmpty(bullet);
+                Assert.True(bullet.Last() - bullet.First() < 8 && DarkIn(bm, 131, first + 14, 40, top - first - 14));
+                Assert.True(Enumerable.Range(top, 30).All(y => Dark(bm, 96, y) && DarkIn(bm, 294, y, 4, 1)));
+                int picture = Enumerable.Range(top + 40, 200).First(y => Enumerable.Range(97, 94).All(x => Dark(bm, x, y)) && !Dark(bm, 300, y));
+                Assert.True(Enumerable.Range(picture, 40).All(y => Dark(bm, 97, y) && Dark(bm, 190, y) && !Dark(bm, 200, y)));
+                int outline = Enumerable.Range(picture + 48, 200).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));
+                Assert.True(Dark(bm, 96, outline + 20) && !DarkIn(bm, 290, outline + 16, 12, 16));
+            }
+        }
+
         // RTF cell shading with a pattern colour other than black is blended into the cell colour
         // (shading percent of the pattern over the background), which the DOCX writer then writes
         [Fact]

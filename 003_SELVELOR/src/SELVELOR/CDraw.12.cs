@@ -589,7 +589,8 @@ namespace SELVELOR
             int xorg = CurX;
             int yorg = CurY;
             int ParaFid = e.TerFont[pict].ParaFID;
-            if (!e.UseWin)
+            // a page drawn for printing (or the PDF) has no window
+            if (!e.UseWin && !e.InPrinting)
             {
                 return true;
             }

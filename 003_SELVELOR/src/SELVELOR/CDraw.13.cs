@@ -1107,7 +1107,7 @@ namespace SELVELOR
                     }
                     width = e.TerFont[picCurrentAnim].CharWidth[24];
                     height = e.TerFont[picCurrentAnim].height;
-                    PictOut(gr, CurX, CurY, width, height, picCurrentAnim, count, LineNo, true);
+                    PictOut(gr, CurX, CurY, width, height, picCurrentAnim, count, LineNo, !e.InPrinting);   // a printed page is drawn straight
                 }
 
                 // The picture is marked as invalid after each output, so its object is re-checked

@@ -303,7 +303,7 @@ namespace SELVELOR
             return true;
         }
 
-        private int FindOrAdd<T>(ref T[] table, ref int total, T item, int first)
+        internal int FindOrAdd<T>(ref T[] table, ref int total, T item, int first)
         {
             for (int i = first; i < total; i++)
                 if (SameEntry(table[i], item)) return i;
@@ -512,15 +512,16 @@ namespace SELVELOR
             if (height <= 0) height = TwipsToScrY(e.TerFont[pict].PictHeight);
             if (width <= 0) width = TwipsToScrX(e.TerFont[pict].PictWidth);
             e.TerFont[pict].height = e.TerFont[pict].BaseHeight = height;
-            e.TerFont[pict].CharWidth = new int[] { width };
+            e.TerFont[pict].CharWidth = new int[25];
+            e.TerFont[pict].CharWidth[24] = width;      // the painter reads it at the picture character's index
         }
 
         // printing works in twips: the picture's twips size follows the screen size it was given
         internal void XlateSizeForPrt(int pict)
         {
             e.TerFont[pict].PictHeight = ScrToTwipsY(e.TerFont[pict].height);
-            if (e.TerFont[pict].CharWidth != null && e.TerFont[pict].CharWidth.Length > 0)
-                e.TerFont[pict].PictWidth = ScrToTwipsX(e.TerFont[pict].CharWidth[0]);
+            if (e.TerFont[pict].CharWidth != null && e.TerFont[pict].CharWidth.Length > 24)
+                e.TerFont[pict].PictWidth = ScrToTwipsX(e.TerFont[pict].CharWidth[24]);
         }
 
         // a style with the default font and no paragraph settings

@@ -159,7 +159,7 @@ namespace SELVELOR
             nf.hFont = IntPtr.Zero;
             nf.InUse = true;
             e.TerFont[id] = nf;
-            MakeScrFont(id);
+            CreateOneFont(e.TerGr, id, true);       // while printing, its printing font too
             return id;
         }
 

@@ -237,10 +237,11 @@ namespace SELVELOR
         internal void KillTimer(object hwnd, int id) { Win32Misc.KillTimer(ToHandle(hwnd), new IntPtr(id)); }
 
         // the timer that shows the next frame of an animated picture (id TIMER_ANIM + picture, one at a
-        // time), after the current frame's own delay (a GIF's frame delay, in 1/100 s) or 100 ms
+        // time; none for a picture without frames), after the current frame's own delay (a GIF's frame
+        // delay, in 1/100 s) or 100 ms
         internal void SetAnimTimer(int pict)
         {
-            if (pict < 0 || pict >= e.TotalFonts || !e.TerFont[pict].InUse || e.TerFont[pict].anim.TimerId != 0) return;
+            if (pict < 0 || pict >= e.TotalFonts || !e.TerFont[pict].InUse || e.TerFont[pict].anim.TimerId != 0 || e.TerFont[pict].anim.NextAnim == 0) return;
             int cur = e.TerFont[pict].anim.CurAnim > 0 ? e.TerFont[pict].anim.CurAnim : pict;
             int delay = 100;
             Image image = cur < e.TotalFonts ? e.TerFont[cur].image : null;

@@ -156,7 +156,7 @@ namespace SELVELOR
             return true;
         }
 
-        /// <summary>Inserts a picture file at the caret; returns its picture id, 0 when the file is no image.</summary>
+        /// <summary>A picture from a picture file, inserted at the caret when p3 is set; returns its picture id, 0 when the file is no image.</summary>
         public int TerInsertPictureFile(string p0, bool p1, int p2, bool p3)
         {
             System.Drawing.Image image;
@@ -170,7 +170,7 @@ namespace SELVELOR
             }
             int pict = Draw.PictFromImage(image, p2, !p1, p0);
             if (p1) TerFont[pict].LinkFile = p0;
-            InsertPicture(pict, p3);
+            if (p3) InsertPicture(pict, false);
             return pict;
         }
 

@@ -23,7 +23,6 @@ namespace SELVELOR
         private const int OBJ_PICT = 1, OBJ_CONTROL = 2;
 
         private bool HtmlDocReady;
-        private readonly Dictionary<int, Image> HtmlPict = new Dictionary<int, Image>();
         private readonly Dictionary<int, System.Windows.Forms.Control> HtmlCtl = new Dictionary<int, System.Windows.Forms.Control>();
         private readonly Dictionary<string, int> HtmlImageMap = new Dictionary<string, int>();
         private readonly List<List<string[]>> HtmlImageMapRect = new List<List<string[]>>();
@@ -62,7 +61,7 @@ namespace SELVELOR
             HtmlDocReady = true;
             if (ListOr == null) { ListOr = new tc.StrListOr[10]; TotalListOr = 1; }
             if (TerBlt == null) { TerBlt = new tc.StrBlt[20]; TotalBlts = 1; }
-            PfmtId[0].BkColor = Color.White;
+            PfmtId[0].BkColor = tc.CLR_WHITE;
         }
 
         private static tc.ClsLinePtr NewHtmlLine(int pfmt, int cid)
@@ -85,54 +84,21 @@ namespace SELVELOR
         private bool ValidPara(int pfmt) { HtmlInit(); return pfmt >= 0 && pfmt < TotalPfmts; }
         private bool ValidCell(int c) { HtmlInit(); return c > 0 && c < TotalCells && cell[c].InUse; }
 
-        private int AddFont(tc.StrFont f)
+        /// <summary>The font f: an equal font in use is shared, else f is added.</summary>
+        private int NewFontId(tc.StrFont f)
         {
-            if (TotalFonts >= TerFont.Length) Array.Resize(ref TerFont, TerFont.Length * 2);
             f.InUse = true;
-            TerFont[TotalFonts] = f;
-            return TotalFonts++;
+            Draw.ExpandFontTable(TotalFonts + 1);
+            return Draw.FindOrAdd(ref TerFont, ref TotalFonts, f, 0);
         }
 
-        private static bool SameFont(tc.StrFont a, tc.StrFont b)
+        /// <summary>A font in a slot of its own (an object: a rule, shape or control).</summary>
+        private int NewObjectFont(tc.StrFont f)
         {
-            return a.ObjectType == 0 && b.ObjectType == 0 && string.Equals(a.TypeFace, b.TypeFace, StringComparison.OrdinalIgnoreCase)
-                && a.TwipsSize == b.TwipsSize && (int)a.style == (int)b.style && a.TextColor.ToArgb() == b.TextColor.ToArgb()
-                && a.TextBkColor.ToArgb() == b.TextBkColor.ToArgb() && a.FieldId == b.FieldId && a.FieldCode == b.FieldCode
-                && a.AuxId == b.AuxId && a.expand == b.expand && a.rtlch == b.rtlch && a.offset == b.offset && a.PictType == b.PictType;
-        }
-
-        /// <summary>The font f, found among the fonts or added.</summary>
-        private int FindOrAddFont(tc.StrFont f)
-        {
-            for (int i = 0; i < TotalFonts; i++)
-                if (TerFont[i].InUse && SameFont(TerFont[i], f))
-                    return i;
-            return AddFont(f);
-        }
-
-        private int AddPara(tc.StrPfmt p)
-        {
-            if (TotalPfmts >= PfmtId.Length) Array.Resize(ref PfmtId, PfmtId.Length * 2);
-            PfmtId[TotalPfmts] = p;
-            return TotalPfmts++;
-        }
-
-        private static bool SamePara(tc.StrPfmt a, tc.StrPfmt b)
-        {
-            return a.LeftIndent == b.LeftIndent && a.RightIndent == b.RightIndent && a.FirstIndent == b.FirstIndent
-                && a.TabId == b.TabId && a.BltId == b.BltId && a.AuxId == b.AuxId && a.shading == b.shading
-                && (int)a.pflags == (int)b.pflags && a.SpaceBefore == b.SpaceBefore && a.SpaceAfter == b.SpaceAfter
-                && a.SpaceBetween == b.SpaceBetween && (int)a.flags == (int)b.flags && a.BkColor.ToArgb() == b.BkColor.ToArgb()
-                && a.Aux1Id == b.Aux1Id && a.flow == b.flow && a.BorderColor.ToArgb() == b.BorderColor.ToArgb()
-                && a.BorderSpace == b.BorderSpace && a.StyId == b.StyId && a.LineSpacing == b.LineSpacing && a.OutlineLevel == b.OutlineLevel;
-        }
-
-        private int FindOrAddPara(tc.StrPfmt p)
-        {
-            for (int i = 0; i < TotalPfmts; i++)
-                if (SamePara(PfmtId[i], p))
-                    return i;
-            return AddPara(p);
+            int id = Draw.FindOpenSlot();
+            TerFont[id] = f;
+            TerFont[id].InUse = true;
+            return id;
         }
 
         private void SetModified()
@@ -339,9 +305,11 @@ namespace SELVELOR
             return end == HTML_PARA_CHAR || end == HTML_CELL_CHAR ? 1 : end == HTML_ROW_CHAR || end == HTML_PAGE_CHAR ? 2 : 0;
         }
 
+        /// <summary>True when the line is in the selection or, with nothing selected, is the caret's line.</summary>
         internal bool TerLineSelected(int line)
         {
-            if (!ValidLine(line) || HilightType == 0) return false;
+            if (!ValidLine(line)) return false;
+            if (HilightType == 0) return line == CurLine;
             int b = Math.Min(HilightBegRow, HilightEndRow), e = Math.Max(HilightBegRow, HilightEndRow);
             return line >= b && line <= e;
         }
@@ -400,13 +368,13 @@ namespace SELVELOR
             f.PictType = CharSet;
             if (FontId >= 0)
             {
-                if (FontId >= TerFont.Length) Array.Resize(ref TerFont, FontId + 20);
+                Draw.ExpandFontTable(FontId + 1);
                 f.InUse = true;
                 TerFont[FontId] = f;
                 if (FontId >= TotalFonts) TotalFonts = FontId + 1;
                 return FontId;
             }
-            return shared ? FindOrAddFont(f) : AddFont(f);
+            return shared ? NewFontId(f) : NewObjectFont(f);
         }
 
         internal bool TerGetTextColor(int font, out Color TextColor, out Color TextBkColor)
@@ -425,8 +393,8 @@ namespace SELVELOR
             tc.StrFont f = TerFont[font];
             f.FieldId = FieldId;
             f.FieldCode = FieldCode ?? "";
-            if (f.ObjectType != 0) { TerFont[font] = f; return font; }
-            return FindOrAddFont(f);
+            if (f.ObjectType != 0 || IsPicture(font)) { TerFont[font] = f; return font; }
+            return NewFontId(f);
         }
 
         internal int TerGetFlowFont(int font, int flow)
@@ -434,7 +402,7 @@ namespace SELVELOR
             if (!ValidFont(font)) return font;
             tc.StrFont f = TerFont[font];
             f.rtlch = flow != 0;
-            return f.ObjectType != 0 ? font : FindOrAddFont(f);
+            return f.ObjectType != 0 ? font : NewFontId(f);
         }
 
         internal int TerGetFontFieldId(int font) { return ValidFont(font) ? TerFont[font].FieldId : 0; }
@@ -503,7 +471,7 @@ namespace SELVELOR
             {
                 tc.StrFont f = TerFont[old];
                 f.style = ((int)f.style & ~mask) | (style & mask);
-                return f.ObjectType != 0 ? old : FindOrAddFont(f);
+                return f.ObjectType != 0 ? old : NewFontId(f);
             });
         }
 
@@ -536,21 +504,21 @@ namespace SELVELOR
             int AuxId, int shading, int pflags, int SpaceBefore, int SpaceAfter, int SpaceBetween, int flags)
         {
             return TerCreateParaIdEx(ParaId, shared, LeftIndent, RightIndent, FirstIndent, TabId, BltId, AuxId, shading, pflags,
-                SpaceBefore, SpaceAfter, SpaceBetween, flags, 0, Color.White);
+                SpaceBefore, SpaceAfter, SpaceBetween, flags, 0, tc.CLR_WHITE);
         }
 
         /// <summary>
-        /// A paragraph id: ParaId -1 makes a new one (shared: an equal existing one is reused),
-        /// otherwise ParaId is changed. Indents and spacing in twips; ListBulletId, when set, is the bullet.
+        /// A paragraph id: ParaId -1 gives one (an equal existing one is reused), otherwise ParaId is
+        /// changed. Indents and spacing in twips; ListBulletId, when set, is the bullet.
         /// </summary>
         internal int TerCreateParaIdEx(int ParaId, bool shared, int LeftIndent, int RightIndent, int FirstIndent, int TabId, int BltId,
             int AuxId, int shading, int pflags, int SpaceBefore, int SpaceAfter, int SpaceBetween, int flags, int ListBulletId, Color BkColor)
         {
             HtmlInit();
             tc.StrPfmt p = new tc.StrPfmt();
-            p.LeftIndent = p.LeftIndentTwips = LeftIndent;
-            p.RightIndent = p.RightIndentTwips = RightIndent;
-            p.FirstIndent = p.FirstIndentTwips = FirstIndent;
+            p.LeftIndent = Draw.TwipsToScrX(p.LeftIndentTwips = LeftIndent);
+            p.RightIndent = Draw.TwipsToScrX(p.RightIndentTwips = RightIndent);
+            p.FirstIndent = Draw.TwipsToScrX(p.FirstIndentTwips = FirstIndent);
             p.TabId = TabId;
             p.BltId = ListBulletId > 0 ? ListBulletId : BltId;
             p.AuxId = AuxId;
@@ -569,18 +537,19 @@ namespace SELVELOR
                 PfmtId[ParaId] = p;
                 return ParaId;
             }
-            return shared ? FindOrAddPara(p) : AddPara(p);
+            return Draw.NewParaId2(0, p);
         }
 
         private int ChangePara(int ParaId, Func<tc.StrPfmt, tc.StrPfmt> change)
         {
             if (!ValidPara(ParaId)) return ParaId;
-            return FindOrAddPara(change(PfmtId[ParaId]));
+            return Draw.NewParaId2(0, change(PfmtId[ParaId]));
         }
 
+        /// <summary>A paragraph like ParaId with a width and a line height (twips), kept as its least line spacing.</summary>
         internal int TerSetParaIdWidthHeight(int ParaId, int width, int height)
         {
-            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.FmtOrigPara = width; p.LineSpacing = height; return p; });
+            return ChangePara(ParaId, delegate (tc.StrPfmt p) { p.FmtOrigPara = width; if (height > 0) p.SpaceBetween = height; return p; });
         }
 
         internal int TerSetParaIdTextFlow(int ParaId, int flow)
@@ -617,7 +586,7 @@ namespace SELVELOR
             LeftIndent = RightIndent = FirstIndent = TabId = BltId = AuxId = shading = pflags = SpaceBefore = SpaceAfter = SpaceBetween = flags = 0;
             if (!ValidLine(line)) return false;
             tc.StrPfmt p = PfmtId[text[line].pfmt];
-            LeftIndent = p.LeftIndent; RightIndent = p.RightIndent; FirstIndent = p.FirstIndent;
+            LeftIndent = p.LeftIndentTwips; RightIndent = p.RightIndentTwips; FirstIndent = p.FirstIndentTwips;
             TabId = p.TabId; BltId = p.BltId; AuxId = p.AuxId; shading = p.shading; pflags = p.pflags;
             SpaceBefore = p.SpaceBefore; SpaceAfter = p.SpaceAfter; SpaceBetween = p.SpaceBetween; flags = p.flags;
             return true;
@@ -769,36 +738,33 @@ namespace SELVELOR
             return true;
         }
 
-        private int AddBullet(tc.StrBlt b)
+        /// <summary>The bullet id of level of list override ListOrId.</summary>
+        internal int TerCreateListBulletId(int ListOrId, int level)
         {
-            HtmlInit();
-            for (int i = 1; i < TotalBlts; i++)
-                if (TerBlt[i].ls == b.ls && TerBlt[i].lvl == b.lvl && TerBlt[i].IsBullet == b.IsBullet && TerBlt[i].BulletChar == b.BulletChar
-                    && TerBlt[i].NumberType == b.NumberType && TerBlt[i].flags == b.flags)
-                    return i;
-            if (TotalBlts >= TerBlt.Length) Array.Resize(ref TerBlt, TerBlt.Length * 2);
-            TerBlt[TotalBlts] = b;
-            return TotalBlts++;
+            return TerCreateListBulletId2(ListOrId, level, -1);
         }
 
-        /// <summary>A plain bullet id (character BulletChar at level).</summary>
-        internal int TerCreateListBulletId(int BulletChar, int level)
-        {
-            tc.StrBlt b = new tc.StrBlt().init();
-            b.IsBullet = true;
-            b.BulletChar = (char)BulletChar;
-            b.level = b.lvl = level;
-            return AddBullet(b);
-        }
-
-        /// <summary>A bullet id for a list override at level; align -1 keeps the list's text alignment.</summary>
+        /// <summary>
+        /// The bullet id of level of list override ListOrId, marked as the RTF reader marks a paragraph's bullet
+        /// (its character and font) or number (its type and start); the text alignment, align, is the list level's.
+        /// </summary>
         internal int TerCreateListBulletId2(object ListOrId, object level, int align)
         {
+            HtmlInit();
+            int ls = Convert.ToInt32(ListOrId), lvl = Convert.ToInt32(level);
+            tc.StrListLevel lv = ls > 0 && ls < TotalListOr ? list[ListOr[ls].ListIdx].level[lvl] : new tc.StrListLevel();
+            char c = lv.text != null && lv.text.Length > 0 ? lv.text[0] : (char)0;
             tc.StrBlt b = new tc.StrBlt().init();
-            b.ls = Convert.ToInt32(ListOrId);
-            b.level = b.lvl = Convert.ToInt32(level);
-            b.flags = align;
-            return AddBullet(b);
+            b.IsBullet = lv.NumType == 23;
+            // the reader's disc, circle and square (1, 2, 3) and the editor's characters for them, as Symbol and Wingdings glyphs
+            b.BulletChar = c == 1 || c == 0xF0B7 ? (char)0xB7 : c == 2 ? 'o' : c == 3 || c == 0xF0A7 ? (char)0xA7 : c;
+            b.font = b.BulletChar == 0xB7 ? 1 : b.BulletChar == 0xA7 ? 2 : 0;
+            // the list's number formats (decimal, upper and lower roman, upper and lower letter) as the painter's sequence types
+            b.NumberType = lv.NumType > 0 && lv.NumType <= 4 ? new[] { 1, 2, 4, 8 }[lv.NumType - 1] : 16;
+            b.start = lv.start;
+            b.BefText = "";
+            b.level = b.lvl = lvl;
+            return Draw.NewBltId(0, b);
         }
 
         internal void TerGetBulletInfo(int line, int a1, out bool IsBullet, out int level, out int ListLevel, out int ListOrId, out int flags)
@@ -856,7 +822,9 @@ namespace SELVELOR
                 row = cell[PrevCell].row;
 
             int id = NewCell(row, width, flags);
-            cell[id].BorderWidth = new int[] { LeftBorder, RightBorder, TopBorder, BotBorder };
+            // the sides in the order and with the bits the RTF reader gives them: top, bottom, left, right
+            cell[id].BorderWidth = new int[] { TopBorder, BotBorder, LeftBorder, RightBorder };
+            cell[id].border = (TopBorder > 0 ? 1 : 0) | (BotBorder > 0 ? 2 : 0) | (LeftBorder > 0 ? 4 : 0) | (RightBorder > 0 ? 8 : 0);
             cell[id].RowSpan = RowSpan;
             cell[id].ColSpan = ColSpan;
             cell[id].PrevCell = PrevCell;
@@ -902,7 +870,7 @@ namespace SELVELOR
 
         internal void TerSetCellBorderColor(int c, Color top, Color bot, Color left, Color right)
         {
-            ChangeCell(c, delegate (int i) { cell[i].BorderColor = new Color[] { left, right, top, bot }; });
+            ChangeCell(c, delegate (int i) { cell[i].BorderColor = new Color[] { top, bot, left, right }; });
         }
 
         /// <summary>Cell parameters: 1 text angle, 2 shading, 3 width, 4 row span, 5 column span, other: flags.</summary>
@@ -931,7 +899,7 @@ namespace SELVELOR
             ChangeCell(c, delegate (int i) { int r = cell[i].row; TableRow[r].MinHeight = Math.Max(TableRow[r].MinHeight, Convert.ToInt32(height)); });
         }
 
-        internal void TerSetHtmlTblCellSpacing(int c, int spacing) { ChangeCell(c, delegate (int i) { TableRow[cell[i].row].CellMargin = spacing; }); }
+        internal void TerSetHtmlTblCellSpacing(int c, int spacing) { ChangeCell(c, delegate (int i) { TableRow[cell[i].row].CellSpacing = spacing; }); }
 
         internal bool TerSetHtmlTblWidth(int c, int width)
         {
@@ -975,19 +943,41 @@ namespace SELVELOR
             int first = r;
             for (; r > 0; r = TableRow[r].NextRow)
             {
-                TableRow[r].BorderWidth[0] = left; TableRow[r].BorderWidth[1] = right;
-                TableRow[r].BorderColor[0] = LeftColor; TableRow[r].BorderColor[1] = RightColor;
-                if (r == first) { TableRow[r].BorderWidth[2] = top; TableRow[r].BorderColor[2] = TopColor; }
-                if (TableRow[r].NextRow == 0) { TableRow[r].BorderWidth[3] = bot; TableRow[r].BorderColor[3] = BotColor; }
+                RowBorder(r, 2, tc.RBRDR_LEFT, left, LeftColor);
+                RowBorder(r, 3, tc.RBRDR_RIGHT, right, RightColor);
+                if (r == first) RowBorder(r, 0, tc.RBRDR_TOP, top, TopColor);
+                if (TableRow[r].NextRow <= 0) RowBorder(r, 1, tc.RBRDR_BOTTOM, bot, BotColor);
             }
             SetModified();
         }
 
-        /// <summary>Makes the table of cell c2 as wide as that of cell c1.</summary>
-        internal void TerEquateHtmlTable(int c1, int c2)
+        // a side of a row's border, at the index and with the bit the RTF reader gives it; a width below 0 leaves it as it is
+        private void RowBorder(int r, int side, int bit, int width, Color color)
         {
-            if (ValidCell(c1) && ValidCell(c2))
-                TableRow[cell[c2].row].PrefWidth = TableRow[cell[c1].row].PrefWidth;
+            if (width < 0) return;
+            TableRow[r].BorderWidth[side] = width;
+            TableRow[r].BorderColor[side] = color;
+            TableRow[r].border = width > 0 ? TableRow[r].border | bit : TableRow[r].border & ~bit;
+        }
+
+        /// <summary>
+        /// Gives the cells of the table of cell c their widths in twips: a cell without a width takes its share
+        /// of cols columns of the table's width (its own, in twips or percent, else the width it stands in), a
+        /// percentage is taken of the table's width.
+        /// </summary>
+        internal void TerEquateHtmlTable(int c, int cols)
+        {
+            if (!ValidCell(c)) return;
+            int r = cell[c].row, parent = cell[c].ParentCell;
+            int room = ValidCell(parent) && cell[parent].width > 0 ? cell[parent].width : HtmlPageW - HtmlMargL - HtmlMargR;
+            while (TableRow[r].PrevRow > 0) r = TableRow[r].PrevRow;
+            for (; r > 0; r = TableRow[r].NextRow)
+            {
+                int width = TableRow[r].PrefWidth > 0 ? TableRow[r].PrefWidth : room * (TableRow[r].PrefWidth < 0 ? -TableRow[r].PrefWidth : 100) / 100;
+                for (int cc = TableRow[r].FirstCell; cc > 0; cc = cell[cc].NextCell)
+                    if (cell[cc].width <= 0)
+                        cell[cc].width = cell[cc].width < 0 ? width * -cell[cc].width / 100 : width * Math.Max(1, cell[cc].ColSpan) / Math.Max(1, cols);
+            }
         }
 
         /// <summary>Appends a table of rows x cols empty cells, each row ended by its row-end line, and a paragraph after it.</summary>
@@ -1034,7 +1024,9 @@ namespace SELVELOR
             if (NextRow > 0) TableRow[NextRow].PrevRow = NewRow;
             for (int l = 0; l < TotalLines; l++)
                 if (text[l].cid > 0 && ValidCell(text[l].cid) && cell[text[l].cid].row == row) { if (!after && last < 0) { last = l - 1; break; } last = l; }
-            InsertLines(last + 1, lines);
+            Draw.MoveLineArrays(last + 1, lines.Count, 'B');
+            lines.CopyTo(text, last + 1);
+            SetModified();
         }
 
         /// <summary>Inserts a column after (or before) the current cell in each row of its table.</summary>
@@ -1064,8 +1056,10 @@ namespace SELVELOR
                     else if (prev == 0 && cc > 0 && text[l].cid == cc) { at = l; break; }
                 tc.ClsLinePtr ln = NewHtmlLine(0, id);
                 AppendChar(ln, HTML_CELL_CHAR, 0);
-                InsertLines(at, new List<tc.ClsLinePtr> { ln });
+                Draw.MoveLineArrays(at, 1, 'B');
+                text[at] = ln;
             }
+            SetModified();
         }
 
         /// <summary>Deletes the current row (TCTL_DEL_ROW 1) or column (TCTL_DEL_COL 2) of the table.</summary>
@@ -1108,18 +1102,6 @@ namespace SELVELOR
             SetModified();
         }
 
-        private void InsertLines(int at, List<tc.ClsLinePtr> lines)
-        {
-            at = Math.Max(0, Math.Min(at, TotalLines));
-            List<tc.ClsLinePtr> all = new List<tc.ClsLinePtr>(text);
-            all.RemoveRange(TotalLines, all.Count - TotalLines);
-            all.InsertRange(at, lines);
-            TotalLines = all.Count;
-            text = all.ToArray();
-            Array.Resize(ref text, Math.Max(TotalLines, 50));
-            SetModified();
-        }
-
         //================================ frames, rules, shapes ==================
         /// <summary>A horizontal rule: a paragraph drawn as a line (width in twips or percent, thickness in points).</summary>
         internal int TerCreateHtmlRule(int width, int thickness, int align, Color color, int flags)
@@ -1134,7 +1116,7 @@ namespace SELVELOR
             f.TypeFace = "";
             f.flags = flags | 0x1000;
             f.FieldCode = "";
-            return AddFont(f);
+            return NewObjectFont(f);
         }
 
         /// <summary>A drawing object (a box or line) kept as an object font; returns its id.</summary>
@@ -1151,7 +1133,7 @@ namespace SELVELOR
             f.TypeFace = "";
             f.FieldCode = "";
             f.flags = LineWidth;
-            ParaFID = AddFont(f);
+            ParaFID = NewObjectFont(f);
             f.ParaFID = ParaFID;
             TerFont[ParaFID] = f;
             return ParaFID;
@@ -1172,23 +1154,6 @@ namespace SELVELOR
         }
 
         //================================ pictures and controls ==================
-        private int AddPicture(Image img, int align)
-        {
-            tc.StrFont f = new tc.StrFont();
-            f.ObjectType = OBJ_PICT;
-            f.TypeFace = "";
-            f.FieldCode = "";
-            f.FrameType = align;
-            f.TextColor = Color.Black;
-            f.TextBkColor = Color.White;
-            f.PictWidth = f.OrigPictWidth = img.Width;
-            f.PictHeight = f.OrigPictHeight = img.Height;
-            f.ImageType = img.RawFormat.Guid;
-            int id = AddFont(f);
-            HtmlPict[id] = img;
-            return id;
-        }
-
         private static byte[] ReadAll(Stream s)
         {
             MemoryStream ms = new MemoryStream();
@@ -1200,9 +1165,7 @@ namespace SELVELOR
         {
             HtmlInit();
             if (img == null) return 0;
-            int id = AddPicture(img, align);
-            if (insert) TerInsertObjectId(id, false);
-            return id;
+            return Draw.PictFromImage(img, align, true, null);
         }
 
         /// <summary>An embedded control (form field) as an object; returns its id.</summary>
@@ -1220,7 +1183,7 @@ namespace SELVELOR
             f.PictHeight = ctl.Height;
             f.TextColor = Color.Black;
             f.TextBkColor = Color.White;
-            int pict = AddFont(f);
+            int pict = NewObjectFont(f);
             HtmlCtl[pict] = ctl;
             if (insert) TerInsertObjectId(pict, false);
             return pict;
@@ -1241,18 +1204,18 @@ namespace SELVELOR
             if (!ValidFont(pict)) return false;
             flags = TerFont[pict].style;
             rect = new Rectangle(TerFont[pict].PictX, TerFont[pict].offset, TerFont[pict].PictWidth, TerFont[pict].PictHeight);
-            align = TerFont[pict].FrameType;
+            align = TerFont[pict].PictAlign;
             aux = TerFont[pict].AuxId;
             return true;
         }
 
-        /// <summary>Picture parameters: 1 alignment, 2 aux id, 3 flags.</summary>
-        internal void TerSetPictInfo(int pict, int type, int value, int a3)
+        /// <summary>Picture info: style flags, alignment, aux id.</summary>
+        internal void TerSetPictInfo(int pict, int flags, int align, int aux)
         {
             if (!ValidFont(pict)) return;
-            if (type == 1) TerFont[pict].FrameType = value;
-            else if (type == 2) TerFont[pict].AuxId = value;
-            else TerFont[pict].style = value;
+            TerFont[pict].style = flags;
+            TerFont[pict].PictAlign = align;
+            TerFont[pict].AuxId = aux;
         }
 
         internal void TerSetPictFrame(int pict, int frame, bool repaint)
@@ -1267,9 +1230,8 @@ namespace SELVELOR
 
         internal bool TerSavePict2(int pict, string file, ImageFormat format, bool a3)
         {
-            Image img;
-            if (!HtmlPict.TryGetValue(pict, out img)) return false;
-            try { img.Save(file, format); } catch (Exception) { return false; }
+            if (!IsPicture(pict)) return false;
+            try { TerFont[pict].image.Save(file, format); } catch (Exception) { return false; }
             return true;
         }
 
@@ -1337,16 +1299,15 @@ namespace SELVELOR
             return true;
         }
 
-        /// <summary>Appends hyperlink text (or picture PictNo) with the link code; the result is its font id, -1 on failure.</summary>
+        /// <summary>Inserts hyperlink text (or picture PictNo) with the link code at the caret; the result is its font id, -1 on failure.</summary>
         internal int TerInsertHyperlink(string text1, string code, int PictNo, bool repaint)
         {
             HtmlInit();
             int font = PictNo > 0 && ValidFont(PictNo) ? PictNo : TerGetEffectiveFont();
             tc.StrFont f = TerFont[font];
             if (f.ObjectType == 0) f.style = (int)f.style | 16384;
-            int link = TerGetFieldFont(f.ObjectType == 0 ? FindOrAddFont(f) : font, 14, code);
-            TerAppendTextEx2(PictNo > 0 ? new string(HTML_PICT_CHAR, 1) : (text1 ?? ""), link, -1, ValidLine(CurLine) ? text[CurLine].cid : 0, 0, 0, null, repaint);
-            return link;
+            int link = TerGetFieldFont(f.ObjectType == 0 ? NewFontId(f) : font, 14, code);
+            return InsertText(PictNo > 0 ? new string(HTML_PICT_CHAR, 1) : (text1 ?? ""), link, -1) ? link : -1;
         }
 
         /// <summary>Finds the hyperlink whose code holds spec, from (row, col) on.</summary>
@@ -1485,10 +1446,12 @@ namespace SELVELOR
             {
                 tc.StrPfmt p = PfmtId[0];
                 p.flags = (int)p.flags | COp.PAGE_HDR_FTR;
-                tc.ClsLinePtr ln = NewHtmlLine(FindOrAddPara(p), 0);
+                tc.ClsLinePtr ln = NewHtmlLine(Draw.NewParaId2(0, p), 0);
                 AppendChar(ln, c, 0);
                 ln.flags |= COp.LFLAG_HDR_FTR;
-                InsertLines(0, new List<tc.ClsLinePtr> { ln });
+                Draw.MoveLineArrays(0, 1, 'B');
+                text[0] = ln;
+                SetModified();
                 line = 0;
             }
             HilightType = 0;
@@ -1519,7 +1482,7 @@ namespace SELVELOR
             int first = TerGetPageParam(page, 1), count = TerGetPageParam(page, 2);
             for (int l = first; l < first + count; l++)
                 for (int i = 0; i < text[l].len; i++)
-                    if (text[l].txt[i] > ' ' || TerFont[Draw.GetCurCfmt(l, i)].ObjectType != 0)
+                    if (text[l].txt[i] > ' ' || TerFont[Draw.GetCurCfmt(l, i)].ObjectType != 0 || IsPicture(Draw.GetCurCfmt(l, i)))
                         return false;
             return true;
         }
@@ -1698,7 +1661,7 @@ namespace SELVELOR
                 tc.StrPfmt p = PfmtId[ln.pfmt];
                 int align = p.flags & tc.TFPA_ALIGN_MASK;
                 sb.Append("\\pard" + ((align & tc.TFPA_ALIGNCENTER) != 0 ? "\\qc" : (align & tc.TFPA_ALIGNRIGHT) != 0 ? "\\qr" : (align & tc.TFPA_ALIGNJUSTIFY) != 0 ? "\\qj" : "")
-                    + (p.LeftIndent != 0 ? "\\li" + p.LeftIndent : "") + (p.SpaceBefore > 0 ? "\\sb" + p.SpaceBefore : "") + (p.SpaceAfter > 0 ? "\\sa" + p.SpaceAfter : "") + " ");
+                    + (p.LeftIndentTwips != 0 ? "\\li" + p.LeftIndentTwips : "") + (p.SpaceBefore > 0 ? "\\sb" + p.SpaceBefore : "") + (p.SpaceAfter > 0 ? "\\sa" + p.SpaceAfter : "") + " ");
                 for (int i = 0; i < ln.len; i++)
                 {
                     tc.StrFont f = TerFont[fonts[i]];
