@@ -429,7 +429,7 @@ namespace SELVELOR
             public static implicit operator FormatEvent(PDFTextControl c) { return new FormatEvent { t = c }; }
             internal tc.StrFont[] TerFont { get { return t.TerFont; } }
             internal bool WmWashed { get { return t.WmWashed; } set { t.WmWashed = value; } }
-            internal int TerInsertPictureFile(string file, bool link, int align, bool repaint) { return t.TerInsertPictureFile(file, link, align, repaint); }
+            internal int TerInsertPictureFile(string file, bool link, int align, bool insert) { return t.TerInsertPictureFile(file, link, align, insert); }
         }
 
         internal static class GFLAG

@@ -156,8 +156,8 @@ namespace SELVELOR
             return true;
         }
 
-        /// <summary>Inserts a picture file at the caret; returns its picture id, 0 when the file is no image.</summary>
-        public int TerInsertPictureFile(string PictFile, bool link, int align, bool repaint)
+        /// <summary>A picture from a picture file, inserted at the caret when insert is set; returns its picture id, 0 when the file is no image.</summary>
+        public int TerInsertPictureFile(string PictFile, bool link, int align, bool insert)
         {
             System.Drawing.Image image;
             try
@@ -170,7 +170,7 @@ namespace SELVELOR
             }
             int pict = Draw.PictFromImage(image, align, !link, PictFile);
             if (link) TerFont[pict].LinkFile = PictFile;
-            InsertPicture(pict, repaint);
+            if (insert) InsertPicture(pict, false);
             return pict;
         }
 
