@@ -62,6 +62,18 @@ namespace Tests
             t.Dispose();
         }
 
+        // the first page as the painter draws it onto a letter-sized bitmap (96 pixels an inch)
+        static Bitmap Page(PDFTextControl t)
+        {
+            var bm = new Bitmap(816, 1056);
+            using (var g = Graphics.FromImage(bm))
+            {
+                g.Clear(Color.White);
+                t.Draw.PaintPage(g, 0);
+            }
+            return bm;
+        }
+
         // A page metafile holds plain EMF records, drawn by the painter. libgdiplus records nothing
         // into a metafile, so the page is looked at as the same painter draws it onto a bitmap.
         [Fact]
@@ -73,13 +85,8 @@ namespace Tests
                 Assert.Equal(MetafileType.Emf, mf.GetMetafileHeader().Type);
                 Assert.Equal(new Size(816, 1056), mf.Size);          // letter at 96 pixels an inch
             }
-            using (var bm = new Bitmap(816, 1056))
+            using (var bm = Page(t))
             {
-                using (var g = Graphics.FromImage(bm))
-                {
-                    g.Clear(Color.White);
-                    t.Draw.PaintPage(g, 0);
-                }
                 // the table's top border runs across both cells from the left margin; its cells stand
                 // side by side, each with its text
                 int top = Enumerable.Range(0, 1056).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));
@@ -93,6 +100,59 @@ namespace Tests
                 Assert.True(bullet.Last() - bullet.First() < 10, "bullet from x " + bullet.First() + " to " + bullet.Last());
                 Assert.True(DarkIn(bm, 96, top + 82, 100, 20));
             }
+        }
+
+        // a row's right border (\trbrdrr) and cell borders on all four sides (\clbrdrt, b, l, r) are read onto
+        // their sides: the right edge runs down both rows, only the second has a left edge; DOCX keeps the row's
+        [Fact]
+        public void RowAndCellBordersAreReadAndDrawnOnTheirSides()
+        {
+            string all = @"\clbrdrt\brdrs\brdrw15\clbrdrl\brdrs\brdrw15\clbrdrb\brdrs\brdrw15\clbrdrr\brdrs\brdrw15";
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\trowd\trbrdrr\brdrs\brdrw15\cellx3000\cellx6000\intbl A1\cell B1\cell\row " +
+                @"\trowd" + all + @"\cellx3000" + all + @"\cellx6000\intbl A2\cell B2\cell\row\pard After\par}");
+            using (var bm = Page(t))
+            {
+                int top = Enumerable.Range(0, 1056).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));   // the second row's
+                int right = Enumerable.Range(480, 30).First(x => Dark(bm, x, top - 16));
+                Assert.True(Enumerable.Range(top - 30, 60).All(y => Dark(bm, right, y)));
+                Assert.True(Enumerable.Range(top, 30).All(y => Dark(bm, 96, y)));
+                Assert.False(DarkIn(bm, 96, top - 30, 2, 28));
+            }
+            string docx = Path.Combine(Path.GetTempPath(), "selvelor_draw_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(docx));
+            using (var zip = new ZipFile(docx))
+            using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("word/document.xml"))))
+                Assert.Contains("<w:tblBorders><w:left w:val=\"none\" /><w:right w:val=\"single\"", reader.ReadToEnd());
+        }
+
+        // a header and a footer keep lines of their own and are drawn in their frames, half an inch
+        // from the top and the bottom of the page, the body at the one inch margin
+        [Fact]
+        public void HeaderAndFooterAreDrawnInTheirFrames()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\header\pard Head\par}{\footer\pard Foot\par}\pard Body\par}");
+            Assert.Contains("Body\u0015", SelvelorDocs.Texts(t));
+            using (var bm = Page(t))
+            {
+                Assert.True(DarkIn(bm, 96, 48, 100, 16));
+                Assert.True(DarkIn(bm, 96, 96, 100, 16));
+                Assert.True(DarkIn(bm, 96, 992, 100, 16));
+                Assert.False(DarkIn(bm, 96, 64, 100, 32) || DarkIn(bm, 96, 112, 100, 880));
+            }
+        }
+
+        // space before and after a paragraph (600 twips, 40 pixels) is drawn where the pagination
+        // puts each line: its text 40 pixels below the line's top, 96 pixels from line to line
+        [Fact]
+        public void ParagraphSpacingIsDrawnWhereItIsPaginated()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard\sb600\sa600 One\par Two\par Three\par}");
+            using (var bm = Page(t))
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal(96 * i, t.text[i].y);
+                    Assert.True(DarkIn(bm, 96, 136 + 96 * i, 60, 16) && !DarkIn(bm, 96, 106 + 96 * i, 60, 30), "line " + i);
+                }
         }
 
         // RTF cell shading with a pattern colour other than black is blended into the cell colour

@@ -54,6 +54,19 @@ namespace Tests
             return paras;
         }
 
+        // a paragraph wrapped into several lines is saved to DOCX as one paragraph
+        [Fact]
+        public void AWrappedParagraphIsSavedToDocxAsOne()
+        {
+            var t = SelvelorDocs.Read(Rtf(12240, 15840, 2));
+            string docx = Path.Combine(Path.GetTempPath(), "selvelor_layout_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(docx));
+            var back = new PDFTextControl();
+            Assert.True(back.ReadTerFile(docx));
+            Assert.True(Lines(t).Count > 4);
+            Assert.Equal(new[] { Paragraph(0), Paragraph(1) }, Paragraphs(Lines(back)));
+        }
+
         [Fact]
         public void WrapsIntoMoreLinesAndPagesWhenThePageIsNarrower()
         {

@@ -399,11 +399,11 @@ namespace SELVELOR
             p3 = p5 + (between < 0 ? between : 0);
         }
 
-        // the full screen height of a line: its text with (p1) or without the spacing around it
+        // the full screen height of a line: its text with the spacing around it (paragraph space
+        // before and after, line spacing), which the painter's rows in page mode take as well
         internal int ScrLineHeight(int p0, bool p1)
         {
             int height = GetRowHeight(p0);
-            if (!p1) return height;
             int above, below;
             GetLineSpacing(p0, height, out above, out below, true);
             return height + above + below;
@@ -628,7 +628,8 @@ namespace SELVELOR
         }
 
         // moves the characters of a line from col on to a new line after it; the new line ends
-        // the paragraph (it keeps the line's paragraph id, cell, frame and tab info)
+        // the paragraph (it keeps the line's paragraph id, cell, frame and tab info, and takes its
+        // end marks: flag 1 paragraph or cell end, 2 break)
         private void SplitLineAt(int line, int col)
         {
             ushort[] fmt = OpenCfmt(line);
@@ -648,6 +649,7 @@ namespace SELVELOR
             n.flags2 = l.flags2;
             n.tabw = l.tabw;
             l.tabw = null;
+            l.flags &= ~3;
             l.len = col;
             l.txt = CopyArray(l.txt, 0, col);
             l.fmt = CopyArray(fmt, 0, col + 1);
@@ -769,12 +771,13 @@ namespace SELVELOR
         {
             int page = Convert.ToInt32(p0);
             int sect = e.PageInfo != null && page < e.TotalPages ? e.PageInfo[page].TopSect : 0;
-            p1 = page == 0 && e.TerSect1[sect].fhdr.FirstLine > 0 ? e.TerSect1[sect].fhdr : e.TerSect1[sect].hdr;
-            if (p1.LastLine < p1.FirstLine || (p1.FirstLine == 0 && p1.LastLine == 0)) return -1;
+            p1 = page == 0 && e.TerSect1[sect].fhdr.LastLine > 0 ? e.TerSect1[sect].fhdr : e.TerSect1[sect].hdr;
+            if (p1.LastLine < p1.FirstLine + 2) return -1;
             return sect;
         }
 
-        // the header and footer line ranges of each section, from the header/footer lines
+        // the header and footer line ranges of each section: from the line that opens each (its mark alone)
+        // to the line that closes it with the same mark, the text lying between them
         internal void ReposPageHdrFtr(bool p0)
         {
             for (int s = 0; s < e.TotalSects; s++)
@@ -790,7 +793,7 @@ namespace SELVELOR
                 bool hf = True(e.PfmtId[l.pfmt].flags & PAGE_HDR_FTR);
                 if (hf && first < 0) first = i;
                 char c = l.len > 0 ? l.txt[l.len - 1] : (char)0;
-                if (hf && IsHdrFtrChar(c))
+                if (hf && IsHdrFtrChar(c) && first < i)
                 {
                     tc.StrHdrFtr r = new tc.StrHdrFtr { FirstLine = first, LastLine = i };
                     if (c == tc.PHA_HEADER) e.TerSect1[sect].hdr = r;
@@ -824,8 +827,9 @@ namespace SELVELOR
         }
 
         // makes the screen frames again, stacked as the pages are drawn: on each page one frame for
-        // its header, its footer and each run of lines outside tables, and one for each cell of a
-        // table row; false keeps the frames of the pages already made
+        // its header, each run of lines outside tables and its footer (after them: the painter clears
+        // its last frame down to the page's bottom), and one for each cell of a table row; false keeps
+        // the frames of the pages already made
         internal void RefreshFrames(bool p0)
         {
             if (!p0 && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
@@ -838,11 +842,9 @@ namespace SELVELOR
                 if (p == 1) e.FirstPage2Frame = frames.Count;
                 int sect = e.PageInfo[p].TopSect, x = TwipsToScrX(InchesToTwips(e.TerSect[sect].LeftMargin)), width = SectTextWidth(sect);
                 int y = PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin));
-                tc.StrHdrFtr hdr, ftr = p == 0 && e.TerSect1[sect].fftr.FirstLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
+                tc.StrHdrFtr hdr, ftr = p == 0 && e.TerSect1[sect].fftr.LastLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
                 if (PageHdrSect(p, out hdr) >= 0)
-                    AddFrame(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine, hdr.LastLine, 0);
-                if (ftr.LastLine >= ftr.FirstLine && ftr.LastLine > 0)
-                    AddFrame(frames, p, x, PageY + GetScrPageHt(p) - TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) - LinesHeight(ftr.FirstLine, ftr.LastLine, -1), width, ftr.FirstLine, ftr.LastLine, 0);
+                    AddFrame(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine + 1, hdr.LastLine - 1, 0);
                 for (int l = e.PageInfo[p].FirstLine; l <= e.PageInfo[p].LastLine; l++)
                 {
                     int row = RowOfLine(l), last = l;
@@ -851,6 +853,8 @@ namespace SELVELOR
                     y += row == 0 ? AddFrame(frames, p, x, y, width, l, last, 0).height : AddRowFrames(frames, p, x, y, width, row, l, last);
                     l = last;
                 }
+                if (ftr.LastLine >= ftr.FirstLine + 2)
+                    AddFrame(frames, p, x, PageY + GetScrPageHt(p) - TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) - LinesHeight(ftr.FirstLine + 1, ftr.LastLine - 1, -1), width, ftr.FirstLine + 1, ftr.LastLine - 1, 0);
                 PageY += GetScrPageHt(p);
             }
             e.frame = frames.ToArray();

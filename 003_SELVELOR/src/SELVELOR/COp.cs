@@ -99,7 +99,7 @@ namespace SELVELOR
         internal bool SetXlateLs(tc.ClsRtf rtf, int RtfLs, int lsor) { return e.Rtfr.SetXlateLs(rtf, RtfLs, lsor); }
         internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) { return e.Rtfr.UpdateRtfStylesheet(rtf); }
         internal const int MAX_RTF_GROUPS = 100;
-        internal const int PAGE_HDR_FTR = 1;
+        internal const int PAGE_HDR_FTR = 12288;
         internal const int ETO_OPAQUE = 2;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
         internal const int PARA_BOX = 2;

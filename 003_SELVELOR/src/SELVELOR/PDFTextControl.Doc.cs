@@ -21,8 +21,10 @@ namespace SELVELOR
         {
             ParaChar = (char)21;
             CellChar = (char)19;
-            // the characters that end a line: paragraph, cell, row, section, page, column and line breaks
-            BreakChars = new string(new char[] { ParaChar, CellChar, tc.TABLE_CHAR, tc.SECT_CHAR, tc.PAGE_CHAR, (char)0x16, (char)0x0F });
+            // the characters that end a line: paragraph, cell, row, section, page, column and line breaks, and the
+            // marks that open and close a header or footer
+            BreakChars = new string(new char[] { ParaChar, CellChar, tc.TABLE_CHAR, tc.SECT_CHAR, tc.PAGE_CHAR, (char)0x16, (char)0x0F,
+                tc.PHA_HEADER, tc.PHA_FOOTER, tc.PHA_FP_FIRST, tc.PHA_FP_FDR_FIRST, tc.PHA_FP_LEFT, tc.PHA_FP_FDR_LEFT, tc.PHA_FP_PAGE, tc.PHA_FP_FDR_PAGE });
             DefLang = 1033;
             DefTabWidth = 720;
             ScrResX = ScrResY = OrigScrResX = OrigScrResY = 96;
