@@ -328,10 +328,15 @@ namespace SELVELOR
             return id;
         }
 
+        // the readers give the indents in twips; the painter draws with their screen pixels
         internal int NewParaId2(int CurId, object pfmt)
         {
             int total = e.TotalPfmts;
-            int id = FindOrAdd(ref e.PfmtId, ref total, ((tc.StrPfmt)pfmt).Copy(), 0);
+            tc.StrPfmt p = ((tc.StrPfmt)pfmt).Copy();
+            p.LeftIndent = TwipsToScrX(p.LeftIndentTwips);
+            p.RightIndent = TwipsToScrX(p.RightIndentTwips);
+            p.FirstIndent = TwipsToScrX(p.FirstIndentTwips);
+            int id = FindOrAdd(ref e.PfmtId, ref total, p, 0);
             e.TotalPfmts = total;
             return id;
         }
@@ -442,10 +447,12 @@ namespace SELVELOR
                 || c == tc.PHA_FP_LEFT || c == tc.PHA_FP_FDR_LEFT || c == tc.PHA_FP_PAGE || c == tc.PHA_FP_FDR_PAGE;
         }
 
+        // a header or footer mark line takes the line flag of its kind (header, first page, right, left; footer the same)
         internal void SetHdrFtrLineFlags(int line, char c)
         {
-            if (IsHdrFtrChar(c))
-                e.text[line].flags |= LFLAG_HDR_FTR;
+            int kind = Array.IndexOf(new char[] { tc.PHA_HEADER, tc.PHA_FP_FIRST, tc.PHA_FP_PAGE, tc.PHA_FP_LEFT, tc.PHA_FOOTER, tc.PHA_FP_FDR_FIRST, tc.PHA_FP_FDR_PAGE, tc.PHA_FP_FDR_LEFT }, c);
+            if (kind >= 0)
+                e.text[line].flags |= new int[] { tc.tagLFlag.HDR, tc.tagLFlag.FHDR, tc.tagLFlag.RHDR, tc.tagLFlag.LHDR, tc.tagLFlag.FTR, tc.tagLFlag.FFTR, tc.tagLFlag.RFTR, tc.tagLFlag.LFTR }[kind];
         }
 
         internal bool lstrchr(object str, char c) { return str != null && c != 0 && ((string)str).IndexOf(c) >= 0; }

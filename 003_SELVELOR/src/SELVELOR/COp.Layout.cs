@@ -863,7 +863,7 @@ namespace SELVELOR
             e.LastFramePage = e.TotalPages - 1;
         }
 
-        private bool IsHdrFtrLine(int line) { return True(e.PfmtId[e.text[line].pfmt].flags & PAGE_HDR_FTR) || True(e.text[line].flags & LFLAG_HDR_FTR); }
+        private bool IsHdrFtrLine(int line) { return True(e.PfmtId[e.text[line].pfmt].flags & PAGE_HDR_FTR) || True(e.text[line].flags & LFLAG_HDRS_FTRS); }
 
         // the table row of the outermost cell that holds a line; 0 outside tables
         private int RowOfLine(int line) { int cl = LevelCell(0, line); return cl > 0 ? e.cell[cl].row : 0; }

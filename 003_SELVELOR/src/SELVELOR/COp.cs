@@ -102,7 +102,7 @@ namespace SELVELOR
         internal const int PAGE_HDR_FTR = 12288;
         internal const int ETO_OPAQUE = 2;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);
-        internal const int PARA_BOX = 2;
+        internal const int PARA_BOX = 240;
         internal const int CMASK_FONT = 1;
         internal const int ID_SEARCH_BACK = 1;
         internal const int RTF_FIRST_FHDRFTR = 1;
@@ -112,13 +112,13 @@ namespace SELVELOR
         internal const int SIDFLAG_MARK = 1;
         internal const int DSEG_CLOSE = 1;
         internal const int FRAME_BORDER = 2;
-        internal const int LFLAG_HDRS_FTRS = 786432;
+        internal const int LFLAG_HDRS_FTRS = 284983296;
         internal const int PARA_FRAME_OBJECT = 4;
         internal const int RTF_REVISED = 128;
         internal const int SRCCOPY = 13369376;
         internal const int FNOTEALL = 1;
         internal const int HILIGHT_CHAR = 2;
-        internal const int LFLAG_HDRS = 262144;
+        internal const int LFLAG_HDRS = 273940480;
         internal const int LFLAG_HDR_FTR = 786432;
         internal const int OPAQUE = 2;
         internal const int RTF_WMETAFILE = 256;
@@ -172,7 +172,7 @@ namespace SELVELOR
         internal const int CMASK_POS = 2048;
         internal const int CMASK_SIZE = 2;
         internal const int CMASK_ULINECOL = 32;
-        internal const int ELFX_BORDER = 4194304;
+        internal const int ELFX_BORDER = 8192;
         internal const int FLAGS2_INLINE = 1;
         internal const int FPFLAGS_ABSCOL = 2;
         internal const int HTYP_NONE = 0;

@@ -107,7 +107,7 @@ namespace SELVELOR
         internal const int RTF_USE_FHDR = 8;
         internal const int XMG_NO_HEADER = 1;
         internal const int CFM_UNDERLINE = 1;
-        internal const int CFM_WORD_UNDERLINE = 8192;
+        internal const int CFM_WORD_UNDERLINE = 256;
         internal const int RT_LTR = 1;
         internal const int RT_RTL = 2;
         internal const int CFM_HIDDEN = 64;
@@ -116,11 +116,11 @@ namespace SELVELOR
         internal const int SF_ABS_BOT_MARGIN = 1;
         internal const int SF_ABS_TOP_MARGIN = 2;
         internal const int PHA_TC_ENTRY_FIELD = 1;
-        internal const int RTF_ALIGN_LEFT = 1;
+        internal const int RTF_ALIGN_LEFT = 1024;
         internal const int RTF_ALIGN_RIGHT = 2;
         internal const int RTF_IN_SHP = 1;
         internal const int RTF_IN_STYLESHEET = 2;
-        internal const int RTF_JUSTIFY = 4;
+        internal const int RTF_JUSTIFY = 2048;
         internal const int ADJUST_TO_FIT = 1;
         internal const int BRDR_TYPE_CELL_BOT = 9;
         internal const int BRDR_TYPE_CELL_LEFT = 10;
@@ -145,7 +145,7 @@ namespace SELVELOR
         internal const int PHA_FILL_PICT = 1;
         internal const int RTF_IN_SHPGRP = 4;
         internal const int SF_BRK_NEXT_PAGE = 4;
-        internal const int CFM_BORDER = 4194304;
+        internal const int CFM_BORDER = 8192;
         internal const int CHAR_LOW_ANSI = 2;
         internal const int ETO_CLIPPED = 4;
         internal const int F_TS_HORZ_ABOVE = 16;
@@ -157,10 +157,10 @@ namespace SELVELOR
         internal const int PHA_LINE_COLOR = 1;
         internal const int PHA_NONE = 1;
         internal const int PHA_STRUCT_SHAPE = 1;
-        internal const int RTF_ALIGN_JUST = 4;
+        internal const int RTF_ALIGN_JUST = 1;
         internal const int RTF_CELL = 8;
-        internal const int RTF_SL_MULT = 1;
-        internal const int RTF_WIDOW_CTRL = 1;
+        internal const int RTF_SL_MULT = 4;
+        internal const int RTF_WIDOW_CTRL = 32;
         internal const int RWF_AUTO_PERCENT = 2;
         internal const int RWF_PREF_WIDTH = 4;
         internal const int SF_RESTART_PAGENO = 8;
@@ -224,7 +224,7 @@ namespace SELVELOR
         internal const int RBRDR_LEFT = 4;
         internal const int RBRDR_RIGHT = 8;
         internal const int RBRDR_TOP = 1;
-        internal const int RTF_BORDER_THICK = 1;
+        internal const int RTF_BORDER_THICK = 512;
         internal const int RTF_DP_HOLLOW = 1;
         internal const int RTF_DP_LINE_YSET = 2;
         internal const int RTF_DP_RECT_XSET = 4;
@@ -258,9 +258,9 @@ namespace SELVELOR
         internal const int BRDR_TYPE_PAGE_BOT = 15;
         internal const int BRDR_TYPE_PAGE_LEFT = 16;
         internal const int CELLM_PATTERN_COLOR = 1;
-        internal const int CELLM_VALIGN = 2;
-        internal const int CELLM_VALIGN_BOTTOM = 4;
-        internal const int CELLM_VALIGN_CENTER = 8;
+        internal const int CELLM_VALIGN = 12288;
+        internal const int CELLM_VALIGN_BOTTOM = 8192;
+        internal const int CELLM_VALIGN_CENTER = 4096;
         internal const int CELLM_VALIGN_STRETCH = 16;
         internal const int CELL_PAD_W_BOT = 1;
         internal const int CELL_PAD_W_LEFT = 2;
@@ -347,7 +347,7 @@ namespace SELVELOR
         internal const int ROWM_ALL_MASK = 1;
         internal const int ROW_UNINIT = 1;
         internal const int RTF_COLOR_PAGE_BK = 1;
-        internal const int RTF_CONTEXSPACE = 16;
+        internal const int RTF_CONTEXSPACE = 1048576;
         internal const int RTF_DEFAULT_CHARMAP = 1;
         internal const int RTF_DP_CONTROL = 8;
         internal const int RTF_DRAW_INIT = 1;
@@ -356,15 +356,15 @@ namespace SELVELOR
         internal const int RTF_IN_NESTED = 32;
         internal const int RTF_IN_PARA_FRAME = 64;
         internal const int RTF_IS_DRAWING = 2;
-        internal const int RTF_KEEP_ALL_WITH_NEXT = 1;
-        internal const int RTF_KEEP_WITH_NEXT = 2;
+        internal const int RTF_KEEP_ALL_WITH_NEXT = 32768;
+        internal const int RTF_KEEP_WITH_NEXT = 16384;
         internal const int RTF_LIST_OVER = 1;
         internal const int RTF_MAX_TABS = 1;
         internal const int RTF_OLD_CPROPS = 1;
         internal const int RTF_OLD_PPROPS = 2;
         internal const int RTF_OUT_RESUME = 1;
-        internal const int RTF_PAGE_BREAK_BEFORE = 1;
-        internal const int RTF_PARA_BOX = 1;
+        internal const int RTF_PAGE_BREAK_BEFORE = 64;
+        internal const int RTF_PARA_BOX = 240;
         internal const int RTF_PARA_NOWRAP = 2;
         internal const int RTF_PN_LIST = 1;
         internal const int RTF_SHPRSLT = 32;
@@ -1862,14 +1862,14 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
 
         internal static class tagLFlag
         {
-            internal const int HDR = 1;
-            internal const int FHDR = 2;
-            internal const int RHDR = 4;
-            internal const int LHDR = 8;
-            internal const int FTR = 16;
-            internal const int FFTR = 32;
-            internal const int RFTR = 64;
-            internal const int LFTR = 128;
+            internal const int HDR = 262144;
+            internal const int FHDR = 1048576;
+            internal const int RHDR = 4194304;
+            internal const int LHDR = 268435456;
+            internal const int FTR = 524288;
+            internal const int FFTR = 2097152;
+            internal const int RFTR = 8388608;
+            internal const int LFTR = 32768;
         }
 
         internal static class tagLstFlags
