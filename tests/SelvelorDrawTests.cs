@@ -167,6 +167,65 @@ namespace Tests
                 Assert.Contains("<w:tblBorders><w:left w:val=\"none\" /><w:right w:val=\"single\"", reader.ReadToEnd());
         }
 
+        // list numbers as the painter makes them: \pn paragraphs by their number type (decimal, upper letter),
+        // \ls paragraphs from their level's text with the numbers of the levels it names, a bullet level's
+        // symbol character by its code; the DOCX copy keeps the numbers and the levels' formats
+        [Fact]
+        public void ListNumbersComeFromTheirNumberTypesAndLevelTexts()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}{\f1 Symbol;}}{\*\listtable{\list{\listlevel\levelnfc0\levelstartat1" +
+                @"{\leveltext\'02\'00.;}}{\listlevel\levelnfc4\levelstartat1{\leveltext\'03\'00.\'01;}}\listid1}{\list{\listlevel\levelnfc23" +
+                @"{\leveltext\'01\u-3913 ?;}\f1}\listid2}}{\*\listoverridetable{\listoverride\listid1\ls1}{\listoverride\listid2\ls2}}" +
+                @"{\*\pn\pnlvlbody\pndec\pnstart1{\pntxta .}}One\par Two\par\pard{\*\pn\pnlvlbody\pnucltr\pnstart3{\pntxta )}}Three\par" +
+                @"\pard\ls1 A\par B\par\pard\ls1\ilvl1 B1\par\pard\ls1 C\par\pard\ls2 Dot\par}");
+            string docx = Path.Combine(Path.GetTempPath(), "selvelor_draw_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(docx));
+            var back = new PDFTextControl();
+            Assert.True(back.ReadTerFile(docx));
+            using (var bm = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(bm))
+                foreach (var doc in new[] { t, back })
+                    Assert.Equal(new[] { "1.", "2.", "C)", "1.", "2.", "2.a", "3.", "\u00b7" }, Enumerable.Range(0, 8).Select(i =>
+                    {
+                        doc.Draw.DrawBullet(g, i, doc.text[i].pfmt, 0, 0, 0, false);
+                        return doc.DlgText1;
+                    }));
+        }
+
+        // a bullet is drawn on the baseline of its text, within the text's height
+        [Fact]
+        public void ABulletStandsOnTheBaselineOfItsText()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}{\f1 Symbol;}}\f0\fs48{\*\pn\pnlvlblt\pnf1\pnindent720{\pntxtb\'b7}}\fi-720\li720 Hx\par}");
+            using (var bm = Page(t))
+            {
+                int[] cols = Enumerable.Range(0, 400).Where(x => DarkIn(bm, x, 90, 1, 80)).ToArray();
+                int end = Enumerable.Range(1, cols.Length - 1).First(i => cols[i] > cols[i - 1] + 1);     // where the bullet's columns end
+                Func<int, int, int[]> rows = (x, width) => Enumerable.Range(90, 80).Where(y => DarkIn(bm, x, y, width, 1)).ToArray();
+                int[] dot = rows(cols[0], cols[end - 1] - cols[0] + 1), text = rows(cols[end], 100);
+                Assert.True(dot.First() > text.First() && dot.Last() < text.Last(), "bullet rows " + dot.First() + "-" + dot.Last() + ", text " + text.First() + "-" + text.Last());
+            }
+        }
+
+        // htmlpdf's header and footer, put in place as its conversion does, are drawn in their frames half an
+        // inch from the top and from the bottom of the page
+        [Fact]
+        public void HtmlHeaderAndFooterAreDrawnInTheirFrames()
+        {
+            var hm = new htmlpdf.HtmlPDFMain();
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page head</p>");
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page foot</p>");
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out hm.tern, out htn));
+            Assert.True(htn.HtsRead(1, "", "<p>Body</p>", ""));
+            typeof(htmlpdf.HtmlPDFMain).GetMethod("GetPageRect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hm, new object[1]);
+            using (var bm = Page(hm.tern))
+            {
+                Assert.True(DarkIn(bm, 96, 48, 100, 20));
+                Assert.True(DarkIn(bm, 96, 960, 100, 48) && !DarkIn(bm, 96, 200, 700, 760));
+            }
+        }
+
         // a header and a footer keep lines of their own and are drawn in their frames, half an inch
         // from the top and the bottom of the page, the body at the one inch margin
         [Fact]

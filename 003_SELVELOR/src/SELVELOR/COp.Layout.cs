@@ -64,8 +64,12 @@ namespace SELVELOR
             for (int c = 0; c < 256; c++) width[c] = MeasureChar(gr, font, (char)c);
             e.TerFont[f].CharWidth = width;
             e.TerFont[f].height = (int)Math.Ceiling(font.GetHeight(e.ScrResY));
-            FontFamily fam = font.FontFamily;
-            e.TerFont[f].BaseHeight = (int)Math.Round(e.TerFont[f].height * (double)fam.GetCellAscent(font.Style) / fam.GetLineSpacing(font.Style));
+            // the base height: how far below its top the text is drawn on its baseline (the foot of an H)
+            using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
+            {
+                path.AddString("H", font.FontFamily, (int)font.Style, font.SizeInPoints * e.ScrResY / 72, PointF.Empty, MeasureFormat);
+                e.TerFont[f].BaseHeight = (int)Math.Round(path.GetBounds().Bottom);
+            }
             try { e.TerFont[f].hFont = font.ToHfont(); } catch (Exception) { e.TerFont[f].hFont = IntPtr.Zero; }
         }
 
@@ -624,7 +628,44 @@ namespace SELVELOR
                 l.flags = first ? l.flags | 4 : l.flags & ~4;      // 4: a paragraph's first line, which the painter indents and bullets
                 if (l.len > 0 && l.txt[l.len - 1] == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
             }
+            SetListText();
             return added;
+        }
+
+        // The list text the painter draws on the first line of a paragraph in a list (ls > 0), marked with
+        // line flag 33554432: the level's text (its length in text[0]) with each level index 0 to 8 in it
+        // replaced by that level's number, counted through the list's paragraphs.
+        private void SetListText()
+        {
+            System.Collections.Generic.Dictionary<int, int[]> numbers = new System.Collections.Generic.Dictionary<int, int[]>();
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                tc.ClsLinePtr l = e.text[i];
+                tc.StrBlt blt = e.TerBlt[e.PfmtId[l.pfmt].BltId];
+                tc.StrListLevel level, named;
+                l.flags &= ~33554432;
+                if (blt.ls == 0 || False(l.flags & 4) || blt.lvl > 8 || !GetListLevelPtr(blt.ls, blt.lvl, out level) || level.text == null) continue;
+                int[] nbr;
+                if (!numbers.TryGetValue(blt.ls, out nbr)) numbers[blt.ls] = nbr = new int[9];
+                nbr[blt.lvl] = nbr[blt.lvl] == 0 ? Math.Max(level.start, 1) : nbr[blt.lvl] + 1;
+                for (int j = blt.lvl + 1; j < 9; j++) nbr[j] = 0;
+                string text = "";
+                for (int k = 1; k <= level.text[0] && k < level.text.Length; k++)
+                {
+                    int n = level.text[k];
+                    if (n > 8) text += (char)(n >= 0xF000 && n <= 0xF0FF ? n - 0xF000 : n);     // a symbol font's character by its own code
+                    else if (GetListLevelPtr(blt.ls, n, out named))
+                    {
+                        int type = named.NumType;
+                        text += type == ListType.kNumTypeRomanCaps || type == ListType.kNumTypeRomanLower ? romanize(nbr[n], type == ListType.kNumTypeRomanCaps)
+                            : type == ListType.kNumTypeLetterCaps || type == ListType.kNumTypeLetterLower ? AlphaFormat(nbr[n], type == ListType.kNumTypeLetterCaps) : nbr[n].ToString();
+                    }
+                }
+                if (l.tabw == null) l.tabw = new tc.StrTabw();
+                l.tabw.ListText = text;
+                l.tabw.ListFontId = level.FontId;
+                l.flags |= 33554432;
+            }
         }
 
         // moves the characters of a line from col on to a new line after it; the new line ends

@@ -477,7 +477,7 @@ namespace SELVELOR
         internal static class ListFlags
         {
             internal const int LF_RESTARTHDN = 1;
-            internal const int LF_LISTID = 2;
+            internal const int LF_LISTID = 4;
             internal const int LF_ALIGN_MASK = 4;
             internal const int LF_ALIGN_RIGHT = 8;
             internal const int LF_ALIGN_CEN = 16;
@@ -609,11 +609,11 @@ namespace SELVELOR
 
         internal static class Sequence_Type
         {
-            internal const int Ter_SEQUENCE_TYPE_ROMAN = 1;
-            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 2;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA = 4;
-            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 8;
-            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 16;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN = 3;
+            internal const int Ter_SEQUENCE_TYPE_ROMAN_SMALL = 4;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA = 1;
+            internal const int Ter_SEQUENCE_TYPE_ALPHA_SMALL = 2;
+            internal const int Ter_SEQUENCE_TYPE_NUMERIC = 0;
             internal const int Ter_SEQUENCE_TYPE_NUMERIC_PAREN = 32;
         }
 
@@ -674,8 +674,8 @@ namespace SELVELOR
         internal static class TrGroupFlags
         {
             internal const int GF_ALT_TXT = 1;
-            internal const int GF_TWO_GROUP_TEXT = 2;
-            internal const int GF_NUMBERS_TEXT = 4;
+            internal const int GF_TWO_GROUP_TEXT = 134217728;
+            internal const int GF_NUMBERS_TEXT = 268435456;
         }
 
         internal static class WrdStyleType

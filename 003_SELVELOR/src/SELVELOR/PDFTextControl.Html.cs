@@ -19,8 +19,8 @@ namespace SELVELOR
         // line-ending characters
         internal const char HTML_PARA_CHAR = (char)21, HTML_CELL_CHAR = (char)19, HTML_ROW_CHAR = (char)18,
             HTML_PAGE_CHAR = (char)12, HTML_LINE_CHAR = (char)15, HTML_PICT_CHAR = (char)24;
-        // TerFont.ObjectType of the fonts that stand for an object
-        private const int OBJ_PICT = 1, OBJ_CONTROL = 2;
+        // TerFont.ObjectType of a control's font; rules and shapes keep 0, as the readers' drawing shapes do
+        private const int OBJ_CONTROL = 2;
 
         private bool HtmlDocReady;
         private readonly Dictionary<int, System.Windows.Forms.Control> HtmlCtl = new Dictionary<int, System.Windows.Forms.Control>();
@@ -421,7 +421,7 @@ namespace SELVELOR
 
         internal void TerSetNextFontAux1Id(int id) { HtmlNextFontAux1Id = id; }
 
-        /// <summary>Font parameters: 1 point size, 2 style, 3 field id, 4 aux id, 5 object type.</summary>
+        /// <summary>Font parameters: 1 point size, 2 style, 3 field id, 4 picture height (twips), 5 object type.</summary>
         internal int TerGetFontParam(int font, int type)
         {
             if (!ValidFont(font)) return -1;
@@ -430,7 +430,7 @@ namespace SELVELOR
                 case 1: return TerFont[font].TwipsSize / 20;
                 case 2: return TerFont[font].style;
                 case 3: return TerFont[font].FieldId;
-                case 4: return TerFont[font].AuxId;
+                case 4: return TerFont[font].PictHeight;
                 case 5: return TerFont[font].ObjectType;
                 default: return -1;
             }
@@ -465,14 +465,12 @@ namespace SELVELOR
             return true;
         }
 
-        internal void TerSetFontStyle(int style, int mask, bool repaint)
+        /// <summary>Sets (on) or clears the style bits of font id font, as 64 keeps a picture together.</summary>
+        internal void TerSetFontStyle(int font, int style, bool on)
         {
-            ApplyToSelection(delegate (int old)
-            {
-                tc.StrFont f = TerFont[old];
-                f.style = ((int)f.style & ~mask) | (style & mask);
-                return f.ObjectType != 0 ? old : NewFontId(f);
-            });
+            if (!ValidFont(font)) return;
+            TerFont[font].style = on ? TerFont[font].style | style : TerFont[font].style & ~style;
+            SetModified();
         }
 
         private void ApplyToSelection(Func<int, int> change)
@@ -760,7 +758,7 @@ namespace SELVELOR
             b.BulletChar = c == 1 || c == 0xF0B7 ? (char)0xB7 : c == 2 ? 'o' : c == 3 || c == 0xF0A7 ? (char)0xA7 : c;
             b.font = b.BulletChar == 0xB7 ? 1 : b.BulletChar == 0xA7 ? 2 : 0;
             // the list's number formats (decimal, upper and lower roman, upper and lower letter) as the painter's sequence types
-            b.NumberType = lv.NumType > 0 && lv.NumType <= 4 ? new[] { 1, 2, 4, 8 }[lv.NumType - 1] : 16;
+            b.NumberType = lv.NumType > 0 && lv.NumType <= 4 ? new[] { 3, 4, 1, 2 }[lv.NumType - 1] : 0;
             b.start = lv.start;
             b.BefText = "";
             b.level = b.lvl = lvl;
@@ -1107,7 +1105,6 @@ namespace SELVELOR
         internal int TerCreateHtmlRule(int width, int thickness, int align, Color color, int flags)
         {
             tc.StrFont f = new tc.StrFont();
-            f.ObjectType = OBJ_PICT;
             f.FrameType = align;
             f.PictWidth = width;
             f.PictHeight = Math.Max(1, thickness);
@@ -1123,7 +1120,6 @@ namespace SELVELOR
         internal int TerCreateShape(int type, int x, int y, int width, int height, int LineWidth, int LineStyle, Color color, int a8, int a9, bool a10, out int ParaFID, bool repaint)
         {
             tc.StrFont f = new tc.StrFont();
-            f.ObjectType = OBJ_PICT;
             f.FrameType = type;
             f.PictX = x;
             f.offset = y;
@@ -1440,23 +1436,28 @@ namespace SELVELOR
             HtmlInit();
             char c = EngineHdrFtrChar(HdrFtrChar);
             int line = -1;
-            for (int l = 0; l < TotalLines && line < 0; l++)
+            for (int l = 0; l < TotalLines; l++)
                 if (text[l].len > 0 && text[l].txt[text[l].len - 1] == c) line = l;
             if (line < 0)
             {
+                // as the RTF reader makes one: a line with the mark alone opens it, another closes it, on a
+                // paragraph with the header (4096) or the footer (8192) flag
                 tc.StrPfmt p = PfmtId[0];
-                p.flags = (int)p.flags | COp.PAGE_HDR_FTR;
-                tc.ClsLinePtr ln = NewHtmlLine(Draw.NewParaId2(0, p), 0);
-                AppendChar(ln, c, 0);
-                ln.flags |= COp.LFLAG_HDR_FTR;
-                Draw.MoveLineArrays(0, 1, 'B');
-                text[0] = ln;
+                p.flags = (int)p.flags | (c == tc.PHA_FOOTER || c == tc.PHA_FP_FDR_FIRST ? tc.RTF_FOOTER : tc.RTF_HEADER);
+                int para = Draw.NewParaId2(0, p);
+                Draw.MoveLineArrays(0, 2, 'B');
+                for (line = 0; line < 2; line++)
+                {
+                    text[line] = NewHtmlLine(para, 0);
+                    AppendChar(text[line], c, 0);
+                    text[line].flags |= COp.LFLAG_HDR_FTR;
+                }
                 SetModified();
-                line = 0;
+                line = 1;
             }
             HilightType = 0;
             CurLine = line;
-            CurCol = text[line].len - 1;
+            CurCol = 0;
         }
 
         /// <summary>Puts the caret at the start of the body text.</summary>

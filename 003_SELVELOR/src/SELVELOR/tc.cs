@@ -745,7 +745,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
         {
             internal int NumberType;
             internal int ls;
-            internal int AftChar;
+            internal char AftChar;
             internal string BefText;
             internal int level;
             internal bool IsBullet;
@@ -754,7 +754,7 @@ internal ClsDateTime Copy() { ClsDateTime c = (ClsDateTime)MemberwiseClone();  r
             internal char BulletChar;
             internal int flags;
             internal int font;
-internal StrBlt init() { this = new StrBlt();  return this; }
+internal StrBlt init() { this = new StrBlt(); BefText = ""; return this; }
         }
 
         internal struct StrCell
@@ -1884,8 +1884,8 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
         {
             internal const int NT_UPPERALPH = 1;
             internal const int NT_LOWERALPH = 2;
-            internal const int NT_UPPERROMAN = 4;
-            internal const int NT_LOWERROMAN = 8;
+            internal const int NT_UPPERROMAN = 3;
+            internal const int NT_LOWERROMAN = 4;
         }
 
         internal static class tagObjectType
