@@ -1424,7 +1424,7 @@ namespace SELVELOR
 
         private bool IsHdrFtrLine(int l)
         {
-            return (text[l].flags & COp.LFLAG_HDR_FTR) != 0 || (PfmtId[text[l].pfmt].flags & COp.PAGE_HDR_FTR) != 0;
+            return (text[l].flags & COp.LFLAG_HDRS_FTRS) != 0 || (PfmtId[text[l].pfmt].flags & COp.PAGE_HDR_FTR) != 0;
         }
 
         /// <summary>
@@ -1450,7 +1450,7 @@ namespace SELVELOR
                 {
                     text[line] = NewHtmlLine(para, 0);
                     AppendChar(text[line], c, 0);
-                    text[line].flags |= COp.LFLAG_HDR_FTR;
+                    Draw.SetHdrFtrLineFlags(line, c);
                 }
                 SetModified();
                 line = 1;
