@@ -65,6 +65,38 @@ namespace Tests
             Assert.Contains("<w:bdr w:val=\"single\"", Para(Save(back, "word/document.xml")[0], "Framed"));
         }
 
+        // the document saved as DOCX and read back, its document part changed by edit when one is given
+        static PDFTextControl Back(PDFTextControl t, Func<string, string> edit = null)
+        {
+            string docx = Path.Combine(Path.GetTempPath(), "selvelor_flags_" + Guid.NewGuid().ToString("N") + ".docx");
+            Assert.True(t.SaveTerFile(docx));
+            if (edit != null)
+                using (var zip = new ZipFile(docx))
+                {
+                    File.WriteAllText(docx + ".xml", edit(new StreamReader(zip.GetInputStream(zip.GetEntry("word/document.xml"))).ReadToEnd()));
+                    zip.BeginUpdate();
+                    zip.Add(new StaticDiskDataSource(docx + ".xml"), "word/document.xml");
+                    zip.CommitUpdate();
+                }
+            var back = new PDFTextControl();
+            Assert.True(back.ReadTerFile(docx));
+            return back;
+        }
+
+        // portrait RTF and DOCX pages (sample.docx, and one saved) are laid out upright, landscape ones on their side
+        [Fact]
+        public void PagesKeepTheirOrientation()
+        {
+            var portrait = SelvelorDocs.Read(Head + @"\paperw12240\paperh15840\sectd Tall\par}");
+            var landscape = SelvelorDocs.Read(Head + @"\paperw15840\paperh12240\landscape\sectd\lndscpsxn Wide\par}");
+            var docx = new PDFTextControl();
+            Assert.True(docx.ReadTerFile(SelvelorTests.DataFile("sample.docx")));
+            foreach (var t in new[] { portrait, docx, Back(portrait) })
+                Assert.Equal("8.5x11", t.TerSect1[0].PgWidth + "x" + t.TerSect1[0].PgHeight);
+            foreach (var t in new[] { landscape, Back(landscape) })
+                Assert.Equal("11x8.5", t.TerSect1[0].PgWidth + "x" + t.TerSect1[0].PgHeight);
+        }
+
         // the page as the painter draws it onto a letter-sized bitmap (96 pixels an inch), and the top of its text
         static Bitmap Page(PDFTextControl t, out int top)
         {
@@ -97,6 +129,43 @@ namespace Tests
             Assert.True(back.ReadTerFile(docx));
             using (var bm = Page(back, out top))
                 Assert.True(DarkIn(bm, 192, top + 40, 10, 14) && !DarkIn(bm, 96, top + 40, 94, 14));
+        }
+
+        // a boxed paragraph is drawn in its box: lines above and below it and at both sides; a paragraph with a
+        // top border alone gets the line above it only
+        [Fact]
+        public void ParagraphBoxesAreDrawn()
+        {
+            var t = SelvelorDocs.Read(Head + @"\pard Before\par\pard\box\brdrs Boxed\par\pard\brdrt\brdrs Top\par\pard After\par}");
+            int top;
+            using (var bm = Page(t, out top))
+            {
+                int[] lines = Enumerable.Range(top, 200).Where(y => DarkIn(bm, 400, y, 1, 1) && !DarkIn(bm, 400, y - 1, 1, 1)).ToArray();
+                Assert.Equal(3, lines.Length);
+                Assert.True(lines.All(y => DarkIn(bm, 100, y - 1, 1, 3) && DarkIn(bm, 700, y - 1, 1, 3)));
+                Assert.True(DarkIn(bm, 85, lines[0] + 3, 10, lines[1] - lines[0] - 6) && DarkIn(bm, 722, lines[0] + 3, 10, lines[1] - lines[0] - 6));
+                Assert.True(!DarkIn(bm, 85, top, 10, lines[0] - top - 1) && !DarkIn(bm, 85, lines[2] + 3, 10, 30));
+            }
+        }
+
+        // a paragraph style's alignment, keep lines together and widow control are saved with the style, and a DOCX
+        // paragraph that names the style and sets none of its own (the saved one, its own left alignment taken out)
+        // takes them: it is drawn centred; \pard ends the page break before the paragraph above
+        [Fact]
+        public void ParagraphStylesAreInherited()
+        {
+            var t = SelvelorDocs.Read(Head + @"{\stylesheet{\s0 Normal;}{\s1\qc\keep\widctlpar Centred;}}\pard\s1 Styled\par\pard\pagebb Page\par\pard After\par}");
+            string[] parts = Save(t, "word/styles.xml", "word/document.xml");
+            string style = parts[0].Substring(parts[0].IndexOf("w:styleId=\"Centred\""));
+            Assert.True(style.Contains("<w:jc w:val=\"center\"") && style.Contains("<w:keepLines") && style.Contains("<w:widowControl"), style);
+            Assert.Contains("<w:pStyle w:val=\"Centred\"", Para(parts[1], "Styled"));
+            Assert.DoesNotContain("w:pageBreakBefore", Para(parts[1], "After"));
+
+            var back = Back(t, xml => xml.Replace("<w:jc w:val=\"left\" />", ""));
+            Assert.Contains("<w:keepLines", Para(Save(back, "word/document.xml")[0], "Styled"));
+            int top;
+            using (var bm = Page(back, out top))
+                Assert.True(DarkIn(bm, 370, top, 80, 14) && !DarkIn(bm, 96, top, 250, 14));
         }
 
         // \clvertalc and \clvertalb are written as the cells' vertical alignment; a top cell has none

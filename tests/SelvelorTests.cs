@@ -21,7 +21,7 @@ namespace Tests
             "89504e470d0a1a0a0000000d4948445200000002000000020802000000fdd49a730000001049444154789c63f8cfc000440c100a001fee03fd8b5f14d40000000049454e44ae426082" +
             @"}\par}";
 
-        static string DataFile(string name, [CallerFilePath] string src = "")
+        internal static string DataFile(string name, [CallerFilePath] string src = "")
         {
             return Path.Combine(Path.GetDirectoryName(src), "SelvelorData", name);
         }

@@ -787,7 +787,9 @@ namespace SELVELOR
         }
 
         // the paragraph box of a line: the box edges (BoxLeft/BoxRight) and the colour, space and
-        // whether the box continues from the line above or goes on below
+        // whether the box continues from the line above or goes on below; TextBorder takes the
+        // paragraph's box sides, double (256), thick (512) and between (65536) bits, less the top
+        // below the box's first line and the bottom above its last
         internal void SetParaBorder(int line)
         {
             int pfmt = e.text[line].pfmt;
@@ -797,6 +799,7 @@ namespace SELVELOR
             bool last = line == e.TotalLines - 1 || e.text[line + 1].pfmt != pfmt || e.text[line + 1].cid != e.text[line].cid;
             e.ParaBoxSpaceTop = first ? e.ParaBoxSpace : 0;
             e.ParaBoxSpaceBot = last ? e.ParaBoxSpace : 0;
+            e.TextBorder = e.PfmtId[pfmt].flags & (PARA_BOX | 256 | 512 | 65536) & ~(first ? 0 : 16) & ~(last ? 0 : 65568);
             e.BoxRight = e.TerWinWidth - TwipsToScrX(e.PfmtId[pfmt].RightIndentTwips) + TwipsToScrX(50);
         }
 

@@ -389,14 +389,17 @@ namespace SELVELOR
             tc.StrPfmt pf = e.PfmtId[e.text[line].pfmt];
             bool first = line == 0 || LineEndsInBreak(line - 1), last = LineEndsInBreak(line);
             int bef = first ? pf.SpaceBefore : 0, aft = last ? pf.SpaceAfter : 0;
+            // a box's top and bottom lines are drawn in the room of their space and their width: a point,
+            // or three for a double line (line, gap, line)
+            int room = pf.BorderSpace + (True(pf.flags & 256) ? 60 : 20), above = first && True(pf.flags & 16) ? room : 0, under = last && True(pf.flags & 65568) ? room : 0;
             int between = 0;
             if (pf.SpaceBetween > 0) between = Math.Max(0, TwipsToScrY(pf.SpaceBetween) - height);
             else if (pf.SpaceBetween < 0) between = TwipsToScrY(-pf.SpaceBetween) - height;
             else if (pf.LineSpacing != 0) between = MulDiv(height, pf.LineSpacing, 100);   // percent added to single spacing
             hs = screen ? TwipsToScrY(bef) : TwipsToUnitY(bef);
             ht = screen ? TwipsToScrY(aft) : TwipsToUnitY(aft);
-            fs = hs + (between > 0 ? between : 0);
-            hc = ht + (between < 0 ? between : 0);
+            fs = hs + (between > 0 ? between : 0) + (screen ? TwipsToScrY(above) : TwipsToUnitY(above));
+            hc = ht + (between < 0 ? between : 0) + (screen ? TwipsToScrY(under) : TwipsToUnitY(under));
         }
 
         // the full screen height of a line: its text with the spacing around it (paragraph space
@@ -878,13 +881,15 @@ namespace SELVELOR
         }
 
         // a frame for the lines from first to last (of cell cl, when not 0) at x,y; it is as high as
-        // the lines, or as height when that is more
+        // the lines, or as height when that is more; outside cells it opens at the page's left edge,
+        // the margin before x its left space, where the painter draws paragraph boxes and line marks
         private tc.StrFrame AddFrame(System.Collections.Generic.List<tc.StrFrame> frames, int page, int x, int y, int width, int first, int last, int cl, int height = 0)
         {
             tc.StrFrame f = new tc.StrFrame();
-            f.x = x;
+            f.x = cl > 0 ? x : 0;
+            f.SpaceLeft = x - f.x;
             f.y = y;
-            f.width = width;
+            f.width = width + f.SpaceLeft;
             f.level = cl > 0 ? e.cell[cl].level : TableLevel(first);
             f.height = Math.Max(height, LinesHeight(first, last, f.level));
             f.ScrFirstLine = f.PageFirstLine = first;

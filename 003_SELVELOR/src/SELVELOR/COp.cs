@@ -182,28 +182,28 @@ namespace SELVELOR
         internal const int MSG_STATUS_ROW = 32;
         internal const string PASTE_DESC_PICT = "Picture";
         internal const int PFLAG_CENTER = 1;
-        internal const int PFLAG_JUST = 2;
-        internal const int PFLAG_LEFT = 4;
-        internal const int PFLAG_RIGHT = 8;
-        internal const int PFLAG_STYLES = 16;
+        internal const int PFLAG_JUST = 2048;
+        internal const int PFLAG_LEFT = 1024;
+        internal const int PFLAG_RIGHT = 2;
+        internal const int PFLAG_STYLES = 96;
         internal const int PF_ALL = 1;
-        internal const int PMASK_BACK_COLOR = 1;
-        internal const int PMASK_BKCOLOR = 2;
-        internal const int PMASK_BOX = 4;
-        internal const int PMASK_FLOW = 8;
-        internal const int PMASK_IND_FIRST = 16;
-        internal const int PMASK_IND_LEFT = 32;
-        internal const int PMASK_IND_RIGHT = 64;
-        internal const int PMASK_JUST_FLAGS = 128;
-        internal const int PMASK_KEEP_LINES = 256;
-        internal const int PMASK_KEEP_NEXT = 512;
-        internal const int PMASK_LIST = 1024;
-        internal const int PMASK_LIST_LEVEL = 2048;
-        internal const int PMASK_MARGIN = 4096;
-        internal const int PMASK_OUTLINE = 8192;
-        internal const int PMASK_SPACING = 16384;
-        internal const int PMASK_TABS = 32768;
-        internal const int PMASK_WIDOWCTRL = 65536;
+        internal const int PMASK_BACK_COLOR = 512;
+        internal const int PMASK_BKCOLOR = 1024;
+        internal const int PMASK_BOX = 256;
+        internal const int PMASK_FLOW = 65536;
+        internal const int PMASK_IND_FIRST = 524288;
+        internal const int PMASK_IND_LEFT = 8192;
+        internal const int PMASK_IND_RIGHT = 262144;
+        internal const int PMASK_JUST_FLAGS = 8;
+        internal const int PMASK_KEEP_LINES = 16;
+        internal const int PMASK_KEEP_NEXT = 32;
+        internal const int PMASK_LIST = 1;
+        internal const int PMASK_LIST_LEVEL = 2;
+        internal const int PMASK_MARGIN = 131072;
+        internal const int PMASK_OUTLINE = 4;
+        internal const int PMASK_SPACING = 4096;
+        internal const int PMASK_TABS = 2048;
+        internal const int PMASK_WIDOWCTRL = 64;
         internal const int PM_NOREMOVE = 0;
         internal const int PM_NOYIELD = 2;
         internal const int PS_JOIN_MASK = 61440;
@@ -272,9 +272,9 @@ namespace SELVELOR
         internal const int MAX_TAG = 64;
         internal const int MM_ANISOTROPIC = 8;
         internal const int MSG_STATUS_PARA = 64;
-        internal const int PFLAG_KEEPLINES = 32;
-        internal const int PFLAG_KEEPNEXT = 64;
-        internal const int PFLAG_OVERRIDE_MARGIN = 128;
+        internal const int PFLAG_KEEPLINES = 16384;
+        internal const int PFLAG_KEEPNEXT = 32768;
+        internal const int PFLAG_OVERRIDE_MARGIN = 1048576;
         internal const int PF_CLEARED = 2;
         internal const int PF_DIRTY = 4;
         internal const int PF_ERASE = 8;
@@ -525,21 +525,21 @@ namespace SELVELOR
         internal static class PMask
         {
             internal const int LISTOVERRIDE = 1;
-            internal const int LEFTINDENT = 2;
-            internal const int RIGHTINDENT = 4;
-            internal const int FIRSTINDENT = 8;
-            internal const int PARAFLAGS = 16;
-            internal const int APARAFLAGS = 32;
-            internal const int BORDERS = 64;
-            internal const int JUST = 128;
-            internal const int SHADING = 256;
-            internal const int TEXTFLOW = 512;
-            internal const int USERSPACEMEASURES = 1024;
-            internal const int CLRS_BACK = 2048;
-            internal const int OUTLINELEVEL = 4096;
-            internal const int LIST = 8192;
-            internal const int TAB = 16384;
-            internal const int TEXTFRAME = 32768;
+            internal const int LEFTINDENT = 8192;
+            internal const int RIGHTINDENT = 262144;
+            internal const int FIRSTINDENT = 524288;
+            internal const int PARAFLAGS = 8;
+            internal const int APARAFLAGS = 131072;
+            internal const int BORDERS = 256;
+            internal const int JUST = 64;
+            internal const int SHADING = 512;
+            internal const int TEXTFLOW = 65536;
+            internal const int USERSPACEMEASURES = 4096;
+            internal const int CLRS_BACK = 1024;
+            internal const int OUTLINELEVEL = 4;
+            internal const int LIST = 2;
+            internal const int TAB = 2048;
+            internal const int TEXTFRAME = 1048576;
         }
 
         internal static class POINT
@@ -680,7 +680,7 @@ namespace SELVELOR
 
         internal static class WrdStyleType
         {
-            internal const int STYTYPE_PARA = 1;
+            internal const int STYTYPE_PARA = 2;
         }
 
         internal static class ftc

@@ -72,7 +72,7 @@ namespace SELVELOR
             TotalSects = 1;
             TerSect[0].init();
             TerSect[0].InUse = true;
-            TerSect[0].IsPortrait = true;
+            TerSect[0].IsPortrait = IsPortrait = true;
             TerSect[0].columns = 1;
             TerSect[0].LeftMargin = TerSect[0].RightMargin = 1;
             TerSect[0].TopMargin = TerSect[0].BotMargin = 1;

@@ -358,7 +358,7 @@ namespace SELVELOR
         internal System.Drawing.Drawing2D.GraphicsState PrtState;
         internal bool RedrawBorder;
         internal string RtfDefFont;
-        internal int STYLE_PARAGRAPH;
+        internal int STYLE_PARAGRAPH = 2;
         internal bool ScrSegNonText;
         internal bool ShowPageBreak;
         internal bool SpellPending;
@@ -442,7 +442,7 @@ namespace SELVELOR
         internal string RtfDefFontFamily;
         internal string[] RtfInfo;
         internal int RtfNegIndent;
-        internal int STYLE_CHARACTER;
+        internal int STYLE_CHARACTER = 1;
         internal bool ShowPageBorder;
         internal int TabAlign;
         internal System.Drawing.Color TextDefColor;
