@@ -162,6 +162,28 @@ public class HtmlPdfTests
         tern.Dispose();
     }
 
+    // a form's fields are read into their controls, which hold the fields' values, and are kept as control
+    // objects (the object type the painter takes for a control)
+    [Fact]
+    public void HtsRead_PutsFormFieldsInAsControlsWithTheirValues()
+    {
+        PDFSubMain htn;
+        PDFTextControl tern = Read("<form><input type=text name=a value=x><input type=checkbox name=b checked>" +
+            "<input type=radio name=c><textarea name=d>Long</textarea></form>", out htn);
+        string name, text;
+        int check;
+        Assert.Equal(new object[] { "x", 1, "Long" }, new[] { 0, 1, 3 }.Select(i =>
+        {
+            htn.HtsGetFieldData(0, i, out name, out check, out text);
+            return i == 1 ? (object)check : text;
+        }));
+        List<Line> lines = ReadLines(tern);
+        int[] objects = lines.SelectMany(l => l.Text.Select((c, i) => c == '\u0018' ? l.Fonts[i] : 0)).Where(f => f > 0).ToArray();
+        Assert.Equal(4, objects.Length);
+        Assert.All(objects, f => Assert.Equal(5, tern.TerFont[f].ObjectType));
+        tern.Dispose();
+    }
+
     [Fact]
     public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
     {

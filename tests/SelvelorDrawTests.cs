@@ -104,7 +104,9 @@ namespace Tests
 
         // An htmlpdf page with the RTF page's margins is drawn by the same painter: the paragraph an inch in, the
         // list's bullet before its indented text, the bordered table where the RTF table is with its cells 200
-        // pixels wide, the picture under it and a table with an outline but no inner borders.
+        // pixels wide, the picture under it, a table with an outline but no inner borders, rules drawn as lines
+        // in their colour across the text width (size 4: 4 pixels thick) or the width given (50%), and a picture
+        // 50% high in a cell. A positioned div's lines are kept in the text-box frame made for it.
         [Fact]
         public void AnHtmlPageIsDrawnWithItsIndentBulletsTablesAndPicture()
         {
@@ -121,7 +123,8 @@ namespace Tests
             Assert.True(hm.InitConversion(out t, out htn));
             Assert.True(htn.HtsRead(1, "", "<p style=\"margin-left:1in\">Indented</p><ul><li>One</li><li>Two</li></ul><table border=1 width=400>" +
                 "<tr><td>A1</td><td>B1</td></tr><tr><td>A2</td><td>B2</td></tr></table><p><img src=\"" + pic + "\"></p>" +
-                "<table style=\"border:2px solid black\" width=400><tr><td>C1</td><td>D1</td></tr></table>", ""));
+                "<table style=\"border:2px solid black\" width=400><tr><td>C1</td><td>D1</td></tr></table><hr style=\"color:red\" size=4><hr width=50%>" +
+                "<table><tr><td><img src=\"" + pic + "\" height=50%></td></tr></table><div style=\"position:absolute;left:100px;top:200px;border:1px solid black\">Boxed</div>", ""));
             t.TerRepaginate(false);
             using (var bm = new Bitmap(816, 1056))
             {
@@ -141,7 +144,16 @@ namespace Tests
                 Assert.True(Enumerable.Range(picture, 40).All(y => Dark(bm, 97, y) && Dark(bm, 190, y) && !Dark(bm, 200, y)));
                 int outline = Enumerable.Range(picture + 48, 200).First(y => Enumerable.Range(97, 395).All(x => Dark(bm, x, y)));
                 Assert.True(Dark(bm, 96, outline + 20) && !DarkIn(bm, 290, outline + 16, 12, 16));
+                Func<int, int, bool> red = (x, y) => { Color c = bm.GetPixel(x, y); return c.R > 200 && c.G < 80 && c.B < 80; };
+                int[] rule = Enumerable.Range(outline, 200).Where(y => Enumerable.Range(96, 624).All(x => red(x, y))).ToArray();
+                Assert.True(rule.Length == 4 && !red(730, rule[0]));
+                int half = Enumerable.Range(rule.Last() + 1, 100).First(y => Enumerable.Range(96, 310).All(x => Dark(bm, x, y)));
+                Assert.False(DarkIn(bm, 420, half - 3, 300, 7));
+                int low = Enumerable.Range(half + 3, 150).Count(y => Dark(bm, 150, y));
+                Assert.True(low > 20 && low < 40, "50% high picture " + low);      // half as high as its cell, not its own 48
             }
+            int boxed = Enumerable.Range(0, t.TotalLines).First(i => new string(t.text[i].txt, 0, t.text[i].len).StartsWith("Boxed"));
+            Assert.Equal(202, t.ParaFrame[t.text[boxed].fid].ShapeType);
         }
 
         // a row's right border (\trbrdrr) and cell borders on all four sides (\clbrdrt, b, l, r) are read onto
@@ -192,6 +204,38 @@ namespace Tests
                     }));
         }
 
+        // a level's alignment is kept apart from its other flags: the number of a legal (\levellegal), non-restarting
+        // level stands at its place, a right-aligned one (\leveljc1) ends there; a level text of 40 characters is
+        // read whole; the DOCX copy keeps the legal level's isLgl, and so does the DOCX read back
+        [Fact]
+        public void ListLevelsAreDrawnByTheirAlignmentAndKeepTheirLegalFlag()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\*\listtable{\list{\listlevel\levelnfc0\leveljc0\levellegal1\levelnorestart1" +
+                @"{\leveltext\'02\'00.;}}\listid1}{\list{\listlevel\levelnfc0\leveljc1{\leveltext\'02\'00.;}}\listid2}{\list{\listlevel\levelnfc0" +
+                @"{\leveltext\'28\'00" + new string('-', 39) + @";}}\listid3}}{\*\listoverridetable{\listoverride\listid1\ls1}{\listoverride\listid2\ls2}" +
+                @"{\listoverride\listid3\ls3}}\pard\ls1 A\par\pard\ls2 B\par\pard\ls3 C\par}");
+            using (var bm = new Bitmap(200, 60))
+            using (var g = Graphics.FromImage(bm))
+            {
+                g.Clear(Color.White);
+                for (int i = 0; i < 2; i++) t.Draw.DrawBullet(g, i, t.text[i].pfmt, 100, 30 * i, 16, true);
+                Assert.True(DarkIn(bm, 100, 0, 20, 25) && !DarkIn(bm, 80, 0, 20, 25));
+                Assert.True(DarkIn(bm, 80, 30, 20, 25) && !DarkIn(bm, 100, 30, 20, 25));
+                t.Draw.DrawBullet(g, 2, t.text[2].pfmt, 0, 0, 0, false);
+                Assert.Equal("1" + new string('-', 39), t.DlgText1);
+            }
+            string docx = Path.Combine(Path.GetTempPath(), "selvelor_draw_" + Guid.NewGuid().ToString("N") + ".docx");
+            var back = new PDFTextControl();
+            foreach (var doc in new[] { t, back })
+            {
+                Assert.True(doc.SaveTerFile(docx));
+                using (var zip = new ZipFile(docx))
+                using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("word/numbering.xml"))))
+                    Assert.Single(System.Text.RegularExpressions.Regex.Matches(reader.ReadToEnd(), "<w:isLgl"));
+                Assert.True(back.ReadTerFile(docx));
+            }
+        }
+
         // a bullet is drawn on the baseline of its text, within the text's height
         [Fact]
         public void ABulletStandsOnTheBaselineOfItsText()
@@ -208,21 +252,24 @@ namespace Tests
         }
 
         // htmlpdf's header and footer, put in place as its conversion does, are drawn in their frames half an
-        // inch from the top and from the bottom of the page
+        // inch from the top and from the bottom of the page; the body starts below a header taller than the top
+        // margin leaves room for
         [Fact]
         public void HtmlHeaderAndFooterAreDrawnInTheirFrames()
         {
             var hm = new htmlpdf.HtmlPDFMain();
-            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page head</p>");
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page head</p><p>Second</p>");
             hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page foot</p>");
             htmlpdf.PDFSubMain htn;
             Assert.True(hm.InitConversion(out hm.tern, out htn));
-            Assert.True(htn.HtsRead(1, "", "<p>Body</p>", ""));
+            Assert.True(htn.HtsRead(1, "", "<p style=\"margin-left:3in\">Body</p>", ""));
             typeof(htmlpdf.HtmlPDFMain).GetMethod("GetPageRect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hm, new object[1]);
             using (var bm = Page(hm.tern))
             {
                 Assert.True(DarkIn(bm, 96, 48, 100, 20));
                 Assert.True(DarkIn(bm, 96, 960, 100, 48) && !DarkIn(bm, 96, 200, 700, 760));
+                Func<int, int[]> ink = x => Enumerable.Range(40, 160).Where(y => DarkIn(bm, x, y, 200, 1)).ToArray();
+                Assert.True(ink(360).First() > ink(72).Last());      // the indented body below both header lines
             }
         }
 

@@ -723,14 +723,15 @@ namespace SELVELOR
             return true;
         }
 
-        // Puts the lines on pages: a page takes lines while they fit in its section's text height;
-        // a page break, a section break or a line past the bottom starts the next page. Header and
-        // footer lines take no room on the page.
+        // Puts the lines on pages: a page takes lines while they fit in its section's text height
+        // (less what its header takes below the top margin); a page break, a section break or a line
+        // past the bottom starts the next page. Header and footer lines take no room on the page.
         internal void PaginateLines()
         {
             if (e.PageInfo == null || e.PageInfo.Length < 2) e.PageInfo = new tc.StrPageInfo[10];
+            ReposPageHdrFtr(false);
             int page = 0, sect = 0, y = 0;
-            int height = SectTextHeight(0);
+            int height = SectTextHeight(0) - HdrOverrun(0);
             e.PageInfo[0] = new tc.StrPageInfo();
             e.PageInfo[0].DispNbr = 1;
             for (int i = 0; i < e.TotalLines; i++)
@@ -745,7 +746,7 @@ namespace SELVELOR
                 l.height = GetRowHeight(i);
                 if (y > 0 && y + h > height)
                 {
-                    NewPage(ref page, i, sect);
+                    height = NewPage(ref page, i, sect);
                     y = 0;
                 }
                 l.y = y;
@@ -755,8 +756,8 @@ namespace SELVELOR
                 char last = l.len > 0 ? l.txt[l.len - 1] : (char)0;
                 if ((last == tc.PAGE_CHAR || last == tc.SECT_CHAR) && i < e.TotalLines - 1)
                 {
-                    if (last == tc.SECT_CHAR && sect < e.TotalSects - 1) height = SectTextHeight(++sect);
-                    NewPage(ref page, i + 1, sect);
+                    if (last == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
+                    height = NewPage(ref page, i + 1, sect);
                     y = 0;
                 }
             }
@@ -764,7 +765,8 @@ namespace SELVELOR
             if (e.CurPage >= e.TotalPages) e.CurPage = e.TotalPages - 1;
         }
 
-        private void NewPage(ref int page, int FirstLine, int sect)
+        // starts the next page at a line in a section; its text height
+        private int NewPage(ref int page, int FirstLine, int sect)
         {
             page++;
             if (page >= e.PageInfo.Length) e.PageInfo = ReAlloc(e.PageInfo, e.PageInfo.Length * 2);
@@ -772,6 +774,18 @@ namespace SELVELOR
             e.PageInfo[page].FirstLine = e.PageInfo[page].LastLine = FirstLine;
             e.PageInfo[page].TopSect = sect;
             e.PageInfo[page].DispNbr = page + 1;
+            e.TotalPages = page + 1;
+            return SectTextHeight(sect) - HdrOverrun(page);
+        }
+
+        // how far the header of a page reaches below its section's top margin (screen pixels): the
+        // body starts below the header
+        private int HdrOverrun(int page)
+        {
+            tc.StrHdrFtr hdr;
+            int sect = PageHdrSect(page, out hdr);
+            if (sect < 0) return 0;
+            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)) + LinesHeight(hdr.FirstLine + 1, hdr.LastLine - 1, -1) - TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)));
         }
 
         // the page that holds a line
@@ -882,7 +896,7 @@ namespace SELVELOR
             {
                 if (p == 1) e.FirstPage2Frame = frames.Count;
                 int sect = e.PageInfo[p].TopSect, x = TwipsToScrX(InchesToTwips(e.TerSect[sect].LeftMargin)), width = SectTextWidth(sect);
-                int y = PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin));
+                int y = PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)) + HdrOverrun(p);
                 tc.StrHdrFtr hdr, ftr = p == 0 && e.TerSect1[sect].fftr.LastLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
                 if (PageHdrSect(p, out hdr) >= 0)
                     AddFrame(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine + 1, hdr.LastLine - 1, 0);
@@ -1004,7 +1018,7 @@ namespace SELVELOR
 
         // the end points of a line object: from its frame's rectangle (FrameNo > 0, screen frame) or
         // from the given rectangle (FrameNo = -paragraph frame id); a rising line goes bottom-left to
-        // top-right
+        // top-right, a line whose frame has no height runs level
         internal void GetLinePoints(int FrameNo, ref int x1, ref int y1, ref int x2, ref int y2)
         {
             int pfid = FrameNo > 0 ? e.frame[FrameNo].ParaFrameId : -FrameNo;
@@ -1017,6 +1031,7 @@ namespace SELVELOR
             }
             if (pfid > 0 && True(e.ParaFrame[pfid].flags2 & PARA_FRAME_LINE_RISING))
                 SwapInts(ref y1, ref y2);
+            if (pfid > 0 && e.ParaFrame[pfid].height == 0) y1 = y2 = (y1 + y2) / 2;     // a level line, through the middle
         }
 
         // turns the end points of a line object into its frame's rectangle and direction

@@ -478,12 +478,12 @@ namespace SELVELOR
         {
             internal const int LF_RESTARTHDN = 1;
             internal const int LF_LISTID = 4;
-            internal const int LF_ALIGN_MASK = 4;
-            internal const int LF_ALIGN_RIGHT = 8;
-            internal const int LF_ALIGN_CEN = 16;
-            internal const int LF_ITS_OLD_NUM_MODE = 32;
-            internal const int LF_ITS_LEGAL_NUM = 64;
-            internal const int LF_ITS_NRST_NUM = 128;
+            internal const int LF_ALIGN_MASK = 192;
+            internal const int LF_ALIGN_RIGHT = 128;
+            internal const int LF_ALIGN_CEN = 64;
+            internal const int LF_ITS_OLD_NUM_MODE = 2;
+            internal const int LF_ITS_LEGAL_NUM = 8;
+            internal const int LF_ITS_NRST_NUM = 32;
         }
 
         internal static class ListType

@@ -19,8 +19,8 @@ namespace SELVELOR
         // line-ending characters
         internal const char HTML_PARA_CHAR = (char)21, HTML_CELL_CHAR = (char)19, HTML_ROW_CHAR = (char)18,
             HTML_PAGE_CHAR = (char)12, HTML_LINE_CHAR = (char)15, HTML_PICT_CHAR = (char)24;
-        // TerFont.ObjectType of a control's font; rules and shapes keep 0, as the readers' drawing shapes do
-        private const int OBJ_CONTROL = 2;
+        // TerFont.ObjectType of a control's font, as the RTF reader's control objects (\objocx); rules and shapes keep 0
+        private const int OBJ_CONTROL = 5;
 
         private bool HtmlDocReady;
         private readonly Dictionary<int, System.Windows.Forms.Control> HtmlCtl = new Dictionary<int, System.Windows.Forms.Control>();
@@ -1101,51 +1101,44 @@ namespace SELVELOR
         }
 
         //================================ frames, rules, shapes ==================
-        /// <summary>A horizontal rule: a paragraph drawn as a line (width in twips or percent, thickness in points).</summary>
-        internal int TerCreateHtmlRule(int width, int thickness, int align, Color color, int flags)
+        /// <summary>A horizontal rule: a line drawing object shown by its picture character, width twips wide (-width:
+        /// that percent of the text width) and thickness twips thick, in its colour; flags are its frame's.</summary>
+        internal int TerCreateHtmlRule(int unused, int width, int thickness, Color color, int flags)
         {
-            tc.StrFont f = new tc.StrFont();
-            f.FrameType = align;
-            f.PictWidth = width;
-            f.PictHeight = Math.Max(1, thickness);
-            f.TextColor = color;
-            f.TextBkColor = Color.White;
-            f.TypeFace = "";
-            f.flags = flags | 0x1000;
-            f.FieldCode = "";
-            return NewObjectFont(f);
+            int pict = Draw.FindOpenSlot(), fid = Draw.GetParaFrameSlot();
+            if (width < 0) width = Draw.MulDiv(Draw.ScrToTwipsX(Draw.PageTextWidth()), -width, 100);
+            TerFont[pict].style = 128;
+            TerFont[pict].PictType = 11;
+            TerFont[pict].PictWidth = width;
+            TerFont[pict].PictHeight = Math.Max(thickness, 15);
+            TerFont[pict].ParaFID = fid;
+            ParaFrame[fid] = new tc.StrParaFrame { InUse = true, pict = pict, width = width, flags = flags | COp.ID_INSERT_CHECKBOX | 256, flags2 = 128, LineWdth = thickness, LineColor = color };
+            Draw.SetPictSize(pict, 0, 0, true);
+            return pict;
         }
 
-        /// <summary>A drawing object (a box or line) kept as an object font; returns its id.</summary>
-        internal int TerCreateShape(int type, int x, int y, int width, int height, int LineWidth, int LineStyle, Color color, int a8, int a9, bool a10, out int ParaFID, bool repaint)
+        /// <summary>A drawing shape of a type (202: a text box) at x, y (twips) in a paragraph frame of its own, with its
+        /// border's width and colour and the frame's flags; returns its object id, FrameId its frame.</summary>
+        internal int TerCreateShape(int type, int x, int y, int width, int height, int OuterFID, int LineWidth, Color LineColor, int flags, int flags2, bool unused, out int FrameId, bool repaint)
         {
-            tc.StrFont f = new tc.StrFont();
-            f.FrameType = type;
-            f.PictX = x;
-            f.offset = y;
-            f.PictWidth = width;
-            f.PictHeight = height;
-            f.TextColor = color;
-            f.TypeFace = "";
-            f.FieldCode = "";
-            f.flags = LineWidth;
-            ParaFID = NewObjectFont(f);
-            f.ParaFID = ParaFID;
-            TerFont[ParaFID] = f;
-            return ParaFID;
+            int pict = Draw.FindOpenSlot();
+            FrameId = Draw.GetParaFrameSlot();
+            TerFont[pict].PictType = 11;
+            TerFont[pict].ParaFID = FrameId;
+            ParaFrame[FrameId] = new tc.StrParaFrame { InUse = true, pict = pict, ShapeType = type, x = x, ParaY = y, width = width, height = height, MinHeight = height, LineWdth = LineWidth, LineColor = LineColor, BackColor = tc.CLR_WHITE, flags = flags, flags2 = flags2 };
+            return pict;
         }
 
-        /// <summary>Frame parameters of object or frame id: 1 x, 2 y, 3 width, 4 height, other: type.</summary>
+        /// <summary>Parameters of paragraph frame id: 4 fill pattern, 22 side margin, 23 top margin, 24 bottom margin (twips).</summary>
         internal void TerSetFrameParam(int id, int type, int value)
         {
-            if (!ValidFont(id)) return;
+            if (id <= 0 || id >= TotalParaFrames || !ParaFrame[id].InUse) return;
             switch (type)
             {
-                case 1: TerFont[id].PictX = value; break;
-                case 2: TerFont[id].offset = value; break;
-                case 3: TerFont[id].PictWidth = value; break;
-                case 4: TerFont[id].PictHeight = value; break;
-                default: TerFont[id].FrameType = value; break;
+                case 4: ParaFrame[id].FillPattern = value; break;
+                case 22: ParaFrame[id].margin = value; break;
+                case 23: ParaFrame[id].TopMarg = value; break;
+                case 24: ParaFrame[id].BotMarg = value; break;
             }
         }
 
@@ -1189,7 +1182,7 @@ namespace SELVELOR
         {
             if (!ValidFont(pict)) return;
             if (WidthPct > 0) TerFont[pict].ScaleX = WidthPct;
-            if (HeightPct > 0) TerFont[pict].CropBot = HeightPct;
+            if (HeightPct > 0) TerFont[pict].PctHeight = HeightPct;
         }
 
         /// <summary>Picture info: style flags, its rectangle (x, y, width, height), alignment, aux id.</summary>

@@ -43,9 +43,9 @@ namespace SELVELOR
             TFPA_ALIGN_MASK = 3075;
         // paragraph aux flag of a form (read-only outside fields)
         internal const int TPF_READONLY = 4096;
-        // form field types (ClsField.type)
-        internal const int TFLD_TYPE_TEXT = 1, TFLD_TYPE_TEXTAREA = 2, TFLD_TYPE_PASSWORD = 3, TFLD_TYPE_CHECKBOX = 4,
-            TFLD_TYPE_RADIO = 5, TFLD_TYPE_SELECT = 6, TFLD_TYPE_BUTTON = 7, TFLD_TYPE_RESET = 8;
+        // form field types (ClsField.type), as the HTML reader sets them
+        internal const int TFLD_TYPE_TEXT = 0, TFLD_TYPE_TEXTAREA = 4, TFLD_TYPE_PASSWORD = 7, TFLD_TYPE_CHECKBOX = 5,
+            TFLD_TYPE_RADIO = 1, TFLD_TYPE_SELECT = 9, TFLD_TYPE_BUTTON = 2, TFLD_TYPE_RESET = 3;
         internal const char FORM_CELL = (char)19;           // the cell character
         internal const char FORM_LINEBREAK = (char)15;      // the line-break character (br)
         internal const int FORM_SHADING = 2000;             // shading of form paragraphs

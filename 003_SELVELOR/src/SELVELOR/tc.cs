@@ -997,7 +997,7 @@ internal StrList Copy() { StrList c = this; if (level != null) c.level = (tc.Str
             internal int MinIndent;
             internal tc.FlagWord ParaFlags;
             internal int RightIndent;
-internal StrListLevel init() { this = new StrListLevel(); text = new char[32]; return this; }
+internal StrListLevel init() { this = new StrListLevel(); text = new char[50]; return this; }
 internal StrListLevel Copy() { StrListLevel c = this; if (text != null) c.text = (char[])text.Clone(); return c; }
         }
 
@@ -1817,13 +1817,13 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
 
         internal static class VarProp
         {
-            internal const int LTFL_RIGHT = 1;
-            internal const int LTFL_CENTERED = 2;
+            internal const int LTFL_RIGHT = 128;
+            internal const int LTFL_CENTERED = 64;
             internal const int LT_DEFINED = 4;
-            internal const int LTFL_STARTAT = 8;
-            internal const int LTFL_DONTRESUME = 16;
-            internal const int LTFL_OVERRIDEFMT = 32;
-            internal const int LTFL_LEGAL = 64;
+            internal const int LTFL_STARTAT = 4;
+            internal const int LTFL_DONTRESUME = 32;
+            internal const int LTFL_OVERRIDEFMT = 16;
+            internal const int LTFL_LEGAL = 8;
             internal const int WTF_LSTTEXT = 128;
             internal const int WTF_LSTNUMS = 256;
         }
@@ -1874,10 +1874,10 @@ internal StrXmlShape init() { this = new StrXmlShape(); pic = new tc.StrRtfPict(
 
         internal static class tagLstFlags
         {
-            internal const int LEVELORIG = 1;
+            internal const int LEVELORIG = 8;
             internal const int LEGACY = 2;
             internal const int SETSTART = 4;
-            internal const int MODIFIED = 8;
+            internal const int MODIFIED = 16;
         }
 
         internal static class tagNumType
