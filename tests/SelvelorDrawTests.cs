@@ -252,25 +252,54 @@ namespace Tests
         }
 
         // htmlpdf's header and footer, put in place as its conversion does, are drawn in their frames half an
-        // inch from the top and from the bottom of the page; the body starts below a header taller than the top
-        // margin leaves room for
+        // inch from the top and from the bottom of the page; the body lies between a header and a footer taller
+        // than the margins leave room for, and GetPageRect gives it that height (pixels at 96 an inch)
         [Fact]
         public void HtmlHeaderAndFooterAreDrawnInTheirFrames()
         {
             var hm = new htmlpdf.HtmlPDFMain();
             hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page head</p><p>Second</p>");
-            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page foot</p>");
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p>Page foot</p><p>Second</p><p>Third</p>");
             htmlpdf.PDFSubMain htn;
             Assert.True(hm.InitConversion(out hm.tern, out htn));
-            Assert.True(htn.HtsRead(1, "", "<p style=\"margin-left:3in\">Body</p>", ""));
-            typeof(htmlpdf.HtmlPDFMain).GetMethod("GetPageRect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hm, new object[1]);
+            Assert.True(htn.HtsRead(1, "", string.Concat(Enumerable.Repeat("<p style=\"margin-left:3in\">Body</p>", 40)), ""));
+            hm.ScrResX = hm.ScrResY = 96;
+            object[] rect = new object[1];
+            typeof(htmlpdf.HtmlPDFMain).GetMethod("GetPageRect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hm, rect);
             using (var bm = Page(hm.tern))
             {
                 Assert.True(DarkIn(bm, 96, 48, 100, 20));
-                Assert.True(DarkIn(bm, 96, 960, 100, 48) && !DarkIn(bm, 96, 200, 700, 760));
-                Func<int, int[]> ink = x => Enumerable.Range(40, 160).Where(y => DarkIn(bm, x, y, 200, 1)).ToArray();
-                Assert.True(ink(360).First() > ink(72).Last());      // the indented body below both header lines
+                Assert.True(DarkIn(bm, 96, 960, 100, 48) && !DarkIn(bm, 96, 200, 250, 700));
+                Func<int, int[]> ink = x => Enumerable.Range(0, 1056).Where(y => DarkIn(bm, x, y, 200, 1)).ToArray();
+                int[] body = ink(360);
+                int header = ink(72).Last(y => y < 528), footer = ink(72).First(y => y > 528);
+                Assert.True(body.First() > header && body.Last() < footer, "body " + body.First() + "-" + body.Last());
+                Assert.InRange((int)rect[0].GetType().GetField("bottom", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rect[0]) - (footer - body.First()), -1, 1);
             }
+        }
+
+        // shaded paragraphs are drawn in a light grey (20%): an htmlpdf form paragraph (the form shading) across the
+        // text width, and a boxed RTF paragraph of two lines (\shading2000) from its box's top line down to its
+        // bottom line, the box space (\brsp) above its first line and below its last included
+        [Fact]
+        public void ShadedParagraphsAreDrawnLightAcrossTheirBox()
+        {
+            var hm = new htmlpdf.HtmlPDFMain();
+            PDFTextControl html;
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out html, out htn));
+            Assert.True(htn.HtsRead(1, "", "<form>Name <input type=text name=a value=x></form>", ""));
+            html.TerRepaginate(false);
+            var rtf = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard\box\brsp200\shading2000 " + string.Concat(Enumerable.Repeat("word ", 30)) + @"\par}");
+            foreach (var t in new[] { html, rtf })
+                using (var bm = Page(t))
+                {
+                    int x = t == html ? 700 : 90;      // right of the form's text; in the box, left of its text
+                    int[] rows = Enumerable.Range(60, 200).Where(y => bm.GetPixel(x, y).R < 250).ToArray();
+                    int grey = rows.Count(y => Math.Abs(bm.GetPixel(x, y).R - 204) < 10);
+                    Assert.True(rows.Last() - rows.First() + 1 == rows.Length && grey >= rows.Length - 2 && grey > 10,
+                        string.Join(",", Enumerable.Range(rows.First(), rows.Last() - rows.First() + 1).Select(y => bm.GetPixel(x, y).R)));
+                }
         }
 
         // a header and a footer keep lines of their own and are drawn in their frames, half an inch

@@ -190,5 +190,17 @@ namespace Tests
             Assert.True(parts[2].Contains("<w:hdr") && parts[2].Contains(">First<"), parts[2]);
             Assert.True(parts[3].Contains(">Body<") && !parts[3].Contains(">Head<"));
         }
+
+        // an RTF line (\dpline) and rectangle (\dprect) drawing object are read into paragraph frames that carry the
+        // painter's line (256) and rectangle (512) flag, with the line's width from \dplinew
+        [Fact]
+        public void DrawingObjectsAreReadAsLinesAndRectangles()
+        {
+            var t = SelvelorDocs.Read(Head + @"{\*\do\dobxpage\dobypage\dpline\dpptx0\dppty0\dpptx1440\dppty0\dpx1440\dpy1440\dpxsize1440\dpysize0\dplinew30}" +
+                @"{\*\do\dobxpage\dobypage\dprect\dpx1440\dpy2880\dpxsize1440\dpysize720\dplinew30}\pard Text\par}");
+            int[] frames = Enumerable.Range(0, t.TotalLines).Select(i => t.text[i].fid).Where(f => f > 0).ToArray();
+            Assert.Equal(new[] { 256, 512 }, frames.Select(f => t.ParaFrame[f].flags & 768));
+            Assert.All(frames, f => Assert.Equal(30, t.ParaFrame[f].LineWdth));
+        }
     }
 }

@@ -629,6 +629,7 @@ namespace SELVELOR
                 }
                 tc.ClsLinePtr l = e.text[i];
                 l.flags = first ? l.flags | 4 : l.flags & ~4;      // 4: a paragraph's first line, which the painter indents and bullets
+                l.flags2 = (l.flags2 & ~24576) | (first ? 8192 : 0) | (LineEndsInBreak(i) ? 16384 : 0);     // 8192/16384: its first/last line, where the painter puts the box and shading space
                 if (l.len > 0 && l.txt[l.len - 1] == tc.SECT_CHAR && sect < e.TotalSects - 1) sect++;
             }
             SetListText();
@@ -727,14 +728,15 @@ namespace SELVELOR
         }
 
         // Puts the lines on pages: a page takes lines while they fit in its section's text height
-        // (less what its header takes below the top margin); a page break, a section break or a line
-        // past the bottom starts the next page. Header and footer lines take no room on the page.
+        // (less what its header takes below the top margin and its footer above the bottom margin); a
+        // page break, a section break or a line past the bottom starts the next page. Header and
+        // footer lines take no room on the page.
         internal void PaginateLines()
         {
             if (e.PageInfo == null || e.PageInfo.Length < 2) e.PageInfo = new tc.StrPageInfo[10];
             ReposPageHdrFtr(false);
             int page = 0, sect = 0, y = 0;
-            int height = SectTextHeight(0) - HdrOverrun(0);
+            int height = SectTextHeight(0) - HdrOverrun(0) - FtrOverrun(0);
             e.PageInfo[0] = new tc.StrPageInfo();
             e.PageInfo[0].DispNbr = 1;
             for (int i = 0; i < e.TotalLines; i++)
@@ -778,17 +780,27 @@ namespace SELVELOR
             e.PageInfo[page].TopSect = sect;
             e.PageInfo[page].DispNbr = page + 1;
             e.TotalPages = page + 1;
-            return SectTextHeight(sect) - HdrOverrun(page);
+            return SectTextHeight(sect) - HdrOverrun(page) - FtrOverrun(page);
         }
 
         // how far the header of a page reaches below its section's top margin (screen pixels): the
         // body starts below the header
-        private int HdrOverrun(int page)
+        internal int HdrOverrun(int page)
         {
             tc.StrHdrFtr hdr;
             int sect = PageHdrSect(page, out hdr);
             if (sect < 0) return 0;
             return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)) + LinesHeight(hdr.FirstLine + 1, hdr.LastLine - 1, -1) - TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)));
+        }
+
+        // how far the footer of a page reaches above its section's bottom margin (screen pixels): the
+        // body ends above the footer
+        internal int FtrOverrun(int page)
+        {
+            int sect = e.PageInfo[page].TopSect;
+            tc.StrHdrFtr ftr = page == 0 && e.TerSect1[sect].fftr.LastLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
+            if (ftr.LastLine < ftr.FirstLine + 2) return 0;
+            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) + LinesHeight(ftr.FirstLine + 1, ftr.LastLine - 1, -1) - TwipsToScrY(InchesToTwips(e.TerSect[sect].BotMargin)));
         }
 
         // the page that holds a line

@@ -98,7 +98,7 @@ namespace SELVELOR
         internal bool SetRtfSectPaperSize(tc.ClsRtf rtf) { return e.Rtfr.SetRtfSectPaperSize(rtf); }
         internal bool SetXlateLs(tc.ClsRtf rtf, int RtfLs, int lsor) { return e.Rtfr.SetXlateLs(rtf, RtfLs, lsor); }
         internal bool UpdateRtfStylesheet(tc.ClsRtf rtf) { return e.Rtfr.UpdateRtfStylesheet(rtf); }
-        internal const int MAX_RTF_GROUPS = 100;
+        internal const int MAX_RTF_GROUPS = 10000;
         internal const int PAGE_HDR_FTR = 12288;
         internal const int ETO_OPAQUE = 2;
         internal static readonly System.Drawing.Color CLR_AUTO = System.Drawing.Color.FromArgb(0, 0, 0, 1);

@@ -526,7 +526,7 @@ namespace SELVELOR
             p.SpaceAfter = SpaceAfter;
             p.SpaceBetween = SpaceBetween;
             p.flags = flags;
-            p.BkColor = BkColor;
+            p.BkColor = Draw.IsSameColor(BkColor, tc.CLR_WHITE) ? tc.CLR_WHITE : BkColor;     // the reader's white (Color.White) is the engine's no colour
             p.BorderColor = Color.Black;
             p.Aux1Id = HtmlNextParaAux1Id;
             HtmlNextParaAux1Id = 0;
@@ -1387,18 +1387,14 @@ namespace SELVELOR
             }
         }
 
-        /// <summary>Page parameters (after pagination): 1 the first body line of the page, 2 the number of its lines.</summary>
+        /// <summary>Page parameters (after pagination, twips): 1 how far the body lies below the top of the page (the top
+        /// margin, or below a header reaching past it), 3 how far it ends above the bottom (the bottom margin, or above a footer).</summary>
         internal int TerGetPageParam(int page, int type)
         {
             if (page < 0 || page >= TotalPages) return -1;
-            int first = -1, count = 0;
-            for (int l = 0; l < TotalLines; l++)
-                if (text[l].page == page && !IsHdrFtrLine(l))
-                {
-                    if (first < 0) first = l;
-                    count = l - first + 1;
-                }
-            return type == 1 ? Math.Max(first, 0) : count;
+            int sect = PageInfo[page].TopSect;
+            if (type == 1) return Draw.InchesToTwips(TerSect[sect].TopMargin) + Draw.ScrToTwipsY(Draw.HdrOverrun(page));
+            return type == 3 ? Draw.InchesToTwips(TerSect[sect].BotMargin) + Draw.ScrToTwipsY(Draw.FtrOverrun(page)) : -1;
         }
 
         // the header and footer characters of HtmlPDFMain (first-page header 0x19 and footer 0x1A,
@@ -1473,9 +1469,8 @@ namespace SELVELOR
         internal bool TerIsBlankPage(int page)
         {
             if (page < 0 || page >= TotalPages) return true;
-            int first = TerGetPageParam(page, 1), count = TerGetPageParam(page, 2);
-            for (int l = first; l < first + count; l++)
-                for (int i = 0; i < text[l].len; i++)
+            for (int l = PageInfo[page].FirstLine; l <= PageInfo[page].LastLine; l++)
+                for (int i = 0; i < text[l].len && !IsHdrFtrLine(l); i++)
                     if (text[l].txt[i] > ' ' || TerFont[Draw.GetCurCfmt(l, i)].ObjectType != 0 || IsPicture(Draw.GetCurCfmt(l, i)))
                         return false;
             return true;

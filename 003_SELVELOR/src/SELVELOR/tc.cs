@@ -216,7 +216,7 @@ namespace SELVELOR
         internal const char PHA_FP_LEFT = (char)25;
         internal const char PHA_FP_PAGE = (char)7;
         internal const char PHA_HEADER = (char)2;
-        internal const int PHA_POLYGON = 2;
+        internal const int PHA_POLYGON = 512;
         internal const int PHA_RELATIVE_X_IN_INCH = 2;
         internal const int PICT_FIELD = 1;
         internal static readonly System.Drawing.Color PROTECT_COLOR = System.Drawing.Color.FromArgb(1);
@@ -299,7 +299,7 @@ namespace SELVELOR
         internal const int IN_MARGIN_BORDER = 1;
         internal const int IN_MARGIN_LEFT = 2;
         internal const int IN_MARGIN_RIGHT = 4;
-        internal const int MAX_RTF_GROUPS = 100;
+        internal const int MAX_RTF_GROUPS = 10000;
         internal const int NO_COLOR_COMMENTS = 1;
         internal const int OPF2_NO_CELL_SP = 1;
         internal const char PAGE_CHAR = (char)12;
@@ -335,7 +335,7 @@ namespace SELVELOR
         internal const int PHA_HEIGHT_SET = 1;
         internal const int PHA_INCLUDE_TEXT_FIELD = 1;
         internal const int PHA_LINE_DOT = 2;
-        internal const int PHA_LINE_FRAME = 4;
+        internal const int PHA_LINE_FRAME = 256;
         internal const int PHA_NEW_SHAPE = 1;
         internal const int PHA_NO_OVERLAP = 1;
         internal const int PHA_POLYLINE = 8;
