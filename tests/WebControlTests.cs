@@ -351,6 +351,23 @@ namespace SelvelorTests
         }
 
         [Fact]
+        public void SetButtonStyle_RestylesNestedButtonsAndPanelsForThemesTwoToFive()
+        {
+            var form = new Form();
+            var panel = new WebGradientPanel();
+            var button = new Button();
+            panel.Controls.Add(button);
+            form.Controls.Add(panel);
+            new SetButton().SetButtonStyle(form, 1);
+            Assert.Equal(FlatStyle.Standard, button.FlatStyle);
+            new SetButton().SetButtonStyle(form, 3);
+            Assert.Equal(FlatStyle.System, button.FlatStyle);
+            AssertColor(Color.GhostWhite, panel.Gradient.Start);
+            AssertColor(Color.Azure, panel.Gradient.End);
+            form.Dispose();
+        }
+
+        [Fact]
         public void BrasatiaTheme_PaintsTheFormAndThemesItsControls()
         {
             var form = new Form { ClientSize = new Size(300, 200), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ShowInTaskbar = false };

@@ -7,6 +7,7 @@ namespace WebControlCS.Resizer
 	{
 		public void SetButtonStyle(System.Windows.Forms.Form ObjForm, int ThemeID)
 		{
+			this.ResizeControlStore(ObjForm, ThemeID);
 		}
 
 		/// <summary>
