@@ -184,6 +184,20 @@ public class HtmlPdfTests
         tern.Dispose();
     }
 
+    // a field inserted while editing goes in at the caret, and the first field made answers a non-zero id
+    [Fact]
+    public void HtsInsertTextField_PutsTheFieldAtTheCaretAndAnswersItsId()
+    {
+        PDFSubMain htn;
+        PDFTextControl tern = Read("<form action=\"/x\"><p>first</p><p>second</p><p>third</p><p>fourth</p><p>fifth para</p><p>sixth</p></form>", out htn);
+        List<Line> lines = ReadLines(tern);
+        int line = lines.FindIndex(l => l.Text.StartsWith("fifth"));
+        Assert.True(tern.SetTerCursorPos(line, 2, false));
+        Assert.NotEqual(0, htn.HtsInsertTextField("f1", 0, 10, 20, 1, "init", false));
+        Assert.StartsWith("fi\u0018fth para", ReadLines(tern)[line].Text);
+        tern.Dispose();
+    }
+
     [Fact]
     public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
     {

@@ -212,7 +212,7 @@ namespace SELVELOR
         internal void TerInsertObjectId(int obj, bool repaint)
         {
             if (ValidFont(obj))
-                TerAppendTextEx2(new string(HTML_PICT_CHAR, 1), obj, -1, text[TotalLines - 1].cid, 0, 0, null, repaint);
+                InsertText(new string(HTML_PICT_CHAR, 1), obj, -1);
         }
 
         internal void TerPageBreak(bool repaint)

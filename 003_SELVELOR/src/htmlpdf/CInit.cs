@@ -152,7 +152,7 @@ namespace htmlpdf
 				if (e.InField[i] != null && e.InField[i].ctl != null)
 					e.InField[i].ctl.Dispose();
 			e.TotalForms = e.TotalFields = 0;
-			e.NextFieldId = 0;
+			e.NextFieldId = 1;
 			e.SentForm = e.SentField = 0;
 			return true;
 		}
