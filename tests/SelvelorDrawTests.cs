@@ -278,6 +278,36 @@ namespace Tests
             }
         }
 
+        // an HTML header holding a table and an HTML footer holding a logo (40x30) beside its text go through RTF
+        // into their frames: the cells side by side with the border between them, the logo, and the text's
+        // descenders below the logo's foot; the control emptied after each conversion leaves no table in the body
+        [Fact]
+        public void HtmlHeaderTableAndFooterPictureAreDrawnInTheirFrames()
+        {
+            string logo = Path.Combine(Path.GetTempPath(), "logo_" + Guid.NewGuid().ToString("N") + ".png");
+            using (var b = new Bitmap(40, 30))
+            {
+                using (var g = Graphics.FromImage(b)) g.Clear(Color.Black);
+                b.Save(logo, ImageFormat.Png);
+            }
+            var hm = new htmlpdf.HtmlPDFMain();
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_HDR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<table border=1><tr><td>Acme Ltd</td><td>Page head</td></tr></table>");
+            hm.SetHdrFtrText(htmlpdf.HtmlPDFMain.HF_FTR, htmlpdf.HtmlPDFMain.HFTYPE_HTML, "<p><img src=\"" + logo + "\" width=40 height=30> Company</p>");
+            htmlpdf.PDFSubMain htn;
+            Assert.True(hm.InitConversion(out hm.tern, out htn));
+            Assert.True(htn.HtsRead(1, "", "<p>Body</p>", ""));
+            hm.ScrResX = hm.ScrResY = 96;
+            typeof(htmlpdf.HtmlPDFMain).GetMethod("GetPageRect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hm, new object[1]);
+            using (var bm = Page(hm.tern))
+            {
+                Assert.True(DarkIn(bm, 74, 66, 60, 16) && DarkIn(bm, 386, 66, 60, 16));
+                Assert.True(Enumerable.Range(66, 36).All(y => DarkIn(bm, 382, y, 4, 1)));
+                Assert.False(DarkIn(bm, 300, 106, 300, 850));
+                Assert.True(Enumerable.Range(958, 26).All(y => Dark(bm, 90, y)));
+                Assert.True(DarkIn(bm, 115, 987, 70, 6));
+            }
+        }
+
         // shaded paragraphs are drawn in a light grey (20%): an htmlpdf form paragraph (the form shading) across the
         // text width, and a boxed RTF paragraph of two lines (\shading2000) from its box's top line down to its
         // bottom line, the box space (\brsp) above its first line and below its last included

@@ -72,6 +72,22 @@ namespace Tests
             Assert.Equal(new[] { "" }, SelvelorDocs.Texts(t));
         }
 
+        // select all and delete takes the tables out whole, a table that ends the text too, whose last row end
+        // goes with it: the one line left stands outside tables
+        [Fact]
+        public void SelectAllAndDeleteTakesTheTablesOut()
+        {
+            var t = SelvelorDocs.Read(TableRtf);
+            t.TerCommand(PDFTextControl.TE_SELECT_ALL);
+            t.TerCommand(PDFTextControl.TE_DEL);
+            Assert.Equal(new[] { "" + Para }, SelvelorDocs.Texts(t));
+            t = SelvelorDocs.Read(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\trowd\cellx2000\cellx4000\intbl A1\cell B1\cell\row}");
+            t.TerCommand(PDFTextControl.TE_SELECT_ALL);
+            t.TerCommand(PDFTextControl.TE_DEL);
+            Assert.Equal(new[] { "" }, SelvelorDocs.Texts(t));
+            Assert.Equal(0, t.TerGetLineParam(0, 3));
+        }
+
         static int ParaAux(PDFTextControl t, int line)
         {
             int aux;

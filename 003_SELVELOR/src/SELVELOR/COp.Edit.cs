@@ -230,7 +230,7 @@ namespace SELVELOR
             bool StartsRow = r1 == 0 || e.text[r1 - 1].cid == 0 || LevelCell(0, r1 - 1) != LevelCell(0, r1) && e.text[r1 - 1].len > 0 && e.text[r1 - 1].txt[e.text[r1 - 1].len - 1] == tc.TABLE_CHAR;
             if (e.text[r1].cid == 0 && (r1 == 0 || e.text[r1 - 1].cid == 0)) StartsRow = true;
             int last = c2 == 0 ? r2 - 1 : r2;
-            if (last < r1 || (c2 != 0 && c2 < e.text[r2].len)) return false;
+            if (last < r1) return false;
             tc.ClsLinePtr l = e.text[last];
             bool EndsRow = l.cid == 0 || (l.len > 0 && l.txt[l.len - 1] == tc.TABLE_CHAR);
             return StartsRow && EndsRow;
@@ -248,6 +248,8 @@ namespace SELVELOR
             if (EndPos <= BegPos) return;
             AbsToRowCol(BegPos, out r1, out c1);
             AbsToRowCol(EndPos, out r2, out c2);
+            // the row end that closes the text goes with a block up to it, so a block of whole rows takes the table
+            if (r2 == e.TotalLines - 1 && c2 == 0 && e.text[r2].len == 1 && e.text[r2].txt[0] == tc.TABLE_CHAR) c2 = 1;
             if (!all) all = CoversWholeRows(r1, c1, r2, c2);
             for (int r = r2; r >= r1; r--)
             {
@@ -298,6 +300,7 @@ namespace SELVELOR
                 CompressCfmt(r);
                 MoveLineArrays(r + 1, 1, 'D');
             }
+            if (e.TotalLines == 1 && e.text[0].len == 0) e.text[0].cid = 0;     // all the text went, its tables too
             if (all) RepairTable(false);
             if (e.TerArg.WordWrap) WordWrap(Math.Max(0, Math.Min(r1, e.TotalLines - 1) - 1), 3);
         }

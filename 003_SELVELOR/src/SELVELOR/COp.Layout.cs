@@ -338,15 +338,16 @@ namespace SELVELOR
         internal int GetTextHeight(object txt, object cfmt, int count, bool screen, out int above, out int below)
         {
             ushort[] fmt = (ushort[])cfmt;
-            int height = 0, bas = 0;
+            int height = 0, bas = 0, descent = 0;
             for (int i = 0; i < count && fmt != null && i < fmt.Length; i++)
             {
                 int f = fmt[i];
                 MakeScrFont(f);
                 int h = e.TerFont[f].height, b = e.TerFont[f].BaseHeight;
                 if (e.InPrinting && !screen) { h = ScrToUnitY(h); b = ScrToUnitY(b); }
-                height = Math.Max(height, h);
                 bas = Math.Max(bas, b);
+                descent = Math.Max(descent, h - b);     // a picture stands on the baseline, the text's descent goes below it
+                height = bas + descent;
             }
             if (height == 0)
             {
@@ -735,6 +736,12 @@ namespace SELVELOR
         {
             if (e.PageInfo == null || e.PageInfo.Length < 2) e.PageInfo = new tc.StrPageInfo[10];
             ReposPageHdrFtr(false);
+            // each line measured as it now stands, not as a reader or an earlier layout left it
+            for (int i = 0; i < e.TotalLines; i++)
+            {
+                e.text[i].height = 0;
+                e.text[i].height = GetRowHeight(i);
+            }
             int page = 0, sect = 0, y = 0;
             int height = SectTextHeight(0) - HdrOverrun(0) - FtrOverrun(0);
             e.PageInfo[0] = new tc.StrPageInfo();
@@ -748,7 +755,6 @@ namespace SELVELOR
                     continue;
                 }
                 int h = ScrLineHeight(i, true);
-                l.height = GetRowHeight(i);
                 if (y > 0 && y + h > height)
                 {
                     height = NewPage(ref page, i, sect);
@@ -790,7 +796,7 @@ namespace SELVELOR
             tc.StrHdrFtr hdr;
             int sect = PageHdrSect(page, out hdr);
             if (sect < 0) return 0;
-            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)) + LinesHeight(hdr.FirstLine + 1, hdr.LastLine - 1, -1) - TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)));
+            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)) + HdrFtrHeight(page, hdr) - TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)));
         }
 
         // how far the footer of a page reaches above its section's bottom margin (screen pixels): the
@@ -800,7 +806,13 @@ namespace SELVELOR
             int sect = e.PageInfo[page].TopSect;
             tc.StrHdrFtr ftr = page == 0 && e.TerSect1[sect].fftr.LastLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
             if (ftr.LastLine < ftr.FirstLine + 2) return 0;
-            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) + LinesHeight(ftr.FirstLine + 1, ftr.LastLine - 1, -1) - TwipsToScrY(InchesToTwips(e.TerSect[sect].BotMargin)));
+            return Math.Max(0, TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) + HdrFtrHeight(page, ftr) - TwipsToScrY(InchesToTwips(e.TerSect[sect].BotMargin)));
+        }
+
+        // the height of the lines of a header or footer, laid out as its frames
+        private int HdrFtrHeight(int page, tc.StrHdrFtr HdrFtr)
+        {
+            return AddTextFrames(new System.Collections.Generic.List<tc.StrFrame>(), page, 0, 0, SectTextWidth(e.PageInfo[page].TopSect), HdrFtr.FirstLine + 1, HdrFtr.LastLine - 1, true);
         }
 
         // the page that holds a line
@@ -896,10 +908,9 @@ namespace SELVELOR
             return 0;
         }
 
-        // makes the screen frames again, stacked as the pages are drawn: on each page one frame for
-        // its header, each run of lines outside tables and its footer (after them: the painter clears
-        // its last frame down to the page's bottom), and one for each cell of a table row; false keeps
-        // the frames of the pages already made
+        // makes the screen frames again, stacked as the pages are drawn: on each page the frames of
+        // its header, its text and its footer (after them: the painter clears its last frame down to
+        // the page's bottom); false keeps the frames of the pages already made
         internal void RefreshFrames(bool FullRebuild)
         {
             if (!FullRebuild && e.frame != null && e.TotalFrames > 0 && !e.WrapPending) return;
@@ -914,23 +925,32 @@ namespace SELVELOR
                 int y = PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].TopMargin)) + HdrOverrun(p);
                 tc.StrHdrFtr hdr, ftr = p == 0 && e.TerSect1[sect].fftr.LastLine > 0 ? e.TerSect1[sect].fftr : e.TerSect1[sect].ftr;
                 if (PageHdrSect(p, out hdr) >= 0)
-                    AddFrame(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine + 1, hdr.LastLine - 1, 0);
-                for (int l = e.PageInfo[p].FirstLine; l <= e.PageInfo[p].LastLine; l++)
-                {
-                    int row = RowOfLine(l), last = l;
-                    if (IsHdrFtrLine(l)) continue;
-                    while (last < e.PageInfo[p].LastLine && !IsHdrFtrLine(last + 1) && RowOfLine(last + 1) == row) last++;
-                    y += row == 0 ? AddFrame(frames, p, x, y, width, l, last, 0).height : AddRowFrames(frames, p, x, y, width, row, l, last);
-                    l = last;
-                }
+                    AddTextFrames(frames, p, x, PageY + TwipsToScrY(InchesToTwips(e.TerSect[sect].HdrMargin)), width, hdr.FirstLine + 1, hdr.LastLine - 1, true);
+                AddTextFrames(frames, p, x, y, width, e.PageInfo[p].FirstLine, e.PageInfo[p].LastLine, false);
                 if (ftr.LastLine >= ftr.FirstLine + 2)
-                    AddFrame(frames, p, x, PageY + GetScrPageHt(p) - TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) - LinesHeight(ftr.FirstLine + 1, ftr.LastLine - 1, -1), width, ftr.FirstLine + 1, ftr.LastLine - 1, 0);
+                    AddTextFrames(frames, p, x, PageY + GetScrPageHt(p) - TwipsToScrY(InchesToTwips(e.TerSect[sect].FtrMargin)) - HdrFtrHeight(p, ftr), width, ftr.FirstLine + 1, ftr.LastLine - 1, true);
                 PageY += GetScrPageHt(p);
             }
             e.frame = frames.ToArray();
             e.TotalFrames = frames.Count;
             e.FirstFramePage = 0;
             e.LastFramePage = e.TotalPages - 1;
+        }
+
+        // the frames of the lines from first to last of a page, stacked from y: one for each run of lines outside
+        // tables, one for each cell of a table row; the lines of headers and footers (HdrFtr) or the others; their height
+        private int AddTextFrames(System.Collections.Generic.List<tc.StrFrame> frames, int page, int x, int y, int width, int first, int last, bool HdrFtr)
+        {
+            int top = y;
+            for (int l = first; l <= last; l++)
+            {
+                int row = RowOfLine(l), end = l;
+                if (IsHdrFtrLine(l) != HdrFtr) continue;
+                while (end < last && IsHdrFtrLine(end + 1) == HdrFtr && RowOfLine(end + 1) == row) end++;
+                y += row == 0 ? AddFrame(frames, page, x, y, width, l, end, 0).height : AddRowFrames(frames, page, x, y, width, row, l, end);
+                l = end;
+            }
+            return y - top;
         }
 
         private bool IsHdrFtrLine(int line) { return True(e.PfmtId[e.text[line].pfmt].flags & PAGE_HDR_FTR) || True(e.text[line].flags & LFLAG_HDRS_FTRS); }

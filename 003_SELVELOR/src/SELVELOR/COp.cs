@@ -128,7 +128,7 @@ namespace SELVELOR
         internal const int FNOTENONE = 2;
         internal const int MAX_PAGES = 1000;
         internal const int RTF2_DXTWIP = 1;
-        internal const int RTF_DIBITMAP = 512;
+        internal const int RTF_DIBITMAP = 0;          // the picture type of every decoded picture, which the painter draws as an image
         internal const int RTF_FACING = 1024;
         internal const int TRANSPARENT = 1;
         internal static readonly System.Drawing.Color CLR_WHITE = System.Drawing.Color.FromArgb(255, 255, 255);

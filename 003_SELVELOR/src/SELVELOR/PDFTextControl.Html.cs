@@ -1641,6 +1641,7 @@ namespace SELVELOR
                 sb.Append("\\red" + cl.R + "\\green" + cl.G + "\\blue" + cl.B + ";");
             }
             sb.Append("}\n");
+            int row = 0;
             for (int l = 0; l < TotalLines; l++)
             {
                 tc.ClsLinePtr ln = text[l];
@@ -1649,12 +1650,31 @@ namespace SELVELOR
                 TerGetLine(l, out chars, out fonts);
                 tc.StrPfmt p = PfmtId[ln.pfmt];
                 int align = p.flags & tc.TFPA_ALIGN_MASK;
-                sb.Append("\\pard" + ((align & tc.TFPA_ALIGNCENTER) != 0 ? "\\qc" : (align & tc.TFPA_ALIGNRIGHT) != 0 ? "\\qr" : (align & tc.TFPA_ALIGNJUSTIFY) != 0 ? "\\qj" : "")
+                int c = ValidCell(ln.cid) ? ln.cid : 0;
+                if (c > 0 && cell[c].row != row)
+                {
+                    // a new row: its definition, each cell's borders (top, bottom, left, right) and right edge
+                    sb.Append("\\trowd");
+                    int x = 0;
+                    for (int cc = TableRow[cell[c].row].FirstCell; cc > 0; cc = cell[cc].NextCell)
+                    {
+                        for (int side = 0; side < 4; side++)
+                            if (cell[cc].BorderWidth[side] > 0) sb.Append("\\clbrdr" + "tblr"[side] + "\\brdrs\\brdrw" + cell[cc].BorderWidth[side]);
+                        sb.Append("\\cellx" + (x += cell[cc].width));
+                    }
+                }
+                row = c > 0 ? cell[c].row : 0;
+                sb.Append("\\pard" + (c > 0 ? "\\intbl" : "") + ((align & tc.TFPA_ALIGNCENTER) != 0 ? "\\qc" : (align & tc.TFPA_ALIGNRIGHT) != 0 ? "\\qr" : (align & tc.TFPA_ALIGNJUSTIFY) != 0 ? "\\qj" : "")
                     + (p.LeftIndentTwips != 0 ? "\\li" + p.LeftIndentTwips : "") + (p.SpaceBefore > 0 ? "\\sb" + p.SpaceBefore : "") + (p.SpaceAfter > 0 ? "\\sa" + p.SpaceAfter : "") + " ");
                 for (int i = 0; i < ln.len; i++)
                 {
                     tc.StrFont f = TerFont[fonts[i]];
                     char ch = ln.txt[i];
+                    if (ch == HTML_PICT_CHAR && f.image != null)
+                    {
+                        sb.Append(RtfPicture(f));
+                        continue;
+                    }
                     if (i == 0 || fonts[i] != fonts[i - 1])
                     {
                         int st = f.style;
@@ -1674,6 +1694,18 @@ namespace SELVELOR
             }
             sb.Append('}');
             return sb.ToString();
+        }
+
+        /// <summary>A picture as the RTF reader takes it: a device independent bitmap (the bitmap file less its 14-byte
+        /// file header), its size in pixels and on the page (twips).</summary>
+        private static string RtfPicture(tc.StrFont f)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                f.image.Save(ms, ImageFormat.Bmp);
+                return "{\\pict\\dibitmap0\\picw" + f.image.Width + "\\pich" + f.image.Height + "\\picwgoal" + f.PictWidth + "\\pichgoal" + f.PictHeight
+                    + " " + BitConverter.ToString(ms.ToArray(), 14).Replace("-", "") + "}";
+            }
         }
     }
 }
