@@ -198,6 +198,36 @@ public class HtmlPdfTests
         tern.Dispose();
     }
 
+    // a picture and a form's fields are written as img and the form's tags, and read back as they were
+    [Fact]
+    public void HtsWrite_WritesPicturesAndFormFieldsThatReadBack()
+    {
+        string png = Path.Combine(Path.GetTempPath(), "htmlpdf" + Guid.NewGuid().ToString("N") + ".png");
+        using (var bmp = new System.Drawing.Bitmap(4, 3))
+            bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+        PDFSubMain htn, again;
+        PDFTextControl tern = Read("<p><img src=\"" + png + "\" width=40 height=30></p><form action=\"/x\" method=post><p>Name " +
+            "<input type=text name=a value=xyz size=12> <input type=checkbox name=c checked> <select name=s><option value=1>One" +
+            "<option value=2 selected>Two</select> <textarea name=t rows=2 cols=10>Long</textarea></p></form>", out htn);
+        string back;
+        Assert.True(htn.HtsWrite(1, null, out back, false));
+        foreach (string tag in new[] { "<form", "<input", "<img" })
+            Assert.Contains(tag, back);
+        PDFTextControl copy = Read(back, out again);
+
+        Func<PDFTextControl, string> picture = t => string.Join(";", ReadLines(t).SelectMany(l => l.Text.Select((c, i) => c == '\u0018' ? l.Fonts[i] : 0))
+            .Where(f => f > 0 && (t.TerFont[f].style & 0x80) != 0).Select(f => t.TerFont[f].PictWidth + "x" + t.TerFont[f].PictHeight));
+        Func<PDFSubMain, string> fields = h => string.Join(";", h.InField.Take(h.TotalFields).Select(f => f.type + " " + f.name + "=" + f.pData +
+            " " + f.iData + " " + h.form[f.FormId].action + (f.pItem == null ? "" : " " + string.Join(",", f.pItem.Take(f.iData + 1).Select(o => o.pValue + ":" + o.pText + (o.selected ? "*" : ""))))));
+        Assert.NotEqual("", picture(tern));
+        Assert.Equal(picture(tern), picture(copy));
+        Assert.Equal("0 a=xyz 0 /x;5 c= 1 /x;9 s= 1 /x 1:One,2:Two*;4 t=Long 0 /x", fields(htn));
+        Assert.Equal(fields(htn), fields(again));
+        tern.Dispose();
+        copy.Dispose();
+        File.Delete(png);
+    }
+
     [Fact]
     public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
     {

@@ -1,6 +1,7 @@
 // The output module the owner and CFct's forwarders reach. It writes the
 // control's document as HTML (paragraphs, headers, lists, character styles, colours, links,
-// tables) to a file or a string, and answers the questions about lines the editor asks.
+// tables, pictures, forms and their fields) to a file or a string, and answers the questions
+// about lines the editor asks.
 using System;
 using System.Drawing;
 using System.IO;
@@ -128,6 +129,7 @@ namespace htmlpdf
 			string list = null;          // the open list tag
 			int row = -1;                // the open table row
 			bool InCell = false;
+			int form = -1;               // the open form
 			StringBuilder para = new StringBuilder();
 			for (int line = first; line <= last; line++)
 			{
@@ -176,6 +178,28 @@ namespace htmlpdf
 					row = -1;
 				}
 
+				// a form paragraph goes in the form of the next field that has a form tag (fields outside
+				// one are in the default form); with no such field it stays in the open form
+				int InForm = -1, fld;
+				if ((aux & tc.TPF_READONLY) != 0)
+				{
+					fld = FindFirstFormField(line);
+					InForm = fld >= 0 && !e.form[e.InField[fld].FormId].IsDefForm ? e.InField[fld].FormId : form;
+				}
+				if (InForm != form)
+				{
+					if (form != -1) sb.Append("</form>\r\n");
+					if (InForm != -1)
+					{
+						sb.Append("<form action=\"" + Encode(e.form[InForm].action) + "\" method=\"" + (e.form[InForm].method == 0 ? "get" : "post") + "\">\r\n");
+						// the hidden fields, which have no object in the text
+						for (fld = 0; fld < e.TotalFields; fld++)
+							if (e.InField[fld].FormId == InForm && e.InField[fld].type == 6)
+								sb.Append(Field(e.InField[fld]) + "\r\n");
+					}
+					form = InForm;
+				}
+
 				if (ListTag != null && list == null)
 				{
 					sb.Append("<" + ListTag + ">\r\n");
@@ -190,6 +214,14 @@ namespace htmlpdf
 					char ch = text[i];
 					if (ch == tern.ParaChar || ch == tc.FORM_CELL || ch == (char)18 || ch == (char)12)
 						break;
+					if (ch == (char)24)
+					{
+						// a picture or a form field
+						para.Append(close + HtmlObject(font[i]));
+						close = "";
+						cur = -1;
+						continue;
+					}
 					if (font[i] != cur)
 					{
 						para.Append(close);
@@ -220,6 +252,7 @@ namespace htmlpdf
 			}
 			if (list != null) sb.Append("</" + list + ">\r\n");
 			if (row != -1) sb.Append((InCell ? "</td>" : "") + "</tr>\r\n</table>\r\n");
+			if (form != -1) sb.Append("</form>\r\n");
 			sb.Append("</body>\r\n</html>\r\n");
 			return sb.ToString();
 		}
@@ -249,6 +282,44 @@ namespace htmlpdf
 			if ((style & tc.TFCH_SUPSCR) != 0) Tag(sb, ref close, "sup", "sup");
 			if ((style & tc.TFCH_SUBSCR) != 0) Tag(sb, ref close, "sub", "sub");
 			return sb.ToString();
+		}
+
+		/// <summary>An object of the text: a picture as img, a form field as the tag the reader makes it from.</summary>
+		private string HtmlObject(int obj)
+		{
+			int flags, align, aux;
+			Rectangle rect;
+			string src = "";
+			tern.TerGetPictInfo(obj, out flags, out rect, out align, out aux);
+			if (tern.TerPictLinkName(obj, false, ref src) && True(src))
+			{
+				// aux is 2 + the field's index for the picture of an image field
+				string img = " src=\"" + Encode(src) + "\" width=\"" + TwipsToScrX(rect.Width) + "\" height=\"" + TwipsToScrY(rect.Height) + "\">";
+				return aux >= 2 ? "<input type=\"image\" name=\"" + Encode(e.InField[aux - 2].name) + "\"" + img : "<img" + img;
+			}
+			for (int fld = 0; fld < e.TotalFields; fld++)
+				if (e.InField[fld].pict == obj)
+					return Field(e.InField[fld]);
+			return "";
+		}
+
+		/// <summary>A form field as the input, select or textarea tag the reader makes it from.</summary>
+		private string Field(hc.ClsField field)
+		{
+			string name = True(field.name) ? " name=\"" + Encode(field.name) + "\"" : "";
+			if (field.type == tc.TFLD_TYPE_SELECT)
+			{
+				StringBuilder sb = new StringBuilder("<select" + name + " size=\"" + field.size + "\"" + (field.multiple ? " multiple" : "") + ">");
+				for (int i = 0; i <= field.iData; i++)
+					sb.Append("<option value=\"" + Encode(field.pItem[i].pValue) + "\"" + (field.pItem[i].selected ? " selected" : "") + ">" + Encode(field.pItem[i].pText) + "</option>");
+				return sb + "</select>";
+			}
+			if (field.type == tc.TFLD_TYPE_TEXTAREA)
+				return "<textarea" + name + " rows=\"" + field.rows + "\" cols=\"" + field.cols + "\">" + Encode(field.pData) + "</textarea>";
+			string[] types = { "text", "radio", "submit", "reset", null, "checkbox", "hidden", "password" };   // by field type
+			return "<input type=\"" + types[field.type] + "\"" + name + (True(field.pData) ? " value=\"" + Encode(field.pData) + "\"" : "")
+				+ (field.type == tc.TFLD_TYPE_TEXT || field.type == tc.TFLD_TYPE_PASSWORD ? " size=\"" + field.size + "\"" : "")
+				+ (field.MaxLength > 0 ? " maxlength=\"" + field.MaxLength + "\"" : "") + (field.iData != 0 ? " checked" : "") + ">";
 		}
 
 		private static void Tag(StringBuilder open, ref string close, string tag, string name)
