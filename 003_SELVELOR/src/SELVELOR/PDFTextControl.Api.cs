@@ -219,13 +219,13 @@ namespace SELVELOR
 
         private bool IsPicture(int pict) { return pict > 0 && pict < TotalFonts && TerFont[pict].InUse && (TerFont[pict].style & 0x80) != 0; }
 
-        // sets (set) or gets the file a picture is linked to; false when pict is no picture
-        internal bool TerPictLinkName(object PictId, bool set, ref string PictFile)
+        // gets (get) or sets the file a picture is linked to; false when pict is no picture
+        internal bool TerPictLinkName(object PictId, bool get, ref string PictFile)
         {
             int pict = COp.ArgInt(PictId);
             if (!IsPicture(pict)) return false;
-            if (set) TerFont[pict].LinkFile = PictFile;
-            else PictFile = TerFont[pict].LinkFile ?? TerFont[pict].PictFile ?? "";
+            if (get) PictFile = TerFont[pict].LinkFile ?? "";
+            else TerFont[pict].LinkFile = PictFile;
             return true;
         }
 

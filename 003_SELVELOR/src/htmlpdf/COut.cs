@@ -291,7 +291,7 @@ namespace htmlpdf
 			Rectangle rect;
 			string src = "";
 			tern.TerGetPictInfo(obj, out flags, out rect, out align, out aux);
-			if (tern.TerPictLinkName(obj, false, ref src) && True(src))
+			if (tern.TerPictLinkName(obj, true, ref src) && True(src))
 			{
 				// aux is 2 + the field's index for the picture of an image field
 				string img = " src=\"" + Encode(src) + "\" width=\"" + TwipsToScrX(rect.Width) + "\" height=\"" + TwipsToScrY(rect.Height) + "\">";
