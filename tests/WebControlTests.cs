@@ -248,6 +248,30 @@ namespace SelvelorTests
         }
 
         [Fact]
+        public void SignDoc_SignsAPdfInItsFolderInPlace_AndKeepsTheUnsignedOriginal()
+        {
+            string folder = dir + "\\work", pfx = Path.Combine(dir, "signer.pfx");
+            Directory.CreateDirectory(folder);
+            MakePdfAndPfx(folder + "\\invoice.pdf", pfx, "pfxpass");
+            byte[] unsigned = File.ReadAllBytes(folder + "\\invoice.pdf");
+            File.Copy(folder + "\\invoice.pdf", dir + "\\outside.pdf");
+            var signer = new SignDoc();
+            signer.SetParameter("PFX", pfx, "pfxpass", folder, "Approved", "Pune");
+
+            Assert.True(signer.Sign("invoice.pdf", ""));
+            Assert.False(signer.Sign("..\\outside.pdf", ""));
+
+            var reader = new PdfReader(folder + "\\invoice.pdf");
+            string sigName = reader.AcroFields.GetSignatureNames().Single();
+            Assert.True(reader.AcroFields.VerifySignature(sigName).Verify());
+            Assert.True(reader.AcroFields.SignatureCoversWholeDocument(sigName));
+            reader.Close();
+            Assert.Equal(unsigned, File.ReadAllBytes(folder + "\\OrignalFolder\\invoice.pdf"));
+            Assert.Equal(unsigned, File.ReadAllBytes(dir + "\\outside.pdf"));
+            Assert.False(File.Exists(folder + "\\outside.pdf"));
+        }
+
+        [Fact]
         public void Sign_SignsPdfFileWithPfx()
         {
             string src = Path.Combine(dir, "invoice.pdf"), pfx = Path.Combine(dir, "signer.pfx");

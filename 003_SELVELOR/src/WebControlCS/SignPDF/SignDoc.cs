@@ -178,7 +178,16 @@ namespace WebControlCS.SignPDF
 						
 		public bool Sign(string WeInputFileName,string WebPassword)
 		{
-			throw new Exception("The method or operation is not implemented.");
+			if(!IsInsideFolder(WebInputFolderPath, WeInputFileName) || !IsInsideFolder(WebOrignalFolderPath, WeInputFileName) || !IsInsideFolder(WebOutputFolderPath, WeInputFileName))
+			{
+				return false;
+			}
+			// The unsigned input is backed up to the original folder. The signer copies its source
+			// to the output folder and writes the signed document over the source, so the input
+			// is signed in place.
+			File.Copy(WebInputFolderPath + "\\" + WeInputFileName, WebOrignalFolderPath + "\\" + WeInputFileName, true);
+			GC.Collect();
+			return Sign(WebInputFolderPath + "\\" + WeInputFileName, WebOutputFolderPath + "\\" + WeInputFileName, WebPassword);
 		}
 
 		public bool Sign(string WebSourceFileName,string WebDestinationFileName,string WebPassword)
