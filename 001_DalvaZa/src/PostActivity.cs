@@ -169,6 +169,7 @@ namespace DalvaZa {
 
                         a = 0;
                         while (true) {
+                            System.Threading.Thread.Sleep(200);
                             a++;
                             if (a == 20)
                                 break;
