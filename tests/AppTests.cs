@@ -53,17 +53,18 @@ public class AppTests
     public void RecalculateDueDatesCountsTheMonthsOfTheReportPeriod()
     {
         Form1 form = new Form1();
-        ((DateTimePicker)Member(form, "startDatePicker")).Value = new DateTime(2024, 3, 10);
-        ((DateTimePicker)Member(form, "reportDatePicker")).Value = new DateTime(2024, 5, 20);
-        ((DateTimePicker)Member(form, "endDatePicker")).Value = new DateTime(2024, 3, 25);
+        ((DateTimePicker)Member(form, "startDatePicker")).Value = new DateTime(2024, 2, 10);
+        ((DateTimePicker)Member(form, "reportDatePicker")).Value = new DateTime(2024, 4, 30);
+        ((DateTimePicker)Member(form, "endDatePicker")).Value = new DateTime(2024, 2, 25);
         var sameMonth = Dialogs.Run(() => Call(form, "RecalculateDueDates", form, EventArgs.Empty));
         Assert.Contains(sameMonth, s => s.EndsWith("holidays within the period is 0"));
         Assert.Contains(sameMonth, s => s.EndsWith("not charging tds in holidays i.e, 3"));
 
-        ((DateTimePicker)Member(form, "endDatePicker")).Value = new DateTime(2024, 5, 2);
+        ((DateTimePicker)Member(form, "endDatePicker")).Value = new DateTime(2024, 4, 2);
         Assert.Contains(Dialogs.Run(() => Call(form, "RecalculateDueDates", form, EventArgs.Empty)), s => s.EndsWith("within the period is 3"));
 
-        ((DateTimePicker)Member(form, "reportDatePicker")).Value = new DateTime(2024, 5, 1);
+        // A report day up to the start month's last day (the 29th of February 2024) shows nothing.
+        ((DateTimePicker)Member(form, "reportDatePicker")).Value = new DateTime(2024, 4, 29);
         Assert.Empty(Dialogs.Run(() => Call(form, "RecalculateDueDates", form, EventArgs.Empty)));
     }
 

@@ -78,7 +78,7 @@ namespace WindowsApplication1
 		{
 			DateTime firstOfTheMonth = new DateTime(startDatePicker.Value.Year, startDatePicker.Value.Month, startDatePicker.Value.Day);
 			int maxday = DateTime.DaysInMonth(startDatePicker.Value.Year, startDatePicker.Value.Month);
-			DateTime LastOfTheMonth = firstOfTheMonth.AddDays(maxday - startDatePicker.Value.Day + 1);
+			DateTime LastOfTheMonth = firstOfTheMonth.AddDays(maxday - startDatePicker.Value.Day);
 			DateTime curdate = endDatePicker.Value;
 			if (Convert.ToDouble(reportDatePicker.Value.ToString("dd")) > Convert.ToDouble(LastOfTheMonth.ToString("dd")))
 			{
