@@ -477,6 +477,10 @@ namespace WindowsApplication1 {
                     }
                     catch (Exception e)
                     {
+                        cls_static.WriteLog("ExecuteNonQuery -error in query:" + e.Message);
+                    }
+                    finally
+                    {
                         if (mConn.State == ConnectionState.Open)
                         {
                             mConn.Close();
@@ -497,6 +501,10 @@ namespace WindowsApplication1 {
                         oCmd.ExecuteNonQuery();
                     }
                     catch (Exception e)
+                    {
+                        cls_static.WriteLog("ExecuteNonQuery -error in query:" + e.Message);
+                    }
+                    finally
                     {
                         if (oleDBConn.State == ConnectionState.Open)
                         {
