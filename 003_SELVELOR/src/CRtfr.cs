@@ -554,7 +554,7 @@ if(ind>0){tc.ResetUintFlag(ref e.ParaFrame[ind].flags,1024);}}
 }
 else if(shpgrp==20)
 {
-if(!bLine){e.ParaFrame[ind].flags|=262144;if(ind>0){tc.ResetUintFlag(ref e.ParaFrame[ind].flags,262144);}}
+if(ind>0){if(!bLine){e.ParaFrame[ind].flags|=262144;}else{tc.ResetUintFlag(ref e.ParaFrame[ind].flags,262144);}}
 }
 }
 else if(strcmpi(sfld,"lineDashing")==0)//Line dash
