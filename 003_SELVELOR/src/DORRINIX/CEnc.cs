@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Windows.Forms;
 
 namespace DORRINIX
@@ -61,11 +62,14 @@ namespace DORRINIX
                     }
                     else if (CyptKey != IntPtr.Zero)
                     {
-                        // Parameter 1 of CryptGetKeyParam is the IV the key will use. It is read
-                        // before encrypting so it can be stored in front of the ciphertext.
+                        // Parameter 1 of CryptGetKeyParam is the IV the key will use. A random IV
+                        // is set, then read back before encrypting so it can be stored in front of
+                        // the ciphertext.
                         DataLen = 16;
                         byte[] DceBuff = new byte[16];
-                        if (Win32.CryptGetKeyParam(CyptKey, 1, DceBuff, ref DataLen, 0) == true)
+                        using (RandomNumberGenerator Rng = RandomNumberGenerator.Create()) Rng.GetBytes(DceBuff);
+                        if (Win32.CryptSetKeyParam(CyptKey, 1, DceBuff, 0) &&
+                            Win32.CryptGetKeyParam(CyptKey, 1, DceBuff, ref DataLen, 0) == true)
                         {
                             // CryptEncrypt pads in place, so the buffer must hold up to one extra
                             // block. For example, 20 bytes of input become 32.

@@ -116,6 +116,8 @@ namespace DORRINIX
             [DllImport("advapi32.dll", SetLastError = true)]
             internal static extern bool CryptGetKeyParam(IntPtr hKey, int dwParam, [Out] byte[] pbData, ref int pdwDataLen, int dwFlags);
             [DllImport("advapi32.dll", SetLastError = true)]
+            internal static extern bool CryptSetKeyParam(IntPtr hKey, int dwParam, byte[] pbData, int dwFlags);
+            [DllImport("advapi32.dll", SetLastError = true)]
             internal static extern bool CryptEncrypt(IntPtr hKey, IntPtr hHash, bool Final, int dwFlags, [In, Out] byte[] pbData, ref int pdwDataLen, int dwBufLen);
             [DllImport("advapi32.dll", SetLastError = true)]
             internal static extern bool CryptDestroyKey(IntPtr hKey);
