@@ -173,14 +173,14 @@ namespace DORRINIX
                             }
                             if (flag)
                             {
-                                int extraPtr;
-                                int heightPtr;
+                                long extraPtr;
+                                long heightPtr;
                                 if (type == EmfPlusRecordType.EmfRoundRect)
                                 {
                                     // A RoundRect record carries two more 32-bit values after the
                                     // bounds rectangle: the corner ellipse width and height. A
                                     // plain Rectangle leaves both at zero.
-                                    extraPtr = ((int)pData) + Marshal.SizeOf(rect);
+                                    extraPtr = ((long)pData) + Marshal.SizeOf(rect);
                                     width = Marshal.ReadInt32((IntPtr)extraPtr);
                                     heightPtr = extraPtr + 4;
                                     height = Marshal.ReadInt32((IntPtr)heightPtr);
@@ -390,7 +390,7 @@ namespace DORRINIX
                         IntPtr ipObj = pData;
                         if (PropBookmark && (commentSize == Marshal.SizeOf(rec)) && ((commentSize + 4) == DataSize))
                         {
-                            pData = (IntPtr)(((int)ipObj) + 4);
+                            pData = (IntPtr)(((long)ipObj) + 4);
                             rec = (pc.StrPdfBkm)Marshal.PtrToStructure(pData, typeof(pc.StrPdfBkm));
                             // Y is flipped from a top-down page to PDF's bottom-up space.
                             // PageHeight is divided by 20, and the offset is scaled by ZoomFactor
@@ -418,7 +418,7 @@ namespace DORRINIX
                         }
                         if (PropHyperlink && (commentSize == Marshal.SizeOf(link)) && ((commentSize + 4) == DataSize))
                         {
-                            pData = (IntPtr)(((int)ipObj) + 4);
+                            pData = (IntPtr)(((long)ipObj) + 4);
                             link = (pc.StrPdfHlink)Marshal.PtrToStructure(pData, typeof(pc.StrPdfHlink));
                             link.x = MulDiv(link.x, ZoomFactor, UNICHAR_DEF_WIDTH);
                             link.y = (PageHeight / 20) - MulDiv(link.y, ZoomFactor, UNICHAR_DEF_WIDTH);
@@ -451,7 +451,7 @@ namespace DORRINIX
                         // test below can read the same record under its own layout.
                         if ((commentSize == Marshal.SizeOf(id)) && ((commentSize + 4) == DataSize))
                         {
-                            pData = (IntPtr)(((int)ipObj) + 4);
+                            pData = (IntPtr)(((long)ipObj) + 4);
                             id = (pc.StrPdfFontId)Marshal.PtrToStructure(pData, typeof(pc.StrPdfFontId));
                             if (((char)id.sign[0] == 'F') && ((char)id.sign[1] == 'I'))
                             {
@@ -482,7 +482,7 @@ namespace DORRINIX
                         // to 1028.
                         if ((commentSize > Marshal.SizeOf(jpeg)) && (commentSize <= DataSize - 4))
                         {
-                            pData = (IntPtr)(((int)ipObj) + 4);
+                            pData = (IntPtr)(((long)ipObj) + 4);
                             jpeg = (pc.StrPdfJpeg)Marshal.PtrToStructure(pData, typeof(pc.StrPdfJpeg));
                             if (((char)jpeg.sign[0] == 'J') && ((char)jpeg.sign[1] == 'P'))
                             {
@@ -497,7 +497,7 @@ namespace DORRINIX
                                 {
                                     int k;
                                     byte[] buffer = new byte[length];
-                                    int srcPtr = ((int)pData) + headerSize;
+                                    long srcPtr = ((long)pData) + headerSize;
                                     for (k = 0; k < length; k++)
                                     {
                                         buffer[k] = Marshal.ReadByte((IntPtr)srcPtr);
@@ -513,7 +513,7 @@ namespace DORRINIX
                         }
                         if ((PdfA || tagged) && (commentSize == Marshal.SizeOf(info)) && ((commentSize + 4) == DataSize))
                         {
-                            pData = (IntPtr)(((int)ipObj) + 4);
+                            pData = (IntPtr)(((long)ipObj) + 4);
                             info = (pc.StrPdfParaInfo)Marshal.PtrToStructure(pData, typeof(pc.StrPdfParaInfo));
                             if (((char)info.sign[0] == 'P') && ((char)info.sign[1] == 'I'))
                             {
@@ -531,6 +531,7 @@ namespace DORRINIX
                                 para[paraIdx].BorderColor = info.BorderColor;
                             }
                         }
+                        pData = ipObj;
                     }
                 }
                 catch (Exception exception)
@@ -544,7 +545,7 @@ namespace DORRINIX
             }
             // The unmanaged record is copied into a managed array because PlayRecord takes a byte
             // array. The copy runs after the comment branch, so pData always points at the start
-            // of the record again, since each branch moved it only by four from ipObj.
+            // of the record again, since that branch restores it from ipObj.
             if (pData != IntPtr.Zero)
             {
                 recordData = new byte[DataSize];
@@ -704,10 +705,10 @@ namespace DORRINIX
             int remaining = tableCount;
             int entrySelector = 0;
             // This finds the largest power of two not above the table count. For 9 tables the loop
-            // runs 8 times, giving entrySelector 3, searchRange 128 and rangeShift 9*16-128=16.
+            // runs 3 times, giving entrySelector 3, searchRange 128 and rangeShift 9*16-128=16.
             while (remaining >= 2)
             {
-                remaining--;
+                remaining >>= 1;
                 entrySelector++;
             }
             int searchRange = (((int)1) << entrySelector) * 0x10;
@@ -905,7 +906,7 @@ namespace DORRINIX
 			int entrySelector = 0;
 			while (remaining >= 2)
 			{
-				remaining--;
+				remaining >>= 1;
 				entrySelector++;
 			}
 			int searchRange = (((int)1) << entrySelector) * 0x10;
