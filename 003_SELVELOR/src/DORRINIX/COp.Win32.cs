@@ -17,6 +17,8 @@ namespace DORRINIX
             internal static extern IntPtr CreateCompatibleBitmap(IntPtr hdc, int cx, int cy);
             [DllImport("gdi32.dll")]
             internal static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+            [DllImport("gdi32.dll")]
+            internal static extern bool DeleteDC(IntPtr hdc);
             [DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "CreateFontIndirectW")]
             internal static extern IntPtr CreateFontIndirect(ref LOGFONT lplf);
             [DllImport("gdi32.dll")]

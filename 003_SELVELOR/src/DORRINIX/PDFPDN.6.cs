@@ -109,20 +109,18 @@ namespace DORRINIX
         FixDay < 1 || FixDay > 31)
         {
         DateTime Now;
-        DateTime UTC;
         TimeSpan Diff;
 
         Now = DateTime.Now;
-        UTC = DateTime.UtcNow;
         FixYear = Now.Year;
         FixMonth = Now.Month;
         FixDay = Now.Day;
         FixHour = Now.Hour;
         FixMinute = Now.Minute;
         FixSec = Now.Second;
-        // The offset is taken as UTC minus local time. TimeSpan gives Hours and Minutes the same
+        // The offset is taken as local time minus UTC. TimeSpan gives Hours and Minutes the same
         // sign.
-        Diff = UTC - Now;
+        Diff = TimeZoneInfo.Local.GetUtcOffset(Now);
         DiffHour = Diff.Hours;
         DiffMinute = Diff.Minutes;
         // A negative minute part is moved into the hour so that the minutes printed are 0-59. For
@@ -984,7 +982,7 @@ namespace DORRINIX
       MetaGr.Dispose();
       Win32.SelectObject(hMetaDC, oBmp);
       Win32.DeleteObject(nBmp);
-      Win32.DeleteObject(hMetaDC);
+      Win32.DeleteDC(hMetaDC);
       if (pP.StateCount > 0)
         {
         WritePdfText(pP, "Q ", true);
