@@ -623,6 +623,7 @@ namespace DORRINIX
                             logfont.lfFaceName = FontFile[IndexFontId].lFont.lfFaceName;
                             logfont.lfCharSet = FontFile[IndexFontId].lFont.lfCharSet;
                             logfont.lfPitchAndFamily = FontFile[IndexFontId].lFont.lfPitchAndFamily;
+                            lparm = logfont;
                             IsAllocated = true;
                             // IsAllocated makes the font name later come from lparm, not from
                             // GetTextFace.
@@ -1354,7 +1355,7 @@ namespace DORRINIX
                         WritePdfText(pdfout, ") Tj ");
 
                         // move next position
-                        xx1 = DxBuffer[step] / SxSy;
+                        xx1 = (DxBuffer[step] + extra_char_space) / SxSy;
                         yy1 = 0;
                     }
                 }
