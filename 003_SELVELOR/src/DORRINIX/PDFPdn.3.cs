@@ -55,7 +55,7 @@ namespace DORRINIX
                 return false;
 
             // Get the rectangle data 
-            IntPtr pRectData = (IntPtr)((Int32)pData + Marshal.SizeOf(str));
+            IntPtr pRectData = (IntPtr)((Int64)pData + Marshal.SizeOf(str));
 
             // Get the rect data header
             pc.StrRgnDataHeader rgnDataHeader = new pc.StrRgnDataHeader();
@@ -79,12 +79,12 @@ namespace DORRINIX
 
                 color = HandleTable[str.ihBrush].color;
 
-                IntPtr pData1 = (IntPtr)((Int32)pRectData + Marshal.SizeOf(rgnDataHeader));
+                IntPtr pData1 = (IntPtr)((Int64)pRectData + Marshal.SizeOf(rgnDataHeader));
 
                 for (int i = 0; i < count; i++)
                 {
                     r = (COp.RECT)Marshal.PtrToStructure(pData1, typeof(COp.RECT));
-                    pData1 = (IntPtr)((Int32)pData1 + Marshal.SizeOf(r));
+                    pData1 = (IntPtr)((Int64)pData1 + Marshal.SizeOf(r));
 
                     WriteColor(color, false);
                     WriteColor(color, true);
@@ -185,12 +185,12 @@ namespace DORRINIX
                 return false;
 
             UInt32 offset = str.offBmiMask - (UInt32)hdrOffsetSize;
-            IntPtr pBmi = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBmi = (IntPtr)((Int64)pData + (Int32)offset);
 
             offset = str.offBitsMask - (UInt32)hdrOffsetSize;
-            IntPtr pBits = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBits = (IntPtr)((Int64)pData + (Int32)offset);
             byte[] bmBits = new byte[str.cbBitsMask];
-            Marshal.Copy((IntPtr)((Int32)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsMask);
+            Marshal.Copy((IntPtr)((Int64)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsMask);
 
 
             // HPN processing
@@ -218,12 +218,12 @@ namespace DORRINIX
             WritePdfText(pdf, "Q ", true);
 
             offset = str.offBmiSrc - (UInt32)hdrOffsetSize;
-            pBmi = (IntPtr)((Int32)pData + (Int32)offset);
+            pBmi = (IntPtr)((Int64)pData + (Int32)offset);
 
             offset = str.offBitsSrc - (UInt32)hdrOffsetSize;
-            pBits = (IntPtr)((Int32)pData + (Int32)offset);
+            pBits = (IntPtr)((Int64)pData + (Int32)offset);
             bmBits = new byte[str.cbBitsSrc];
-            Marshal.Copy((IntPtr)((Int32)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
+            Marshal.Copy((IntPtr)((Int64)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
 
             return WriteImage(str.xSrc, str.ySrc, str.cxDest, str.cyDest,
                 str.xDest, str.yDest, str.cxDest, str.cyDest,
@@ -653,7 +653,7 @@ namespace DORRINIX
                         if (type == EmfPlusRecordType.EmfPolyPolygon16)
                             WritePdfText(pdf, "h S ", true);
                         else
-                            WritePdfText(pdf, "h S ", true);
+                            WritePdfText(pdf, "S ", true);
                     }
                     else
                     {
@@ -811,12 +811,12 @@ namespace DORRINIX
                 return false;
 
             UInt32 offset = str.offBmiSrc - (UInt32)hdrOffsetSize;
-            IntPtr pBmi = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBmi = (IntPtr)((Int64)pData + (Int32)offset);
 
             offset = str.offBitsSrc - (UInt32)hdrOffsetSize;
-            IntPtr pBits = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBits = (IntPtr)((Int64)pData + (Int32)offset);
             byte[] bmBits = new byte[str.cbBitsSrc];
-            Marshal.Copy((IntPtr)((Int32)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
+            Marshal.Copy((IntPtr)((Int64)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
 
             // HPN processing - skip over this pen if its not in this band
             if (InWebHpn && FilterHpnRecords && WebRecY != null && RecNo < WebRecCount)
@@ -854,12 +854,12 @@ namespace DORRINIX
                 return false;
 
             UInt32 offset = str.offBmiSrc - (UInt32)hdrOffsetSize;
-            IntPtr pBmi = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBmi = (IntPtr)((Int64)pData + (Int32)offset);
 
             offset = str.offBitsSrc - (UInt32)hdrOffsetSize;
-            IntPtr pBits = (IntPtr)((Int32)pData + (Int32)offset);
+            IntPtr pBits = (IntPtr)((Int64)pData + (Int32)offset);
             byte[] bmBits = new byte[str.cbBitsSrc];
-            Marshal.Copy((IntPtr)((Int32)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
+            Marshal.Copy((IntPtr)((Int64)pData + (Int32)offset), bmBits, 0, (Int32)str.cbBitsSrc);
 
             // HPN processing - skip over this pen if its not in this band
             if (InWebHpn && FilterHpnRecords && WebRecY != null && RecNo < WebRecCount)
