@@ -44,7 +44,7 @@ namespace DORRINIX
                      // RGNDATAHEADER starts with dwSize then iType, so its rectangle count sits 8
                      // bytes into the buffer returned by GetRegionData.
                      int rectCount = 8;
-                     IntPtr ptr1 = (IntPtr)((int)pRegionData + rectCount);
+                     IntPtr ptr1 = (IntPtr)((long)pRegionData + rectCount);
                      int nRects = Marshal.ReadInt32(ptr1);
 
                      // Region rectangles come back in device units, so each corner is put through
@@ -66,7 +66,7 @@ namespace DORRINIX
 
                            for (int i = 0; i < nRects; i++)
                            {
-                              var ptr = (IntPtr)((int)pRegionData + headerSize);
+                              var ptr = (IntPtr)((long)pRegionData + headerSize);
                               pc.StrRectangle rect = new pc.StrRectangle();
 
                               rect = (pc.StrRectangle)Marshal.PtrToStructure(ptr, typeof(pc.StrRectangle));
@@ -121,7 +121,7 @@ namespace DORRINIX
                                                               /*                     and use increment of 0   */
 
 
-                           var ptr = (IntPtr)((int)pRegionData + headerSize);
+                           var ptr = (IntPtr)((long)pRegionData + headerSize);
                            pc.StrRectangle rect = new pc.StrRectangle();
 
                            rect = (pc.StrRectangle)Marshal.PtrToStructure(ptr, typeof(pc.StrRectangle));
@@ -200,11 +200,11 @@ namespace DORRINIX
                for (int i = 0; i < dwCount; i++)
                {
                   xx[i] = Marshal.ReadInt32(ppt);
-                  ppt = (IntPtr)((int)ppt + 4);
+                  ppt = (IntPtr)((long)ppt + 4);
                   yy[i] = Marshal.ReadInt32(ppt);
-                  ppt = (IntPtr)((int)ppt + 4);
+                  ppt = (IntPtr)((long)ppt + 4);
                   type[i] = Marshal.ReadByte(pType);
-                  pType = (IntPtr)((int)pType + 1);
+                  pType = (IntPtr)((long)pType + 1);
                }
 
                // An open path left from an earlier operation is ended with "n" before the new one
@@ -865,7 +865,7 @@ namespace DORRINIX
                   if (GlyphIdx >= 256)
                      break;
                   if (pGlyphs != null)
-                     pGlyphs[i] = (byte)GlyphIdx;
+                     pGlyphs[str[i]] = (byte)GlyphIdx;
                }
             }
          }
