@@ -443,7 +443,7 @@ namespace DORRINIX
 
                         PdfBkm[i].level--;
 
-                        if (i == k + i)
+                        if (i == k + 1)
                             PdfBkm[i].level = count + 1;
                     }
                 }
@@ -817,8 +817,8 @@ namespace DORRINIX
                 line = string.Format("/A<</EndIndent {0}/O/Layout/SpaceAfter {1}/SpaceBefore {2}/StartIndent {3}/TextAlign/{4}/TextIndent {5}/WritingMode /{6}>>",
                             new object[] {
                   FloatToStr(para[i].RightIndent / 20.0f), FloatToStr(para[i].SpaceAfter / 20.0f),
-                  FloatToStr(para[i].SpaceBefore), FloatToStr(para[i].LeftIndent / 20.0f+ para[i].FirstIndent / 20.0f),
-                  fill, FloatToStr(para[i].LeftIndent), layOut
+                  FloatToStr(para[i].SpaceBefore / 20.0f), FloatToStr(para[i].LeftIndent / 20.0f+ para[i].FirstIndent / 20.0f),
+                  fill, FloatToStr(para[i].FirstIndent / 20.0f), layOut
               });
 
                 WritePdfText(pPdf, line, true);
