@@ -591,11 +591,11 @@ namespace DORRINIX
             }
 
             uint offset = pParam.offBmiSrc - RECORD_TYPE_SIZE;
-            HANDLE bmiPtr = (IntPtr)pData.ToInt32() + (int)offset;
+            HANDLE bmiPtr = (IntPtr)(pData.ToInt64() + (int)offset);
             offset = pParam.offBitsSrc - RECORD_TYPE_SIZE;
-            HANDLE bitsPtr = (IntPtr)pData.ToInt32() + (int)offset;
+            HANDLE bitsPtr = (IntPtr)(pData.ToInt64() + (int)offset);
             byte[] bits = new byte[(long)pParam.cbBitsSrc];
-            Marshal.Copy((IntPtr)pData.ToInt32() + (int)offset, bits, 0, (int)pParam.cbBitsSrc);
+            Marshal.Copy((IntPtr)(pData.ToInt64() + (int)offset), bits, 0, (int)pParam.cbBitsSrc);
 
             if (InWebHpn && FilterHpnRecords && WebRecY != null && RecNo < WebRecCount) {
                 int yPos = WebRecY[RecNo];
@@ -715,7 +715,7 @@ namespace DORRINIX
                             }
                         }
                     }
-                    while (true) {
+                    while (!isArcDirClockWise) {
                         if (pdo.Length == 0) {
                             segStart = angle;
                             segEnd = 0.0;
@@ -796,7 +796,7 @@ namespace DORRINIX
 
             IntPtr vBmi = (IntPtr)0;
             try {
-                vBmi = (IntPtr)(long)(uint)((int)pData + ((int)offset));
+                vBmi = (IntPtr)(pData.ToInt64() + ((int)offset));
             } catch (Exception) {
             }
 
@@ -804,12 +804,12 @@ namespace DORRINIX
 
             IntPtr vBits = (IntPtr)0;
             try {
-                vBits = (IntPtr)(long)(uint)((int)pData + ((int)offset));
+                vBits = (IntPtr)(pData.ToInt64() + ((int)offset));
             } catch (Exception) {
             }
 
             byte[] lpBits = new byte[(long)pParam.cbBitsSrc];
-            Marshal.Copy((IntPtr)(long)(uint)((int)pData + ((int)offset)), lpBits, 0, (int)pParam.cbBitsSrc);
+            Marshal.Copy((IntPtr)(pData.ToInt64() + ((int)offset)), lpBits, 0, (int)pParam.cbBitsSrc);
 
             if (InWebHpn && FilterHpnRecords) {
                 int xPosL = pParam.xDest;
@@ -854,7 +854,7 @@ namespace DORRINIX
         internal bool DoCreateBrushIndirect(int DataSize, IntPtr pData)
         {
             uint value = (uint)Marshal.ReadInt32(pData);
-            pData = (IntPtr)(pData.ToInt32() + Marshal.SizeOf(value));
+            pData = (IntPtr)(pData.ToInt64() + Marshal.SizeOf(value));
             if (!True(value & 0x80000000u)) {
                 if (value >= HandleTableSize) {
                     int oldSize = HandleTableSize;
