@@ -50,16 +50,16 @@ namespace DORRINIX
 
               if(j < TotalPdfLnks)
               {
-                line=String.Format("/Dest [{0} /XYZ {1} {2} null ] ",
+                line=String.Format("/A <</S /GoTo /D [{0} /XYZ {1} {2} null ] ",
                           PdfLnk[j].page,PdfLnk[j].x,PdfLnk[j].y);                
                 
               } else {
-                line=String.Format("/Dest [{0} /XYZ {1} {2} null ] ",
+                line=String.Format("/A <</S /GoTo /D [{0} /XYZ {1} {2} null ] ",
                         PdfLnk[i].page,PdfLnk[i].x,PdfLnk[i].y);                
               }
               WritePdfText(p,line,true);
 
-              line="/A <</S /GoTo >> ";
+              line=">> ";
               WritePdfText(p,line,true);
             } 
             else // URL reference
