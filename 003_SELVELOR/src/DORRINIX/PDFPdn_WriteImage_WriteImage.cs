@@ -357,10 +357,14 @@ namespace DORRINIX
                     {
                         if (IsImplementedRop(dwRop))
                         {
-                            // This copies whole packed bytes from the row start and ignores SrcX.
+                            // This copies packed bytes starting at the bit position of SrcX.
                             for (m=0; m<Width2WritePdf; m++)
                             {
-                                lpImageData_out[k]=pImage[SrcOffset+m];
+                                int bitPos=SrcX*BitsPerPixel+m*8;
+                                int b=pImage[SrcOffset+bitPos/8]<<(bitPos%8);
+                                if (bitPos%8!=0 && bitPos/8+1<SrcRowOffset)
+                                    b|=pImage[SrcOffset+bitPos/8+1]>>(8-bitPos%8);
+                                lpImageData_out[k]=(byte)b;
                                 k++;
                             }
                             if (LinesSkip>1)
