@@ -231,7 +231,7 @@ namespace DORRINIX
 			_this.WritePdfText(pPdf,msg, true);
 			// Entry 0 is the head of the free list. Every other entry is padded to ten digits
 			// below, e.g. offset 1234 becomes "0000001234 00000 n".
-			_this.WritePdfText(pPdf,"0000000000 65536 f",  true);
+			_this.WritePdfText(pPdf,"0000000000 65535 f",  true);
 			for(i = 0;i < pPdf.TotalObjects;i++)
 			{
 				msg = String.Format("{0}", pPdf.pObjectLoc[i]);
