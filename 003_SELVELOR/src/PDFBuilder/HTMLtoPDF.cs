@@ -597,8 +597,8 @@ namespace PDFBuilder
             try
             {
                 byte[] OldPdf = File.ReadAllBytes(SourceFile);
-                // The reader opens with the owner password bytes, so documents already locked by
-                // AddOnerPassword can be read and re-encrypted.
+                // Without a FileOpenPassword, the reader opens with the owner password bytes, so
+                // documents already locked by AddOnerPassword can be read and re-encrypted.
                 byte[] x = System.Text.Encoding.ASCII.GetBytes("OWNER_PASSWORD_PLACEHOLDER");
                 PdfReader finalPdf;
                 if (FileOpenPassword == string.Empty || FileOpenPassword.Trim().Length == 0)
@@ -607,7 +607,7 @@ namespace PDFBuilder
                 }
                 else
                 {
-                    finalPdf = new PdfReader(OldPdf, x);
+                    finalPdf = new PdfReader(OldPdf, System.Text.Encoding.ASCII.GetBytes(FileOpenPassword));
                 }
 
 
