@@ -571,7 +571,7 @@ namespace SELVELOR
                                     y += cx;
                                     ScrLine++;
                                 }
-                                e.frame[f].ScrHeight = e.frame[f].height - (y - e.frame[f].ScrY);
+                                e.frame[f].ScrHeight = e.frame[f].ScrHeight - (y - e.frame[f].ScrY);
                                 e.frame[f].ScrY = y;
                                 e.frame[f].ScrFirstLine = ScrLine;
                                 if (e.BeginLine < 0)
