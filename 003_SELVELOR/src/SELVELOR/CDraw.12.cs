@@ -18,8 +18,8 @@ namespace SELVELOR
     {
         internal bool PaintTer()
         {
-            // Each step stores a timestamp here. One loop pass writes at most 7 entries, so up to
-            // 14 row-mode passes fit in the 100 slots.
+            // Each step stores a timestamp here. One loop pass writes at most 7 entries, and the
+            // index restarts at 0 on every pass, so the 100 slots never run out.
             long[] Ticks = new long[100];
             int t = 0;
             dm("PaintTer");
@@ -112,6 +112,7 @@ namespace SELVELOR
                 // PaintFlag is raised inside the pass and reset to 4 at its end, so the value this
                 // pass started with is kept for the ruler decision below.
                 int SavePaintFlag = e.PaintFlag;
+                t = 0;
                 int NumLinesForWrap = e.WinHeight + 10;
                 if (e.TerArg.PageMode)
                 {
@@ -745,7 +746,7 @@ namespace SELVELOR
                         if (True(e.BkPictBM))
                         {
                             RECT r;
-                            SetRect(out r, XOffset, YOffset, width, height);
+                            SetRect(out r, XOffset, YOffset, XOffset + width, YOffset + height);
                             DestGr.DrawImage(e.BkPictBM, ToRectangle(r), new Rectangle(xorg - e.TerWinOrgX, yorg - e.TerWinOrgY,
                                 r.right - r.left, r.bottom - r.top), GraphicsUnit.Pixel);
                         }
