@@ -523,7 +523,8 @@ namespace SELVELOR
             /******* determine if we should set the box clipping rect ********/
             if (True(e.TerFlags7 & tc.WATERMARK))
             {
-                if (e.frame[FrameNo].CellId > 0 || e.frame[BoxNo].ParaFrameId > 0)
+                if (e.frame[FrameNo].CellId > 0 ||
+                    (BoxNo >= 0 && BoxNo < e.TotalFrames && e.frame[BoxNo].ParaFrameId > 0))
                 {
                     BoxNo = FrameNo;
                     if (BoxNo != e.frame[FrameNo].BoxFrame)
