@@ -122,7 +122,7 @@ namespace SELVELOR
                     }
                     else
                     {
-                        TerTextOut(gr, nextx_left, RowUnits + basefontbaseadj, rect, ptr, count, e.pLineCharWidth, BaseHeight);
+                        TerTextOut(gr, nextx_left, RowUnits + basefontbaseadj, rect, ptr, count, CopyArray(e.pLineCharWidth, col), BaseHeight);
                     }
                 }
                 fontid = basefont;
@@ -156,12 +156,12 @@ namespace SELVELOR
                 // When an overhanging font is followed by a plain one and the segment starts with
                 // a space, the space's width is skipped past instead of drawn, so the previous
                 // slanted glyph is not painted over.
-                if (lastoverhang != 0 && currentoverhang == 0 && i < count && ptr[i] == ' ')
+                if (lastoverhang != 0 && currentoverhang == 0 && i < count && ptr[t] == ' ')
                 {
                     e.NextX += LwrCharWidth(basefont, true, ' ');
                     ++i;
                     t++;
-                    basefont = tempfmt[i];
+                    basefont = tempfmt[t];
                     baseflags = e.TerFont[(int) basefont].style;
                 }
 
