@@ -74,7 +74,7 @@ namespace SELVELOR
 				}
 				// The separator is drawn half the column space to the right of the frame's right
 				// edge, in the middle of the gap.
-				int num3 = BeginX + this.e.frame[FrameNo].x + this.e.frame[FrameNo].width - num2 / 2;
+				int num3 = BeginX + this.e.frame[FrameNo].x + this.e.frame[FrameNo].width + num2 / 2;
 				int num4 = BeginY + this.e.frame[FrameNo].y;
 				Pen p = Pens.Black;
 				this.DrawShadowLine(gr, num3, num4, num3, num4 + this.e.frame[FrameNo].height, p, null);
