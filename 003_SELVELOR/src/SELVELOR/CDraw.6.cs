@@ -23,7 +23,7 @@ namespace SELVELOR
                 if (FrameNo >= 0)
                 {
                     ParaFID = e.frame[FrameNo].ParaFrameId;
-                    if (e.frame[FrameNo].empty || False(e.ParaFrame[ParaFID].flags & (int)ParaFrame.FlagsEnum.OPF_INVISIBLE))
+                    if (e.frame[FrameNo].empty || True(e.ParaFrame[ParaFID].flags & (int)ParaFrame.FlagsEnum.OPF_INVISIBLE))
                     {
                         return true;
                     }
