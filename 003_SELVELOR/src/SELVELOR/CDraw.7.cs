@@ -549,8 +549,8 @@ namespace SELVELOR
                         headY = TwipsToScrY(headY);
                         headX = (int)(e.TerSect1[sect].PgWidth * 1440) - MarginWidth / 5;
                         headX = TwipsToScrX(headX);
-                        int RightMarg = TwipsToScrX((int)e.TerSect[sect].RightMargin);
-                        CmtLeftMargin = TwipsToScrX(CmtLeftMargin) - RightMarg;
+                        int RightMarg = TwipsToScrX((int)(e.TerSect[sect].RightMargin * 1440));
+                        CmtLeftMargin = TwipsToScrX((int)(e.TerSect1[sect].PgWidth * 1440)) - RightMarg;
                         CmtLeftMargin += Space;
                     }
                 }
