@@ -174,8 +174,10 @@ namespace SELVELOR
 				MaxConsecCount = ConsecCount;
 			ConsecCount = 0;
 			}
-		else if (LineInfo(n, 32))
+		if (LineInfo(n, 32))
 			{
+			if (ConsecCount > MaxConsecCount)
+				MaxConsecCount = ConsecCount;
 			// Example: a paragraph with 6 comment lines whose longest segment has 4 adds 2 to the
 			// lines dropped.
 			CurScreenLineNo += ParaCount - MaxConsecCount;
