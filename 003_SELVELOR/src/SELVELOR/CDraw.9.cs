@@ -278,7 +278,7 @@ namespace SELVELOR
                         int ext_diff = (sum - size.cx) / count;
                     }
 
-                    return ExtTextOut(gr, x, y, options | ETO_RTLREADING, temp, txt, count, pDX);
+                    return ExtTextOut(gr, x, y, options | ETO_RTLREADING, temp, txt, count, pNDX);
                 }
 
                 if (rtl && e.pScrSeg[e.CurScrSeg].rtl)
@@ -607,6 +607,11 @@ namespace SELVELOR
             if (True(buf_gr))
             {
                 buf_gr.Dispose();
+            }
+
+            if (True(buf))
+            {
+                buf.Dispose();
             }
 
             return true;
