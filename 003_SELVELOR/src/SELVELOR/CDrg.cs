@@ -612,9 +612,9 @@ namespace SELVELOR
                     GetFontInfo.FontId, out typeface,
                     out GetFontInfo.PointSize, out GetFontInfo.styles);
                 GetFontInfo.ReturnVal = ret;
-                // The test is strict, so TypeFaceLen must exceed the name length plus terminator.
-                // Example: "Arial" needs 6 bytes and passes only when TypeFaceLen is at least 7.
-                BufsGood = (typeface.Length + 1) < GetFontInfo.TypeFaceLen &&
+                // TypeFaceLen must cover the name length plus terminator.
+                // Example: "Arial" needs 6 bytes and passes when TypeFaceLen is at least 6.
+                BufsGood = (typeface.Length + 1) <= GetFontInfo.TypeFaceLen &&
                     FitsInMap(GetFontInfo.size, typeface.Length + 1, size);
                 // Always reports the size needed, including the terminator, even when nothing is
                 // copied.
@@ -860,19 +860,19 @@ namespace SELVELOR
                 this.parent.TdnHilightType != this.parent.HilightType;
             if (HaveChanges == false && this.parent.HilightType != 0)
             {
-                if (this.parent.HilightBegRow == this.parent.TdnHilightBegRow)
+                if (this.parent.HilightBegRow != this.parent.TdnHilightBegRow)
                 {
                     HaveChanges = true;
                 }
-                if (this.parent.HilightBegCol == this.parent.TdnHilightBegCol)
+                if (this.parent.HilightBegCol != this.parent.TdnHilightBegCol)
                 {
                     HaveChanges = true;
                 }
-                if (this.parent.HilightEndRow == this.parent.TdnHilightEndRow)
+                if (this.parent.HilightEndRow != this.parent.TdnHilightEndRow)
                 {
                     HaveChanges = true;
                 }
-                if (this.parent.HilightEndCol == this.parent.TdnHilightEndCol)
+                if (this.parent.HilightEndCol != this.parent.TdnHilightEndCol)
                 {
                     HaveChanges = true;
                 }
