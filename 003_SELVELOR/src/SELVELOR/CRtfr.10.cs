@@ -76,7 +76,7 @@ namespace SELVELOR
                 if (rtf.GroupEnd)
                 {
                     // end of the level text: the first character holds the length of the text
-                    if (rtf.GroupLevel < ltgroup)
+                    if (bLevelText && rtf.GroupLevel < ltgroup)
                     {
                         if (rindex > 0)
                         {
