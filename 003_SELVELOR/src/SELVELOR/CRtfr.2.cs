@@ -446,7 +446,7 @@ namespace SELVELOR {
 			if (Line < 0 || FirstLine < 0) return false;
 
 			int NbrLines = FirstLine - LastLine + 1;
-			MoveLineArrays(LastLine, NbrLines, 'A');
+			MoveLineArrays(LastLine, NbrLines, 'D');
 			e.CurLine -= NbrLines;
 			return true;
 		}
