@@ -144,7 +144,7 @@ namespace SELVELOR
                     /* Got some text */
                     if (story_id > 0 && story_id < e.TotalStories && e.story[story_id].InUse) {
                         if (date) {
-                            int t = (int)rtf.IntParam;
+                            int t = ToInt(rtf.CurWord);
                             // The annotation date is a packed bit field: minute in bits 0-5, hour
                             // 6-10, day 11-15, month 16-19, and year offset from 1900 in bits
                             // 20-28.
@@ -186,6 +186,7 @@ namespace SELVELOR
                             // Only the characters past the fallback are kept. For example, with ch
                             // = 1 and the word "?abc", "abc" is appended.
                             cp = rtf.CurWord.Substring(ch);
+                            ch = 0;
                         }
 
                         if (type == 1)
@@ -715,9 +716,9 @@ namespace SELVELOR
                 //...insert after a cell
                 int level, cur, next;
                 if (rtf.InsertBefCell > 0) {
-                    // The first line whose cell, at the level of InsertAftCell, is the target cell
+                    // The first line whose cell, at the level of InsertBefCell, is the target cell
                     // becomes the insertion point; if none is found, the line stays where it is.
-                    for (level = e.cell[rtf.InsertAftCell].level, cur = 0; cur < e.TotalLines; cur++)
+                    for (level = e.cell[rtf.InsertBefCell].level, cur = 0; cur < e.TotalLines; cur++)
                         if (LevelCell(level, -e.text[cur].cid) == rtf.InsertBefCell)
                             break;
                     if (cur < e.TotalLines)
