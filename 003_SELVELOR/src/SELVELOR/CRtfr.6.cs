@@ -258,15 +258,15 @@ namespace SELVELOR
             SetRtfParaId(n, ref group);
 
             // When a frame paragraph with both flags 128 and 131072 starts, the previous line is
-            // closed with a paragraph char if it does not already end with one. This relies on
-            // that line having len > 0.
+            // closed with a paragraph char if it does not already end with one. An empty previous
+            // line is left as it is.
             if (n > 0 && e.text[n - 1].fid != e.text[n].fid)
             { //if different para frame
                 m = e.text[n].fid;
                 if (True(e.ParaFrame[m].flags & 128) && True(e.ParaFrame[m].flags & 131072))
                 { //don't want a hard para after para frame para
                     len = e.text[n - 1].len;
-                    if (e.text[n - 1].txt[len - 1] != e.ParaChar)
+                    if (len > 0 && e.text[n - 1].txt[len - 1] != e.ParaChar)
                     {
                         MoveLineData(n - 1, len - 1, 1, 'A');
                         len = e.text[n - 1].len;
