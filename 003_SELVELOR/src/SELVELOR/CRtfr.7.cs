@@ -184,8 +184,8 @@ namespace SELVELOR
 
 			int CurPos = 0;
 			// The cursor offset is counted as a flat character position from the document start. A
-			// paragraph mark at or after FirstLine is not counted, because line 209 strips those
-			// marks before merging, so the offset still lands on the same character afterwards.
+			// paragraph mark from FirstLine through LastLine is not counted, because the merge below
+			// strips those marks, so the offset still lands on the same character afterwards.
 			for (j = 0; j <= e.CurLine; j++) 
 			{
 				int count;
@@ -194,7 +194,7 @@ namespace SELVELOR
 				else
 					count = e.CurCol;
 				CurPos += count;
-				if (count > 0 && j >= FirstLine && e.text[j].txt[count - 1] == e.ParaChar)
+				if (count > 0 && j >= FirstLine && j <= LastLine && e.text[j].txt[count - 1] == e.ParaChar)
 					CurPos--;
 			}
 			/* merge complete paragraph */
