@@ -40,8 +40,9 @@ namespace Tests
         {
             var t = SelvelorDocs.Read(Head + @"\pard\ql Left\par\pard\qc Centre\par\pard\qr Right\par\pard\qj Just\par" +
                 @"\pard\keep Lines\par\pard\keepn Next\par\pard\box\brdrth Boxed\par\pard\contextualspace Ctx\par" +
-                @"\pard\widctlpar\pagebb Page\par\pard\qc\sl276\slmult1 Spaced\par\pard {\uldb Double} {\chbrdr Framed}\par}");
+                @"\pard\widctlpar\pagebb Page\par\pard\qc\sl276\slmult1 Spaced\par\pard {\uldb Double} {\chbrdr Framed}\par\pard\qc\qr Over\par}");
             string xml = Save(t, "word/document.xml")[0];
+            Assert.Contains("<w:jc w:val=\"right\"", Para(xml, "Over"));   // \qr after \qc replaces it
             Assert.DoesNotContain("w:jc", Para(xml, "Left"));
             Assert.Contains("<w:jc w:val=\"center\"", Para(xml, "Centre"));
             Assert.Contains("<w:jc w:val=\"right\"", Para(xml, "Right"));

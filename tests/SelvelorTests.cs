@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using ICSharpCode.SharpZipLib.Zip;
 using SELVELOR;
@@ -80,6 +81,12 @@ namespace Tests
             // a font number with no font table takes the default face
             Assert.True(t.ReadTerFile(TempFile(".rtf", @"{\rtf1\ansi\f0 No table.\par}")));
             Assert.StartsWith("No table.|0Arial", Lines(t)[0]);
+
+            // of a shape picture and its fallback, only the shape picture is read
+            string pict = Rtf.Substring(Rtf.IndexOf(@"{\pict"));
+            pict = pict.Substring(0, pict.IndexOf('}') + 1);
+            Assert.True(t.ReadTerFile(TempFile(".rtf", @"{\rtf1\ansi {\*\shppict" + pict + @"}{\nonshppict" + pict + @"}\par}")));
+            Assert.Equal(1, Lines(t).Sum(l => l.Split('|')[0].Count(c => c == '\u0018')));
         }
 
         [Fact]

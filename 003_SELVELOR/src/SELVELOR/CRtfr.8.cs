@@ -1178,7 +1178,7 @@ namespace SELVELOR
     
 			else if (RtfCmp (_string, "nonshppict") == 0)
 			{
-				if (!False (rtf.flags & RTF_HAS_PICT))
+				if (False (rtf.flags & RTF_HAS_PICT))
 					return 0;
 				SkipRtfGroup (rtf);
 			}
@@ -1852,7 +1852,7 @@ namespace SELVELOR
 			else if (RtfCmp (_string, "qr") == 0)
 			{
 				group = rtf.GroupLevel;
-				pGroup[group].flags &= ~(tc.RTF_JUSTIFY | tc.RTF_ALIGN_LEFT);
+				pGroup[group].flags &= ~(tc.RTF_JUSTIFY | tc.RTF_ALIGN_LEFT | tc.RTF_ALIGN_JUST);
 				pGroup[group].flags |= tc.RTF_ALIGN_RIGHT;
 				pGroup[group].ParaMask |= tc.PAGM_ALIGN;
 			}
