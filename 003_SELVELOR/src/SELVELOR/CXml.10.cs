@@ -530,12 +530,16 @@ namespace SELVELOR
 
 			pGrp[grp].style= style;
 
-			// If FieldCode is null, OutBuf still holds "{" from the previous send, so the brace is
+			// If FieldCode is null, OutBuf is emptied so the "{" from the previous send is not
 			// sent again.
 			if (rtf.FieldCode!=null)
 			{
 				rtf.OutBuf= rtf.FieldCode;
 			} 
+			else
+			{
+				rtf.OutBuf= "";
+			}
 			rtf.OutBufLen= rtf.OutBuf.Length;
 			if (!SendRtfText (rtf))
 			{
