@@ -614,8 +614,8 @@ namespace SELVELOR
             group = null;
             rtf = null;
             e.PaintEnabled = OldPaint;
-            // Returns true even when parsing failed; only the early checks above return false.
-            return true;
+            // Returns whether every inner part was parsed.
+            return RetVal;
         }
     }
 }
