@@ -232,7 +232,7 @@ namespace SELVELOR
                                     // The solid value makes nperc equal to the divisor, so
                                     // sublevel becomes 0 and the shade is black. The clear value
                                     // gives 0xff, which is white.
-                                    nperc = MAX_RTF_GROUPS;
+                                    nperc = 10000;
                                 }
                                 else if (val.IndexOf("pct-") == 0)
                                 {
@@ -247,7 +247,7 @@ namespace SELVELOR
                                 }
                                 // Scale 0xff down by the share that is not shaded, then copy the
                                 // same byte into all three channels to get a grey.
-                                int sublevel = MulDiv(0xff, MAX_RTF_GROUPS - nperc, MAX_RTF_GROUPS);
+                                int sublevel = MulDiv(0xff, 10000 - nperc, 10000);
                                 gp[level].TextBkColor = ToColor(sublevel << 16 | sublevel << 8 | sublevel);
                                 gp[level].CharMask |= CMASK_SHADE;
                             }
