@@ -244,8 +244,7 @@ namespace SELVELOR
 		}
 		internal bool ApplyXmlTableStyle( tc.ClsRtf rtf, Cstr BitStr, int StyType)
 		{
-			StrTableRow rowref = new StrTableRow().init();
-			return ApplyXmlTableStyle2( rtf, BitStr, ref rowref, StyType);
+			return ApplyXmlTableStyle2( rtf, BitStr, ref rtf.group[ rtf.GroupLevel].row, StyType);
 		}
 		/// <summary>
 		/// Builds the BasedOn chain from the current table style up to its root, linking each style
