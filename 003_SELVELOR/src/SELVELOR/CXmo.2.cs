@@ -52,8 +52,10 @@ namespace SELVELOR
             string FileBaseName = "", StoryType, CurName;
             FileBaseName = footnote ? "footnotes" : "endnotes";
             StoryType = footnote ? "w:footnotes" : "w:endnotes";
-            // Unlike the other Init and New methods, this one does not check MaxXmlBufs before
+            // Like the other Init and New methods, this one checks MaxXmlBufs before
             // taking the next slot.
+            if (rtf.TotalXmlBufs >= rtf.MaxXmlBufs)
+                ExpandXmlBufTable(rtf);
             NoteBuf = rtf.TotalXmlBufs;
             rtf.TotalXmlBufs++;
             rtf.XmlBuf[NoteBuf] = new tc.ClsXmlBuf();
