@@ -286,10 +286,10 @@ namespace SELVELOR
                     OpenXmlBlock(rtf, "w:t", true);
 
                     int length;
-                    // A null comment text is treated as a one-character buffer holding '\0', which
-                    // is written out as that single character rather than producing an empty run.
+                    // A null comment text is treated as an empty buffer, which produces an empty
+                    // run.
                     if (e.story[storyId].text == null)
-                        length = 1;
+                        length = 0;
                     else
                         length = e.story[storyId].text.Length;
 
@@ -317,14 +317,14 @@ namespace SELVELOR
 
                             // Step past the line-break character; a second adjacent break
                             // character is then skipped as well, so a CR/LF pair ends only one
-                            // paragraph. The check reads txt[j + 1] after the increment, so it
-                            // looks one character beyond the one just reached.
+                            // paragraph. The check reads txt[j] after the increment, so it
+                            // looks at the character just reached.
                             ++j;
-                            if (j + 1 < length)
+                            if (j < length)
                                 {
-                                if ((txt[j + 1] == '\r')
+                                if ((txt[j] == '\r')
                                          ||
-                                        (txt[j + 1] == '\n'))
+                                        (txt[j] == '\n'))
                                     {
                                     ++j;
                                     }
