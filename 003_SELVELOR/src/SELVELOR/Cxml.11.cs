@@ -183,9 +183,9 @@ namespace SELVELOR
                     }
                     if (rtf.GroupLevel > 0) rtf.GroupLevel--;
                     if (fnote_end) {
-                        // Style bit 2048 selects footnotes. Otherwise the mark belongs to an
-                        // endnote, since 34816 includes 2048 together with the endnote bit.
-                        string subfile = True(fnote_style & 2048) ?
+                        // The endnote bit 32768 selects endnotes. Bit 2048 alone cannot, since
+                        // 34816 includes 2048 together with the endnote bit.
+                        string subfile = !True(fnote_style & 32768) ?
                           "word/footnotes.xml" : "word/endnotes.xml";
                         int oldfile = rtf.XmFile;
                         if (rtf.GroupLevel + 1 < MAX_RTF_GROUPS) {
@@ -753,6 +753,7 @@ namespace SELVELOR
                         rtf.RtfPict.width = group[g].PointSize2 * 10;
                         rtf.RtfPict.height = group[g].PointSize2 * 10;
                         form = new tc.ClsForm();
+                        rtf.RtfPict.form = form;
                         form.FontId = -1;
                         form.style |= 1140850688;
                         form.ListItems = "";
