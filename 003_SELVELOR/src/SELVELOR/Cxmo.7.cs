@@ -411,7 +411,7 @@ namespace SELVELOR {
 							// Moves forward while the next line still belongs to this frame, and
 							// stops at the last line of the document. The text box range then runs
 							// from BegLine to the end of line j.
-							for (j = BegLine; j < mTER.TotalLines && (j + 1 >= mTER.TotalLines || mTER.text[j + 1].fid == ParaFID); j++) {
+							for (j = BegLine; j + 1 < mTER.TotalLines && mTER.text[j + 1].fid == ParaFID; j++) {
 							}
 							num = j;
 							WriteXmlRange(rtf, rtf.CurXmlBuf, BegLine, 0, num, mTER.text[num].len, ParaFID, 0);
