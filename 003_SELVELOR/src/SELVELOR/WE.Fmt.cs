@@ -292,7 +292,8 @@ namespace SELVELOR
                 {
                     for (j = 0; j < rtf.TotalXmlStyles; j++)
                     {
-                        if (strcmpi(rtf.style[i].next, rtf.style[j].id) == 0)
+                        if (!string.IsNullOrEmpty(rtf.style[i].next)
+                        && (strcmpi(rtf.style[i].next, rtf.style[j].id) == 0))
                         {
                             break;
                         }
