@@ -330,10 +330,13 @@ namespace SelvelorTests
         [Fact]
         public void EncriptDecript_RoundTripsWithItsKey_AndNotWithAnother()
         {
+            string plain = EncriptDecript.Encrypt("x");
             string secret = EncriptDecript.Encrypt("Salary 52,000", "abc123");
             Assert.NotEqual("Salary 52,000", secret);
             Assert.Equal("Salary 52,000", EncriptDecript.Decrypt(secret, "abc123"));
             Assert.Throws<CryptographicException>(() => EncriptDecript.Decrypt(secret, "xyz789"));
+            // A call with a password leaves the default key in place for the calls without one.
+            Assert.Equal(plain, EncriptDecript.Encrypt("x"));
             Assert.Equal("x", EncriptDecript.Decrypt(EncriptDecript.Encrypt("x")));
         }
 

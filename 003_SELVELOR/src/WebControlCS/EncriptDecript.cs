@@ -25,13 +25,17 @@ namespace WebControlCS
         }
         public static string Decrypt(string cryptedString, string PWD)
         {
+            byte[] defaultKey = webendscbytes;
             webendscbytes = Encoding.ASCII.GetBytes(PWD + "00");
-            return Decrypt(cryptedString);
+            try { return Decrypt(cryptedString); }
+            finally { webendscbytes = defaultKey; }
         }
         public static string Encrypt(string originalString, string PWD)
         {
+            byte[] defaultKey = webendscbytes;
             webendscbytes = Encoding.ASCII.GetBytes(PWD + "00");
-            return Encrypt(originalString);
+            try { return Encrypt(originalString); }
+            finally { webendscbytes = defaultKey; }
         }
         public static string Encrypt(string originalString)
         {
