@@ -77,6 +77,7 @@ namespace WebControlCS
 
                     if (System.Runtime.InteropServices.Marshal.IsComObject(WebWordAutoword))
                         System.Runtime.InteropServices.Marshal.FinalReleaseComObject(WebWordAutoword);
+                    WebWordAutoword = null;
                                       
 
                     GC.Collect();
@@ -101,6 +102,7 @@ namespace WebControlCS
 
             try
             {
+                Close();
                 WebWordAutoword = new Word.Application();
 
                 object filename = Filename;
@@ -130,8 +132,6 @@ namespace WebControlCS
             UnloadDocument();
             try
             {
-                WebWordAutodoc = new Word.Document();
-
                 object filename = Filename;
                 object newTemplate = false;
                 object docType = 0;
@@ -171,8 +171,6 @@ namespace WebControlCS
 
             try
             {                
-                WebWordAutodoc = new Word.Document();
-
                 WebWordAutodoc = WebWordAutoword.Documents.Add(ref documentTemplatetemp, ref missing, ref missing, ref missing);
 
                 WebWordAutol_Status = DocumentStatus.Loaded;
