@@ -465,6 +465,9 @@ namespace SelvelorTests
             Assert.Null(reg.strRegError);
             Assert.Equal("Pelvilia", reg.StringValueGet(Registry.CurrentUser, key, "Name"));
             Assert.Equal(42u, reg.DWORDValueGet(Registry.CurrentUser, key, "Count"));
+            // A negative int is stored as a DWORD with the high bit set and read back unsigned.
+            reg.DWORDValueSet(Registry.CurrentUser, key, "Mask", -1);
+            Assert.Equal(0xFFFFFFFFu, reg.DWORDValueGet(Registry.CurrentUser, key, "Mask"));
             Assert.Equal(new byte[] { 1, 2, 3 }, reg.BinaryValueGet(Registry.CurrentUser, key, "Blob"));
             Assert.Equal(typeof(int), reg.RegistryGetValueType(Registry.CurrentUser, key, "Count"));
 

@@ -158,8 +158,12 @@ namespace WebControlCS
 				return 0;
 			}
 			strRegError = null;
-			// Parsing runs outside the try. Text that is not a non-negative integer throws to the
-			// caller, for example a DWORD written as -1 comes back as "-1".
+			// Parsing runs outside the try. A DWORD is returned as its unsigned bit pattern; other
+			// text that is not a non-negative integer throws to the caller.
+			if (objRetValue is int)
+			{
+				return unchecked((uint)(int)objRetValue);
+			}
 			return uint.Parse(objRetValue.ToString());
 		}
 
