@@ -422,10 +422,10 @@ namespace WebControlCS.Resizer
 				   else if ( objCtl is DataGridView )
 				   {
                        DataGridView BaseClass = (DataGridView)objCtl;
-							// With this true and visual styles enabled, Windows Forms draws column
-							// headers with the system theme. The header BackColor and ForeColor
-							// set below then show only where visual styles are off.
-							BaseClass.EnableHeadersVisualStyles = true;
+							// With this false, Windows Forms draws column headers from their cell
+							// styles even when visual styles are enabled, so the header BackColor
+							// and ForeColor set below are shown.
+							BaseClass.EnableHeadersVisualStyles = false;
 			
 							   // The bound Count - 1 is inclusive, so every column is visited. A
 							   // grid with zero columns runs no iterations and only gets the flag
@@ -915,7 +915,7 @@ namespace WebControlCS.Resizer
 						else if ( ChildCtl is DataGridView )
 						{
                             DataGridView BaseClass = (DataGridView)ChildCtl;
-							BaseClass.EnableHeadersVisualStyles = true;
+							BaseClass.EnableHeadersVisualStyles = false;
 			
 							for ( int i = 0 ; i <= BaseClass.Columns.Count - 1 ; i++ )
 							{
