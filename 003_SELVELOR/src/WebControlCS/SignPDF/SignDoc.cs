@@ -93,7 +93,7 @@ namespace WebControlCS.SignPDF
 				}
 			}
 
-			// Unlike the overload that takes a stamp location, this one creates the three work
+			// Like the overload that takes a stamp location, this one creates the three work
 			// folders if missing.
 			if (! Directory.Exists(WebFolderPath + "\\temppdf"))
 			{
@@ -168,6 +168,9 @@ namespace WebControlCS.SignPDF
 			WebOrignalFolderPath		= WebFolderPath + "\\OrignalFolder";
 			WebNotSignFolder			= WebFolderPath + "\\NotSign";
 			WebOutputFolderPath			= WebFolderPath+"\\temppdf";
+			Directory.CreateDirectory(WebOrignalFolderPath);
+			Directory.CreateDirectory(WebNotSignFolder);
+			Directory.CreateDirectory(WebOutputFolderPath);
 
 			// The caller's object is kept by reference, so later changes to it move the stamp; a
 			// null here makes Sign throw.
