@@ -1834,8 +1834,8 @@ namespace htmlpdf
 					endseg=seglen;
 
 				prevfont = 0;
-				// With no selection, the loop runs once on the effective font and breaks after
-				// setting it. Any character limit is ignored in that case.
+				// With no selection, the loop runs once on the effective font and then breaks.
+				// Any character limit is ignored in that case.
 				for(k=seg;k<endseg || none;k++)
 				{
 					if(font_table[k] != prevfont || k==seg || none)
@@ -1923,6 +1923,8 @@ namespace htmlpdf
 
 
 					}
+					if(none)
+						break;
 				}
 				tern.TerSetLine(row,face,font_table);
 			}
