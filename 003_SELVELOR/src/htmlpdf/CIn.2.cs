@@ -876,8 +876,8 @@ namespace htmlpdf
                 {
                     OutText = OutText.ToLower();
                 }
-                // A name that is present with an empty value returns false, with empty text.
-                return OutText.Length > 0;
+                // A name that is present with an empty value returns true, with empty text.
+                return true;
             }
             OutText = "";
             return false;
