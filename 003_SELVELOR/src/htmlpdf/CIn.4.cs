@@ -197,11 +197,11 @@ namespace htmlpdf
 
             html.StackFont = stack = new hc.StrStackFont[101];
 
-            for (j = 0; j < 100; j++)
+            for (j = 0; j < stack.Length; j++)
             {
                 hc.StrStackFont x = new hc.StrStackFont();
 
-                stack[0] = x.init();
+                stack[j] = x.init();
             }
 
             // An index of -1 means the font stack is empty.
@@ -471,7 +471,7 @@ namespace htmlpdf
             int wordos;
             int sizeFlags;
             System.Drawing.Rectangle sizes;
-            int i, iWidth, iHeight;
+            int i, iWidth, iHeight, OldPict = pict;
 
             if (!tern.TerGetPictInfo(pict, out sizeFlags, out sizes, out frame, out wordos))
                 return false;
@@ -479,8 +479,8 @@ namespace htmlpdf
             if (!tern.TerSetFontId(pict))
                 return false;
 
-            // The insert returns a new picture id; the tag lookup and the attributes below apply
-            // to that id.
+            // The insert returns a new picture id; the attributes below apply to that id, while
+            // the tag lookup uses the original id.
             if ((pict = tern.TerInsertPictureFile(PictFile, false, frame, false)) == 0)
                 return false;
 
@@ -488,7 +488,7 @@ namespace htmlpdf
             for (i = 0; i < GV.TotalTags; i++)
             {
                 // Tag type 2 holds the width and height asked for by the page for a picture.
-                if (GV.TagTbl[i].type == 2 && GV.TagTbl[i].id == pict)
+                if (GV.TagTbl[i].type == 2 && GV.TagTbl[i].id == OldPict)
                     break;
             }
 
