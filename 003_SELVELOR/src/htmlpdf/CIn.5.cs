@@ -208,7 +208,7 @@ namespace htmlpdf
             {
               Font fnt = new Font("Courier New", fontsize);
               ctl.Font = fnt;
-              fnt.Dispose();
+              ctl.Disposed += (s, a) => fnt.Dispose();
               int ln = ctl.Lines.Length;
               int nh = ln * (int)TwipsToScrX((fontsize + 3) * 20);
 
@@ -300,7 +300,7 @@ namespace htmlpdf
                   break;
                 }
               }
-              if (!selected)
+              if (!selected && ctl.Items.Count > 0)
                 ctl.SelectedIndex = 0;
             }
           }
