@@ -1380,7 +1380,7 @@ namespace htmlpdf
 
 				                if (ExtractHtmlAttrib(html.CtrlArgs, "cellspacing", out e.TempString))
 				                {
-				                  pTable.tbl.cellspacing = pTable.cell.OrigCellSpacing = ToInt(e.TempString);
+				                  pTable.tbl.cellspacing = pTable.tbl.OrigCellSpacing = ToInt(e.TempString);
 
 				                  // Do not display a 3D effect here unless cellspacing > 0
 				                  if (pTable.tbl.cellspacing == 0)
@@ -1737,9 +1737,9 @@ namespace htmlpdf
 										if (OurCmp (e.TempString, "top"))
 											pTable.row.CellVertAlign = 0;
 										else if (OurCmp (e.TempString, "middle"))
-											pTable.row.CellVertAlign = pTable.row.CellVertAlign | 4096;
+											pTable.row.CellVertAlign = 4096;
 										else if (OurCmp (e.TempString, "bottom"))
-											pTable.row.CellVertAlign = pTable.row.CellVertAlign | 8192;
+											pTable.row.CellVertAlign = 8192;
 										else
 											pTable.row.CellVertAlign = pTable.row.CellVertAlign;
 									}
@@ -2154,7 +2154,7 @@ namespace htmlpdf
 						  if (RuleWidth >= 0)
 						    pGroup.ParaAux1Id |= RuleWidth;
 						  else
-						    pGroup.ParaAux1Id |= TwipsToScrX (RuleWidth);
+						    pGroup.ParaAux1Id |= TwipsToScrX (-RuleWidth);
 
                             switch (Align)
                             {
@@ -3364,7 +3364,7 @@ namespace htmlpdf
                         if (ExtractHtmlAttrib(html.CtrlArgs, "style", out szArg))
                         {
                             ExtractHtmlIndent (html, szArg, ref StyleLeftIndent, ref StyleRightIndent,
-                                    ref nSpanIndent, ref StyleFirstIndent);
+                                    ref StyleFirstIndent, ref nSpanIndent);
 
                           if (ExtractSpanStyleAttrib(szArg, "text-align", out e.TempString))
                           {
