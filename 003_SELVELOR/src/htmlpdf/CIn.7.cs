@@ -379,7 +379,7 @@ namespace htmlpdf
                         QuoteChar = '\'';
                         i1 = e.TempString.IndexOf(QuoteChar);
                         }
-                    if (i1 >= 0)
+                    if (i1 >= 0 && e.TempString.IndexOf(QuoteChar, i1 + 1) > i1)
                         {
                         string s3 = e.TempString.Substring(i1 + 1);
                         i1 = s3.IndexOf(QuoteChar);
