@@ -301,10 +301,10 @@ namespace htmlpdf
 
             if (True(pStyle.PropUsed & 65536))
             {
-                // The bits under mask 3075 are cleared before the style's bits are written. The
-                // assignment after it also drops every other ParaFlags bit.
+                // The bits under mask 3075 are cleared before the style's bits are written. Every
+                // other ParaFlags bit is kept.
                 ResetUintFlag(ref pGroup.ParaFlags, 3075);
-                pGroup.ParaFlags = pStyle.ParaFlags & 3075;
+                pGroup.ParaFlags |= pStyle.ParaFlags & 3075;
             }
 
             if (True(pStyle.PropUsed & 4096))
