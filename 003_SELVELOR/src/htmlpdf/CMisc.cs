@@ -22,6 +22,8 @@ namespace htmlpdf {
 
         internal CMisc(PDFSubMain Htn) : base(Htn) {
         }
+
+        private static readonly object CacheLock = new object();
         #endregion
 
         #region CallDialogBox
@@ -720,10 +722,9 @@ namespace htmlpdf {
             if (True(e.HtsFlags & 16384)) return false;
             if (True(tern.TerSetFlags7(true, 0) & HFLAG_SET_CELL_SPACE)) return false;
 
-            // The whole lookup, download and copy run under one lock on the cache array. If this
-            // code replaces the array itself, for example in ReAlloc, later callers would lock a
-            // different object.
-            lock (hc.cache) {
+            // The whole lookup, download and copy run under one lock object that never changes,
+            // so replacing the cache array in ReAlloc does not let callers in concurrently.
+            lock (CacheLock) {
                 int i;
 
                 //  Search for within cache for a local cache file
