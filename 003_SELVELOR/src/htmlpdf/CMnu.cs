@@ -439,7 +439,7 @@ namespace htmlpdf
 	e.HtsSetList(0, 7, 0, true);
 	break;
       case HTM_LIST_DT:	
-	e.HtsSetList(0, 0, 0, true);
+	e.HtsSetList((ushort)TS.HTF_DD, 0, 0, true);
 	break;
       case HTM_LIST_DD:
 	e.HtsSetList((ushort)TS.HTF_DD, 0, 1, true);
@@ -764,9 +764,9 @@ namespace htmlpdf
       case HTM_HDR7:	
 	return (iHdr==7);
       case HTM_LIST_OL:	
-	return (iListType==(int)TS.HTF_UL);
-      case HTM_LIST_UL:	
 	return (iListType==(int)TS.HTF_OL);
+      case HTM_LIST_UL:	
+	return (iListType==(int)TS.HTF_UL);
       case HTM_LIST_DT:	
 	return (iListType==(int)TS.HTF_DD && ((iPFlags & tc.HTF_DD)!=0));
       case HTM_LIST_DD:	
