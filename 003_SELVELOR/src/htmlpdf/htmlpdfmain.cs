@@ -904,7 +904,7 @@ namespace htmlpdf
             metafile.Dispose();
             Win32.SelectObject(hPlayDC, hBmpOld);
             Win32.DeleteObject(hBmp);
-            Win32.DeleteObject(hPlayDC);
+            Win32.DeleteDC(hPlayDC);
 			return true;
 		}
 
@@ -930,6 +930,9 @@ namespace htmlpdf
             pSect[HtmlPDFMain.PDFLINK_EXT] = new ClsSect();
             pSect[HtmlPDFMain.PDFLINK_EXT].y = HtmlPDFMain.PDFLINK_EXT;
             TotalSects = 1;
+            pBookmark = null;
+            pLink = null;
+            TotalBookmarks = TotalLinks = 0;
             mshtml.IHTMLElementCollection pColAll = (mshtml.IHTMLElementCollection)pDocBody.all;
             if (pColAll == null)
             {
@@ -2182,6 +2185,11 @@ namespace htmlpdf
                 LogPrintf(new object[] { " ** Band metafile creation Failed! **" });
                 LogPrintf(new object[] { " ** Error code: ", Win32.GetLastError(), " **" });
             }
+            if (wmf == IntPtr.Zero)
+            {
+                Win32.ReleaseDC(IntPtr.Zero, dc);
+                return PrintError(MSG_WRITE_ERROR, "Band metafile creation failed", "RenderBand");
+            }
             bool done = false;
             // Before IE 9, the element draws itself straight into the metafile. ResFactor is
             // forced to 1 because the capture is made at screen scale.
@@ -2277,7 +2285,7 @@ namespace htmlpdf
                 Win32.BitBlt(wmf, 0, 0, BrWidth, CurBandHeight, dcNew, 0, 0, Win32.SRCCOPY);
                 Win32.SelectObject(dcNew, hrBmpOld);
                 Win32.DeleteObject(hrDC);
-                Win32.DeleteObject(dcNew);
+                Win32.DeleteDC(dcNew);
                 pPage[page].BitmapMethod = true;
             }
             Win32.ReleaseDC(IntPtr.Zero, dc);
@@ -2555,9 +2563,9 @@ namespace htmlpdf
             }
 
             pPage = new ClsPage[PageCount + 1];
-            // pBand is allocated only when it is still null. On a later conversion by the same
-            // instance the existing array is reused.
-            if (pBand == null)
+            // pBand is allocated when it is still null or too small for this document's bands.
+            // Otherwise the existing array is reused.
+            if (pBand == null || pBand.Length < BandCount + 1)
             {
                 pBand = new ClsBand[BandCount + 1];
             }
@@ -3120,7 +3128,11 @@ namespace htmlpdf
 			catch(Exception )
 			{
 			}
-			if(!WriteToPDFFile(fname, InData))
+			try
+			{
+				File.WriteAllText(fname, InData, Encoding.UTF8);
+			}
+			catch(Exception)
 			{
 				return("");
 			}
@@ -3884,6 +3896,8 @@ namespace htmlpdf
 			internal static extern IntPtr CreateEnhMetaFile( IntPtr hDC, string FileName, ref Win32.RECT rect, string desc );
 			[DllImport("gdi32.dll", CharSet = CharSet.Auto, EntryPoint = "DeleteEnhMetaFile")]
 			internal static extern bool DeleteEnhMetaFile( IntPtr hMeta );
+			[DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "DeleteDC")]
+			internal static extern bool DeleteDC( IntPtr hDC );
 			[DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "DeleteObject")]
 			internal static extern bool DeleteObject( IntPtr hgdiObj );
 			[DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "FillRect")]
