@@ -330,10 +330,13 @@ namespace SelvelorTests
         [Fact]
         public void EncriptDecript_RoundTripsWithItsKey_AndNotWithAnother()
         {
+            string plain = EncriptDecript.Encrypt("x");
             string secret = EncriptDecript.Encrypt("Salary 52,000", "abc123");
             Assert.NotEqual("Salary 52,000", secret);
             Assert.Equal("Salary 52,000", EncriptDecript.Decrypt(secret, "abc123"));
             Assert.Throws<CryptographicException>(() => EncriptDecript.Decrypt(secret, "xyz789"));
+            // A call with a password leaves the default key in place for the calls without one.
+            Assert.Equal(plain, EncriptDecript.Encrypt("x"));
             Assert.Equal("x", EncriptDecript.Decrypt(EncriptDecript.Encrypt("x")));
         }
 
@@ -462,6 +465,9 @@ namespace SelvelorTests
             Assert.Null(reg.strRegError);
             Assert.Equal("Pelvilia", reg.StringValueGet(Registry.CurrentUser, key, "Name"));
             Assert.Equal(42u, reg.DWORDValueGet(Registry.CurrentUser, key, "Count"));
+            // A negative int is stored as a DWORD with the high bit set and read back unsigned.
+            reg.DWORDValueSet(Registry.CurrentUser, key, "Mask", -1);
+            Assert.Equal(0xFFFFFFFFu, reg.DWORDValueGet(Registry.CurrentUser, key, "Mask"));
             Assert.Equal(new byte[] { 1, 2, 3 }, reg.BinaryValueGet(Registry.CurrentUser, key, "Blob"));
             Assert.Equal(typeof(int), reg.RegistryGetValueType(Registry.CurrentUser, key, "Count"));
 

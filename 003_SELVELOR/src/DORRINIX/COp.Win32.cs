@@ -17,6 +17,8 @@ namespace DORRINIX
             internal static extern IntPtr CreateCompatibleBitmap(IntPtr hdc, int cx, int cy);
             [DllImport("gdi32.dll")]
             internal static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+            [DllImport("gdi32.dll")]
+            internal static extern bool DeleteDC(IntPtr hdc);
             [DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "CreateFontIndirectW")]
             internal static extern IntPtr CreateFontIndirect(ref LOGFONT lplf);
             [DllImport("gdi32.dll")]
@@ -115,6 +117,8 @@ namespace DORRINIX
             internal static extern bool CryptImportKey(IntPtr hProv, ref StrKeyData pbData, int dwDataLen, IntPtr hPubKey, int dwFlags, out IntPtr phKey);
             [DllImport("advapi32.dll", SetLastError = true)]
             internal static extern bool CryptGetKeyParam(IntPtr hKey, int dwParam, [Out] byte[] pbData, ref int pdwDataLen, int dwFlags);
+            [DllImport("advapi32.dll", SetLastError = true)]
+            internal static extern bool CryptSetKeyParam(IntPtr hKey, int dwParam, byte[] pbData, int dwFlags);
             [DllImport("advapi32.dll", SetLastError = true)]
             internal static extern bool CryptEncrypt(IntPtr hKey, IntPtr hHash, bool Final, int dwFlags, [In, Out] byte[] pbData, ref int pdwDataLen, int dwBufLen);
             [DllImport("advapi32.dll", SetLastError = true)]
