@@ -23,11 +23,11 @@ namespace App.Data
         /// </summary>
         public DataBootstrap()
         {
-            this.pw();
-            this.px();
-            this.py();
-            this.pz();
-            this.qa();
+            this.CreateFirstTable();
+            this.CreateSecondTable();
+            this.CreateThirdTable();
+            this.CreateFourthTable();
+            this.CreateFifthTable();
         }
     }
 
