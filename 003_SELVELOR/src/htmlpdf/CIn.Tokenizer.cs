@@ -1,5 +1,5 @@
-// The part of CIn that falls between CIn.2 and cin.3: the tokenizer (GetHtmlChar, GetHtmlCharRaw,
-// GetHtmlWord), ExtractStyles, FreeTableLevel, GetCellProps, and the enums cin.3 and CIn.8 name.
+// The part of CIn that holds the tokenizer (GetHtmlChar, GetHtmlCharRaw, GetHtmlWord), ExtractStyles,
+// FreeTableLevel, GetCellProps, and the enums that CIn.StyleProps and CIn.SetAndTerminate name.
 using System;
 using System.Drawing;
 
