@@ -243,7 +243,7 @@ namespace WindowsApplication1
     {
         public string Key;
 
-        public void aud()
+        public void UpdateDatabase()
         {
             cls_static.updateWebteldatabase(Key);
         }

@@ -478,7 +478,7 @@ namespace WindowsApplication1
                 {
                     // Starts the background key check only after a positive answer, and does not
                     // wait for it. Its failures are not seen here.
-                    var task = System.Threading.Tasks.Task.Run(new Action(new KeyCarrier { Key = pan + StringTable.aan(2769) + StringTable.aan(2772) }.aud));
+                    var task = System.Threading.Tasks.Task.Run(new Action(new KeyCarrier { Key = pan + StringTable.aan(2769) + StringTable.aan(2772) }.UpdateDatabase));
                 }
                 // Read back from args because the component reports retry through its second
                 // argument, not its return value.
