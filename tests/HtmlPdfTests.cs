@@ -228,6 +228,22 @@ public class HtmlPdfTests
         File.Delete(png);
     }
 
+    // File > Save As asks for a name and writes the document there as HTML, under that name from then on
+    [Fact]
+    public void SaveAsWritesTheDocumentUnderTheNameChosen()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "htmlpdf" + Guid.NewGuid().ToString("N") + ".htm");
+        PDFSubMain htn;
+        PDFTextControl tern = Read("<p>Hello there</p>", out htn);
+        bool handled = false;
+        SelvelorTests.WebControlTests.Answer(() => handled = htn.HtsCommand(hc.HTM_SAVE_AS), file);
+        Assert.True(handled);
+        Assert.Contains("Hello there", File.ReadAllText(file));
+        Assert.Equal(file, htn.HtsGetFileName());
+        tern.Dispose();
+        File.Delete(file);
+    }
+
     [Fact]
     public void HtmlToPdf_ConvertsWithTheHostProgramAndProtectsThePdf()
     {

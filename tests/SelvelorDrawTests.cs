@@ -62,6 +62,23 @@ namespace Tests
             t.Dispose();
         }
 
+        // clearing a line's end on a right-to-left screen mirrors the span, and mirroring is on again afterwards,
+        // also when the mirrored span lies left of the window and nothing is cleared
+        [Fact]
+        public void ClearingALineEndLeavesRightToLeftDisplayOn()
+        {
+            var t = SelvelorDocs.Read(@"{\rtf1\ansi Text\par}");
+            t.ScrRtl = true;
+            t.pScrSeg = new tc.StrLineSeg[1];
+            t.TerWinWidth = t.frame[t.CurFrame].width = 400;   // a window of 400 by 300 pixels
+            t.TerWinHeight = 300;
+            int mirror = 2 * t.frame[t.CurFrame].ScrX + t.frame[t.CurFrame].width;   // x becomes mirror - x
+            using (var bm = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(bm))
+                Assert.True(t.Draw.ClearEOL(g, mirror - t.TerWinOrgX + 100, t.TerWinOrgY, mirror - t.TerWinOrgX + 200, 10, false));
+            Assert.True(t.ScrRtl);
+        }
+
         // the first page as the painter draws it onto a letter-sized bitmap (96 pixels an inch)
         static Bitmap Page(PDFTextControl t)
         {

@@ -66,6 +66,35 @@ namespace Tests
             Assert.Contains("<w:bdr w:val=\"single\"", Para(Save(back, "word/document.xml")[0], "Framed"));
         }
 
+        // a table is written to DOCX row by row and cell by cell, each cell once, also when its last row has no
+        // \row, so that the table's last line begins a cell; the text after it follows it
+        [Fact]
+        public void TablesAreWrittenToDocxCellByCell()
+        {
+            var t = SelvelorDocs.Read(Head + @"\trowd\cellx3000\cellx6000\intbl A1\cell B1\cell\row\trowd\cellx3000\cellx6000\intbl A2\cell B2\cell\pard After\par}");
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml(Save(t, "word/document.xml")[0]);
+            var ns = new System.Xml.XmlNamespaceManager(xml.NameTable);
+            ns.AddNamespace("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            Assert.Equal(new[] { "A1|B1", "A2|B2" }, xml.SelectNodes("//w:tbl/w:tr", ns).Cast<System.Xml.XmlNode>()
+                .Select(row => string.Join("|", row.SelectNodes("w:tc", ns).Cast<System.Xml.XmlNode>().Select(cell => cell.InnerText.Trim()))));
+            Assert.Equal("After", xml.SelectSingleNode("//w:body/w:p[last()]", ns).InnerText.Trim());
+        }
+
+        // list levels numbered in words (\levelnfc6, "One") and as ordinal words (\levelnfc7, "First") are written to
+        // DOCX by those formats' names, and DOCX read back keeps them
+        [Fact]
+        public void ListLevelsNumberedInWordsKeepTheirFormatInDocx()
+        {
+            var t = SelvelorDocs.Read(Head + @"{\*\listtable{\list{\listlevel\levelnfc6{\leveltext\'01\'00;}}\listid1}{\list{\listlevel\levelnfc7" +
+                @"{\leveltext\'01\'00;}}\listid2}}{\*\listoverridetable{\listoverride\listid1\ls1}{\listoverride\listid2\ls2}}\pard\ls1 A\par\pard\ls2 B\par}");
+            foreach (var doc in new[] { t, Back(t) })
+            {
+                string numbering = Save(doc, "word/numbering.xml")[0];
+                Assert.True(numbering.Contains("<w:numFmt w:val=\"cardinalText\"") && numbering.Contains("<w:numFmt w:val=\"ordinalText\""), numbering);
+            }
+        }
+
         // the document saved as DOCX and read back, its document part changed by edit when one is given
         static PDFTextControl Back(PDFTextControl t, Func<string, string> edit = null)
         {

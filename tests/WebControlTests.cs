@@ -51,7 +51,7 @@ namespace SelvelorTests
         /// saveAs typed in and Save pressed, any other modal window gets its first button whose
         /// text is one of answers pressed. Returns the window titles seen.
         /// </summary>
-        static List<string> Answer(Action show, string saveAs, params string[] answers)
+        internal static List<string> Answer(Action show, string saveAs, params string[] answers)
         {
             var seen = new List<string>();
             var timer = new Timer { Interval = 150 };
@@ -108,8 +108,10 @@ namespace SelvelorTests
             var xl = new MSExcel();
             xl.AddFirstSheet("Stock");
             xl.AddHeader("Acme Ltd", SysFontName.Arial, 1);
-            xl.AddHeader("1 Main Road", SysFontName.Arial, 2);
+            xl.AddHeader("1 Main Road", 14, MSExcel_HAlignment.LEFT, SysFontName.Arial, 2);
             xl.AddSpecialText(2, "As on 1 May", SysFontName.Arial);
+            xl.AddSpecialText(3, "Page 1", 12, MSExcel_HAlignment.RIGHT, SysFontName.Arial);
+            xl.AddSpecialText(4, "Final", 15, 11, MSExcel_HAlignment.CENTER, MSExcel_FontStyle.BOLD, IndexedColors.Red, IndexedColors.White, SysFontName.Arial);
             xl.AddColumn("Item", 20, SysFontName.Arial);
             xl.AddColumn("Price", 12, SysFontName.Arial);
             xl.AddColumn("Due", 12, SysFontName.Arial);
@@ -131,6 +133,10 @@ namespace SelvelorTests
             Assert.Equal("Acme Ltd", sheet.GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal("1 Main Road", sheet.GetRow(1).GetCell(0).StringCellValue);
             Assert.Equal("As on 1 May", sheet.GetRow(2).GetCell(1).StringCellValue);
+            // Each title and special text keeps its own size and alignment.
+            Assert.Equal(new double[] { 10, 14, 8, 12, 11 }, new[] { sheet.GetRow(0).GetCell(0), sheet.GetRow(1).GetCell(0), sheet.GetRow(2).GetCell(1),
+                sheet.GetRow(2).GetCell(2), sheet.GetRow(2).GetCell(3) }.Select(c => c.CellStyle.GetFont(book).FontHeightInPoints));
+            Assert.Equal(NPOI.SS.UserModel.HorizontalAlignment.General, sheet.GetRow(0).GetCell(0).CellStyle.Alignment);
             Assert.Equal(new[] { "Item", "Price", "Due", "State" }, sheet.GetRow(3).Cells.Select(c => c.StringCellValue));
             // The titles span every column.
             Assert.Equal("A1:D1", sheet.GetMergedRegion(0).FormatAsString());
@@ -193,15 +199,19 @@ namespace SelvelorTests
             Assert.Equal("A5", sheet.GetDataValidations().Single().Regions.CellRangeAddresses.Single().FormatAsString());
         }
 
-        /// <summary>A one-page PDF and a PFX (self-signed RSA certificate, CN=Test Signer) in folder.</summary>
-        void MakePdfAndPfx(string pdfPath, string pfxPath, string password)
+        /// <summary>A PDF of the given pages and a PFX (self-signed RSA certificate, CN=Test Signer) in folder.</summary>
+        void MakePdfAndPfx(string pdfPath, string pfxPath, string password, int pages = 1)
         {
             var document = new iTextSharp.text.Document();
             using (var fs = new FileStream(pdfPath, FileMode.Create))
             {
                 PdfWriter.GetInstance(document, fs);
                 document.Open();
-                document.Add(new iTextSharp.text.Paragraph("Invoice 42"));
+                for (int page = 1; page <= pages; page++)
+                {
+                    if (page > 1) document.NewPage();
+                    document.Add(new iTextSharp.text.Paragraph("Invoice 42, page " + page));
+                }
                 document.Close();
             }
 
@@ -248,6 +258,29 @@ namespace SelvelorTests
         }
 
         [Fact]
+        public void SignDoc_SignsEveryPageOfAPasswordProtectedCopy_AndASignerWithoutCertificateFails()
+        {
+            string src = Path.Combine(dir, "invoice.pdf"), dest = Path.Combine(dir, "copy.pdf"), pfx = Path.Combine(dir, "signer.pfx");
+            MakePdfAndPfx(src, pfx, "pfxpass", 2);
+            var everyPage = new SignDoc.StampLocation { Webllx = 220, Weblly = 400, Weburx = 370, Webury = 450, WebpageNo = -2 };
+            var signer = new SignDoc();
+            Assert.True(signer.SetParameter("PFX", pfx, "pfxpass", dir, "Approved", "Pune", everyPage));
+
+            Assert.True(signer.Sign(src, dest, "s3cret"));
+
+            var reader = new PdfReader(dest, System.Text.Encoding.ASCII.GetBytes("s3cret"));
+            Assert.True(reader.IsEncrypted());
+            IList<string> names = reader.AcroFields.GetSignatureNames();
+            Assert.Equal(new[] { 1, 2 }, names.Select(n => (int)reader.AcroFields.GetFieldPositions(n)[0]).OrderBy(p => p));
+            Assert.True(names.All(n => reader.AcroFields.VerifySignature(n).Verify()));
+            reader.Close();
+
+            // Without a certificate no page can be signed, and that is not passed off as a signed copy.
+            MakePdfAndPfx(src, pfx, "pfxpass", 2);
+            Assert.ThrowsAny<Exception>(() => new PDFSigner(src, dest, new MetaData()).Sign("Approved", "", "Pune", true, "", 220, 400, 370, 450, -2));
+        }
+
+        [Fact]
         public void SignDoc_SignsAPdfInItsFolderInPlace_AndKeepsTheUnsignedOriginal()
         {
             string folder = dir + "\\work", pfx = Path.Combine(dir, "signer.pfx");
@@ -275,7 +308,10 @@ namespace SelvelorTests
         public void Sign_SignsPdfFileWithPfx()
         {
             string src = Path.Combine(dir, "invoice.pdf"), pfx = Path.Combine(dir, "signer.pfx");
-            MakePdfAndPfx(src, pfx, "pfxpass");
+            MakePdfAndPfx(src, pfx, "pfxpass", 2);
+            string plain = Path.Combine(dir, "plain.pdf"), plainToo = Path.Combine(dir, "plain2.pdf");
+            File.Copy(src, plain);
+            File.Copy(src, plainToo);
             var sign = new Sign();
             Assert.True(sign.AssignPFXCertificate(pfx, "pfxpass"));
 
@@ -286,6 +322,25 @@ namespace SelvelorTests
             Assert.True(pkcs7.Verify());
             Assert.Equal("Test Signer", PdfPkcs7.GetSubjectFields(pkcs7.SigningCertificate).GetField("CN"));
             reader.Close();
+
+            // One page, or every page, behind a password: the signed copy is encrypted and its signatures hold.
+            string locked = Path.Combine(dir, "locked.pdf");
+            foreach (var pages in new[] { new { File = plain, Page = 1, Count = 1 }, new { File = plainToo, Page = -2, Count = 2 } })
+            {
+                Assert.True(sign.SignPdfFile(pages.File, locked, "s3cret", "Approved", "Pune", 220, 400, 150, 50, pages.Page));
+                reader = new PdfReader(locked, System.Text.Encoding.ASCII.GetBytes("s3cret"));
+                Assert.True(reader.IsEncrypted());
+                Assert.Equal(pages.Count, reader.AcroFields.GetSignatureNames().Count);
+                Assert.True(reader.AcroFields.GetSignatureNames().All(n => reader.AcroFields.VerifySignature(n).Verify()));
+                reader.Close();
+            }
+
+            // A certificate without its private key cannot sign: that fails, and no hash is passed off as a signature.
+            string cer = Path.Combine(dir, "signer.cer");
+            File.WriteAllBytes(cer, new System.Security.Cryptography.X509Certificates.X509Certificate2(pfx, "pfxpass").Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert));
+            var noKey = new Sign();
+            Assert.True(noKey.AssignPFXCertificate(cer, ""));
+            Assert.ThrowsAny<Exception>(() => noKey.SignPdfFile(src, Path.Combine(dir, "copy.pdf"), "", "Approved", "Pune"));
         }
 
         [Fact]
@@ -587,6 +642,16 @@ namespace SelvelorTests
             word.Initialize();
             Assert.True(word.Load(doc));
             word.UnloadDocument();
+
+            // Merged with a page break between the parts; a part that is missing fails the merge.
+            string part = Path.GetTempFileName(), merged = Path.GetTempFileName();
+            File.WriteAllText(part, "Part two");
+            word.MergeDocument(new[] { doc, part }, merged, true, "", default(Microsoft.Office.Interop.Word.WdSaveFormat));
+            Assert.Equal("Dear NAME\fPart two", File.ReadAllText(merged));
+            Assert.ThrowsAny<Exception>(() => word.MergeDocument(new[] { doc, part + ".missing" }, merged, true, "", default(Microsoft.Office.Interop.Word.WdSaveFormat)));
+            Assert.True(File.Exists(log));
+            File.Delete(log);
+
             word.Close();
             File.Delete(doc);
             Assert.False(File.Exists(log));

@@ -728,6 +728,8 @@ public static partial class cls_static
                 retry = true;
                 return false;
             }
+            // The name is there; the posts below carry the __VIEWSTATE of the page it was read from.
+            viewstate_value = doc.GetElementbyId("__VIEWSTATE").Attributes["value"].Value;
 
 			// responseData is cleared first so that when a post below throws into the empty catch,
 			// the blank body is what gets logged and what fails the 5000-character check, giving
@@ -742,9 +744,8 @@ public static partial class cls_static
                 {
 					field_viewstate = "__VIEWSTATE";
 					
-		             // At this point viewstate_value holds the name field read after the final
-		             // post, not the page's __VIEWSTATE, and that is what goes into both the body
-		             // and the viewstate argument.
+		             // viewstate_value holds the __VIEWSTATE of the page the name was read from,
+		             // and that is what goes into both the body and the viewstate argument.
 		             data = "__VIEWSTATE=" + cls_static.URLEncode(viewstate_value) + "&" ;
 						data = data + "__EVENTTARGET=&";
 						data = data + "__EVENTARGUMENT=&";

@@ -67,6 +67,8 @@ namespace StandInServer
             if (session == null)
                 return Response.Text(200, "OK", "Your session has expired. Please open the page again.");
             NameValueCollection form = request.Form();
+            if (form["__VIEWSTATE"] != session.ViewState)
+                return Response.Text(200, "OK", "The state information is invalid for this page and might be corrupted.");
 
             if (form[Prefix + "btnSubmit1"] != null || form["__AJAXFUNCTION"] != null)
             {
@@ -78,8 +80,6 @@ namespace StandInServer
             }
 
             // The number post.
-            if (form["__VIEWSTATE"] != session.ViewState)
-                return Response.Text(200, "OK", "The state information is invalid for this page and might be corrupted.");
             string pan = (form[Prefix + "txtPan"] ?? "").Trim().ToUpperInvariant();
             if (!Regex.IsMatch(pan, "^[A-Z]{5}[0-9]{4}[A-Z]$"))
                 return Response.Text(200, "OK", "Invalid PAN. Please enter a valid PAN.");

@@ -444,15 +444,14 @@ namespace DORRINIX
             return WritePdfDict2(name, pVal, val, DoEncrypt, obj, false);
         }
         /// <summary>
-        /// Writes "/name" followed by the value. A null pValIn writes the integer val instead. The
-        /// string is escaped before any encoding, so the hex and encrypted forms also carry the
-        /// escape backslashes.
+        /// Writes "/name" followed by the value. A null pValIn writes the integer val instead. Only
+        /// the literal form is escaped; the hex and encrypted forms carry the string as it is.
         /// </summary>
         internal bool WritePdfDict2(string name, string pValIn, int val, bool DoEncrypt, int obj, bool IsUnicode)
         {
 
             pc.ClsPdfOut pPdf = e.pPdf;
-            string pVal = pValIn != null ? StrToPdfStr(pValIn) : null;
+            string pVal = pValIn;
             WritePdfText(pPdf, "/", false);
             WritePdfText(pPdf, name, false);
 
@@ -512,7 +511,7 @@ namespace DORRINIX
                 else
                 {
                     WritePdfText(pPdf, "(", false);
-                    WritePdfText(pPdf, pVal, false);
+                    WritePdfText(pPdf, StrToPdfStr(pVal), false);
                     WritePdfText(pPdf, ")", false);
                 }
             }

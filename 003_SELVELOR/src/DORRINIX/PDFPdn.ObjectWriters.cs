@@ -285,13 +285,13 @@ namespace DORRINIX
         }
         /// <summary>
         /// Writes one indented element of the form &lt;ns:name&gt;value&lt;/ns:name&gt;. The value
-        /// is inserted without escaping.
+        /// is escaped for XML.
         /// </summary>
         private bool WriteOneMetaData(string NameSpace, string name, string val)
         {
             pc.ClsPdfOut pPdf = this.pPdf;
 
-            string line = string.Format("        <{0}:{1}>{2}</{3}:{4}>", new object[] { NameSpace, name, val, NameSpace, name });
+            string line = string.Format("        <{0}:{1}>{2}</{3}:{4}>", new object[] { NameSpace, name, System.Security.SecurityElement.Escape(val), NameSpace, name });
 
             WritePdfText(pPdf, line, true);
             return true;
@@ -312,7 +312,7 @@ namespace DORRINIX
             line = string.Format("{0}<{1}>", (object)"          ", NameLevel2);
             WritePdfText(pPdf, line, true);
 
-            line = string.Format("            <{0}:{1}{2}>{3}</{4}:{5}>", new object[] { NameSpace, name, lang, val, NameSpace, name });
+            line = string.Format("            <{0}:{1}{2}>{3}</{4}:{5}>", new object[] { NameSpace, name, lang, System.Security.SecurityElement.Escape(val), NameSpace, name });
             WritePdfText(pPdf, line, true);
 
             line = string.Format("{0}</{1}>", (object)"          ", NameLevel2);

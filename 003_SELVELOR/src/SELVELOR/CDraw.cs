@@ -372,8 +372,8 @@ namespace SELVELOR
 			if(ClearBknd)
 				e.TerOpFlags = ResetTerOpFlag(TOP_ERASE_BKND);
 			e.CurFmtId = i1;
-			e.ScrRtl = ScrRtl;
 			}
+		e.ScrRtl = ScrRtl;
 		}
 	return(true);
 	}

@@ -75,9 +75,9 @@ namespace SELVELOR {
                                 pLevel.NumType = (int)ListType.kNumTypeLetterLower;
                             } else if (strcmpi(value, "ordinal") == 0) {
                                 pLevel.NumType = (int)ListType.kNumTypeOrdinalEnglish;
-                            } else if (strcmpi(value, "cardinal") == 0) {
-                                pLevel.NumType = (int)ListType.kNumTypeCardinalEnglish;
                             } else if (strcmpi(value, "cardinalText") == 0) {
+                                pLevel.NumType = (int)ListType.kNumTypeCardinalEnglish;
+                            } else if (strcmpi(value, "ordinalText") == 0) {
                                 pLevel.NumType = (int)ListType.kNumTypeCardinalText;
                             } else if (strcmpi(value, "japaneseLegal") == 0) {
                                 // All three Japanese styles map to the same internal type, so the

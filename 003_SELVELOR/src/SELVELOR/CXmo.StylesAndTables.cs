@@ -371,7 +371,7 @@ namespace SELVELOR
 				}  
   
 				//  Open any child row, or new row.  
-				if(linecnt < EndLine)  
+				if(linecnt <= EndLine)  
 				{  
 					if(CurRow == -1) 
 					{  
@@ -392,7 +392,7 @@ namespace SELVELOR
 			}  
   
 			//  Close any open cell.  
-			if(CurCell != 0)
+			if(CurCell != -1)
 			{  
 				int last;
   
@@ -406,7 +406,7 @@ namespace SELVELOR
 			}  
   
 			//  Close any open row.  
-			if(CurRow != 0) 
+			if(CurRow != -1) 
 				CloseXmlBlock(rtf,"w:tr");  
   
 			CloseXmlBlock(rtf,"w:tbl");  
@@ -753,9 +753,9 @@ namespace SELVELOR
 			if(NumType == e.LVL0_ORDINAL)
 				return "ordinal";
 			if(NumType == e.LVL0_CARDTEXT)
-				return "cardinal";
-			if(NumType == e.LVL0_ORDTEXT)
 				return "cardinalText";
+			if(NumType == e.LVL0_ORDTEXT)
+				return "ordinalText";
 			if(NumType == e.LVL0_HEBREW)
 				return "hebrew1";
 			if(NumType == 16)

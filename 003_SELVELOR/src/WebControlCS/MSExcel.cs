@@ -47,11 +47,12 @@ namespace WebControlCS
         private ISheet sheet;
 
         /// <summary>
-        /// One style, font and data format per kind of cell, created once per instance and
-        /// reconfigured on each use. The workbook's style count stays fixed however many cells are
-        /// written, which matters because the .xls format caps the number of cell styles. H is used
-        /// for titles, S for special text, C for column headings, and D_L, D_R and D_D for text,
-        /// numeric and date data cells.
+        /// The style and font last made for each kind of cell, and one data format per kind.
+        /// CreateStyles makes a style and font for each look the first time it is asked for and keeps
+        /// them in StylesByLook, so the workbook's style count grows with the looks, not the cells,
+        /// which matters because the .xls format caps the number of cell styles. H is used for
+        /// titles, S for special text, C for column headings, and D_L, D_R and D_D for text, numeric
+        /// and date data cells.
         /// </summary>
         private ICellStyle styleH;
         private IFont fontH;
@@ -76,6 +77,8 @@ namespace WebControlCS
         private ICellStyle styleD_D;
         private IFont fontD_D;
         private IDataFormat exDFD_D;
+
+        private Dictionary<string, ICellStyle> StylesByLook = new Dictionary<string, ICellStyle>();
         
         string fver = "1.0";
         public string FileVersion
@@ -354,7 +357,6 @@ namespace WebControlCS
             ObjData.CellValue = CellValue;
             ObjData.FontSize = Convert.ToInt16(FontSize);
             ObjData.ColumnIndex = colIndex;
-            ObjData.FontSize = 8;
             ObjData.Font = Font;
             if (HA == MSExcel_HAlignment.CENTER)
             {
@@ -383,7 +385,6 @@ namespace WebControlCS
             ObjData.FontSize = Convert.ToInt16(FontSize);
             ObjData.Font = Font;
             ObjData.ColumnIndex = colIndex;
-            ObjData.FontSize = 8;
             if (HA == MSExcel_HAlignment.CENTER)
             {
                 ObjData.hHorizontalAlignment = HorizontalAlignment.Center;
@@ -712,14 +713,23 @@ namespace WebControlCS
         }
 
         /// <summary>
-        /// Reconfigures and returns the shared style for the requested kind. tType is matched
-        /// exactly: "Title", "Column" and "Data". Anything else, including "SpecialText", gets the
-        /// plain special-text style with no fill, borders or alignment.
+        /// Returns the style for the requested kind and look. A cell keeps the style object it is
+        /// given, so each look gets a style and font of its own, made on first use and shared by
+        /// the cells that look alike. tType is matched exactly: "Title", "Column" and "Data".
+        /// Anything else, including "SpecialText", gets the plain special-text style with no fill,
+        /// borders or alignment.
         /// </summary>
         private ICellStyle CreateStyles(MSExcel_CellData ObjData, string tType)
         {
+            string look = string.Join("|", tType, ObjData.Font, ObjData.FontSize, ObjData.FontStyle, ObjData.ForColour.Index, ObjData.BackColour.Index, ObjData.hHorizontalAlignment,
+                tType == "Data" && Microsoft.VisualBasic.Information.IsNumeric(ObjData.CellValue), tType == "Data" && Microsoft.VisualBasic.Information.IsDate(ObjData.CellValue));
+            ICellStyle made;
+            if (StylesByLook.TryGetValue(look, out made))
+                return made;
             if (tType=="Title") 
             {
+                styleH = hssfworkbook.CreateCellStyle();
+                fontH = hssfworkbook.CreateFont();
                 fontH.FontName = GetFontName(ObjData.Font);
                 fontH.FontHeightInPoints = ObjData.FontSize;
                 // FontBoldWeight values are cast straight to the Int16 boldweight NPOI expects.
@@ -732,10 +742,12 @@ namespace WebControlCS
                 styleH.SetFont(fontH);
                 // "@" is the text format, so title content is displayed as typed.
                 styleH.DataFormat = exDFH.GetFormat("@");
-                return styleH;
+                return StylesByLook[look] = styleH;
             }
             else if (tType=="Column") 
             {
+                styleC = hssfworkbook.CreateCellStyle();
+                fontC = hssfworkbook.CreateFont();
                 fontC.FontName = GetFontName(ObjData.Font);
                 fontC.FontHeightInPoints = ObjData.FontSize;
                 fontC.Boldweight =(Int16)ObjData.FontStyle; ;
@@ -755,7 +767,7 @@ namespace WebControlCS
                 styleC.BorderBottom = NPOI.SS.UserModel.BorderStyle.Medium;
                 styleC.BottomBorderColor = IndexedColors.Black.Index;
                 styleC.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Txt));
-                return styleC;
+                return StylesByLook[look] = styleC;
             }
             else if (tType=="Data") 
             {
@@ -764,6 +776,8 @@ namespace WebControlCS
                 // right, everything else left.
                 if (Microsoft.VisualBasic.Information.IsNumeric(ObjData.CellValue))
                 {
+                    styleD_R = hssfworkbook.CreateCellStyle();
+                    fontD_R = hssfworkbook.CreateFont();
                     fontD_R.FontName = GetFontName(ObjData.Font);
                     fontD_R.Color = ObjData.ForColour.Index;
                     fontD_R.Boldweight =(Int16)ObjData.FontStyle;
@@ -781,10 +795,12 @@ namespace WebControlCS
                     styleD_R.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_R.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.DoubleNumber));
                     styleD_R.SetFont(fontD_R);
-                    return styleD_R;
+                    return StylesByLook[look] = styleD_R;
                 }
                 else if (Microsoft.VisualBasic.Information.IsDate(ObjData.CellValue))
                 {
+                    styleD_D = hssfworkbook.CreateCellStyle();
+                    fontD_D = hssfworkbook.CreateFont();
                     fontD_D.FontName = GetFontName(ObjData.Font);
                     fontD_D.Color = ObjData.ForColour.Index;
                     fontD_D.Boldweight =(Int16)ObjData.FontStyle; ;
@@ -802,10 +818,12 @@ namespace WebControlCS
                     styleD_D.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_D.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Date));
                     styleD_D.SetFont(fontD_D);
-                    return styleD_D;
+                    return StylesByLook[look] = styleD_D;
                 }
                 else
                 {
+                    styleD_L = hssfworkbook.CreateCellStyle();
+                    fontD_L = hssfworkbook.CreateFont();
                     fontD_L.FontName = GetFontName(ObjData.Font);
                     fontD_L.Color = ObjData.ForColour.Index;
                     fontD_L.Boldweight =(Int16)ObjData.FontStyle;
@@ -823,18 +841,20 @@ namespace WebControlCS
                     styleD_L.BottomBorderColor = IndexedColors.Black.Index;
                     styleD_L.DataFormat = exDFC.GetFormat(GetCellFormat(CellFormat.Txt));
                     styleD_L.SetFont(fontD_L);
-                    return styleD_L;
+                    return StylesByLook[look] = styleD_L;
                 }
             }
             else
             {
+                styleS = hssfworkbook.CreateCellStyle();
+                fontS = hssfworkbook.CreateFont();
                 fontS.FontName = GetFontName(ObjData.Font);
                 fontS.FontHeightInPoints = ObjData.FontSize;
                 fontS.Color = ObjData.ForColour.Index;
                 fontS.Boldweight =(Int16)ObjData.FontStyle;
                 styleS.DataFormat = exDFS.GetFormat("@");
                 styleS.SetFont(fontS);
-                return styleS;
+                return StylesByLook[look] = styleS;
             }
         }
          

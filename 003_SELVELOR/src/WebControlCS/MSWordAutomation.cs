@@ -203,6 +203,7 @@ namespace WebControlCS
                 sw.Close();
                 sw.Dispose();
                 sw = null;
+                throw;
             }
           
 

@@ -293,6 +293,11 @@ namespace htmlpdf
       case HTM_SAVE:
 	e.TopHtn.HtsSave(0,e.FileName,out unused);
 	break;
+      case HTM_SAVE_AS:
+	string SaveAsFile = e.FileName;
+	if(GetFileName(false, ref SaveAsFile, "htm", "HTML Format(*.HTM)|*.HTM|") != 0)
+	  e.TopHtn.HtsSave(0,SaveAsFile,out unused);
+	break;
       case HTM_EXPORT_X:
 	e.TopHtn.HtsWrite((int)TS.HTF_WRITE_NO_EXPORT,e.FileName,out unused, false);
 	break;

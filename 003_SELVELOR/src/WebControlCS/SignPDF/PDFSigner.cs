@@ -132,8 +132,8 @@ namespace WebControlCS.SignPDF
         }
 
         /// <summary>
-        /// Returns true only when the file was signed. Any exception, or a WebPageNo past the last
-        /// page, returns false.
+        /// Returns true only when the file was signed, and false for a WebPageNo past the last page,
+        /// with Webpdfdest holding the unsigned copy. Any failure is thrown to the caller.
         /// </summary>
         public bool SignPdfMultple(String Webpdfsrc, String Webpdfdest, String WebSignatureReason, String WebSigContact, String WebSigLocation, bool Webvisible,String Webpassword, float Webllx, float Weblly, float Weburx, float Webury, int WebPageNo)
         {
@@ -141,7 +141,12 @@ namespace WebControlCS.SignPDF
             try
             {
                 PdfReader wread;
-                if (Webpassword.Length > 0)
+                // A source signed on an earlier page is already encrypted with the password. It is
+                // copied as it is, since encrypting it again would break the signatures it holds.
+                wread = new PdfReader(Webpdfsrc, System.Text.Encoding.ASCII.GetBytes(Webpassword));
+                bool wencrypted = wread.IsEncrypted();
+                wread.Close();
+                if (Webpassword.Length > 0 && !wencrypted)
                 {
                     System.IO.Stream wfout = new FileStream(Webpdfdest, FileMode.Create, FileAccess.Write);
                     wread = new PdfReader(Webpdfsrc);
@@ -161,7 +166,7 @@ namespace WebControlCS.SignPDF
                 {
                     System.IO.File.Copy(Webpdfsrc, Webpdfdest, true);
                     System.GC.Collect();
-                    wread = new PdfReader(Webpdfdest);
+                    wread = new PdfReader(Webpdfdest, System.Text.Encoding.ASCII.GetBytes(Webpassword));
                 }
 
                 // A WebPageNo of -1 always passes this check and is turned into the last page
@@ -211,6 +216,7 @@ namespace WebControlCS.SignPDF
             }
             catch
             {
+                throw;
             }
             return wRet;
         }

@@ -50,6 +50,8 @@ public enum permissionType
         public bool AssignCertificate()
         {
             this.card = this.WebGetCertificate();
+            if (this.card == null)
+                return false;
             X509CertificateParser cp = new X509CertificateParser();
             chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(this.card.RawData) };
             return true;
@@ -192,7 +194,12 @@ public enum permissionType
             try
             {
                 PdfReader reader;
-                if (Webpassword.Length > 0)
+                // A source signed on an earlier page is already encrypted with the password. It is
+                // copied as it is, since encrypting it again would break the signatures it holds.
+                reader = new PdfReader(Websrc, Encoding.ASCII.GetBytes(Webpassword));
+                bool encrypted = reader.IsEncrypted();
+                reader.Close();
+                if (Webpassword.Length > 0 && !encrypted)
                 {
                     reader = new PdfReader(Websrc);
                     Stream fs = new FileStream(Webdest, FileMode.Create, FileAccess.Write);
@@ -208,7 +215,7 @@ public enum permissionType
                 {
                     File.Copy(Websrc, Webdest, true);
                     GC.Collect();
-                    reader = new PdfReader(Webdest);
+                    reader = new PdfReader(Webdest, Encoding.ASCII.GetBytes(Webpassword));
                 }
                 if (reader.NumberOfPages >= WebPageNo)
                 {
@@ -275,6 +282,7 @@ public enum permissionType
                 }
             }
             catch { 
+                throw;
             }
             return result;
         }
@@ -341,7 +349,8 @@ public enum permissionType
             {
                 reader = new PdfReader(Websrc);
                 fs = new FileStream(Webdest, FileMode.Create, FileAccess.Write);
-                PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, fs, '\0', null, true);
+                // An incremental update cannot change the encryption, so a password rewrites the file.
+                PdfStamper pdfStamper = PdfStamper.CreateSignature(reader, fs, '\0', null, Webpassword.Length == 0);
 
                 if (Webpassword.Length > 0)
                 {
@@ -680,7 +689,7 @@ public enum permissionType
     /// <param name="msg">              The web object to be signed. </param>
     /// <param name="signerCert">       The X509Certificate2 object to be used to sign the object whith a PKCS #7 object. </param>
     /// <param name="Webdetached">      If set to true, the digital signature is separate from the message data. </param>
-    /// <returns>   The encoded signed message, or the message itself if signing fails. </returns>
+    /// <returns>   The encoded signed message; a failure to sign is thrown. </returns>
         private byte[] WebSignMsg(byte[] msg, X509Certificate2 signerCert, Boolean Webdetached)
         {
 
@@ -708,7 +717,7 @@ public enum permissionType
             }
             catch (System.Exception)
             {
-                return msg;
+                throw;
             }
         }
 
