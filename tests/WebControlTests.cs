@@ -651,6 +651,8 @@ namespace SelvelorTests
             Assert.ThrowsAny<Exception>(() => word.MergeDocument(new[] { doc, part + ".missing" }, merged, true, "", default(Microsoft.Office.Interop.Word.WdSaveFormat)));
             Assert.True(File.Exists(log));
             File.Delete(log);
+            File.Delete(part);
+            File.Delete(merged);
 
             word.Close();
             File.Delete(doc);

@@ -187,7 +187,7 @@ public enum permissionType
     /// <param name="Weburx">       The weburx. </param>
     /// <param name="Webury">       The webury. </param>
     /// <param name="WebPageNo">    The web page no. </param>
-    /// <returns>   true if it succeeds, false if it fails. </returns>
+    /// <returns>   true if the page was signed, false for a page past the last one; a failure is thrown. </returns>
         public bool SignPdfMultple(string Websrc, string Webdest, string Webpassword, string Reason, string Location, float Webllx, float Weblly, float Weburx, float Webury, int WebPageNo)
         {
             bool result = false;
