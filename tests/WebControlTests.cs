@@ -266,7 +266,10 @@ namespace SelvelorTests
             var signer = new SignDoc();
             Assert.True(signer.SetParameter("PFX", pfx, "pfxpass", dir, "Approved", "Pune", everyPage));
 
+            string[] tempBefore = Directory.GetFiles(Path.GetTempPath(), "tmp*");
             Assert.True(signer.Sign(src, dest, "s3cret"));
+            // The temporary copy made for each page is deleted once that page is signed.
+            Assert.DoesNotContain(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(tempBefore), f => File.ReadAllText(f).StartsWith("%PDF"));
 
             var reader = new PdfReader(dest, System.Text.Encoding.ASCII.GetBytes("s3cret"));
             Assert.True(reader.IsEncrypted());
@@ -325,9 +328,11 @@ namespace SelvelorTests
 
             // One page, or every page, behind a password: the signed copy is encrypted and its signatures hold.
             string locked = Path.Combine(dir, "locked.pdf");
+            string[] tempBefore = Directory.GetFiles(Path.GetTempPath(), "tmp*");
             foreach (var pages in new[] { new { File = plain, Page = 1, Count = 1 }, new { File = plainToo, Page = -2, Count = 2 } })
             {
                 Assert.True(sign.SignPdfFile(pages.File, locked, "s3cret", "Approved", "Pune", 220, 400, 150, 50, pages.Page));
+                Assert.DoesNotContain(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(tempBefore), f => File.ReadAllText(f).StartsWith("%PDF"));
                 reader = new PdfReader(locked, System.Text.Encoding.ASCII.GetBytes("s3cret"));
                 Assert.True(reader.IsEncrypted());
                 Assert.Equal(pages.Count, reader.AcroFields.GetSignatureNames().Count);

@@ -234,7 +234,7 @@ namespace WebControlCS.SignPDF
 
 
             // Reads the page count from the input, then calls SignPdfMultple once per page, using
-            // temporary files from GetTempFileName.
+            // temporary files from GetTempFileName; each is deleted once its page is signed.
             if (WebPageNo== -2)
             {
 
@@ -254,13 +254,17 @@ namespace WebControlCS.SignPDF
                             {
                  Webtmppdf1 =Webtmppdf2;
                      }
+                            else System.IO.File.Delete(Webtmppdf2);
                         
                     }
                     else {
 
                         Webtmpwatermark =System.IO.Path.GetTempFileName();
                         if (SignPdfMultple(Webinpdffile, Webtmpwatermark, WebSignatureReason, WebSignatureContact, WebSignatureLocation, Webvisible, Webpassword, Webllx, Weblly, Weburx, Webury, i))
+                        {
                             Webtmppdf1 = Webinpdffile;
+                            System.IO.File.Delete(Webtmpwatermark);
+                        }
                         else
                             Webtmppdf1 = Webtmpwatermark;
                     }

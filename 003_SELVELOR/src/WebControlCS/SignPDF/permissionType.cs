@@ -324,6 +324,10 @@ public enum permissionType
                         {
                             filePath = originalFilePath;
                         }
+                        else
+                        {
+                            File.Delete(originalFilePath);
+                        }
                     }
                     else
                     {
@@ -331,6 +335,7 @@ public enum permissionType
                         if (SignPdfMultple(Websrc, tempFilePath, Webpassword, Reason, Location, Webllx, Weblly, Weburx, Webury, i))
                         {
                             filePath = Websrc;
+                            File.Delete(tempFilePath);
                         }
                         else
                         {
