@@ -199,6 +199,15 @@ namespace SelvelorTests
             Assert.Equal("A5", sheet.GetDataValidations().Single().Regions.CellRangeAddresses.Single().FormatAsString());
         }
 
+        /// <summary>The temporary files made since before was listed that hold a PDF.</summary>
+        static IEnumerable<string> TempPdfsSince(string[] before)
+        {
+            return Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(before).Where(f =>
+            {
+                try { return File.ReadAllText(f).StartsWith("%PDF"); } catch (IOException) { return false; }
+            });
+        }
+
         /// <summary>A PDF of the given pages and a PFX (self-signed RSA certificate, CN=Test Signer) in folder.</summary>
         void MakePdfAndPfx(string pdfPath, string pfxPath, string password, int pages = 1)
         {
@@ -269,7 +278,7 @@ namespace SelvelorTests
             string[] tempBefore = Directory.GetFiles(Path.GetTempPath(), "tmp*");
             Assert.True(signer.Sign(src, dest, "s3cret"));
             // The temporary copy made for each page is deleted once that page is signed.
-            Assert.DoesNotContain(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(tempBefore), f => File.ReadAllText(f).StartsWith("%PDF"));
+            Assert.Empty(TempPdfsSince(tempBefore));
 
             var reader = new PdfReader(dest, System.Text.Encoding.ASCII.GetBytes("s3cret"));
             Assert.True(reader.IsEncrypted());
@@ -332,7 +341,7 @@ namespace SelvelorTests
             foreach (var pages in new[] { new { File = plain, Page = 1, Count = 1 }, new { File = plainToo, Page = -2, Count = 2 } })
             {
                 Assert.True(sign.SignPdfFile(pages.File, locked, "s3cret", "Approved", "Pune", 220, 400, 150, 50, pages.Page));
-                Assert.DoesNotContain(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(tempBefore), f => File.ReadAllText(f).StartsWith("%PDF"));
+                Assert.Empty(TempPdfsSince(tempBefore));
                 reader = new PdfReader(locked, System.Text.Encoding.ASCII.GetBytes("s3cret"));
                 Assert.True(reader.IsEncrypted());
                 Assert.Equal(pages.Count, reader.AcroFields.GetSignatureNames().Count);
